@@ -1,0 +1,957 @@
+using UnityEngine;
+using System.Collections;
+using System.Collections.Generic;
+using System;
+using System.Linq;
+
+public class GenerationMask
+{
+    private List<Bounds> _agreeBounds;
+
+    private Bounds _deltaBounds;
+
+
+
+    public GenerationMask(Bounds deltaBounds)
+    {
+        _deltaBounds = deltaBounds;
+        _agreeBounds = new List<Bounds>();
+    }
+
+    public void OR(GenerationMask mask)
+    {
+        // Rectangles are appended as they are, not merged, so overlapping areas can appear more
+        // than once in agreeBounds.
+        _AddAgree(mask._agreeBounds.ToArray());
+    }
+
+    public void OR(Bounds bounds)
+    {
+        _AddAgree(bounds);
+    }
+
+    public void OR(Bounds[] bounds)
+    {
+        for(int i=0;i<bounds.Length;i++)
+        {
+            _AddAgree(bounds[i]);
+        }
+    }
+    
+    public void AND(GenerationMask mask)
+    {
+        // Only the other mask's rectangles are used, so ANDing with an empty mask clears this one.
+        AND(mask._agreeBounds.ToArray());
+    }
+
+    public void AND(Bounds bounds)
+    {
+        _AddExtraAgree(bounds);
+    }
+
+    public void AND(Bounds[] bounds)
+    {
+        _AddExtraAgree(bounds);
+    }
+    
+    public void EXCEPT(GenerationMask mask)
+    {
+        EXCEPT(mask._agreeBounds.ToArray());
+    }
+
+    public void EXCEPT(Bounds bounds)
+    {
+        _AddExcept(bounds);
+    }
+
+    public void EXCEPT(Bounds[] bounds)
+    {
+        for (int i = 0; i < bounds.Length; i++)
+        {
+            _AddExcept(bounds[i]);
+        }
+    }
+
+    public void STEP(Vector2 step)
+    {
+        for (int i = 0; i < _agreeBounds.Count; i++)
+        {
+            Bounds b = _agreeBounds[i];
+            // Snaps each rectangle inward to the step grid: min rounds up and max rounds down.
+            // With step 2, x from 1.5 to 6.5 becomes 2 to 6.
+            b.SetMinMax(
+                new Vector3(Mathf.Ceil(b.min.x / step.x) * step.x, Mathf.Ceil(b.min.y / step.y) * step.y),
+                new Vector3(Mathf.Floor(b.max.x / step.x) * step.x, Mathf.Floor(b.max.y / step.y) * step.y)
+                );
+            _agreeBounds[i] = b;
+        }
+        // Snapping can push min past max on a rectangle narrower than one step, and NORMALIZE
+        // drops those.
+        NORMALIZE();
+    }
+
+    public void NORMALIZE()
+    {
+        // Keeps zero-size rectangles, so a rectangle that snaps down to a single grid point stays
+        // in the mask.
+        _agreeBounds = _agreeBounds.Where(p => p.size.x >= 0 && p.size.y >= 0).ToList();
+    }
+
+    public void CLEAR()
+    {
+        _agreeBounds.Clear();
+    }
+
+    public Bounds ConvertToInBounds(Bounds bounds)
+    {
+        return ConvertToInBounds(bounds, _deltaBounds);
+    }
+
+    public Bounds ConvertToOutBounds(Bounds bounds)
+    {
+        return ConvertToOutBounds(bounds, _deltaBounds);
+    }
+
+    public Bounds ConvertToInBounds(Bounds bounds0,Bounds bounds1)
+    {
+        // Shrinks bounds0 by bounds1's size and recentres it by bounds1's center, clamping each
+        // size at zero. Sizes 10 and 4 give 6; sizes 3 and 4 give 0.
+        return new Bounds(bounds0.center - bounds1.center, new Vector3(Mathf.Clamp(bounds0.size.x - bounds1.size.x, 0, float.MaxValue), Mathf.Clamp(bounds0.size.y - bounds1.size.y, 0, float.MaxValue)));
+    }
+
+    public Bounds ConvertToOutBounds(Bounds bounds0, Bounds bounds1)
+    {
+        // Grows bounds0 by bounds1's size. Sizes 10 and 4 give 14. Only x and y are set, so z size
+        // is always zero.
+        return new Bounds(bounds0.center - bounds1.center, new Vector3(bounds0.size.x + bounds1.size.x, bounds0.size.y + bounds1.size.y));
+    }
+
+    public bool isEmpty
+    {
+        get
+        {
+            return _agreeBounds.Count == 0;
+        }
+    }
+
+    public List<Bounds> agreeBounds
+    {
+        get
+        {
+            return _agreeBounds;
+        }
+    }
+
+    private void _AddExtraAgree(Bounds bounds)
+    {
+        // Replaces the mask with its overlap with one rectangle. Parts that touch nothing are
+        // dropped, so an AND with a far rectangle empties the mask.
+        _agreeBounds = _GetExtraAgree(bounds).ToList();
+    }
+
+    /// <summary>
+    /// Each rectangle is intersected with the mask as it stood before the call, and the results are
+    /// joined. The array works as a union of rectangles, so one entry cannot narrow another.
+    /// </summary>
+    private void _AddExtraAgree(Bounds[] bounds)
+    {
+        List<Bounds> all = new List<Bounds>();
+        for(int i=0;i<bounds.Length;i++)
+        {
+            all.AddRange(_GetExtraAgree(bounds[i]));
+        }
+        // If the array is empty, the mask becomes empty.
+        _agreeBounds = all;
+    }
+
+    private Bounds[] _GetExtraAgree(Bounds bounds)
+    {
+        List<Bounds> all = new List<Bounds>();
+        for (int i = 0; i < _agreeBounds.Count; i++)
+        {
+            if (_agreeBounds[i].Intersects(bounds))
+            {
+                all.Add(_agreeBounds[i].Intersect(bounds));
+            }
+        }
+        return all.ToArray();
+    }
+
+    private void _AddExcept(Bounds bounds)
+    {
+        List<Bounds> all = new List<Bounds>();
+        for (int i = 0; i < _agreeBounds.Count; i++)
+        {
+            // Subtract can split one rectangle into several pieces, so the count can grow with
+            // each EXCEPT.
+            all.AddRange(_agreeBounds[i].Subtract(bounds));
+        }
+        _agreeBounds = all;
+    }
+
+    private void _AddAgree(Bounds bounds)
+    {
+        _agreeBounds.Add(bounds);
+    }
+
+    private void _AddAgree(Bounds[] bounds)
+    {
+        _agreeBounds.AddRange(bounds);
+    }
+
+    private void _AddAgreeAndExcept(Bounds bounds, Bounds[] boundsExcept)
+    {
+        // The rectangle is cut by each exclusion in turn, and every piece left after one cut is
+        // cut again by the next.
+        List<Bounds> all = new List<Bounds>();
+        all.Add(bounds);
+
+        for(int i=0;i<boundsExcept.Length;i++)
+        {
+            List<Bounds> otherAll = new List<Bounds>();
+            for(int j=0;j<all.Count;j++)
+            {
+                otherAll.AddRange(all[j].Subtract(boundsExcept[i]));
+            }
+            all = otherAll;
+        }
+        _agreeBounds.AddRange(all);
+    }
+}
+
+public class GenerationObject : PoolObject
+{
+    public int guid;
+    public string nameId;
+    public string groupId;
+    public string altGroupId;
+
+    public float difficult;
+    public float chance;
+    public int sortLayer;
+    public Bounds bounds;
+    public Bounds renderBounds;
+
+    public bool isAutoDespawn = true;
+
+    public GenerationObject()
+    {
+    }
+
+    public virtual bool PureRule()
+    {
+        return true;
+    }
+
+    public virtual void ComplexRule(GenerationControl control)
+    {
+        // Default rule: the object may go anywhere the FILL-snapped chunk space allows, with zero
+        // offsets.
+        control.OR(control.Get_SpaceChunk(GenerationControl.Snap.FILL,0,0));
+    }
+
+    public virtual bool ChunkRule(GenerationState state)
+    {
+        return true;
+    }
+
+	public virtual bool RarlyRule()
+    {
+        return true;
+    }
+
+    public void PostProcessing(GenerationStream state)
+    {
+        // Sent to the whole hierarchy before PostGeneration, so child scripts see OnPostSpawn
+        // before the subclass hook runs.
+        this.gameObject.BroadcastMessage("OnPostSpawn", SendMessageOptions.DontRequireReceiver);
+        PostGeneration(state);
+    }
+
+    public virtual void PostGeneration(GenerationStream state)
+    {
+    }
+
+    public virtual void PutToPlanGeneration(GenerationState state)
+    {
+    }
+
+    public Bounds localBounds
+    {
+        get
+        {
+            // bounds is stored relative to the object's pivot, so it is shifted by the transform
+            // to get parent-local or world space.
+            return new Bounds(bounds.center + transform.localPosition,bounds.size);
+        }
+    }
+
+    public Bounds globalBounds
+    {
+        get
+        {
+            return new Bounds(bounds.center + transform.position, bounds.size);
+        }
+    }
+
+    public Bounds globalRenderBounds
+    {
+        get
+        {
+            return new Bounds(renderBounds.center + transform.position, renderBounds.size);
+        }
+    }
+
+    public bool activeSelf
+    {
+        get
+        {
+            return gameObject.activeSelf;
+        }
+    }
+}
+
+public class GenerationState
+{
+    private System.Random _random;
+    private GenerationStream _stream;
+    private GenerationObject[][] _generationPrefabs;
+    private bool[] _isChunkRule;
+    private int _generationPrefabsIndex = -1;
+    private Dictionary<string, object> _option;
+
+    public Stack<ChunkGenerationUnit> stack;
+    
+    public GenerationState(GenerationStream stream, Dictionary<string, object> option,System.Random rand)
+    {
+        _stream = stream;
+        _random = rand;
+        _generationPrefabs = stream.generationPrefabs;
+        // One flag per prefab group, so each group is run through ChunkRule at most once per
+        // state.
+        _isChunkRule = new bool[stream.generationPrefabs.Length];
+        _option = option;
+        
+        stack = new Stack<ChunkGenerationUnit>();
+    }
+
+    public void SetGenerationPrefabsIndex(GenerationState state, int index)
+    {
+        _generationPrefabsIndex = index;
+        ProcessingChunkRule(state);
+    }
+
+    public int GetGenerationPrefabsIndex()
+    {
+        return _generationPrefabsIndex;
+    }
+
+    public void ProcessingChunkRule(GenerationState state)
+    {
+        if (!_isChunkRule[_generationPrefabsIndex])
+        {
+            // Filters the full list from setting, not the RarlyRule-filtered list the stream
+            // handed in, and overwrites that group's slot in the array shared with the stream.
+            _generationPrefabs[_generationPrefabsIndex] = _stream.setting.prefabs[_generationPrefabsIndex].prefabs.Where(x => x.ChunkRule(state)).ToArray();
+            _isChunkRule[_generationPrefabsIndex] = true;
+        }
+    }
+
+    public T GetOption<T>(string name)
+    {
+        object value;
+        if (_option != null && _option.TryGetValue(name, out value))
+        {
+            // A stored value of the wrong type throws InvalidCastException. A missing key or a
+            // null option map gives default(T).
+            return (T)value;
+        }
+        return default(T);
+    }
+
+    public void SetOption<T>(string name, object value)
+    {
+        if (_option != null)
+        {
+            if (_option.ContainsKey(name))
+            {
+                _option[name] = value;
+            }
+            else
+            {
+                _option.Add(name, value);
+            }
+        }
+    }
+
+    public void AddOption(string name,float value)
+    {
+        if (_option != null)
+        {
+            object otValue;
+            if (_option.TryGetValue(name, out otValue))
+            {
+                // Throws if the key already holds a boxed value that is not a float, such as one
+                // first added through the int overload.
+                _option[name] = (float)otValue+value;
+            }
+            else
+            {
+                _option.Add(name, value);
+            }
+        }
+    }
+
+    public void AddOption(string name, int value)
+    {
+        if (_option != null)
+        {
+            object otValue;
+            if (_option.TryGetValue(name, out otValue))
+            {
+                _option[name] = (int)otValue + value;
+            }
+            else
+            {
+                _option.Add(name, value);
+            }
+        }
+    }
+
+    public bool IsOption(string name)
+    {
+        // Unlike the other option methods, this throws when the option map is null.
+        return _option.ContainsKey(name);
+    }
+
+    public GenerationStream stream
+    {
+        get
+        {
+            return _stream;
+        }
+    }
+
+	 public System.Random random
+    {
+        get
+        {
+            return _random;
+        }
+    }
+
+    public ChunkSetting chunkSetting
+    {
+        get
+        {
+            return stream.setting;
+        }
+    }
+
+    public GenerationObject[] generationPrefabs
+    {
+        get
+        {
+            // Valid only after SetGenerationPrefabsIndex; with the initial index of -1 it throws.
+            return _generationPrefabs[_generationPrefabsIndex];
+        }
+    }
+
+    public ChunkGenerationUnit[] GetResult()
+    {
+		return stack.ToArray();
+    }
+}
+
+public class GenerationStream : MonoBehaviour
+{
+    private const float CREATE_ADD_BOUND = 50;
+
+    public class GenerationStreamStateMachine
+    {
+        private GenerationStream _stream;
+        private Chunk _chunk;
+        private bool _isNeedCallFinishFunction = true;
+
+        public GenerationStreamStateMachine(ChunkGeneration chunkGeneration, GenerationStream stream)
+        {
+            _stream = stream;
+            _chunk = new Chunk(chunkGeneration,stream.setting.containerPrefab,stream);
+            // The container stays hidden while objects are added one per tick, and is shown only
+            // in _PostComplete.
+            _chunk.container.gameObject.SetActive(false);
+        }
+
+        public void Complete()
+        {
+            if (!isComplete)
+            {
+                // Builds any units that remain in one go, so a chunk that was ticked part way
+                // finishes here.
+                while (!isComplete)
+                {
+                    _chunk.Tick();
+                }
+            }
+            // The flag makes sure finish work runs at most once, even if Complete and Tick are
+            // both called.
+            if (_isNeedCallFinishFunction)
+            {
+                _PostComplete();
+            }
+        }
+
+        public void Tick()
+        {
+            if (!isComplete)
+            {
+                _chunk.Tick();
+            }
+            if(_isNeedCallFinishFunction && isComplete)
+            {
+                _PostComplete();
+            }
+        }
+
+        public void TickWithoutFinished()
+        {
+            if (!isComplete)
+            {
+                _chunk.Tick();
+            }
+        }
+
+        private void _PostComplete()
+        {
+            _isNeedCallFinishFunction = false;
+            _chunk.container.gameObject.SetActive(true);
+            // Must run before the chunk is added to _chunks, because PositionableChunk lines the
+            // new chunk up against the current first chunk.
+            _stream.PositionableChunk(_chunk);
+            _chunk.container.localPosition = _chunk.container.localPosition.SetZ(_stream.GetDeep(_chunk) + _stream.setting.deep);
+
+            foreach (GenerationObject obj in _chunk.objects)
+            {
+                obj.PostProcessing(_stream);
+            }
+            // The newest chunk goes at the front. _TickCreate looks at First and _TickClear
+            // removes from Last.
+            _stream._chunks.AddFirst(_chunk);
+            _stream.PostCreateChunk(_chunk);
+        }
+
+        public bool isComplete
+        {
+            get
+            {
+                return _chunk.isComplete;
+            }
+        }
+
+        public float complete01
+        {
+            get
+            {
+                return _chunk.complete01;
+            }
+        }
+    }
+
+    protected class Chunk
+    {
+        public Bounds bounds;
+        public Bounds renderBounds;
+        public Bounds connectBounds;
+        public Transform container;
+        public List<GenerationObject> objects;
+        public float deepMin;
+        public float deepMax;
+        public ChunkGeneration chunkGeneration;
+        public GenerationStream stream;
+
+        public int _buildCounter;
+        public int _clearCounter;
+
+        public Chunk(ChunkGeneration chunkGeneration,PoolObject poolContainer, GenerationStream stream)
+        {
+            objects = new List<GenerationObject>();
+            container = poolContainer.Spawn(Vector3.zero, Quaternion.identity).transform;
+            container.parent = chunkGeneration.parent;
+            // Starts min and max at opposite extremes so the first unit's z sets both.
+            deepMin = float.MaxValue;
+            deepMax = float.MinValue;
+            this.chunkGeneration = chunkGeneration;
+            this.stream = stream;
+            _buildCounter = 0;
+            _clearCounter = 0;
+        }
+
+        public void Build()
+        {
+            foreach (ChunkGenerationUnit unit in chunkGeneration.units)
+            {
+                GenerationObject obj = unit.obj.Spawn().GetComponent<GenerationObject>();
+                obj.transform.parent = container;
+                Vector3 position = stream.CalcDeep(unit.position, unit.obj.bounds.center, obj.sortLayer);
+
+                deepMin = Mathf.Min(deepMin, position.z);
+                deepMax = Mathf.Max(deepMax, position.z);
+
+                obj.transform.localPosition = position;
+                objects.Add(obj);
+                // A zero size marks "not set yet". An object whose bounds really are zero-sized is
+                // also treated that way and replaced rather than joined.
+                bounds = bounds.size == Vector3.zero ? obj.globalBounds : bounds.Union(obj.globalBounds);
+                renderBounds = renderBounds.size == Vector3.zero ? obj.globalRenderBounds : renderBounds.Union(obj.globalRenderBounds);
+                if (stream.ProcessingConnectBounds(obj))
+                    connectBounds = connectBounds.size == Vector3.zero ? obj.globalBounds : connectBounds.Union(obj.globalBounds);
+            }
+            // Marks the chunk complete so that Tick does nothing afterwards.
+            _buildCounter = chunkGeneration.units.Length;
+        }
+
+        public void Tick()
+        {
+            if (!isComplete)
+            {
+                 ChunkGenerationUnit unit = chunkGeneration.units[_buildCounter];
+                
+                GenerationObject obj = unit.obj.Spawn().GetComponent<GenerationObject>();
+                obj.transform.parent = container;
+                Vector3 position = stream.CalcDeep(unit.position, unit.obj.bounds.center, obj.sortLayer);
+
+                deepMin = Mathf.Min(deepMin, position.z);
+                deepMax = Mathf.Max(deepMax, position.z);
+                
+                obj.transform.localPosition = position;
+                objects.Add(obj);
+                bounds = bounds.size == Vector3.zero ? obj.globalBounds : bounds.Union(obj.globalBounds);
+                renderBounds = renderBounds.size == Vector3.zero ? obj.globalRenderBounds : renderBounds.Union(obj.globalRenderBounds);
+                if (stream.ProcessingConnectBounds(obj))
+                    connectBounds = connectBounds.size == Vector3.zero ? obj.globalBounds : connectBounds.Union(obj.globalBounds);
+                _buildCounter++;
+            }
+        }
+
+        public bool isComplete
+        {
+            get
+            {
+                return _buildCounter >= chunkGeneration.units.Length;
+            }
+        }
+
+        public float complete01
+        {
+            get
+            {
+                // Divides by the unit count, so a chunk with no units gives NaN here, while
+                // isComplete is already true.
+                return _buildCounter / (float)chunkGeneration.units.Length;
+            }
+        }
+
+        public void Despawn()
+        {
+            foreach (GenerationObject obj in objects)
+            {
+                if (obj != null && obj.activeSelf)
+                {
+                    if (obj.isAutoDespawn)
+                    {
+                        obj.Despawn();
+                    }
+                    else
+                    {
+                        // Objects that do not auto-despawn are detached first so they survive when
+                        // the container goes back to the pool.
+                        obj.transform.parent = null;
+                    }
+                }
+            }
+            container.GetComponent<PoolObject>().Despawn();
+        }
+
+        public bool TickDespawn()
+        {
+            if(_clearCounter< objects.Count)
+            {
+                GenerationObject obj = objects[_clearCounter];
+                if (obj != null && obj.activeSelf)
+                {
+                    if (obj.isAutoDespawn)
+                    {
+                        obj.Despawn();
+                    }
+                    else
+                    {
+                        obj.transform.parent = null;
+                    }
+                }
+                _clearCounter++;
+                // Despawns the container once the last object has been handled. If the chunk has
+                // no objects, this never happens.
+                if (_clearCounter == objects.Count)
+                {
+                    container.GetComponent<PoolObject>().Despawn();
+                    return false;
+                }
+                return true;
+            }
+            return false;
+        }
+
+        public Bounds globalConnectBounds
+        {
+            get
+            {
+                return new Bounds(connectBounds.center + container.transform.position, connectBounds.size);
+            }
+        }
+
+        public Bounds globalBounds
+        {
+            get
+            {
+                return new Bounds(bounds.center + container.transform.position, bounds.size);
+            }
+        }
+
+        public Bounds globalRenderBounds
+        {
+            get
+            {
+                return new Bounds(renderBounds.center + container.transform.position, renderBounds.size);
+            }
+        }
+    }
+
+    public ChunkSetting setting;
+    private GenerationObject[][] _generationPrefabs;
+    private int _indexGroupGenerationPrefabs;
+
+    private LinkedList<Chunk> _chunks;
+
+    private CameraFollow _cameraFollow;
+    private Transform _transform;
+
+    public GenerationManager _manager;
+
+    public GenerationObject[][] generationPrefabs
+    {
+        get
+        {
+            return _generationPrefabs;
+        }
+    }
+
+    public void RefreshRarlyRule()
+    {
+        _generationPrefabs = new GenerationObject[setting.prefabs.Length][];
+        for (int j = 0; j < _generationPrefabs.Length; j++)
+        {
+            _generationPrefabs[j] = setting.prefabs[j].prefabs.Where(p => p.RarlyRule()).ToArray();
+        }
+    }
+
+    public bool isChunkEmpty
+    {
+        get
+        {
+            return _chunks.Count == 0;
+        }
+    }
+
+    public GenerationManager manager
+    {
+        get
+        {
+            return _manager;
+        }
+    }
+
+  
+
+    protected virtual Dictionary<string, object> GetOption()
+    {
+        return null;
+    }
+
+    public virtual void GenerateSomeOne(GenerationState state)
+    {
+        state.SetGenerationPrefabsIndex(state,0);
+    }
+
+    protected virtual void PositionableChunk(Chunk chunk)
+    {
+        if (isChunkEmpty)
+        {
+            // The first chunk is placed so that the center of its connect bounds lands on the
+            // start position.
+            chunk.container.position = -chunk.connectBounds.center + setting.firstChunkStartPosition.To3();
+        }
+        else
+        {
+            Chunk before = _chunks.First.Value;
+            // Butts the new connect bounds against the right edge of the previous one. Extents 5
+            // and 3 put the centers 8 apart in x, and the y centers line up.
+            chunk.container.position = new Vector3(before.container.transform.position.x + before.connectBounds.extents.x + chunk.connectBounds.extents.x, 0, 0)
+                + before.connectBounds.center - chunk.connectBounds.center;
+        }
+    }
+
+    protected virtual float GetDeep(Chunk chunk)
+    {
+        return 0;
+    }
+
+    public virtual bool ProcessingConnectBounds(GenerationObject obj)
+    {
+        return true;
+    }
+
+    protected virtual void PrepareCreateChunk(ChunkGeneration chunkGeneration)
+    {
+    }
+
+    protected virtual void PostCreateChunk(Chunk chunk)
+    {
+    }
+
+    public virtual void ReadyForCreateChunk(GenerationState state)
+    {
+    }
+
+    protected virtual Vector3 CalcDeep(Vector3 position, Vector3 center, int layer)
+    {
+        return position;
+    }
+
+    protected virtual void ClampChunkDeep()
+    {
+    }
+
+    protected virtual void Init()
+    {
+    }
+
+    protected virtual void LateInit()
+    {
+    }
+
+    protected LinkedList<Chunk> chunks
+    {
+        get
+        {
+            return _chunks;
+        }
+    }
+
+    protected void CreateChunk(ChunkGeneration chunkGeneration)
+    {
+        if (chunkGeneration.isValide)
+        {
+            GetStateCreateChunk(chunkGeneration).Complete();
+        }
+    }
+
+    protected GenerationStreamStateMachine GetStateCreateChunk(ChunkGeneration chunkGeneration)
+    {
+        if (chunkGeneration.isValide)
+        {
+            PrepareCreateChunk(chunkGeneration);
+            // The parent must be set before the state machine is made, because the Chunk
+            // constructor parents the container to it.
+            chunkGeneration.parent = _transform;
+            return new GenerationStreamStateMachine(chunkGeneration,this);
+        }
+        return null;
+    }
+
+    void Awake()
+    {
+        _transform = transform;
+        _cameraFollow = Reference.cameraFollow;
+        _manager = _transform.parent.GetComponent<GenerationManager>();
+        _chunks = new LinkedList<Chunk>();
+        RefreshRarlyRule();
+        Init();
+    }
+
+    void Start()
+    {
+        LateInit();
+    }
+
+    protected virtual void Update()
+    {
+        _TickCreate();
+        _TickClear();
+    }
+
+    protected void _TickCreate()
+    {
+        Rect cameraRect = _cameraFollow.rectWorldOffset;
+        // Makes a chunk when there is none, or when the newest chunk ends less than 50 units past
+        // the camera's right edge. At most one chunk is made per frame.
+        if (_chunks.Count == 0 || _chunks.First.Value.globalBounds.max.x < cameraRect.x + cameraRect.width + CREATE_ADD_BOUND)
+        {
+            CreateChunk(_manager.GenerateChunk(this, GetOption()));
+        }
+    }
+
+    protected void _TickClear()
+    {
+        // The last remaining chunk is never removed, so there is always an anchor for
+        // PositionableChunk.
+        if (_chunks.Count > 1)
+        {
+            Rect cameraRect = _cameraFollow.rectWorldOffset;
+            // Uses render bounds so a chunk is recycled only after everything it draws has left
+            // the screen on the left.
+            if (_chunks.Last.Value.globalRenderBounds.max.x < cameraRect.x)
+            {
+                _chunks.Last.Value.Despawn();
+                _chunks.RemoveLast();
+                ClampChunkDeep();
+            }
+        }
+    }
+
+    protected CameraFollow cameraFollow
+    {
+        get
+        {
+            return _cameraFollow;
+        }
+    }
+
+    void OnDrawGizmos()
+    {
+        if (_chunks != null)
+        {
+            foreach (Chunk c in _chunks)
+            {
+                DrawRect(c.globalConnectBounds, Color.white);
+                DrawRect(new Bounds(c.container.transform.position,setting.optChunkSize), Color.grey);
+            }
+        }
+
+        if (GenerationControl.____SPECIAL != null)
+        {
+            foreach (Bounds b in GenerationControl.____SPECIAL)
+            {
+                DrawRect(b, Color.blue);
+            }
+        }
+    }
+
+    void DrawRect(Bounds bounds, Color color)
+    {
+        Gizmos.color = color;
+        Gizmos.DrawLine(new Vector3(bounds.min.x, bounds.min.y, 0), new Vector3(bounds.max.x, bounds.min.y, 0));
+        Gizmos.DrawLine(new Vector3(bounds.min.x, bounds.max.y, 0), new Vector3(bounds.max.x, bounds.max.y, 0));
+        Gizmos.DrawLine(new Vector3(bounds.max.x, bounds.min.y, 0), new Vector3(bounds.max.x, bounds.max.y, 0));
+        Gizmos.DrawLine(new Vector3(bounds.min.x, bounds.min.y, 0), new Vector3(bounds.min.x, bounds.max.y, 0));
+    }
+}

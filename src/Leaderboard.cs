@@ -1,0 +1,5 @@
+using UnityEngine;
+public class Leaderboard
+{
+    public static string DefaultTopID { get { return "YOUR_LEADERBOARD_ID"; } }
+}

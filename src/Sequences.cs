@@ -1,0 +1,19 @@
+using UnityEngine;
+using DG.Tweening;
+
+public class Sequences : MonoBehaviour
+{
+    public Transform target;
+
+    // Use this for initialization
+    void Start()
+    {
+        Sequence mySequence = DOTween.Sequence();
+        mySequence.Append(target.DOMoveY(2, 1));
+        mySequence.Join(target.DORotate(new Vector3(0, 135, 0), 1));
+        mySequence.Append(target.DOScaleY(0.2f, 1));
+        // Spans the whole sequence from time 0. Duration() is 2 here, since Join adds no length.
+        mySequence.Insert(0, target.DOMoveX(4, mySequence.Duration()).SetRelative());
+        mySequence.SetLoops(4, LoopType.Yoyo);
+    }
+}

@@ -1,0 +1,148 @@
+using System;
+using GarteTor.TouchUtils;
+using UnityEngine;
+using Component = UnityEngine.Component;
+using Object = UnityEngine.Object;
+
+
+/// <summary>
+/// Tap toggles the conveyor's turbo zone, animation and sound.
+/// </summary>
+public class Trap_1_Conveyor : Trap
+{
+    private TurboZone       _turboZone;
+    private tk2dSpriteAnimator _animSprite;
+    private bool            _isActive;
+    private TrackStreamAM   _stream = null;
+
+
+
+    protected override void Awake()
+    {
+        base.Awake();
+        _turboZone = transform.Find("_Zone").GetComponent<TurboZone>();
+        _animSprite = transform.Find("AnimSprite").GetComponent<tk2dSpriteAnimator>();
+    }
+
+
+    protected override void OnSpawn()
+    {
+        base.OnSpawn();
+        _isActive = false;
+        // _isActive was just cleared, so this always switches the conveyor on at spawn.
+        _SetActive(!_isActive);
+        Reference.mess.Send(GameEvent.TUTORIAL_TRAP_BUTTON, new MessageEvent("transform", transform));
+    }
+
+
+    public override void OnTouchBegin(Touch t)
+    {
+        SetButton(Touchable.ButtonState.DOWN, _isActive);
+        _SetActive(!_isActive);
+    }
+
+
+    public override void OnTouchFinish(Touch t)
+    {
+        SetButton(Touchable.ButtonState.UP, !_isActive);
+    }
+
+
+    private void _SetActive(bool isActive)
+    {
+        if (_isActive != isActive)
+        {
+            _isActive = isActive;
+            _turboZone.gameObject.SetActive(_isActive);
+            if (_isActive)
+            {
+                _animSprite.Play();
+                // The previous stream is stopped before a new Start/Work stream replaces it so
+                // loops do not pile up.
+                if (_stream != null) { _stream.Stop(); }
+                _stream = sounds.Play(null, "Start", AudioOption.ONLY_ONE);
+                sounds.Play(_stream, "Work", AudioOption.LOOP | AudioOption.ONLY_ONE);
+            }
+            else
+            {
+                _animSprite.Stop();
+                if (_stream != null) { _stream.Stop(); }
+                sounds.Play("Stop", AudioOption.ONLY_ONE | AudioOption.OVERRIDE);
+            }            
+        }
+    }        
+}
+
+/// <summary>
+/// One tap slides the zone by xyzOffset over 1/4 second, then disables the collider.
+/// </summary>
+public class Trap_2_Box : Trap
+{
+    public Vector3   xyzOffset;
+    private Transform   _trZone;
+    private GameObject  _trCollider;
+    private float _speed = 4;
+    private float   _t;
+    private bool    _isSolution;
+    private bool _isNeedSwithcState;
+
+
+
+    protected override void Awake()
+    {
+        base.Awake();
+        _trZone = transform.Find("_Zone");
+        _trCollider = transform.Find("_Collider").gameObject;
+    }
+
+
+    protected override void OnSpawn()
+    {
+        base.OnSpawn();
+        _trCollider.SetActive(true);
+        _isSolution = false;
+        _isNeedSwithcState = true;
+        // _t is reset before _Anim(0) so the completion step does not run at spawn.
+        _t = 0;
+        _Anim(0);
+        Reference.mess.Send(GameEvent.TUTORIAL_TRAP_BUTTON, new MessageEvent("transform", transform));
+    }
+
+    public override void OnTouchBegin(Touch t)
+    {
+        _isSolution = true;
+    }
+
+
+    protected override void Update()
+    {
+        base.Update();
+        if (_isSolution)
+        {
+            if (_t < 1)
+            {
+                _t += _speed * Time.deltaTime;
+                _Anim(Mathf.Clamp01(_t));
+            }
+            else
+            {
+                _isSolution = false;
+            }
+        }
+    }
+
+
+    void _Anim(float t)
+    {
+        _trZone.localPosition = xyzOffset * t;
+        // Tests the field _t, not the clamped parameter; at 1 the zone is pushed 100 back in z and
+        // the collider removed, only once per spawn.
+        if (_t >= 1 && _isNeedSwithcState)
+        {
+            _isNeedSwithcState = false;
+            _trZone.localPosition += new Vector3(0, 0, 100);
+            _trCollider.SetActive(false);      
+            sounds.Play("Hit");
+        }
+    }
+}
