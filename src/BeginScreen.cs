@@ -125,7 +125,7 @@ public class BeginScreen : PageGUI
 		SetPageSnap(PageGUI.Side.NONE);
 		_beginScreen = CreateMC("BeginScreen.swf", "BeginScreen");
 		_beginScreen.stopAll();
-		UIIncubator.Show(name, anchorIncubator);
+		UIIncubator.Show(name, anchorIncubator, null);
 		Init();
 		_lastPosCursor = new Vector2(((DisplayObject)Reference.gui.stage).mouseX, ((DisplayObject)Reference.gui.stage).mouseY);
 		_deltaPosCursor = Vector2.zero;

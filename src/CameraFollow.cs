@@ -8,8 +8,10 @@ public class CameraFollow : MonoBehaviourExtension
 	public static readonly float CAMERA_ZOOM_MIN = 1;
 	public static readonly float CAMERA_ZOOM_MAX = 1.3f;
 	public static readonly float DELTA_CAMERA_FACTOR = 0.2f;
+	public const float FLOOR_HEIGHT = 1000f;
 	public float smoothTime;
 	public bool isMove;
+	public bool isUseDeltaSnapScreen = true; //Смещать камеру вперед по ходу отряда
 
 	float _t_Scale = 0;
 	readonly float TIME_SHAKE = 0.5f;
@@ -104,7 +106,7 @@ public class CameraFollow : MonoBehaviourExtension
 		{
 			// The target is the squad's average x, pushed ahead by a fifth of the screen width so
 			// more of the way ahead stays in view.
-			_target.x = Persona.instCounter.Sum(p => p.transform.position.x) / Persona.instCounter.Count + deltaSnapScreen;
+			_target.x = Persona.instCounter.Sum(p => p.transform.position.x) / Persona.instCounter.Count + (isUseDeltaSnapScreen ? deltaSnapScreen : 0f);
 		}
 	}
 
@@ -179,6 +181,11 @@ public class CameraFollow : MonoBehaviourExtension
 		HOTween.To(this.gameObject.transform, 1.16f, new TweenParms().Prop("position", new Vector3(0, -rectWorldOffset.height - 800, 0), true)
 										.AutoKill(true)
 										.UpdateType(UpdateType.TimeScaleIndependentUpdate));
+	}
+
+	public void CameraShake()
+	{
+		iTween.ShakePosition(this.gameObject, VECTOR_SHAKE, TIME_SHAKE);
 	}
 
 	public void CenterX(float x)

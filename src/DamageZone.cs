@@ -76,7 +76,17 @@ public class DamageZone : MonoBehaviourExtension
 		ACID,
 		JAW,
 		DEEP,
-		BLOOD
+		BLOOD,
+		DEPLETION
+	}
+
+	public enum SpecialType
+	{
+		NONE,
+		DRON,
+		BOMB_WORM,
+		DOCTOR_EVIL,
+		EAT_MUTANT
 	}
 
 	public enum DamageTimeType

@@ -321,7 +321,12 @@ public class FinishScreen : PageGUI
         GUIManager.PlaySoundNotChannel("GUI_Finish_CloseBonus");
     }
 
-    private int _bonus
+    private int _bonus { get { return bonus; } }
+
+    /// <summary>
+    /// The run's bonus, also shown by the finish screen of the other generation.
+    /// </summary>
+    public static int bonus
     {
         get
         {

@@ -18,6 +18,7 @@ public class FlyBall : PoolObject
     
     public float timeToLife = 5;
     public AudioClip soundHit;
+    public AudioClip soundFly; // Звук полета, если задан
     public GameObject effectCollisionOnFloor;
 
     private InvokeTimer _timer = new InvokeTimer();
@@ -101,6 +102,28 @@ public class FlyBall : PoolObject
     public void AddIgnores(Transform tr)
     {
         _ignores.Add(tr);
+    }
+
+    // Бомба: звук попадания
+    void SetSound(AudioClip clip)
+    {
+        soundHit = clip;
+    }
+
+    /// <summary>
+    /// A thrown bomb: args are {from, to, isDecorate}; the ball flies from the thrower on an arc
+    /// that reaches the target in one second under the body's gravity, and ignores the thrower.
+    /// </summary>
+    void SetTarget(object[] args)
+    {
+        Transform from = args[0] as Transform;
+        Transform to = args[1] as Transform;
+        if (from != null && to != null)
+        {
+            AddIgnores(from);
+            Vector2 g = Physics2D.gravity * _rigidbody2D.gravityScale;
+            _rigidbody2D.velocity = (to.position - from.position).To2() - g * 0.5f;
+        }
     }
 
     void OnDie()

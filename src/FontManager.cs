@@ -54,6 +54,10 @@ public static class FontManager {
         Set(text, key: key, args: null, font: font);
     }
 
+    public static void Set(TextField text, string key, object arg, string font) {
+        Set(text, key, new object[] { arg }, font);
+    }
+
     public static void Set(TextField text, string key, object[] args, string font) {
         // Nothing happens until a font file has been loaded; an unknown font name throws.
         if(_fontsByName == null) {
@@ -62,7 +66,8 @@ public static class FontManager {
 
         // A copy is made so changing align and color does not change the shared format kept in the
         // table.
-        TextFormat textFormat = _Clone(_fontsByName[font].textFormat);
+        // A font missing from the font file keeps the field's own format.
+        TextFormat textFormat = _Clone(_fontsByName.ContainsKey(font) ? _fontsByName[font].textFormat : text.textFormat);
 
         // The font comes from the table, while alignment and color are kept from the target field.
         textFormat.align = text.textFormat.align;

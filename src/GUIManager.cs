@@ -397,6 +397,7 @@ public class GUIManager : MonoBehaviourExtension
         // Adding a second page with the same name throws, because Dictionary.Add rejects duplicate
         // keys.
         _inst._pages.Add(gui.name, gui); 
+        _inst._activePages.Add(gui.name);
     }
 
     public static void RemovePage(PageGUI gui)
@@ -405,7 +406,64 @@ public class GUIManager : MonoBehaviourExtension
         {
             _inst._root.removeChild(gui.root.mc);
 	        _inst._pages.Remove(gui.name);
+            _inst._activePages.Remove(gui.name);
+            if (Reference.mess != null)
+            {
+                Reference.mess.Send(GameEvent.PAGE_REMOVED, new MessageEvent(gui.name));
+            }
 	    }
+    }
+
+    protected List<string> _activePages = new List<string>();
+
+    /// <summary>
+    /// Names of the active pages in the order they were activated; the last is on top.
+    /// </summary>
+    public List<string> ActivePagesStack
+    {
+        get
+        {
+            return _activePages;
+        }
+    }
+
+    /// <summary>
+    /// The page activated last that is still active, or an empty string.
+    /// </summary>
+    public string TopActivePage
+    {
+        get
+        {
+            return _activePages.Count > 0 ? _activePages[_activePages.Count - 1] : string.Empty;
+        }
+    }
+
+    /// <summary>
+    /// Switches the texts to the language, keeps it as the saved choice and tells the listeners
+    /// (the event carries the language's detail).
+    /// </summary>
+    public static void ChangeLanguage(string name)
+    {
+        if (string.IsNullOrEmpty(name) || !Localization.ContainsLanguage(name))
+        {
+            name = Localization.activeLanguageName ?? Localization.basicLanguageName;
+        }
+        if (string.IsNullOrEmpty(name))
+        {
+            return;
+        }
+        Localization.SetActiveLanguage(name);
+        StorageProperty.LanguageDetail detail = null;
+        if (Reference.storage != null)
+        {
+            Reference.storage.activeLanguage = name;
+            Reference.storage.Save();
+            detail = Reference.storage.GetLanguageDetail(name);
+        }
+        if (Reference.mess != null)
+        {
+            Reference.mess.Send(GameEvent.LANGUAGE_CHANGED, new MessageEvent(detail ?? new StorageProperty.LanguageDetail { id = name, localName = name }));
+        }
     }
 
     public Vector2 uniswfScreen
@@ -455,6 +513,10 @@ public class GUIManager : MonoBehaviourExtension
             {
                 _state = value;
                 _ChangePage();
+                if (Reference.mess != null)
+                {
+                    Reference.mess.Send(GameEvent.PAGE_ACTIVATED, new MessageEvent(value));
+                }
             }
         }
     }

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public partial class GameNetworkManager : NetworkManager
+public partial class GameNetworkManager : PhotonNetworkManager
 {
     public bool isSpectateMode;
 

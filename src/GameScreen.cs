@@ -186,6 +186,25 @@ public class GameScreen : PageGUI {
 		_Pause_Click_Event ();
 	}
 
+	/// <summary>
+	/// The partner paused or resumed the network game: the controls lock while it is paused.
+	/// </summary>
+	public void OnNetPause (bool isOn) {
+		_SetLock (isOn);
+	}
+
+	/// <summary>
+	/// The other player could not pay for a clone: this player pays its price and the other side
+	/// revives for free.
+	/// </summary>
+	public void OnRecoveryOtherPlayer2ButtonClick () {
+		int cost = Reference.storage.GetGameItemDetail ("addClone").fullCost;
+		if (Reference.storage.biomassa >= cost) {
+			Reference.storage.biomassa -= cost;
+			Reference.net.RecoveryPlayer2 ();
+		}
+	}
+
 	private void _Shop_Label_Click_Event (CEvent e) {
 		_Shop_Click_Event ();
 	}

@@ -21,10 +21,12 @@ public struct ChunkGenerationUnit
 {
     public GenerationObject obj;
     public Vector3 position;
+    public object[] data;
     public ChunkGenerationUnit(GenerationObject obj, Vector3 position)
     {
         this.obj = obj;
         this.position = position;
+        this.data = null;
     }
     /// <summary>
     /// Unit bounds in chunk space: the local bounds center is shifted by the placement position,

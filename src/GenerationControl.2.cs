@@ -276,6 +276,10 @@ public class GenerationObject : PoolObject
     {
     }
 
+    public virtual void ConfigureData(GenerationControl control)
+    {
+    }
+
     public Bounds localBounds
     {
         get
@@ -321,6 +325,7 @@ public class GenerationState
     private Dictionary<string, object> _option;
 
     public Stack<ChunkGenerationUnit> stack;
+    public bool isCompleteChunk;
     
     public GenerationState(GenerationStream stream, Dictionary<string, object> option,System.Random rand)
     {
@@ -369,7 +374,7 @@ public class GenerationState
         return default(T);
     }
 
-    public void SetOption<T>(string name, object value)
+    public void SetOption<T>(string name, T value)
     {
         if (_option != null)
         {
@@ -598,6 +603,7 @@ public class GenerationStream : MonoBehaviour
                 deepMax = Mathf.Max(deepMax, position.z);
 
                 obj.transform.localPosition = position;
+                stream.manager.SendMessageToCustomObject(obj.gameObject, stream.manager.GetSpawnData(unit.data));
                 objects.Add(obj);
                 // A zero size marks "not set yet". An object whose bounds really are zero-sized is
                 // also treated that way and replaced rather than joined.
@@ -624,6 +630,7 @@ public class GenerationStream : MonoBehaviour
                 deepMax = Mathf.Max(deepMax, position.z);
                 
                 obj.transform.localPosition = position;
+                stream.manager.SendMessageToCustomObject(obj.gameObject, stream.manager.GetSpawnData(unit.data));
                 objects.Add(obj);
                 bounds = bounds.size == Vector3.zero ? obj.globalBounds : bounds.Union(obj.globalBounds);
                 renderBounds = renderBounds.size == Vector3.zero ? obj.globalRenderBounds : renderBounds.Union(obj.globalRenderBounds);

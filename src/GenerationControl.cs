@@ -20,6 +20,8 @@ public class GenerationControl
 
     private List<ChunkGenerationUnit> _addGenerate;
     private List<GenerationObject> _afterAddGenerate;
+    private object[] _data;
+    private bool _isCompleteChunk;
 
     public static Bounds[] ____SPECIAL;
 
@@ -203,6 +205,20 @@ public class GenerationControl
             i++;
         }
         return result;
+    }
+
+    public Bounds[] Get_OutContainsLastOnly(Func<GenerationObject, bool> rule, Bounds bounds)
+    {
+        bounds = new Bounds(bounds.center + _generationObject.bounds.center, bounds.size);
+        // Newest first, as in Get_InContainsLastOnly.
+        foreach (var unit in _state.stack)
+        {
+            if (rule(unit.obj))
+            {
+                return new Bounds[] { _generalMask.ConvertToOutBounds(unit.globalBounds, bounds) };
+            }
+        }
+        return new Bounds[0];
     }
 
     public Bounds[] Get_InContainsLastOnly(Func<GenerationObject, bool> rule, Bounds bounds)
@@ -479,6 +495,27 @@ public class GenerationControl
         return _state.GetOption<T>(key);
     }
 
+    public T GetOption<T>(string key, T defaultValue)
+    {
+        return _state.IsOption(key) ? _state.GetOption<T>(key) : defaultValue;
+    }
+
+    /// <summary>
+    /// The object placed by this control is the last one of its chunk.
+    /// </summary>
+    public void CompleteChunk()
+    {
+        _isCompleteChunk = true;
+    }
+
+    /// <summary>
+    /// Data the placed object gets after its id and difficulty in OnSpawnData.
+    /// </summary>
+    public void SetData(object[] data)
+    {
+        _data = data;
+    }
+
     #endregion API to Generation
 
     #region Functional
@@ -512,6 +549,10 @@ public class GenerationControl
     public List<ChunkGenerationUnit> GetAddativeObject() { return _addGenerate; }
 
     public List<GenerationObject> GetAfterAddativeObject() { return _afterAddGenerate; }
+
+    public object[] data { get { return _data; } }
+
+    public bool isCompleteChunk { get { return _isCompleteChunk; } }
 
     /// <summary>
     /// Pops one stack entry per unit added by AddToGenerate; it assumes nothing else was pushed in
@@ -551,4 +592,21 @@ public class GenerationControl
     public Vector3 optChunkSize { get { return _state.chunkSetting.optChunkSize.To3(); } }
 
     #endregion STATE
+}
+
+/// <summary>
+/// Unity-style ranges on the generation's System.Random: the int form excludes max, the float
+/// form includes both ends.
+/// </summary>
+public static class GenerationRandomExtension
+{
+    public static int Range(this System.Random random, int min, int max)
+    {
+        return max > min ? random.Next(min, max) : min;
+    }
+
+    public static float Range(this System.Random random, float min, float max)
+    {
+        return min + (float)random.NextDouble() * (max - min);
+    }
 }

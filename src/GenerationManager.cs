@@ -8,6 +8,7 @@ public class GenerationManager : MonoBehaviourExtension
 
     private GenerationStream[] _streams;
     private System.Random _randomDefault;
+    private short _customId;
 
     private void OnAwake()
     {
@@ -156,7 +157,9 @@ public class GenerationManager : MonoBehaviourExtension
     {
         // The main object goes first, then its extras, then the queued objects, and each queued
         // one is checked against the stack as it is by then.
-        state.stack.Push(new ChunkGenerationUnit(control.generationObject, control.GetPosition()));
+        control.generationObject.ConfigureData(control);
+        state.stack.Push(new ChunkGenerationUnit(control.generationObject, control.GetPosition()) { data = control.data });
+        state.isCompleteChunk |= control.isCompleteChunk;
         foreach (var addObject in control.GetAddativeObject())
         {
             state.stack.Push(addObject);
@@ -166,6 +169,32 @@ public class GenerationManager : MonoBehaviourExtension
             Stack_GenerateSomeOne(state, generationObject);
         }
         control.generationObject.PutToPlanGeneration(state);
+    }
+
+    /// <summary>
+    /// Places an object outside the chunks (a monster of an attack) and gives it its spawn data.
+    /// </summary>
+    public GameObject CreateCustom(GameObject prefab, Vector3 position, object[] data)
+    {
+        GameObject go = Reference.poolObject.Spawn(prefab, position);
+        SendMessageToCustomObject(go, GetSpawnData(data));
+        return go;
+    }
+
+    /// <summary>
+    /// Spawn data of a placed object: [0] short id, [1] float difficulty, [2] byte reserved, then
+    /// the object's own data (e.g. [3] the attack command).
+    /// </summary>
+    public object[] GetSpawnData(object[] data)
+    {
+        _customId = (short)((_customId + 1) & short.MaxValue);
+        var head = new object[] { _customId, Reference.level != null ? Reference.level.difficultFactor : 1f, (byte)0 };
+        return data == null ? head : head.Concat(data).ToArray();
+    }
+
+    public void SendMessageToCustomObject(GameObject go, object[] data)
+    {
+        go.SendMessage("OnSpawnData", data, SendMessageOptions.DontRequireReceiver);
     }
 
     public void Stack_BackOne(GenerationState state)
@@ -282,6 +311,6 @@ public class GenerationManagerStateMachine
     private bool _Tick()
     {
         // Stops once the stack reaches objectPerChunk or when no candidate fits anywhere.
-        return _state.stack.Count < _countMax && _manager.Stack_GenerateSomeOne(_state);
+        return !_state.isCompleteChunk && _state.stack.Count < _countMax && _manager.Stack_GenerateSomeOne(_state);
     }
 }

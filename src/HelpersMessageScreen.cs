@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using pumpkin.display;
 using pumpkin.events;
+using pumpkin.text;
 
 public class HelpersMessageScreen : PageGUI {
 	private MovieClip _messageScreen;
@@ -9,6 +10,10 @@ public class HelpersMessageScreen : PageGUI {
 	private string _description;
 	private string _head;
 	private int _ico;
+	private Sprite _icoSprite;
+	private bool _isLocalizeHead = true;
+	private bool _isLocalizeDescription = true;
+	private Action _closeCallback;
 
 	public static void Create (string screenCall, StorageProperty.ItemDetail showItem) {
 		Create (screenCall, showItem.name, showItem.description, showItem.icoID);
@@ -30,6 +35,26 @@ public class HelpersMessageScreen : PageGUI {
 				helpersMessage._head = head;
 				helpersMessage._description = description;
 			}
+		}
+	}
+
+	public static void Create (string screenCall, string head, string description, Sprite ico) {
+		Create (screenCall, head, description, ico, true, true, null);
+	}
+
+	/// <summary>
+	/// Head and description are localization keys unless their flag is false, then they are shown
+	/// as given; closeCallback runs when the message closes.
+	/// </summary>
+	public static void Create (string screenCall, string head, string description, Sprite ico, bool isLocalizeHead, bool isLocalizeDescription, Action closeCallback) {
+		bool isNew = Reference.gui != null && !Reference.gui.IsActivatePage (typeof(HelpersMessageScreen).Name);
+		Create (screenCall, head, description, 0);
+		if (isNew) {
+			HelpersMessageScreen helpersMessage = (Reference.gui.GetPage (typeof(HelpersMessageScreen).Name) as HelpersMessageScreen);
+			helpersMessage._icoSprite = ico;
+			helpersMessage._isLocalizeHead = isLocalizeHead;
+			helpersMessage._isLocalizeDescription = isLocalizeDescription;
+			helpersMessage._closeCallback = closeCallback;
 		}
 	}
 
@@ -67,6 +92,9 @@ public class HelpersMessageScreen : PageGUI {
 		if (!string.IsNullOrEmpty (_screenCall) && Reference.gui.IsActivatePage (_screenCall)) {
 			Reference.gui.state = _screenCall;
 		}
+		if (_closeCallback != null) {
+			_closeCallback ();
+		}
 	}
 	
 	private void Init () {
@@ -74,10 +102,13 @@ public class HelpersMessageScreen : PageGUI {
 
 		this.Add<ButtonGUI>(GET ("*/window/closeButton"));
 		var h = this.GET<TextField> ("*/window/nameLabel");
-		FontManager.Set (h, _head, "f36e0");
+		FontManager.Set (h, _isLocalizeHead ? _head : null, "f36e0");
+		if (!_isLocalizeHead) h.text = _head;
 		// Lowercases whatever text the font setup placed in the label.
 		h.text = h.text.ToLower ();
-		FontManager.Set (this.GET<TextField> ("*/window/descriptionLabel"), _description, "f42e1");
+		var d = this.GET<TextField> ("*/window/descriptionLabel");
+		FontManager.Set (d, _isLocalizeDescription ? _description : null, "f42e1");
+		if (!_isLocalizeDescription) d.text = _description;
 		var icon = GET ("*/window/ico");
 		icon.gotoAndStop (_ico);
 		icon.stopAll ();

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using AnalyticsPlugin = ZenmeNix.AnalyticsPlugin;
-using GoogleAnalytics = ZenmeNix.AnalyticsPlugin.GoogleAnalytics;
 using AppInvitesPlugin = ZenmeNix.AppInvites.AppInvitesPlugin;
 
 /// <summary>
@@ -25,7 +24,7 @@ public class InviteFriendsOffer : MonoBehaviour
     private void OpenInvitationDialog()
     {
         AnalyticsPlugin.LogEvent("AppInvites", "Invitation Dialog Opened", SocialStorage.Instance.UserId);
-        string trackingCode = GoogleAnalytics.androidTrackingCode;
+        string trackingCode = AnalyticsPlugin.GoogleAnalytics != null ? AnalyticsPlugin.GoogleAnalytics.androidTrackingCode : null;
 
         AppInvitesPlugin.Instance.Invite(
             Localization.Get("invitePeople"),

@@ -15,7 +15,7 @@ public class LevelManager: MonoBehaviourExtension
 	private const float RECORD_BIOMASSA_BONUS = 60f;
 	public const float TIME_SCALE_SMOOTH_TIME = 0.5f; //Сглаживание для Slow Time
 	private const float DISTANCE_ATTACK_FIST = 300f; //Дистанция для достижения рукопашной
-	private const float FAIL_TIME = 6f; //Время через которое вызывается провал уровня
+	public const float FAIL_TIME = 6f; //Время через которое вызывается провал уровня
 	private const float QUICK_SCROLL_FACTOR = 20f;
 	private const float DIFFICULT_ADDITIVE_MAX = 10f;
 	private const float SPAWN_PERSONA_START_IMPULSE = 350f;
@@ -144,7 +144,7 @@ public class LevelManager: MonoBehaviourExtension
 	}
 	
 	
-	public void TryUseTimeItem(string name, bool isAlways)
+	public void TryUseTimeItem(string name, bool isAlways = false)
 	{
 		TryUseItem(name);
 		
@@ -193,11 +193,12 @@ public class LevelManager: MonoBehaviourExtension
 	
 	
 	//Проверка, можно ли запустить активный бонус
-	public void TryUseManualItem(string name)
+	public bool TryUseManualItem(string name, bool isFree = false)
 	{	
+		bool isUse = false;
 		StorageProperty.ItemDetail itemDetail = Reference.storage.GetGameItemDetail(name);
 		// The price check uses fullCost, while _PayItemUse deducts its rounded value.
-		if(itemDetail.fullCost <= Reference.storage.biomassa)
+		if(isFree || itemDetail.fullCost <= Reference.storage.biomassa)
 		{
 			switch(name)
 			{
@@ -207,7 +208,7 @@ public class LevelManager: MonoBehaviourExtension
 				//Выбирать ближайшую епоруку
 					if(AddPersona(itemDetail))
 					{
-						_PayItemUse(itemDetail);
+						isUse = _PayItemUse(itemDetail, isFree);
 						#region Если товар с эффектом от биомассы
 						// The price grows by one step per clone bought, unless a biomass-driven
 						// time modifier for this item is active.
@@ -222,13 +223,13 @@ public class LevelManager: MonoBehaviourExtension
 			case "health": //Восстановление жизни всем
 				if(PersonaCureAll())
 				{
-					_PayItemUse(itemDetail);					
+					isUse = _PayItemUse(itemDetail, isFree);					
 				}
 				break;
 			case "coolDown": //Сброс уровня сложности
 				if(SetDownDifficult())
 				{
-					_PayItemUse(itemDetail);					
+					isUse = _PayItemUse(itemDetail, isFree);					
 				}
 				break;
 			case "defence":
@@ -237,7 +238,7 @@ public class LevelManager: MonoBehaviourExtension
 				{
 					effectShield.Spawn(persona.transform.position, Quaternion.identity).SendMessage("OnSetTransform", persona.transform);
 				}
-				_PayItemUse(itemDetail);
+				isUse = _PayItemUse(itemDetail, isFree);
 				break;
 			case "fist":
 			case "bomb":
@@ -247,7 +248,7 @@ public class LevelManager: MonoBehaviourExtension
 				{
 					itemDetail.amount += 3;
 					Reference.mess.Send(GameEvent.REFRESH_ITEM_LIST, new MessageEvent(itemDetail));
-					_PayItemUse(itemDetail);
+					isUse = _PayItemUse(itemDetail, isFree);
 				}
 				break;
 			}
@@ -261,6 +262,7 @@ public class LevelManager: MonoBehaviourExtension
 					() => {},
 					() => Play());
 		}
+		return isUse;
 	}
 	
 	// Использование пассивного активного бонуса
@@ -512,8 +514,8 @@ public class LevelManager: MonoBehaviourExtension
 	
 	public void AddExpaPlace(Vector3 position, float expa)
 	{
-		plExpaZone.Spawn(position.ZeroY(), Quaternion.identity);
-		(plExpaZone as ExpaZone).expa = expa * _expaFactor;
+		// The spawned copy gets the expa (the prefab's value would reach only later copies).
+		plExpaZone.Spawn(position.ZeroY(), Quaternion.identity).GetComponent<ExpaZone>().expa = expa * _expaFactor;
 	}
 	
 	void OnAwake() {
@@ -537,10 +539,10 @@ public class LevelManager: MonoBehaviourExtension
 	{
 		// Works on the change since the last call, so the counters grow once per stretch of floor
 		// generated, however often this runs.
-		long distance = _floor.distanceGeneration - _distanceGenerationLast;
+		long distance = (long)_floor.distanceGeneration - _distanceGenerationLast;
 		if(distance > 0)
 		{
-			_distanceGenerationLast = _floor.distanceGeneration;
+			_distanceGenerationLast = (long)_floor.distanceGeneration;
 			
 			//Пополняем счетчик биомассы, прогоняя пройденную дистанцию и
 			//умножая на биомассу за дистанцию
@@ -629,9 +631,13 @@ public class LevelManager: MonoBehaviourExtension
 	}
 	
 	//Списывание биомассы
-	void _PayItemUse(StorageProperty.ItemDetail itemDetail)
+	bool _PayItemUse(StorageProperty.ItemDetail itemDetail, bool isFree = false)
 	{
-		Reference.storage.biomassa -= Mathf.RoundToInt(itemDetail.fullCost);
+		if(!isFree)
+		{
+			Reference.storage.biomassa -= Mathf.RoundToInt(itemDetail.fullCost);
+		}
+		return true;
 	}
 	
 	//Сменилось меню или контекст мультплэера на уровеня ботов
@@ -717,4 +723,140 @@ public class LevelManager: MonoBehaviourExtension
 	{
 		get { return _isLevelStart; }
 	}
+	#region Weapons, monsters and places
+	public GameObject ammunitionPrefab; //Патроны, выпадающие из монстров
+	public bool isCanSpawnNewPersona = true;
+	public bool isNoFeeZone; //Лифт без оплаты
+	public bool useAppodealFloorPrice;
+	private const float AUTOMATIC_AMMO_INTERVAL = 0.1f; //Расход патрона у автоматического оружия
+	private static StorageProperty.WeaponDetail.Weapon _selectedWeapon;
+	private float _automaticAmmoTime;
+
+	public static int mutantCount
+	{
+		get { return Trap_20_BombWorm.instCounter.Count + Trap_23_Crab.instCounter.Count; }
+	}
+
+	public static bool isLiveMutantOnScreen
+	{
+		get { return mutantCount > 0; }
+	}
+
+	public static bool isLiveDronOnScreen
+	{
+		get { return Trap_28_Dron.instCounter.Count > 0; }
+	}
+
+	public bool isAppodealActive
+	{
+		// 128 is the rewarded video; it is active only when an ad is loaded.
+		get { return ZenmeNix.AdsPlugin.Instance != null && ZenmeNix.AdsPlugin.Instance.IsAppodealAdLoaded(128, useAppodealFloorPrice); }
+	}
+
+	public StorageProperty.WeaponDetail.Weapon selectedWeapon
+	{
+		get { return _selectedWeapon; }
+	}
+
+	//Оружие выбрано и в нем есть патроны
+	public bool isUseWeapon
+	{
+		get { return _selectedWeapon != StorageProperty.WeaponDetail.Weapon.NONE && Reference.storage.GetWeaponAmmunition(_selectedWeapon) > 0; }
+	}
+
+	public void SelectWeapon(StorageProperty.WeaponDetail.Weapon weapon)
+	{
+		if(_selectedWeapon != weapon)
+		{
+			_selectedWeapon = weapon;
+			Reference.mess.Send(GameEvent.WEAPON_CHANGE, new MessageEvent(weapon));
+		}
+	}
+
+	//Следующее оружие по кругу: без оружия, затем купленные
+	public void SelectNextWeapon()
+	{
+		List<StorageProperty.WeaponDetail.Weapon> list = new List<StorageProperty.WeaponDetail.Weapon> { StorageProperty.WeaponDetail.Weapon.NONE };
+		list.AddRange(Reference.storage.weapons.Select(p => p.weapon).Where(p => p != StorageProperty.WeaponDetail.Weapon.NONE && Reference.storage.GetHaveWeapons(p)));
+		SelectWeapon(list[(list.IndexOf(_selectedWeapon) + 1) % list.Count]);
+	}
+
+	/// <summary>
+	/// Damage of one touch of a monster. Bare hands hit 1 per tap; a weapon hits with its damage,
+	/// per tap for a single-shot weapon and per second of holding for an automatic one, and spends
+	/// its ammunition (one per tap, or one every AUTOMATIC_AMMO_INTERVAL of holding).
+	/// </summary>
+	public float GetWeaponDamage(bool isOnUpdate)
+	{
+		if(!isUseWeapon)
+		{
+			return isOnUpdate ? 0f : 1f;
+		}
+		StorageProperty.WeaponDetail detail = Reference.storage.GetWeaponDetail(_selectedWeapon);
+		if(detail == null || detail.isAutomatic != isOnUpdate)
+		{
+			return 0f;
+		}
+		bool isSpend = true;
+		if(isOnUpdate)
+		{
+			_automaticAmmoTime += Time.deltaTime;
+			isSpend = _automaticAmmoTime >= AUTOMATIC_AMMO_INTERVAL;
+			if(isSpend)
+			{
+				_automaticAmmoTime -= AUTOMATIC_AMMO_INTERVAL;
+			}
+		}
+		if(isSpend)
+		{
+			Reference.storage.AddWeaponAmmunition(_selectedWeapon, -1);
+			Reference.mess.Send(GameEvent.WEAPON_SET);
+		}
+		return detail.damage;
+	}
+
+	//Оружие, патроны к которому могут выпасть из монстра
+	public StorageProperty.WeaponDetail[] GetAllVarriantsForSpawnAmmunition()
+	{
+		if(Reference.storage.weapons == null)
+		{
+			return new StorageProperty.WeaponDetail[0];
+		}
+		return Reference.storage.weapons.Where(p => p.weapon != StorageProperty.WeaponDetail.Weapon.NONE && p.chargerFromMonster > 0 && Reference.storage.GetHaveWeapons(p.weapon)).ToArray();
+	}
+
+	public void DestroyMonster(Vector3 position, int id)
+	{
+		DestroyMonster();
+		_SpawnAmmunition(position, id);
+	}
+
+	public void DestroyDron(Vector3 position, int id)
+	{
+		Reference.achievement.IncAchievement("groupDronKiller", 1);
+		_SpawnAmmunition(position, id);
+	}
+
+	void _SpawnAmmunition(Vector3 position, int id)
+	{
+		StorageProperty.WeaponDetail[] details = GetAllVarriantsForSpawnAmmunition();
+		if(ammunitionPrefab != null && details.Length > 0)
+		{
+			GameObject go = Reference.poolObject.Spawn(ammunitionPrefab, position) as GameObject;
+			go.GetComponent<AmmunitionItem>().ExternalInit(details[Mathf.Abs(id) % details.Length]);
+		}
+	}
+
+	//Сложность как в начале уровня
+	public void RestoreDifficult()
+	{
+		_SwitchMenuGame_Event(null);
+	}
+
+	//Лифт в конце локации появился на экране
+	public void OnEndPlaceEvent()
+	{
+		Reference.storage.Save();
+	}
+	#endregion
 }

@@ -37,7 +37,7 @@ public static class Localization {
 		return _Get(_activeLocalization, id);
 	}
 
-    public static string Get(string id, object[] args) {
+    public static string Get(string id, params object[] args) {
         return _Get(_activeLocalization, id, args);
     }
 

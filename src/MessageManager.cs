@@ -63,6 +63,16 @@ public class MessageManager : MonoBehaviour
 	}
 	
 	///<summary>
+	///Removes the handler if the id has one; unlike Remove, an unknown id is not an error.
+	///</summary>
+	public bool TryRemove(int id, Action<MessageEvent> messHandler)
+	{
+		if(!IsListen(id, messHandler)) return false;
+		Remove(id, messHandler);
+		return true;
+	}
+	
+	///<summary>
 	///Отправить сообщение без параметров
 	///</summary>
 	public void Send(int id) 

@@ -4,6 +4,14 @@ using UnityEngine;
 /// Base for networked objects; subclasses override the side-specific hooks instead of the Unity
 /// messages.
 /// </summary>
+/// <summary>
+/// Older name of the proxy type of objects that make their network copy themselves.
+/// </summary>
+public static class PhotonNetworkType
+{
+	public const NetworkProxy.Type MULTIPLAY = NetworkProxy.Type.BRIDGE;
+}
+
 public class NetworkProxy : Photon.MonoBehaviour
 {
 	//-----------------------------------
@@ -14,6 +22,8 @@ public class NetworkProxy : Photon.MonoBehaviour
 		SOURCE,
 		RECEIVER,
 		AUTO,
+		BRIDGE,
+		MONSTER,
 	}
 
 	//-----------------------------------

@@ -185,7 +185,7 @@ public class ObjectivesScreen : PageGUI
                     break;
                 case StorageProperty.ObjectiveDetail.ViewType.ONE_LOC_STRING:
                     description = Localization.Get(od.description, 
-                                                                   Localization.Get(od.GetBasedOnRandomVarriants(activeObjectiveDetail.rand)));
+                                                                   (object)Localization.Get(od.GetBasedOnRandomVarriants(activeObjectiveDetail.rand)));
                     break;
                 case StorageProperty.ObjectiveDetail.ViewType.ONE_LOC_STRING_ONE_NUMERIC:
                     description = Localization.Get(od.description, 
@@ -245,6 +245,7 @@ public class ObjectivesScreen : PageGUI
         PopupMessagesManager.Create("RewardMessage", reward);
         button.interactable = false;
         Reference.storage.biomassa += reward;
+        Reference.storage.Save();
     }
 
     private void _CancelButton_Click_Event()

@@ -3,6 +3,7 @@ using System;
 using UnityEngine;
 
 using pumpkin.display;
+using pumpkin.swf;
 
 public class PageGUI : MonoBehaviourExtension
 {
@@ -20,6 +21,37 @@ public class PageGUI : MonoBehaviourExtension
         DOWN = 8,
         CENTER_HORIZONTAL = 16,
         CENTER_VERTICAL = 32,
+        HORIZONTAL_CENTER = CENTER_HORIZONTAL,
+    }
+
+    /// <summary>
+    /// True while any of the animations is still running.
+    /// </summary>
+    public static bool IsAnimating(params GEAnim[] anims)
+    {
+        if (anims == null)
+        {
+            return false;
+        }
+        foreach (GEAnim anim in anims)
+        {
+            if (anim != null && anim.IsAnimating())
+            {
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
+    /// The back key (Escape) was pressed this frame and this page is the top active page.
+    /// </summary>
+    protected bool isPageCanBeClosed
+    {
+        get
+        {
+            return Input.GetKeyDown(KeyCode.Escape) && Reference.gui != null && Reference.gui.TopActivePage == name;
+        }
     }
 
     private Vector2 _position;
@@ -188,7 +220,10 @@ public class PageGUI : MonoBehaviourExtension
         return movieClipBehaviour.movieClip;
     }
 
-    public MovieClip CreateMC(string path, string name, bool addToRoot = false)
+    /// <summary>
+    /// isSupportingUISoftMask marks a clip drawn under a uGUI soft mask; it changes nothing here.
+    /// </summary>
+    public MovieClip CreateMC(string path, string name, bool addToRoot = true, bool isSupportingUISoftMask = false)
     {
         MovieClip mc = new MovieClip(GUIManager.PATH_FLASH + path, name);
         if (addToRoot)

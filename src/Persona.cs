@@ -47,7 +47,11 @@ public class Persona : SpriteObject
         OnDamage((lifeMax + regenLifeMax) * factor, DamageZone.ArmorType.IGNORE, DamageZone.EffectType.FIRE);
     }
     public void OnDamage(float power, DamageZone.ArmorType armorType, DamageZone.EffectType effectType) {
+        OnDamage(power, armorType, effectType, DamageZone.SpecialType.NONE);
+    }
+    public void OnDamage(float power, DamageZone.ArmorType armorType, DamageZone.EffectType effectType, DamageZone.SpecialType specialType) {
         if (!_isImmortal) {
+            _specialType = specialType;
             // Damage drains the regen pool first. The regenLife setter passes any negative
             // remainder on to life. With regenLife 20 and power 30, regen becomes 0 and life drops
             // by 10. With power 15, life is untouched.
@@ -79,6 +83,7 @@ public class Persona : SpriteObject
                         break;
                 }
             }
+            Reference.mess.Send(GameEvent.CLONE_DAMAGE, new MessageEvent("state", state.ToString(), "type", specialType, "isDie", _isDeath || IsDeathState(state), "power", power));
         }
     }
     public void OnJump(Vector3 targetPosition, int typeAnim = -1, float speedFactor = 1f, float heightFactor = 1f) {
@@ -206,6 +211,20 @@ public class Persona : SpriteObject
     private void _ShieldActive_Event(MessageEvent e) {
         ShieldActive();
     }
+    /// <summary>
+    /// A weapon shot at a monster: the clone nearest to the target plays the shot and tells the
+    /// network copy (WEAPON_ATTACK_ANIMATION with a Vector2 target and an int material).
+    /// </summary>
+    private void _WeaponAttack_Event(MessageEvent e) {
+        Vector2 target = (Vector3)e["target"];
+        if (!isDeath && weapon != StorageProperty.WeaponDetail.Weapon.NONE && GetInstByNearPosition(target) == this) {
+            if (state == State.RUN || state == State.WALK || state == State.WAIT) {
+                SpritePlay("shoot_" + GetWeaponName(weapon));
+                SpriteAddPlay(_isRun ? "run" : "walk", true);
+            }
+            Reference.mess.Send(GameEvent.WEAPON_ATTACK_ANIMATION, new MessageEvent("target", target, "material", System.Convert.ToInt32(e["material"])));
+        }
+    }
     private void _ShieldDeactive() {
         _isImmortal = false;
     }
@@ -219,12 +238,14 @@ public class Persona : SpriteObject
     private void OnEnable() {
         Reference.mess.Listen(GameEvent.OVERFLOW_PREVENT, Overflow_Prevent_Event);
         Reference.mess.Listen(GameEvent.SHIELD_ACTIVE, _ShieldActive_Event);
+        Reference.mess.Listen(GameEvent.WEAPON_ATTACK, _WeaponAttack_Event);
     }
     private void OnDisable() {
         // The messenger may already be gone during scene teardown.
         if (Reference.mess != null) {
             Reference.mess.Remove(GameEvent.OVERFLOW_PREVENT, Overflow_Prevent_Event);
             Reference.mess.Remove(GameEvent.SHIELD_ACTIVE, _ShieldActive_Event);
+            Reference.mess.Remove(GameEvent.WEAPON_ATTACK, _WeaponAttack_Event);
         }
     }
     private void OnCollisionEnter2D(Collision2D col) {
@@ -246,7 +267,17 @@ public class Persona : SpriteObject
             _isActiveEventOnScreenLeave = true;
         }
     }
+    /// <summary>
+    /// A clone made by Instantiate instead of the pool gets no OnSpawn, so it starts here.
+    /// </summary>
+    protected override void Start() {
+        base.Start();
+        if (!_instCounter.Contains(this)) {
+            OnSpawn();
+        }
+    }
     private void OnSpawn() {
+        _isDespawnRequest = false;
         // Pooled objects may respawn, so this check keeps the instance list free of duplicates.
         if (!_instCounter.Contains(this)) {
             _instCounter.Add(this);
@@ -266,6 +297,8 @@ public class Persona : SpriteObject
             OnBoostFlyBegin();
         }
         _isDeath = false;
+        _specialType = DamageZone.SpecialType.NONE;
+        _emotion = Emotion.NONE;
         // This clears Spine tracks left from the previous life, so old animations do not carry
         // over.
         skeletonSprite.state.ClearTracks();
@@ -281,7 +314,18 @@ public class Persona : SpriteObject
                 .Spawn(_transform.position.ZeroZ(), Quaternion.identity)
                 .SendMessage("SetAnimation", anim);
         }
+        _isDespawnRequest = true;
         Despawn();
+    }
+    /// <summary>
+    /// A clone made by Instantiate (BridgeNetworkManager) is not destroyed through the pool, so it
+    /// gets no OnDespawn; its despawn is finished here. Other destroys only forget the clone.
+    /// </summary>
+    private void OnDestroy() {
+        if (_isDespawnRequest && _instCounter.Contains(this)) {
+            OnDespawn();
+        }
+        _instCounter.Remove(this);
     }
     private void OnDespawn() {
         _instCounter.Remove(this);
@@ -294,7 +338,7 @@ public class Persona : SpriteObject
         _triggerSeeDown.Reset();
         if (Reference.mess != null) {
             // This is sent on every despawn, including screen leave, not only on death.
-            Reference.mess.Send(GameEvent.CLONE_DIE);
+            Reference.mess.Send(GameEvent.CLONE_DIE, new MessageEvent("state", _state.ToString(), "type", _specialType));
         }
     }
     protected override void Awake() {
@@ -455,6 +499,11 @@ public class Persona : SpriteObject
             case State.CATCH:
                 _rigidbody2D.velocity = Vector2.zero;
                 break;
+            case State.FORCE_WAIT:
+            case State.JUMP_START:
+                // Held in place: only the fall goes on.
+                _rigidbody2D.velocity = new Vector2(0f, _rigidbody2D.velocity.y);
+                break;
             case State.BOOST_FLY_BEGIN:
                 _rigidbody2D.transform.position += new Vector3(speedMax * Reference.level.quickScrollFactor, 0f) * Time.deltaTime;
                 break;
@@ -489,6 +538,11 @@ public class Persona : SpriteObject
                 SpritePlay("wait", true);
                 _isKinematic = false;
                 _soundLoop = sounds.Play("Wait", AudioOption.ONLY_ONE | AudioOption.OVERRIDE);
+                break;
+            case State.FORCE_WAIT:
+            case State.JUMP_START:
+                _RestoreParamRigidbody();
+                SpritePlay("wait", true);
                 break;
             case State.FALL:
                 SpriteAddPlay("fall1", true);
@@ -794,6 +848,9 @@ public class Persona : SpriteObject
     private float _jumpSpeedFactor = 1f;
     private float _jumpHeightFactor = 1f;
     private bool _isImmortal;
+    private Emotion _emotion;
+    private bool _isDespawnRequest;
+    private DamageZone.SpecialType _specialType;
     public event Action<string> onPrepareDespawn;
     #endregion
 
@@ -838,7 +895,20 @@ public class Persona : SpriteObject
         BOOST_FLY_END,
         THROW_BOMB,
         SHOOT_GUN,
-        SHOOT_FIST
+        SHOOT_FIST,
+        // Стоит на месте пока его держат (лифт, атака)
+        FORCE_WAIT,
+        // Ждет в стартовом лифте до старта камеры
+        JUMP_START
+    }
+    public enum Emotion {
+        NONE,
+        PREY,
+        SCARED
+    }
+    public enum StateVisible {
+        SHOW,
+        HIDE
     }
 
     /// <summary>
@@ -937,6 +1007,26 @@ public class Persona : SpriteObject
         }
     }
     public bool isDeath { get { return _isDeath; } }
+    public bool isForceWait { get { return _state == State.FORCE_WAIT; } }
+    public Emotion emotion {
+        get { return _emotion; }
+        set { _emotion = value; }
+    }
+    /// <summary>
+    /// SHOW while the clone is inside the camera's screen.
+    /// </summary>
+    public StateVisible stateVisible {
+        get {
+            return Reference.cameraFollow != null && Reference.camera != null &&
+                Reference.cameraFollow.rectScreen.Contains(Reference.camera.WorldToScreenPoint(transform.position)) ? StateVisible.SHOW : StateVisible.HIDE;
+        }
+    }
+    /// <summary>
+    /// The weapon clones hold: the level's selected weapon while weapons are in use.
+    /// </summary>
+    public StorageProperty.WeaponDetail.Weapon weapon {
+        get { return Reference.level != null && Reference.level.isUseWeapon ? Reference.level.selectedWeapon : StorageProperty.WeaponDetail.Weapon.NONE; }
+    }
     public static List<Persona> instCounter { get { return _instCounter; } }
     public bool isClimb {
         get {
@@ -995,6 +1085,27 @@ public class Persona : SpriteObject
             }
         }
         return selectIndex == -1 ? null : _instCounter[selectIndex];
+    }
+    /// <summary>
+    /// Name of a weapon in animations and attachments, e.g. PISTOL is "pistol".
+    /// </summary>
+    public static string GetWeaponName(StorageProperty.WeaponDetail.Weapon weapon) {
+        return weapon.ToString().ToLowerInvariant();
+    }
+    /// <summary>
+    /// Returns the persona nearest to pos, or null when the list is empty.
+    /// </summary>
+    public static Persona GetInstByNearPosition(Vector2 pos) {
+        Persona select = null;
+        float min = float.MaxValue;
+        for (int i = 0; i < _instCounter.Count; i++) {
+            float d = ((Vector2)_instCounter[i].transform.position - pos).sqrMagnitude;
+            if (d < min) {
+                min = d;
+                select = _instCounter[i];
+            }
+        }
+        return select;
     }
     /// <summary>
     /// Returns the persona with the smallest local x, or null when the list is empty.

@@ -24,6 +24,11 @@ public class PopupMessagesManager : MonoBehaviour
     /// A name with or without the "Message" suffix matches the same child, so "Reward" and
     /// "RewardMessage" both find "RewardMessage".
     /// </summary>
+    public static void Create<T>(string messageName, T data)
+    {
+        Create(messageName, (object)data);
+    }
+
     public static void Create(string messageName, object data = null)
     {
         GUIAnimSystem.Instance.m_AutoAnimation = false;

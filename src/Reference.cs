@@ -14,7 +14,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<UniRate>(ref inst._unirate);
+			return inst == null ? null : _TryReturn<UniRate>(ref inst._unirate);
 		}
 	}
 
@@ -22,7 +22,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<AdsManager>(ref inst._ads);
+			return inst == null ? null : _TryReturn<AdsManager>(ref inst._ads);
 		}
 	}
 
@@ -30,7 +30,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<AppManager>(ref inst._app);
+			return inst == null ? null : _TryReturn<AppManager>(ref inst._app);
 		}
 	}
 
@@ -38,7 +38,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<AchievementManager>(ref inst._achievement);
+			return inst == null ? null : _TryReturn<AchievementManager>(ref inst._achievement);
 		}
 	}
 
@@ -46,7 +46,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<GUIManager>(ref inst._gui);
+			return inst == null ? null : _TryReturn<GUIManager>(ref inst._gui);
 		}
 	}
 
@@ -54,7 +54,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<LevelManager>(ref inst._level);
+			return inst == null ? null : _TryReturn<LevelManager>(ref inst._level);
 		}
 	}
 
@@ -62,7 +62,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<PoolManager>(ref inst._pool);
+			return inst == null ? null : _TryReturn<PoolManager>(ref inst._pool);
 		}
 	}	
 
@@ -89,11 +89,48 @@ public class Reference : MonoBehaviourExtension
 		}
 	}
 
+	public static GameNetworkManager net
+	{
+		get
+		{
+			return inst == null ? null : _TryReturn<GameNetworkManager>(ref inst._net);
+		}
+	}
+
+	public static Sprites sprites
+	{
+		get
+		{
+			return inst == null ? null : _TryReturn<Sprites>(ref inst._sprites);
+		}
+	}
+
+	public static ObjectivesManager objectives
+	{
+		get
+		{
+			return inst == null ? null : _TryReturn<ObjectivesManager>(ref inst._objectives);
+		}
+	}
+
+	/// <summary>
+	/// Fixed frame numbers of the shared icon clip.
+	/// </summary>
+	public static class Ref
+	{
+		public enum Key
+		{
+			PowerSkillInfo = 50,
+			StaminaSkillInfo = 51,
+			AgilitySkillInfo = 52
+		}
+	}
+
 	public static StorageProperty storage
 	{
 		get
 		{
-			return _TryReturn<StorageProperty>(ref inst._storage);
+			return inst == null ? null : _TryReturn<StorageProperty>(ref inst._storage);
 		}
 	}
 
@@ -101,7 +138,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<MessageManager>(ref inst._mess);
+			return inst == null ? null : _TryReturn<MessageManager>(ref inst._mess);
 		}
 	}
 
@@ -109,7 +146,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<AudioManager>(ref inst._sound);
+			return inst == null ? null : _TryReturn<AudioManager>(ref inst._sound);
 		}
 	}
 
@@ -117,7 +154,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<CameraFollow>(ref inst._cameraFollow);
+			return inst == null ? null : _TryReturn<CameraFollow>(ref inst._cameraFollow);
 		}
 	}
 
@@ -125,7 +162,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{			
-			return _TryReturn<GenerationManager>(ref inst._gen);
+			return inst == null ? null : _TryReturn<GenerationManager>(ref inst._gen);
 		}
 	}
 
@@ -133,7 +170,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<InputManager>(ref inst._input);
+			return inst == null ? null : _TryReturn<InputManager>(ref inst._input);
 		}
 	}
 
@@ -141,7 +178,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<tk2dCamera>(ref inst._tk2dCamera);
+			return inst == null ? null : _TryReturn<tk2dCamera>(ref inst._tk2dCamera);
 		}
 	}
 
@@ -170,7 +207,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<CameraFront>(ref inst._frontCamera);
+			return inst == null ? null : _TryReturn<CameraFront>(ref inst._frontCamera);
 		}
 	}
 
@@ -178,7 +215,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<LevelNetworkManager>(ref inst._network);
+			return inst == null ? null : _TryReturn<LevelNetworkManager>(ref inst._network);
 		}
 	}
 
@@ -186,7 +223,7 @@ public class Reference : MonoBehaviourExtension
 	{
 		get
 		{
-			return _TryReturn<GoogleAnalyticsV3>(ref inst._analytics);
+			return inst == null ? null : _TryReturn<GoogleAnalyticsV3>(ref inst._analytics);
 		}
 	}
 		
@@ -224,8 +261,9 @@ public class Reference : MonoBehaviourExtension
 
 	static T _TryReturn<T>(ref T val)
 	{
-        // With no Reference in the scene, `inst` is null and dereferencing its field throws; that
-        // is caught here and the getter returns null.
+        // With no Reference in the scene the getters return null before calling here (taking
+        // `ref inst._x` of a null inst would throw at the call); other null references are
+        // caught here.
         try
         {
             // A destroyed Unity object compares equal to null here, so a new one is searched for
@@ -257,6 +295,9 @@ public class Reference : MonoBehaviourExtension
 	AchievementManager _achievement;
 	UniRate _unirate;
 	GoogleAnalyticsV3 _analytics;
+	GameNetworkManager _net;
+	Sprites _sprites;
+	ObjectivesManager _objectives;
 
 	Camera _mainCamera;
 	tk2dCamera _tk2dCamera;

@@ -33,7 +33,11 @@ public class ShopScreen : PageGUI
 
     private static string LogPrefix { get { return "[ShopScreen] "; } }
 
-    public static void Create(string screenCall, System.Action btnCallbackShop = null)
+    /// <summary>
+    /// isGameScreenCall tells that the game screen opened the shop; tabIndex is the tab a shop
+    /// window of the other generation (ShopScreenManager) opens on.
+    /// </summary>
+    public static void Create(string screenCall, System.Action btnCallbackShop = null, bool isGameScreenCall = false, int tabIndex = 0)
     {
 		if(Reference.gui != null)
 		{
@@ -46,6 +50,8 @@ public class ShopScreen : PageGUI
 				ShopScreen screen = Reference.gui.GetPage(pageName) as ShopScreen;
 				screen._screenCall = screenCall;
 				screen._btnCallbackShop = btnCallbackShop;
+				ShopScreenManager manager = FindObjectOfType<ShopScreenManager>();
+				if (manager != null) manager.OpenTab(tabIndex);
 			}
 		}   
     }
@@ -96,15 +102,17 @@ public class ShopScreen : PageGUI
     private void OnPurchaseSuccessful(string productId)
     {
         Debug.Log(LogPrefix + "OnPurchaseSuccessful, productId = " + productId);
-        StorePlugin.Instance.ConsumeProduct(productId);
+        // The shop events handler consumes (and checks) purchases when the scene has one.
+        if (FindObjectOfType<ShopEventsHandler>() == null)
+            StorePlugin.Instance.ConsumeProduct(productId);
     }
 
-    private void OnPurchaseCanceled()
+    private void OnPurchaseCanceled(string productId)
     {
         Debug.Log(LogPrefix + "OnPurchaseCanceled");
     }
 
-    private void OnPurchaseFailed()
+    private void OnPurchaseFailed(string productId)
     {
         Debug.Log(LogPrefix + "OnPurchaseFailed");
     }
@@ -112,14 +120,20 @@ public class ShopScreen : PageGUI
     private void OnPurchaseRestored(string productId)
     {
         Debug.Log(LogPrefix + "OnPurchaseRestored, productId = " + productId);
-        StorePlugin.Instance.ConsumeProduct(productId);
+        // The shop events handler consumes (and checks) purchases when the scene has one.
+        if (FindObjectOfType<ShopEventsHandler>() == null)
+            StorePlugin.Instance.ConsumeProduct(productId);
     }
 
     private void OnConsumeSuccessful(string productId)
     {
         Debug.Log(LogPrefix + "OnConsumeSuccessful, productId = " + productId);
-        Reference.storage.biomassa += Reference.storage.GetShopItemDetail(productId).cost;
-        Reference.storage.Save();
+        // Credited here only when no shop events handler does it, so a purchase counts once.
+        if (FindObjectOfType<ShopEventsHandler>() == null && !StorePlugin.Instance.IsPurchaseCompromised(productId))
+        {
+            Reference.storage.biomassa += Reference.storage.GetShopItemDetail(productId).cost;
+            Reference.storage.Save();
+        }
         _RefreshStateElement();
     }
 

@@ -27,6 +27,14 @@ public abstract class Storage : MonoBehaviour
     /// </summary>
     static Dictionary<FieldInfo, object> _shared = new Dictionary<FieldInfo, object>();
 
+    /// <summary>
+    /// The saved values are read when the component wakes, before the screens read them.
+    /// </summary>
+    void Awake()
+    {
+        Load();
+    }
+
     protected abstract void SaveDataToCloud();
     protected abstract void LoadDataFromCloud();
 

@@ -83,6 +83,8 @@ public class StorageProperty : Storage
 		public int requireLevel;	
 
 		public int amount;
+
+		public Sprite icoSprite;
 	}
 
 	[System.Serializable]
@@ -93,6 +95,167 @@ public class StorageProperty : Storage
 		public string name;
 		
 		public int cost;
+
+		public bool consumable;
+	}
+
+	public enum TypeOfReceiningWeapon
+	{
+		STANDART,
+		PREMIUM
+	}
+
+	[System.Serializable]
+	public class WeaponDetail
+	{
+		public enum Weapon
+		{
+			NONE = 0,
+			Nothing = NONE,
+			NOTHING = NONE,
+			PISTOL,
+			SHOTGUN,
+			RIFLE,
+			LASER
+		}
+
+		/// <summary>
+		/// The receiving types under the name the weapon's own code uses.
+		/// </summary>
+		public static class TypeOfReceining
+		{
+			public const TypeOfReceiningWeapon STANDART = TypeOfReceiningWeapon.STANDART;
+			public const TypeOfReceiningWeapon PREMIUM = TypeOfReceiningWeapon.PREMIUM;
+		}
+
+		public Weapon weapon;
+		public bool isActive;
+		public TypeOfReceiningWeapon typeOfReceining;
+		public string shopId;
+		public int unlockCost;
+		public int requiredPersonaLevel;
+		public float damage;
+		public int displayDamage;
+		public bool isAutomatic;
+		public int ammunitionIndex;
+		public int ammunitionIco;
+		public int ammunitionClip;
+		public float ammunitionCost;
+		public int ammunitionDefault;
+		public int chargerFromMonster;
+		public string soundShoot;
+		public string soundHit;
+		public GameObject[] prefabEffectHit;
+		public GameObject prefabEffectShoot;
+		public Sprite icoSprite;
+		public Sprite ammunitionIcoSprite;
+	}
+
+	[System.Serializable]
+	public class ObjectiveDetail
+	{
+		public enum ViewType
+		{
+			EMPTY,
+			ONE_NUMERIC,
+			TWO_NUMERIC,
+			ONE_NUMERIC_ONE_LOC_STRING,
+			ONE_SYS_ONE_NUMERIC,
+			ONE_LOC_STRING,
+			ONE_LOC_STRING_ONE_NUMERIC
+		}
+
+		public string id;
+		public string description;
+		public string ico;
+		public ViewType viewType;
+		public bool isPhased = true;
+		public float chance = 1f;
+		public string[] requires;
+		public string[] varriants;
+		public float requireCount = 1f;
+		public float requireCountPerLevel;
+		public float requireCountOffset;
+		public float requireCountOffsetPerLevel;
+		public int reward;
+		public int rewardPerLevel;
+
+		/// <summary>
+		/// Requirements grow with the level the objective was given at: count + perLevel * (level - 1).
+		/// </summary>
+		public float GetRequireCountMax(int level)
+		{
+			return requireCount + requireCountPerLevel * Mathf.Max(0, level - 1);
+		}
+
+		public float GetRequireCountMaxOffset(int level)
+		{
+			return requireCountOffset + requireCountOffsetPerLevel * Mathf.Max(0, level - 1);
+		}
+
+		public int GetReward(int level)
+		{
+			return reward + rewardPerLevel * Mathf.Max(0, level - 1);
+		}
+
+		/// <summary>
+		/// The saved random number picks one variant; empty when there are none.
+		/// </summary>
+		public string GetBasedOnRandomVarriants(int rand)
+		{
+			if (varriants == null || varriants.Length == 0)
+			{
+				return string.Empty;
+			}
+			return varriants[Mathf.Abs(rand % varriants.Length)];
+		}
+	}
+
+	public class ActiveObjectiveDetail
+	{
+		public string id;
+		public float progress;
+		public int level;
+		public int rand;
+	}
+
+	[System.Serializable]
+	public class LocationDetail
+	{
+		/// <summary>
+		/// The scene name of the location, also its localization key.
+		/// </summary>
+		public string name;
+		public int requiredPersonaLevel;
+		public Sprite icoSprite;
+	}
+
+	[System.Serializable]
+	public class LanguageDetail
+	{
+		/// <summary>
+		/// The language name as Localization knows it, e.g. "English".
+		/// </summary>
+		public string id;
+		public string localName;
+		public Sprite icoSprite;
+	}
+
+	[System.Serializable]
+	public class PersonaClassDetail
+	{
+		public string id;
+		public string skinId;
+		public float life;
+		public float stamina;
+		public float agility;
+	}
+
+	[System.Serializable]
+	public class DailyStatsBonusDetail
+	{
+		public float factor;
+		public int reward;
 	}
 
     [Storage(true)]
@@ -164,6 +327,55 @@ public class StorageProperty : Storage
 
 	[Storage(null)]
 	public string[] _endAnimateBonus;
+
+	public WeaponDetail[] weapons;
+
+	[Storage(null)]
+	public WeaponDetail.Weapon[] haveWeapons;
+
+	/// <summary>
+	/// Ammunition per weapon, indexed by the weapon's enum value.
+	/// </summary>
+	[Storage(null)]
+	public int[] weaponAmmunition;
+
+	public ObjectiveDetail[] objectives;
+
+	[Storage(null)]
+	public string[] currentObjectiveIds;
+	[Storage(null)]
+	public float[] currentObjectiveProgress;
+	[Storage(null)]
+	public int[] currentObjectiveLevels;
+	[Storage(null)]
+	public int[] currentObjectiveRands;
+
+	public LocationDetail[] locations;
+
+	public LanguageDetail[] languages;
+
+	[Storage("")]
+	public string activeLanguage;
+
+	public PersonaClassDetail[] classDetail;
+
+	[Storage("")]
+	public string selectClass;
+
+	public int maxTopScores = 100;
+
+	public DailyStatsBonusDetail[] dailyStatsBonus;
+
+	[Storage(0)]
+	public int collectedDailyStatsTopBonus;
+
+	[Storage(0)]
+	public int personaBetweenLocation;
+
+	[Storage(1f)]
+	public float tempBonusAddCloneCostFactor;
+
+	private ActiveObjectiveDetail[] _currentObjectives;
 
 
     [Shared(null)]
@@ -361,6 +573,184 @@ public class StorageProperty : Storage
 		}
 
 		return false;
+	}
+
+	#region Weapons
+	public WeaponDetail GetWeaponDetail(WeaponDetail.Weapon weapon)
+	{
+		return weapons.FirstOrDefault(x => x.weapon == weapon);
+	}
+
+	public WeaponDetail GetWeaponDetailByShopId(string shopId)
+	{
+		string key = ZenmeNix.Helpers.GetPurchaseItemShortKey(shopId);
+		return weapons.FirstOrDefault(x => !string.IsNullOrEmpty(x.shopId) && (x.shopId == shopId || x.shopId == key));
+	}
+
+	public bool GetHaveWeapons(WeaponDetail.Weapon weapon)
+	{
+		return haveWeapons != null && haveWeapons.Contains(weapon);
+	}
+
+	public void SetHaveWeapons(WeaponDetail.Weapon weapon, bool isHave)
+	{
+		List<WeaponDetail.Weapon> list = haveWeapons == null ? new List<WeaponDetail.Weapon>() : haveWeapons.ToList();
+		list.Remove(weapon);
+		if (isHave)
+		{
+			list.Add(weapon);
+		}
+		haveWeapons = list.ToArray();
+	}
+
+	/// <summary>
+	/// A weapon whose count was never saved has its default ammunition.
+	/// </summary>
+	public int GetWeaponAmmunition(WeaponDetail.Weapon weapon)
+	{
+		int index = (int)weapon;
+		if (weaponAmmunition != null && index < weaponAmmunition.Length && weaponAmmunition[index] >= 0)
+		{
+			return weaponAmmunition[index];
+		}
+		WeaponDetail detail = weapons != null ? GetWeaponDetail(weapon) : null;
+		return detail != null ? detail.ammunitionDefault : 0;
+	}
+
+	public void SetWeaponAmmunition(WeaponDetail.Weapon weapon, int count)
+	{
+		int index = (int)weapon;
+		int length = System.Enum.GetValues(typeof(WeaponDetail.Weapon)).Cast<int>().Max() + 1;
+		if (weaponAmmunition == null || weaponAmmunition.Length < length)
+		{
+			int[] array = Enumerable.Repeat(-1, length).ToArray();
+			if (weaponAmmunition != null)
+			{
+				System.Array.Copy(weaponAmmunition, array, weaponAmmunition.Length);
+			}
+			weaponAmmunition = array;
+		}
+		weaponAmmunition[index] = Mathf.Max(0, count);
+	}
+
+	public void AddWeaponAmmunition(WeaponDetail.Weapon weapon, int count)
+	{
+		SetWeaponAmmunition(weapon, GetWeaponAmmunition(weapon) + count);
+	}
+	#endregion
+
+	#region Objectives
+	private ActiveObjectiveDetail[] _GetObjectiveSlots()
+	{
+		if (_currentObjectives == null)
+		{
+			int count = currentObjectiveIds == null ? 0 : currentObjectiveIds.Length;
+			_currentObjectives = new ActiveObjectiveDetail[count];
+			for (int i = 0; i < count; i++)
+			{
+				if (currentObjectiveIds[i] != "-")
+				{
+					_currentObjectives[i] = new ActiveObjectiveDetail
+					{
+						id = currentObjectiveIds[i],
+						progress = currentObjectiveProgress != null && i < currentObjectiveProgress.Length ? currentObjectiveProgress[i] : 0f,
+						level = currentObjectiveLevels != null && i < currentObjectiveLevels.Length ? currentObjectiveLevels[i] : level,
+						rand = currentObjectiveRands != null && i < currentObjectiveRands.Length ? currentObjectiveRands[i] : 0,
+					};
+				}
+			}
+		}
+		return _currentObjectives;
+	}
+
+	/// <summary>
+	/// Null when the slot holds no objective.
+	/// </summary>
+	public ActiveObjectiveDetail GetCurrentObjective(int index)
+	{
+		ActiveObjectiveDetail[] slots = _GetObjectiveSlots();
+		return index >= 0 && index < slots.Length ? slots[index] : null;
+	}
+
+	/// <summary>
+	/// The filled slots in order; progress changed on these objects is kept until SetCurrentObjective.
+	/// </summary>
+	public ActiveObjectiveDetail[] GetCurrentObjectives()
+	{
+		return _GetObjectiveSlots().Where(x => x != null).ToArray();
+	}
+
+	public void SetCurrentObjective(int index, string id, float progress, int level, int rand)
+	{
+		ActiveObjectiveDetail[] slots = _GetObjectiveSlots();
+		if (index >= slots.Length)
+		{
+			System.Array.Resize(ref slots, index + 1);
+			_currentObjectives = slots;
+		}
+		slots[index] = new ActiveObjectiveDetail { id = id, progress = progress, level = level, rand = rand };
+		_WriteObjectives();
+	}
+
+	public void SetCurrentObjective(int index, float progress)
+	{
+		ActiveObjectiveDetail current = GetCurrentObjective(index);
+		if (current != null)
+		{
+			current.progress = progress;
+			_WriteObjectives();
+		}
+	}
+
+	/// <summary>
+	/// Rebuilds the objective objects from the stored values and lets the objectives manager cache
+	/// the new ones.
+	/// </summary>
+	public void RestartObjectives()
+	{
+		_WriteObjectives();
+		_currentObjectives = null;
+		if (Reference.objectives != null)
+		{
+			Reference.objectives.CacheCurrentsReload();
+		}
+	}
+
+	private void _WriteObjectives()
+	{
+		ActiveObjectiveDetail[] slots = _currentObjectives ?? new ActiveObjectiveDetail[0];
+		currentObjectiveIds = slots.Select(x => x == null ? "-" : x.id).ToArray();
+		currentObjectiveProgress = slots.Select(x => x == null ? 0f : x.progress).ToArray();
+		currentObjectiveLevels = slots.Select(x => x == null ? 0 : x.level).ToArray();
+		currentObjectiveRands = slots.Select(x => x == null ? 0 : x.rand).ToArray();
+	}
+	#endregion
+
+	public LocationDetail GetLocationDetail(string name)
+	{
+		return locations == null ? null : locations.FirstOrDefault(x => x.name == name);
+	}
+
+	public LanguageDetail GetLanguageDetail(string id)
+	{
+		return languages == null ? null : languages.FirstOrDefault(x => x.id == id);
+	}
+
+	/// <summary>
+	/// The chosen class, or the first one while none is chosen.
+	/// </summary>
+	public PersonaClassDetail GetCurrentPersonaClass()
+	{
+		return classDetail.FirstOrDefault(x => x.id == selectClass) ?? classDetail.FirstOrDefault();
+	}
+
+	/// <summary>
+	/// Forgets what was carried from one location to the next.
+	/// </summary>
+	public void ClearLocationParam()
+	{
+		personaBetweenLocation = 0;
+		tempBonusAddCloneCostFactor = 1f;
 	}
 
     protected override void SaveDataToCloud()

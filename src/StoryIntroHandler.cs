@@ -7,6 +7,12 @@ public class StoryIntroHandler : MonoBehaviour
 
     private AsyncOperation status;
 
+    /// <summary>
+    /// Set by the start menu's story button: after the intro the game scene opens on the menu
+    /// instead of going straight into the run (AppManager reads and clears it).
+    /// </summary>
+    public static bool gotoMenuAfterIntro = false;
+
     private void Start()
     {
         Debug.Log(LOG_PREFFIX + "Start()");

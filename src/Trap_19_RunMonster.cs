@@ -18,6 +18,15 @@ public class Trap_19_RunMonster : Trap
         DAMAGE
     }
 
+    [Serializable]
+    public class LevelSetting
+    {
+        public float difficultRequireMin;
+        public float difficultRequireMax;
+        public string armorSkin;
+        public float life = 1;
+    }
+
 
 
     private const int _LIFE_MAX = 7;

@@ -10,7 +10,8 @@ public class Trap_SpecialAttack : MonoBehaviourTime
 	public enum TypeAttack
 	{
 		MUTANT = 0,
-		DRON = 1
+		DRON = 1,
+		SPECIAL = MUTANT
 	}
 
 	private const float _TIME_TO_END = 1;

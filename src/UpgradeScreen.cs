@@ -34,6 +34,23 @@ public class UpgradeScreen : PageGUI
 
 	static public string prevScreenName;
 
+	/// <summary>
+	/// Opens the upgrade page; back returns to screenCall. The callback, when given, runs after
+	/// the page it returns to is shown.
+	/// </summary>
+	public static void Create(string screenCall, System.Action closeCallback = null)
+	{
+		prevScreenName = screenCall;
+		_closeCallback = closeCallback;
+		if (!Reference.gui.IsActivatePage("UpgradeScreen"))
+		{
+			Reference.gui.ActivatePage("UpgradeScreen");
+		}
+		Reference.gui.state = "UpgradeScreen";
+	}
+
+	static System.Action _closeCallback;
+
 
 
 	#region Game Logic
@@ -456,6 +473,8 @@ public class UpgradeScreen : PageGUI
 		Reference.gui.ActivatePage(prevScreen);
 
 		Reference.gui.state = prevScreen;
+
+		if (_closeCallback != null) { System.Action callback = _closeCallback; _closeCallback = null; callback(); }
 
 		if(Reference.app.stateGame == AppManager.StateGame.GAME) {
 

@@ -13,6 +13,16 @@ namespace ZenmeNix {
         private static AdsPlugin instance;
 
         /// <summary>
+        /// Appodeal's ad type flags, as ShowAppodealAd and IsAppodealAdLoaded take them.
+        /// </summary>
+        public enum AppodealAd {
+            Interstitial = 3,
+            SkippableVideo = 2,
+            Banner = 4,
+            Rewarded = 128,
+        }
+
+        /// <summary>
         /// Holds the id passed to the most recent ShowAppodealAd call, so a shown, closed or
         /// clicked event reports that id even if the ad came from an earlier request; it stays
         /// "UnknownAdvert" until the first show.

@@ -105,7 +105,7 @@ namespace ZenmeNix {
         /// <summary>
         /// Отправляет событие в Google Analytics.
         /// </summary>
-        public static void LogEvent(string eventCategory, string eventAction, string eventLabel, long value) {
+        public static void LogEvent(string eventCategory, string eventAction, string eventLabel, long value = 0) {
             if(!Init)
                 return;
 

@@ -1,0 +1,132 @@
+// The start: the engine's part of the program (scene set-ups, the loop, typed input). No game logic.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string data = null;
+        for (int i = 0; i + 1 < args.Length; i++)
+            if (args[i] == "--data") data = args[i + 1];
+        Runner.Start(data);
+        string line;
+        while (!Runner.Quit && (line = Console.ReadLine()) != null)
+            Runner.Execute(line);
+        return 0;
+    }
+}
+
+/// <summary>Starts the game headless and carries out the typed lines of README.</summary>
+public static class Runner
+{
+    public const string FIRST_SCENE = "Init";
+    public static readonly List<string> Output = new List<string>();
+    public static bool Quit { get; private set; }
+
+    /// <summary>Sets up the engine stand-in and loads the first scene; dataFolder keeps the saved values.</summary>
+    public static void Start(string dataFolder = null, int frames = 30)
+    {
+        Quit = false;
+        EngineHost.Log = Print;
+        EngineHost.Reset();
+        if (dataFolder != null) EngineHost.DataFolder = dataFolder;
+        EngineHost.ResourcesFolder = FindResources();
+        Scenes.Register();
+        Application.LoadLevel(FIRST_SCENE);
+        Step(frames);
+    }
+
+    public static void Print(string text)
+    {
+        Output.Add(text);
+        Console.WriteLine(text);
+    }
+
+    public static void Step(int frames)
+    {
+        for (int i = 0; i < frames && !EngineHost.QuitRequested; i++) EngineHost.Step();
+        if (EngineHost.QuitRequested) Quit = true;
+    }
+
+    /// <summary>Carries out one typed line: frames N, key NAME, click PATH, touch PATH, console TEXT, state, quit.</summary>
+    public static void Execute(string line)
+    {
+        line = line.Trim();
+        if (line.Length == 0) return;
+        int space = line.IndexOf(' ');
+        string verb = space < 0 ? line : line.Substring(0, space);
+        string rest = space < 0 ? "" : line.Substring(space + 1).Trim();
+        switch (verb)
+        {
+            case "frames":
+                Step(int.TryParse(rest, out int n) ? n : 1);
+                break;
+            case "key":
+                if (Enum.TryParse(rest, true, out KeyCode key)) { Input.PressKey(key); Step(1); }
+                else Print("unknown key: " + rest);
+                break;
+            case "click":
+                Click(rest);
+                break;
+            case "touch":
+                Touch(rest);
+                break;
+            case "console":
+                ZenmeNix.Console.Type(rest);
+                Step(1);
+                break;
+            case "state":
+                State();
+                break;
+            case "quit":
+                Quit = true;
+                break;
+            default:
+                Print("lines: frames N | key NAME | click PATH | touch PATH | console TEXT | state | quit");
+                break;
+        }
+    }
+
+    static void Click(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        bool done = go != null ? UnityEngine.EventSystems.PointerInput.Click(go) : pumpkin.display.MovieClipInput.Click(path);
+        if (!done) Print("nothing to click at " + path);
+        Step(2);
+    }
+
+    static void Touch(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        if (go == null || Camera.main == null) { Print("nothing to touch at " + path); return; }
+        Vector2 screen = Camera.main.WorldToScreenPoint(go.transform.position);
+        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
+        Step(1);
+        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
+        Step(1);
+        Input.SetTouches();
+        Step(1);
+    }
+
+    static void State()
+    {
+        Print("scene: " + Application.loadedLevelName);
+        Print("roots: " + string.Join(", ", EngineHost.RootObjects().Select(o => o.name)));
+        Print("page: " + (Reference.gui != null ? Reference.gui.TopActivePage : "-"));
+        Print("saved: " + string.Join(", ", EngineHost.PlayerPrefsValues().Select(p => p.Key + "=" + p.Value)));
+    }
+
+    static string FindResources()
+    {
+        for (DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
+        {
+            string candidate = Path.Combine(dir.FullName, "src", "Resources");
+            if (Directory.Exists(candidate)) return candidate;
+        }
+        return Path.Combine(Directory.GetCurrentDirectory(), "src", "Resources");
+    }
+}

@@ -1,0 +1,7 @@
+/// <summary>
+/// Kind of network game GameNetworkManager connects to.
+/// </summary>
+public enum GameType
+{
+    COOPERATIVE
+}

@@ -1,0 +1,19 @@
+// Stand-in for the Parse SDK's ParseInitializeBehaviour: the scene component that holds the app's keys and starts Parse (nothing to start here).
+using UnityEngine;
+
+namespace Parse
+{
+	public class ParseInitializeBehaviour : MonoBehaviour
+	{
+		public string applicationID;
+		public string dotnetKey;
+
+		public static bool IsInitialized { get; private set; }
+
+		public virtual void Awake()
+		{
+			IsInitialized = true;
+			DontDestroyOnLoad(gameObject);
+		}
+	}
+}

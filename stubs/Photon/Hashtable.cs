@@ -1,0 +1,37 @@
+// Stand-in for Photon's ExitGames.Client.Photon.Hashtable (the key-value table PUN uses for custom properties).
+using System.Collections.Generic;
+
+namespace ExitGames.Client.Photon
+{
+	public class Hashtable : Dictionary<object, object>
+	{
+		public Hashtable() { }
+
+		public Hashtable(int capacity) : base(capacity) { }
+
+		// Reading a missing key gives null instead of throwing, as Photon's table does.
+		public new object this[object key]
+		{
+			get
+			{
+				object value;
+				return TryGetValue(key, out value) ? value : null;
+			}
+			set { base[key] = value; }
+		}
+
+		public object Clone()
+		{
+			var copy = new Hashtable(Count);
+			foreach (var pair in this) copy.Add(pair.Key, pair.Value);
+			return copy;
+		}
+
+		public override string ToString()
+		{
+			var parts = new List<string>();
+			foreach (var pair in this) parts.Add(pair.Key + "=" + pair.Value);
+			return "{" + string.Join(", ", parts) + "}";
+		}
+	}
+}

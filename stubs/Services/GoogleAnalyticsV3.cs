@@ -1,0 +1,61 @@
+// Stand-in for the Google Analytics V3 plug-in's GoogleAnalyticsV3 component: every hit is written to the log (Debug.Log), nothing is sent.
+using UnityEngine;
+
+public class GoogleAnalyticsV3 : MonoBehaviour
+{
+	public string androidTrackingCode;
+	public string IOSTrackingCode;
+	public string otherTrackingCode;
+	public string productName;
+	public string bundleIdentifier;
+	public string bundleVersion;
+	public bool dryRun;
+
+	public static GoogleAnalyticsV3 instance;
+
+	bool _sessionStarted;
+
+	void Awake()
+	{
+		instance = this;
+	}
+
+	void _Hit(string text)
+	{
+		Debug.Log("[GoogleAnalyticsV3] " + text);
+	}
+
+	public void StartSession()
+	{
+		_sessionStarted = true;
+		_Hit(string.Format("StartSession ({0} {1})", bundleIdentifier, bundleVersion));
+	}
+
+	public void StopSession()
+	{
+		_sessionStarted = false;
+		_Hit("StopSession");
+	}
+
+	public bool IsSessionStarted { get { return _sessionStarted; } }
+
+	public void LogScreen(string title)
+	{
+		_Hit("LogScreen: " + title);
+	}
+
+	public void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
+	{
+		_Hit(string.Format("LogEvent: category = {0}, action = {1}, label = {2}, value = {3}", eventCategory, eventAction, eventLabel, value));
+	}
+
+	public void LogItem(string transID, string name, string sku, string category, double price, long quantity, string currencyCode)
+	{
+		_Hit(string.Format("LogItem: transID = {0}, name = {1}, sku = {2}, category = {3}, price = {4}, quantity = {5}, currency = {6}", transID, name, sku, category, price, quantity, currencyCode));
+	}
+
+	public void LogTransaction(string transID, string affiliation, double revenue, double tax, double shipping, string currencyCode)
+	{
+		_Hit(string.Format("LogTransaction: transID = {0}, affiliation = {1}, revenue = {2}, tax = {3}, shipping = {4}, currency = {5}", transID, affiliation, revenue, tax, shipping, currencyCode));
+	}
+}

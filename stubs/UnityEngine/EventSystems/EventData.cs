@@ -1,0 +1,44 @@
+// Stand-in for Unity's event data of the uGUI event system (AbstractEventData, BaseEventData, PointerEventData): plain data holders.
+namespace UnityEngine.EventSystems
+{
+	public abstract class AbstractEventData
+	{
+		protected bool m_Used;
+		public virtual bool used { get { return m_Used; } }
+		public virtual void Use() { m_Used = true; }
+		public virtual void Reset() { m_Used = false; }
+	}
+
+	public class BaseEventData : AbstractEventData
+	{
+		private readonly EventSystem m_EventSystem;
+		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
+		public GameObject selectedObject
+		{
+			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
+			set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
+		}
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { eligibleForClick = false; pointerId = -1; }
+
+		public GameObject pointerEnter { get; set; }
+		public GameObject pointerPress { get; set; }
+		public GameObject rawPointerPress { get; set; }
+		public GameObject pointerDrag { get; set; }
+		public bool eligibleForClick { get; set; }
+		public int pointerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 delta { get; set; }
+		public Vector2 pressPosition { get; set; }
+		public float clickTime { get; set; }
+		public int clickCount { get; set; }
+		public bool dragging { get; set; }
+		public InputButton button { get; set; }
+		public override string ToString() { return "PointerEventData " + button + " at " + position + " on " + (pointerPress != null ? pointerPress.name : "null"); }
+	}
+}

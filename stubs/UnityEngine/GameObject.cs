@@ -1,0 +1,253 @@
+// Stand-in for Unity's GameObject, Component and Behaviour (no engine here): component lists, activation, find, messages, placeholders.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
+
+	public sealed class GameObject : Object
+	{
+		internal List<Component> m_components = new List<Component>();
+		internal Transform m_transform;
+		internal bool m_active = true;
+		internal bool m_dontDestroy;
+		internal bool m_asset;
+		internal int m_fillDepth;
+		internal int m_order;
+		string m_tag = "Untagged";
+		int m_layer;
+		public bool isPlaceholder;
+
+		public GameObject() : this("New Game Object") { }
+		public GameObject(string name)
+		{
+			this.name = name;
+			Engine.RegisterGameObject(this);
+			m_transform = new Transform();
+			m_transform.m_go = this;
+			m_components.Add(m_transform);
+		}
+		public GameObject(string name, params Type[] components) : this(name)
+		{
+			foreach (var t in components) AddComponent(t);
+		}
+
+		public Transform transform => m_transform;
+		public GameObject gameObject => this;
+		public string tag { get { return m_tag; } set { m_tag = value ?? "Untagged"; } }
+		public int layer { get { return m_layer; } set { m_layer = value; } }
+		public bool activeSelf => m_active;
+		public bool activeInHierarchy { get { var t = m_transform; while (t != null) { if (!t.m_go.m_active) return false; t = t.m_parent; } return true; } }
+		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
+		public bool isStatic;
+		public Scene scene => m_asset ? default(Scene) : SceneManager.GetActiveScene();
+		internal bool IsLive => !m_destroyed && !m_asset && activeInHierarchy;
+
+		public void SetActive(bool value)
+		{
+			if (m_destroyed || m_active == value) return;
+			bool before = IsLive;
+			m_active = value;
+			Engine.OnLiveChanged(this, before);
+		}
+		[Obsolete] public void SetActiveRecursively(bool state) { SetActive(state); foreach (Transform c in transform) c.gameObject.SetActiveRecursively(state); }
+		public bool CompareTag(string t) => m_tag == t;
+		[Obsolete] public AudioSource audio => GetComponent<AudioSource>();
+		[Obsolete] public Rigidbody2D rigidbody2D => GetComponent<Rigidbody2D>();
+		[Obsolete] public Rigidbody rigidbody => GetComponent<Rigidbody>();
+		[Obsolete] public Collider2D collider2D => GetComponent<Collider2D>();
+		[Obsolete] public Collider collider => GetComponent<Collider>();
+		[Obsolete] public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
+		[Obsolete] public Renderer renderer => GetComponent<Renderer>();
+		[Obsolete] public Animation animation => GetComponent<Animation>();
+
+		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
+		public Component AddComponent(string className)
+		{
+			var t = Engine.FindType(className);
+			if (t == null || !typeof(Component).IsAssignableFrom(t)) { Debug.LogError("AddComponent: script '" + className + "' not found"); return null; }
+			return AddComponent(t);
+		}
+		public Component AddComponent(Type componentType) => Engine.AddComponent(this, componentType, true);
+
+		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
+		public Component GetComponent(Type type)
+		{
+			foreach (var c in m_components) if (type.IsInstanceOfType(c) && !c.m_destroyed) return c;
+			if (isPlaceholder && !m_destroyed && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && !type.IsInterface && !type.ContainsGenericParameters && type != typeof(Component) && type != typeof(Behaviour) && type != typeof(MonoBehaviour))
+				return AddComponent(type);
+			return null;
+		}
+		public Component GetComponent(string type)
+		{
+			foreach (var c in m_components) if (!c.m_destroyed && Engine.TypeMatchesName(c.GetType(), type)) return c;
+			return null;
+		}
+		public bool TryGetComponent<T>(out T component) { component = default(T); foreach (var c in m_components) if (c is T t && !c.m_destroyed) { component = t; return true; } return false; }
+		public T[] GetComponents<T>() => m_components.Where(c => c is T && !c.m_destroyed).Cast<T>().ToArray();
+		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
+		public Component[] GetComponents(Type type) => m_components.Where(c => type.IsInstanceOfType(c) && !c.m_destroyed).ToArray();
+		public void GetComponents(Type type, List<Component> results) { results.Clear(); results.AddRange(GetComponents(type)); }
+
+		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T), false);
+		public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
+		public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
+		public Component GetComponentInChildren(Type type, bool includeInactive)
+		{
+			if (!includeInactive && !activeInHierarchy) return null;
+			foreach (var c in m_components) if (type.IsInstanceOfType(c) && !c.m_destroyed) return c;
+			foreach (var ch in m_transform.m_children.ToArray())
+			{
+				if (!includeInactive && !ch.m_go.m_active) continue;
+				var r = ch.m_go.GetComponentInChildren(type, includeInactive);
+				if (r != null) return r;
+			}
+			return null;
+		}
+		public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
+		public T[] GetComponentsInChildren<T>(bool includeInactive) { var l = new List<Component>(); CollectChildren(typeof(T), includeInactive, l); return l.Cast<T>().ToArray(); }
+		public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(false)); }
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
+		public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
+		public Component[] GetComponentsInChildren(Type type, bool includeInactive) { var l = new List<Component>(); CollectChildren(type, includeInactive, l); return l.ToArray(); }
+		internal void CollectChildren(Type type, bool includeInactive, List<Component> l)
+		{
+			if (!includeInactive && !activeInHierarchy) return;
+			foreach (var c in m_components) if (type.IsInstanceOfType(c) && !c.m_destroyed) l.Add(c);
+			foreach (var ch in m_transform.m_children.ToArray())
+				if (includeInactive || ch.m_go.m_active) ch.m_go.CollectChildren(type, includeInactive, l);
+		}
+		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
+		public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T));
+		public Component GetComponentInParent(Type type)
+		{
+			for (var t = m_transform; t != null; t = t.m_parent)
+				foreach (var c in t.m_go.m_components) if (type.IsInstanceOfType(c) && !c.m_destroyed) return c;
+			return null;
+		}
+		public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
+		public T[] GetComponentsInParent<T>(bool includeInactive)
+		{
+			var l = new List<T>();
+			for (var t = m_transform; t != null; t = t.m_parent)
+				if (includeInactive || t.m_go.activeInHierarchy)
+					foreach (var c in t.m_go.m_components) if (c is T x && !c.m_destroyed) l.Add(x);
+			return l.ToArray();
+		}
+		public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
+		{
+			var l = new List<Component>();
+			for (var t = m_transform; t != null; t = t.m_parent)
+				if (includeInactive || t.m_go.activeInHierarchy)
+					foreach (var c in t.m_go.m_components) if (type.IsInstanceOfType(c) && !c.m_destroyed) l.Add(c);
+			return l.ToArray();
+		}
+
+		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
+		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
+		{
+			bool any = Engine.SendMessageTo(this, methodName, value);
+			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void SendMessageUpwards(string methodName) => SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
+		public void SendMessageUpwards(string methodName, object value) => SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
+		{
+			bool any = false;
+			for (var t = m_transform; t != null; t = t.m_parent) any |= Engine.SendMessageTo(t.m_go, methodName, value);
+			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
+		}
+		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
+		public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
+		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
+		{
+			bool any = Broadcast(methodName, parameter);
+			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+		}
+		bool Broadcast(string m, object p)
+		{
+			if (!activeInHierarchy) return false;
+			bool any = Engine.SendMessageTo(this, m, p);
+			foreach (var ch in m_transform.m_children.ToArray()) any |= ch.m_go.Broadcast(m, p);
+			return any;
+		}
+
+		public static GameObject Find(string name) => Engine.FindGameObject(name);
+		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
+		public static GameObject FindGameObjectWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.m_tag == tag);
+		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveObjects().Where(g => g.m_tag == tag).ToArray();
+		public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<MeshFilter>(); g.AddComponent<MeshRenderer>(); return g; }
+	}
+
+	public class Component : Object
+	{
+		internal GameObject m_go;
+		public GameObject gameObject => m_go;
+		public Transform transform => m_go?.m_transform;
+		public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
+		public override string name { get { return m_go != null ? m_go.name : base.name; } set { if (m_go != null) m_go.name = value; else base.name = value; } }
+		public bool CompareTag(string t) => m_go.CompareTag(t);
+		[Obsolete] public AudioSource audio => GetComponent<AudioSource>();
+		[Obsolete] public Rigidbody2D rigidbody2D => GetComponent<Rigidbody2D>();
+		[Obsolete] public Rigidbody rigidbody => GetComponent<Rigidbody>();
+		[Obsolete] public Collider2D collider2D => GetComponent<Collider2D>();
+		[Obsolete] public Collider collider => GetComponent<Collider>();
+		[Obsolete] public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
+		[Obsolete] public Renderer renderer => GetComponent<Renderer>();
+		[Obsolete] public Animation animation => GetComponent<Animation>();
+
+		public T GetComponent<T>() => m_go.GetComponent<T>();
+		public Component GetComponent(Type type) => m_go.GetComponent(type);
+		public Component GetComponent(string type) => m_go.GetComponent(type);
+		public bool TryGetComponent<T>(out T component) => m_go.TryGetComponent(out component);
+		public T[] GetComponents<T>() => m_go.GetComponents<T>();
+		public void GetComponents<T>(List<T> results) => m_go.GetComponents(results);
+		public Component[] GetComponents(Type type) => m_go.GetComponents(type);
+		public T GetComponentInChildren<T>() => m_go.GetComponentInChildren<T>();
+		public T GetComponentInChildren<T>(bool includeInactive) => m_go.GetComponentInChildren<T>(includeInactive);
+		public Component GetComponentInChildren(Type t) => m_go.GetComponentInChildren(t);
+		public Component GetComponentInChildren(Type t, bool includeInactive) => m_go.GetComponentInChildren(t, includeInactive);
+		public T[] GetComponentsInChildren<T>() => m_go.GetComponentsInChildren<T>();
+		public T[] GetComponentsInChildren<T>(bool includeInactive) => m_go.GetComponentsInChildren<T>(includeInactive);
+		public void GetComponentsInChildren<T>(List<T> results) => m_go.GetComponentsInChildren(results);
+		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_go.GetComponentsInChildren(includeInactive, results);
+		public Component[] GetComponentsInChildren(Type t) => m_go.GetComponentsInChildren(t);
+		public Component[] GetComponentsInChildren(Type t, bool includeInactive) => m_go.GetComponentsInChildren(t, includeInactive);
+		public T GetComponentInParent<T>() => m_go.GetComponentInParent<T>();
+		public Component GetComponentInParent(Type t) => m_go.GetComponentInParent(t);
+		public T[] GetComponentsInParent<T>() => m_go.GetComponentsInParent<T>();
+		public T[] GetComponentsInParent<T>(bool includeInactive) => m_go.GetComponentsInParent<T>(includeInactive);
+
+		public void SendMessage(string methodName) => m_go.SendMessage(methodName);
+		public void SendMessage(string methodName, object value) => m_go.SendMessage(methodName, value);
+		public void SendMessage(string methodName, SendMessageOptions options) => m_go.SendMessage(methodName, options);
+		public void SendMessage(string methodName, object value, SendMessageOptions options) => m_go.SendMessage(methodName, value, options);
+		public void SendMessageUpwards(string methodName) => m_go.SendMessageUpwards(methodName);
+		public void SendMessageUpwards(string methodName, object value) => m_go.SendMessageUpwards(methodName, value);
+		public void SendMessageUpwards(string methodName, SendMessageOptions options) => m_go.SendMessageUpwards(methodName, options);
+		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) => m_go.SendMessageUpwards(methodName, value, options);
+		public void BroadcastMessage(string methodName) => m_go.BroadcastMessage(methodName);
+		public void BroadcastMessage(string methodName, object parameter) => m_go.BroadcastMessage(methodName, parameter);
+		public void BroadcastMessage(string methodName, SendMessageOptions options) => m_go.BroadcastMessage(methodName, options);
+		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) => m_go.BroadcastMessage(methodName, parameter, options);
+	}
+
+	public class Behaviour : Component
+	{
+		internal bool m_enabled = true;
+		public bool enabled
+		{
+			get { return m_enabled; }
+			set { if (m_enabled == value) return; m_enabled = value; Engine.OnEnabledChanged(this); }
+		}
+		public bool isActiveAndEnabled => m_enabled && m_go != null && m_go.IsLive && (!(this is MonoBehaviour mb) || mb.m_onEnabled);
+	}
+}

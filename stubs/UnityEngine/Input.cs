@@ -1,0 +1,117 @@
+// Stand-in for Unity's Input, Touch and KeyCode (no device here): the host feeds keys and touches with Input.PressKey / Input.SetTouches.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+	public enum TouchType { Direct, Indirect, Stylus }
+	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 rawPosition { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+		public float pressure { get; set; }
+		public float maximumPossiblePressure { get; set; }
+		public TouchType type { get; set; }
+		public float radius { get; set; }
+	}
+
+	public static class Input
+	{
+		static readonly HashSet<KeyCode> s_next = new HashSet<KeyCode>(), s_down = new HashSet<KeyCode>(), s_held = new HashSet<KeyCode>(), s_up = new HashSet<KeyCode>();
+		static Touch[] s_nextTouches, s_touches = new Touch[0];
+		static Vector3 s_mouse;
+		static readonly bool[] s_mouseDown = new bool[3], s_mouseHeld = new bool[3], s_mouseUp = new bool[3];
+
+		public static void PressKey(KeyCode key) { lock (s_next) s_next.Add(key); }
+		public static void SetTouches(params Touch[] touches) { s_nextTouches = touches ?? new Touch[0]; }
+		public static void SetMousePosition(Vector3 p) { s_mouse = p; }
+		static int s_nextMouse = -1; static Vector3 s_nextMousePos; static int s_releaseMouse = -1;
+		// A mouse click: the button is down (and held) in the next frame and up in the frame after.
+		public static void PressMouseButton(int button, Vector3 position) { s_nextMouse = button; s_nextMousePos = position; }
+
+		internal static void BeginFrame()
+		{
+			s_up.Clear(); foreach (var k in s_held) s_up.Add(k);
+			s_held.Clear(); s_down.Clear();
+			lock (s_next) { foreach (var k in s_next) { s_down.Add(k); s_held.Add(k); s_up.Remove(k); } s_next.Clear(); }
+			var t = s_nextTouches ?? new Touch[0]; s_nextTouches = null;
+			for (int i = 0; i < 3; i++) { s_mouseDown[i] = false; s_mouseUp[i] = false; }
+			s_touches = t;
+			if (t.Length > 0)
+			{
+				var f = t[0]; s_mouse = f.position;
+				s_mouseDown[0] = f.phase == TouchPhase.Began;
+				s_mouseUp[0] = f.phase == TouchPhase.Ended || f.phase == TouchPhase.Canceled;
+				s_mouseHeld[0] = !s_mouseUp[0];
+			}
+			else s_mouseHeld[0] = false;
+			if (s_releaseMouse >= 0) { s_mouseHeld[s_releaseMouse] = false; s_mouseUp[s_releaseMouse] = true; s_releaseMouse = -1; }
+			if (s_nextMouse >= 0 && s_nextMouse < 3) { s_mouse = s_nextMousePos; s_mouseDown[s_nextMouse] = true; s_mouseHeld[s_nextMouse] = true; s_releaseMouse = s_nextMouse; s_nextMouse = -1; }
+		}
+		internal static void EndFrame()
+		{
+			// keys pressed this frame are released next frame (GetKeyUp true then)
+		}
+		internal static void ResetAll()
+		{
+			s_next.Clear(); s_down.Clear(); s_held.Clear(); s_up.Clear(); s_nextTouches = null; s_nextMouse = -1; s_releaseMouse = -1; s_touches = new Touch[0]; s_mouse = Vector3.zero;
+			for (int i = 0; i < 3; i++) s_mouseDown[i] = s_mouseHeld[i] = s_mouseUp[i] = false;
+		}
+
+		public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
+		public static bool GetKey(KeyCode key) => s_held.Contains(key);
+		public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
+		public static bool GetKeyDown(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyDown(k);
+		public static bool GetKey(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKey(k);
+		public static bool GetKeyUp(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyUp(k);
+		public static bool GetButtonDown(string name) => false;
+		public static bool GetButton(string name) => false;
+		public static bool GetButtonUp(string name) => false;
+		public static float GetAxis(string name) => 0f;
+		public static float GetAxisRaw(string name) => 0f;
+		public static bool anyKey => s_held.Count > 0 || s_touches.Length > 0;
+		public static bool anyKeyDown => s_down.Count > 0 || s_mouseDown[0];
+		public static string inputString => "";
+		public static bool GetMouseButtonDown(int b) => b >= 0 && b < 3 && s_mouseDown[b];
+		public static bool GetMouseButton(int b) => b >= 0 && b < 3 && s_mouseHeld[b];
+		public static bool GetMouseButtonUp(int b) => b >= 0 && b < 3 && s_mouseUp[b];
+		public static Vector3 mousePosition => s_mouse;
+		public static Vector2 mouseScrollDelta => Vector2.zero;
+		public static bool mousePresent => false;
+		public static int touchCount => s_touches.Length;
+		public static Touch[] touches => (Touch[])s_touches.Clone();
+		public static Touch GetTouch(int index) => s_touches[index];
+		public static bool multiTouchEnabled { get; set; } = true;
+		public static bool simulateMouseWithTouches { get; set; } = true;
+		public static bool touchSupported => true;
+		public static Vector3 acceleration => new Vector3(0, 0, -1);
+		public static DeviceOrientation deviceOrientation => DeviceOrientation.LandscapeLeft;
+		public static void ResetInputAxes() { s_held.Clear(); s_down.Clear(); }
+		public static Compass compass { get; } = new Compass();
+	}
+	public class Compass { public bool enabled { get; set; } public float trueHeading => 0f; public float magneticHeading => 0f; }
+
+	public enum KeyCode
+	{
+		None = 0, Backspace = 8, Delete = 127, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+		Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9, KeypadPeriod, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
+		F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, F13, F14, F15,
+		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+		Exclaim = 33, DoubleQuote = 34, Hash = 35, Dollar = 36, Ampersand = 38, Quote = 39, LeftParen = 40, RightParen = 41, Asterisk = 42, Plus = 43, Comma = 44, Minus = 45, Period = 46, Slash = 47,
+		Colon = 58, Semicolon = 59, Less = 60, Equals = 61, Greater = 62, Question = 63, At = 64, LeftBracket = 91, Backslash = 92, RightBracket = 93, Caret = 94, Underscore = 95, BackQuote = 96,
+		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		Numlock = 300, CapsLock, ScrollLock, RightShift, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, RightApple = 309, LeftApple = 310, LeftWindows = 311, RightWindows = 312, AltGr = 313,
+		Help = 315, Print = 316, SysReq = 317, Break = 318, Menu = 319,
+		Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+	}
+}

@@ -1,0 +1,237 @@
+// Stand-in for Unity's Transform and RectTransform (no engine here): a parent/child tree with local and world position, rotation and scale.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum Space { World = 0, Self = 1 }
+
+	public class Transform : Component, IEnumerable
+	{
+		internal Transform m_parent;
+		internal List<Transform> m_children = new List<Transform>();
+		internal Vector3 m_localPosition;
+		internal Quaternion m_localRotation = Quaternion.identity;
+		internal Vector3 m_localScale = Vector3.one;
+		public bool hasChanged { get; set; }
+
+		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
+		public Transform root { get { var t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
+		public int childCount => m_children.Count;
+		public Transform GetChild(int index) => m_children[index];
+		public void SetParent(Transform p) => SetParent(p, true);
+		public void SetParent(Transform p, bool worldPositionStays)
+		{
+			if (ReferenceEquals(p, m_parent)) return;
+			for (var t = p; t != null; t = t.m_parent) if (ReferenceEquals(t, this)) { Debug.LogError("SetParent: can't parent a transform to itself or its child"); return; }
+			var go = m_go;
+			bool before = go.IsLive;
+			Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
+			if (m_parent != null) m_parent.m_children.Remove(this);
+			m_parent = p;
+			if (p != null)
+			{
+				p.m_children.Add(this);
+				if (p.m_go.m_asset && !go.m_asset) Engine.MakeAsset(go);
+			}
+			if (worldPositionStays)
+			{
+				position = wp; rotation = wr;
+				if (p != null) { var ps = p.lossyScale; m_localScale = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z)); }
+				else m_localScale = ws;
+			}
+			hasChanged = true;
+			Engine.OnLiveChanged(go, before);
+		}
+		static float Div(float a, float b) => b == 0f ? 0f : a / b;
+
+		public Vector3 localPosition { get { return m_localPosition; } set { m_localPosition = value; hasChanged = true; } }
+		public Quaternion localRotation { get { return m_localRotation; } set { m_localRotation = value; hasChanged = true; } }
+		public Vector3 localScale { get { return m_localScale; } set { m_localScale = value; hasChanged = true; } }
+		public Vector3 localEulerAngles { get { return m_localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 position
+		{
+			get { return m_parent == null ? m_localPosition : m_parent.TransformPoint(m_localPosition); }
+			set { localPosition = m_parent == null ? value : m_parent.InverseTransformPoint(value); }
+		}
+		public Quaternion rotation
+		{
+			get { return m_parent == null ? m_localRotation : m_parent.rotation * m_localRotation; }
+			set { localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
+		}
+		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
+		public Vector3 lossyScale => m_parent == null ? m_localScale : Vector3.Scale(m_parent.lossyScale, m_localScale);
+		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
+		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
+		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
+		public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
+		public Matrix4x4 worldToLocalMatrix
+		{
+			get
+			{
+				var m = Matrix4x4.identity; var o = InverseTransformPoint(Vector3.zero);
+				var x = InverseTransformVector(Vector3.right); var y = InverseTransformVector(Vector3.up); var z = InverseTransformVector(Vector3.forward);
+				m.m00 = x.x; m.m10 = x.y; m.m20 = x.z; m.m01 = y.x; m.m11 = y.y; m.m21 = y.z; m.m02 = z.x; m.m12 = z.y; m.m22 = z.z; m.m03 = o.x; m.m13 = o.y; m.m23 = o.z; return m;
+			}
+		}
+
+		public Vector3 TransformPoint(Vector3 p)
+		{
+			var l = m_localPosition + m_localRotation * Vector3.Scale(m_localScale, p);
+			return m_parent == null ? l : m_parent.TransformPoint(l);
+		}
+		public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+		public Vector3 InverseTransformPoint(Vector3 p)
+		{
+			var l = m_parent == null ? p : m_parent.InverseTransformPoint(p);
+			l = Quaternion.Inverse(m_localRotation) * (l - m_localPosition);
+			return new Vector3(Div(l.x, m_localScale.x), Div(l.y, m_localScale.y), Div(l.z, m_localScale.z));
+		}
+		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
+		public Vector3 TransformVector(Vector3 v)
+		{
+			var l = m_localRotation * Vector3.Scale(m_localScale, v);
+			return m_parent == null ? l : m_parent.TransformVector(l);
+		}
+		public Vector3 InverseTransformVector(Vector3 v)
+		{
+			var l = m_parent == null ? v : m_parent.InverseTransformVector(v);
+			l = Quaternion.Inverse(m_localRotation) * l;
+			return new Vector3(Div(l.x, m_localScale.x), Div(l.y, m_localScale.y), Div(l.z, m_localScale.z));
+		}
+		public Vector3 TransformDirection(Vector3 d) => rotation * d;
+		public Vector3 TransformDirection(float x, float y, float z) => rotation * new Vector3(x, y, z);
+		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+
+		public void Translate(Vector3 t) => Translate(t, Space.Self);
+		public void Translate(Vector3 t, Space relativeTo) { if (relativeTo == Space.World) position += t; else position += TransformDirection(t); }
+		public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z), Space.Self);
+		public void Translate(float x, float y, float z, Space relativeTo) => Translate(new Vector3(x, y, z), relativeTo);
+		public void Translate(Vector3 t, Transform relativeTo) { if (relativeTo != null) position += relativeTo.TransformDirection(t); else position += t; }
+		public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
+		public void Rotate(Vector3 euler, Space relativeTo)
+		{
+			var q = Quaternion.Euler(euler);
+			if (relativeTo == Space.Self) localRotation = m_localRotation * q;
+			else rotation = q * rotation;
+		}
+		public void Rotate(float x, float y, float z) => Rotate(new Vector3(x, y, z), Space.Self);
+		public void Rotate(float x, float y, float z, Space relativeTo) => Rotate(new Vector3(x, y, z), relativeTo);
+		public void Rotate(Vector3 axis, float angle) => Rotate(axis, angle, Space.Self);
+		public void Rotate(Vector3 axis, float angle, Space relativeTo)
+		{
+			var q = Quaternion.AngleAxis(angle, axis);
+			if (relativeTo == Space.Self) localRotation = m_localRotation * q;
+			else rotation = q * rotation;
+		}
+		public void RotateAround(Vector3 point, Vector3 axis, float angle)
+		{
+			var q = Quaternion.AngleAxis(angle, axis);
+			position = point + q * (position - point);
+			rotation = q * rotation;
+		}
+		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
+		public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
+		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+		public void LookAt(Vector3 worldPosition, Vector3 worldUp) { var d = worldPosition - position; if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d, worldUp); }
+
+		public Transform Find(string n)
+		{
+			if (n == null) return null;
+			Transform cur = this;
+			foreach (var seg in n.Split('/'))
+			{
+				if (seg.Length == 0) continue;
+				Transform next = null;
+				foreach (var c in cur.m_children) if (c.m_go.name == seg && !c.m_destroyed) { next = c; break; }
+				if (next == null)
+				{
+					if (!cur.m_go.isPlaceholder) return null;
+					next = Engine.MakePlaceholder(seg, cur).transform;
+				}
+				cur = next;
+			}
+			return cur;
+		}
+		[Obsolete] public Transform FindChild(string n) => Find(n);
+		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (ReferenceEquals(t, p)) return true; return false; }
+		public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null, true); }
+		public int GetSiblingIndex() => m_parent == null ? Engine.RootIndex(m_go) : m_parent.m_children.IndexOf(this);
+		public void SetSiblingIndex(int index)
+		{
+			if (m_parent == null) return;
+			var l = m_parent.m_children; l.Remove(this); index = Mathf.Clamp(index, 0, l.Count); l.Insert(index, this);
+		}
+		public void SetAsFirstSibling() => SetSiblingIndex(0);
+		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
+		public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
+	}
+
+	public sealed class RectTransform : Transform
+	{
+		public enum Axis { Horizontal = 0, Vertical = 1 }
+		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
+		Vector2 m_anchorMin = new Vector2(0.5f, 0.5f), m_anchorMax = new Vector2(0.5f, 0.5f), m_pivot = new Vector2(0.5f, 0.5f), m_sizeDelta = new Vector2(100f, 100f);
+		public Vector2 anchorMin { get { return m_anchorMin; } set { var a = anchoredPosition; m_anchorMin = value; anchoredPosition = a; } }
+		public Vector2 anchorMax { get { return m_anchorMax; } set { var a = anchoredPosition; m_anchorMax = value; anchoredPosition = a; } }
+		public Vector2 pivot { get { return m_pivot; } set { m_pivot = value; } }
+		public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
+		Rect ParentRect => m_parent is RectTransform pr ? pr.rect : new Rect(0, 0, 0, 0);
+		Vector2 AnchorRef { get { var r = ParentRect; var a = new Vector2(m_anchorMin.x + (m_anchorMax.x - m_anchorMin.x) * m_pivot.x, m_anchorMin.y + (m_anchorMax.y - m_anchorMin.y) * m_pivot.y); return new Vector2(r.x + a.x * r.width, r.y + a.y * r.height); } }
+		public Vector2 anchoredPosition
+		{
+			get { var r = AnchorRef; return new Vector2(m_localPosition.x - r.x, m_localPosition.y - r.y); }
+			set { var r = AnchorRef; localPosition = new Vector3(value.x + r.x, value.y + r.y, m_localPosition.z); }
+		}
+		public Vector3 anchoredPosition3D
+		{
+			get { var a = anchoredPosition; return new Vector3(a.x, a.y, m_localPosition.z); }
+			set { anchoredPosition = value; var p = m_localPosition; p.z = value.z; localPosition = p; }
+		}
+		public Rect rect
+		{
+			get
+			{
+				var cv = m_go.GetComponent<Canvas>();
+				if (cv != null && cv.renderMode != RenderMode.WorldSpace && !(m_parent is RectTransform))
+					return new Rect(-m_pivot.x * Screen.width, -m_pivot.y * Screen.height, Screen.width, Screen.height);
+				var pr = ParentRect;
+				var size = new Vector2(m_sizeDelta.x + pr.width * (m_anchorMax.x - m_anchorMin.x), m_sizeDelta.y + pr.height * (m_anchorMax.y - m_anchorMin.y));
+				return new Rect(-m_pivot.x * size.x, -m_pivot.y * size.y, size.x, size.y);
+			}
+		}
+		public Vector2 offsetMin
+		{
+			get { return anchoredPosition - Vector2.Scale(m_sizeDelta, m_pivot); }
+			set { var d = value - offsetMin; m_sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - m_pivot); }
+		}
+		public Vector2 offsetMax
+		{
+			get { return anchoredPosition + Vector2.Scale(m_sizeDelta, Vector2.one - m_pivot); }
+			set { var d = value - offsetMax; m_sizeDelta += d; anchoredPosition += Vector2.Scale(d, m_pivot); }
+		}
+		public void SetSizeWithCurrentAnchors(Axis axis, float size)
+		{
+			var pr = ParentRect; int i = (int)axis; var s = m_sizeDelta;
+			s[i] = size - (i == 0 ? pr.width * (m_anchorMax.x - m_anchorMin.x) : pr.height * (m_anchorMax.y - m_anchorMin.y));
+			m_sizeDelta = s;
+		}
+		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+		{
+			int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0; bool end = edge == Edge.Top || edge == Edge.Right; float anchor = end ? 1f : 0f;
+			var amin = m_anchorMin; var amax = m_anchorMax; amin[axis] = anchor; amax[axis] = anchor; m_anchorMin = amin; m_anchorMax = amax;
+			var sd = m_sizeDelta; sd[axis] = size; m_sizeDelta = sd;
+			var ap = anchoredPosition; ap[axis] = end ? -inset - size * (1f - m_pivot[axis]) : inset + size * m_pivot[axis]; anchoredPosition = ap;
+		}
+		public void GetLocalCorners(Vector3[] corners)
+		{
+			var r = rect;
+			corners[0] = new Vector3(r.xMin, r.yMin, 0); corners[1] = new Vector3(r.xMin, r.yMax, 0); corners[2] = new Vector3(r.xMax, r.yMax, 0); corners[3] = new Vector3(r.xMax, r.yMin, 0);
+		}
+		public void GetWorldCorners(Vector3[] corners) { GetLocalCorners(corners); for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]); }
+		public void ForceUpdateRectTransforms() { }
+		internal void CopyRect(RectTransform o) { m_anchorMin = o.m_anchorMin; m_anchorMax = o.m_anchorMax; m_pivot = o.m_pivot; m_sizeDelta = o.m_sizeDelta; }
+	}
+}

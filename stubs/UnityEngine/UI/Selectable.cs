@@ -1,0 +1,17 @@
+// Stand-in for Unity's uGUI Selectable: the interactable flag and target graphic shared by Button, Toggle and Slider (no transitions or navigation).
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+	public class Selectable : UIBehaviour
+	{
+		[SerializeField] private bool m_Interactable = true;
+		[SerializeField] private Graphic m_TargetGraphic;
+
+		public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
+		public Graphic targetGraphic { get { return m_TargetGraphic; } set { m_TargetGraphic = value; } }
+		public Image image { get { return m_TargetGraphic as Image; } set { m_TargetGraphic = value; } }
+
+		public virtual bool IsInteractable() { return m_Interactable; }
+	}
+}

@@ -1,0 +1,33 @@
+// Stand-in for uniSWF's pumpkin.text (TextField, TextFormat): stores text and format; nothing is drawn.
+using pumpkin.display;
+using UnityEngine;
+
+namespace pumpkin.text
+{
+	public enum TextFormatAlign { Left, Center, Right, Justify }
+
+	public class TextFormat
+	{
+		public string font = "";
+		public string fontClassName = "";
+		public float size = 12f;
+		public Color color = Color.black;
+		public TextFormatAlign align = TextFormatAlign.Left;
+		public float leading, letterSpacing;
+	}
+
+	/// <summary>A text field. In this stand-in it is also a MovieClip, so that a blank placeholder child looked up
+	/// on missing art can be used as either (the code casts the same lookups to both).</summary>
+	public class TextField : MovieClip
+	{
+		string _text = "";
+		public TextFormat textFormat = new TextFormat();
+		public bool wordWrap, multiline, selectable;
+
+		public string text { get { return _text; } set { _text = value ?? ""; } }
+		public string htmlText { get { return _text; } set { text = value; } }
+		public int length { get { return _text.Length; } }
+		public void appendText(string s) { text = _text + s; }
+		public override string ToString() { return "[TextField " + name + " \"" + _text + "\"]"; }
+	}
+}
