@@ -9,8 +9,16 @@ public static partial class Scenes
     {
         EngineHost.RegisterScene(Runner.FIRST_SCENE, Init);
         EngineHost.RegisterScene(App.SCENE_START, Start);
+        EngineHost.RegisterScene(App.SCENE_GAME, Game);
         EngineHost.RegisterPrefab("UGUI/GUI_Social_DailyStats", DailyStats);
+        EngineHost.RegisterScene(App.SCENE_ABOUT, About);
+        EngineHost.RegisterScene(App.SCENE_STORY, Story);
+        EngineHost.RegisterScene(App.SCENE_STORY_LOCATION, StoryLocation);
+        RegisterGame();
     }
+
+    /// <summary>Registers the "Game" scene and its prefabs (host/GameScene.cs).</summary>
+    static partial void RegisterGame();
 
     /// <summary>The bootstrap scene: TextureMipmap sets the texture quality and loads the start scene.</summary>
     static void Init()
@@ -24,6 +32,41 @@ public static partial class Scenes
     {
         Common();
         Root("StartScreen", typeof(StartScreenManager));
+        Root("_MusicPlayer", typeof(AudioSource), typeof(Sounds), typeof(MusicPlayer));
+    }
+
+    /// <summary>The about screen: uGUI only, its buttons call the handler (as wired in the editor).</summary>
+    static void About()
+    {
+        AboutScreenHandler about = Root("AboutScreen", typeof(AboutScreenHandler)).GetComponent<AboutScreenHandler>();
+        Button(about, "EulaButton", about.EulaButtonPress);
+        Button(about, "TosButton", about.TosButtonPress);
+        Button(about, "PolicyButton", about.PolicyButtonPress);
+        Button(about, "RateButton", about.RateButtonPress);
+        Button(about, "SiteButton", about.SiteButtonPress);
+        Button(about, "BackButton", about.BackButtonPress);
+    }
+
+    /// <summary>The story intro: the video and its handler, which goes on to the game scene.</summary>
+    static void Story()
+    {
+        Common();
+        Root("StoryIntro", typeof(VideoPlayer), typeof(StoryIntroHandler));
+    }
+
+    /// <summary>The video between two locations; its handler loads the next location.</summary>
+    static void StoryLocation()
+    {
+        Common();
+        Root("StoryLocation", typeof(VideoPlayer), typeof(StoryLocationHandler));
+    }
+
+    /// <summary>A uGUI button under the component's object that calls the action when clicked.</summary>
+    static void Button(Component parent, string name, UnityEngine.Events.UnityAction action)
+    {
+        GameObject go = new GameObject(name, typeof(UnityEngine.UI.Button));
+        go.transform.SetParent(parent.transform, false);
+        go.GetComponent<UnityEngine.UI.Button>().onClick.AddListener(action);
     }
 
     /// <summary>The daily stats window: its rows are numbered by day, as the page looks them up.</summary>

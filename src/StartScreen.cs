@@ -69,7 +69,7 @@ public class StartScreen : PageGUI
             }
         }
 
-        if (Input.GetKeyDown(KeyCode.Escape))
+        if (isPageCanBeClosed)
         {
             _BackButton();
         }

@@ -36,14 +36,17 @@ namespace Parse
 			}
 		}
 
-		static DateTime Today { get { return DateTime.UtcNow.Date; } }
+		/// <summary>The server's clock (the machine's UTC time); a test may set it to report scores on another day.</summary>
+		public static Func<DateTime> Clock = () => DateTime.UtcNow;
+
+		static DateTime Today { get { return Clock().Date; } }
 
 		static object _Call(string name, IDictionary<string, object> p)
 		{
 			switch (name)
 			{
 				case "fetchServerDate":
-					return DateTime.UtcNow;
+					return Clock();
 				case "fetchDailyBonusDate":
 					// The daily bonus runs per calendar day of the server.
 					return Today;
