@@ -1,15 +1,29 @@
 // The "Game" scene set-up: the location where the menu (begin screen) and the run are played, and the
-// prefabs it uses (clone, effects, floors, traps, start place). The art is not here; no game logic.
+// prefabs it uses (clone, effects, floors, traps, biomass, start place with the arsenal, end place with
+// the elevator, the run's popup windows). The art is not here; no game logic.
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static partial class Scenes
 {
+    /// <summary>Location scenes: the start location and a second one that the elevator leads to.</summary>
+    public static readonly string[] LOCATIONS = { App.SCENE_GAME, "Location2" };
+
+    static partial void RegisterGame()
+    {
+        foreach (string location in LOCATIONS) EngineHost.RegisterScene(location, Game);
+        GamePrefabs();
+        // The popup windows of the run (elevator, arsenal, revive) go into the common popups prefab.
+        EngineHost.RegisterPrefab("UGUI/GUI_Popups", PopupsWithRunWindows);
+        EngineHost.RegisterPrefab("GUI_Popups", PopupsWithRunWindows);
+        EngineHost.RegisterPrefab("UGUI/GUI_Objectives", Objectives);
+    }
+
     /// <summary>The start location: the GUI objects of every scene, the run's managers, the camera that
     /// follows the clones, the level and the generation of floors and traps.</summary>
     static void Game()
     {
-        GamePrefabs();
         Physics2D.gravity = new Vector2(0f, -1500f); // the world is in pixels
         Common();
         GameObject reference = GameObject.Find("_Reference");
@@ -26,17 +40,18 @@ public static partial class Scenes
         camera.AddComponent<tk2dCamera>();
         Camera cam = camera.AddComponent<Camera>();
         cam.orthographic = true;
-        cam.orthographicSize = Screen.height / 2f;
+        cam.orthographicSize = App.TARGET_SCREEN.y / 2f; // the view of the toolkit camera: the game's target screen in world units
         camera.transform.position = new Vector3(0f, 0f, -1000f);
         Data(camera.AddComponent<CameraFollow>());
-        Root("CameraFront", typeof(CameraFront));
+        Root("CameraFront", typeof(Camera), typeof(CameraFront));
+        Root("_Services", typeof(ShopEventsHandler), typeof(SocialEventsHandler), typeof(RemindersManager), typeof(Parse.ParseInitializeBehaviour));
 
         GameObject level = Root("Level", typeof(Sounds), typeof(LevelManager));
         LevelManager manager = level.GetComponent<LevelManager>();
-        manager.effectExpa = Effect("effectExpa", typeof(MoveToScreenPosition));
-        manager.effectLevelup = Effect("effectLevelup", typeof(SnapTransform));
-        manager.effectCurePersona = Effect("effectCurePersona", typeof(SnapTransform));
-        manager.effectShield = Effect("effectShield", typeof(SnapTransform));
+        manager.effectExpa = Effect("effectExpa");
+        manager.effectLevelup = Effect("effectLevelup");
+        manager.effectCurePersona = Effect("effectCurePersona");
+        manager.effectShield = Effect("effectShield");
         manager.plExpaZone = Resources.Load<GameObject>("Effects/ExpaZone").GetComponent<PoolObject>();
 
         GameObject generation = new GameObject("Generation");
@@ -44,14 +59,33 @@ public static partial class Scenes
         floor.transform.SetParent(generation.transform, false);
         FloorNetStreamGeneration stream = Data(floor.AddComponent<FloorNetStreamGeneration>());
         stream.setting.containerPrefab = Resources.Load<GameObject>("Gen/Container").GetComponent<PoolObject>();
-        GenerationObject start = Piece("Gen/StartPlace"), floor0S = Piece("Gen/Floor0S"), floor0 = Piece("Gen/Floor0"), box = Piece("Gen/Trap2");
+        GenerationObject start = Piece("Gen/StartPlace"), floor0S = Piece("Gen/Floor0S"), floor0 = Piece("Gen/Floor0"), box = Piece("Gen/Trap2"),
+            biomassa = Piece("Gen/Biomassa"), end = Piece("Gen/EndPlace");
         stream.setting.prefabs = new[]
         {
             new GenerationObjectGroup { name = "Start", chance = 0, prefabs = new[] { start, floor0S } },
             new GenerationObjectGroup { name = "Special", chance = 1, prefabs = new[] { floor0S } },
-            new GenerationObjectGroup { name = "Floors", chance = 3, prefabs = new[] { floor0S, floor0, box } },
+            new GenerationObjectGroup { name = "Floors", chance = 3, prefabs = new[] { floor0S, floor0, box, biomassa } },
+            new GenerationObjectGroup { name = "Elevator", chance = 1, prefabs = new[] { floor0S, end } },
         };
         Data(generation.AddComponent<GenerationManager>());
+
+        // The begin screen's uGUI parts: the weapon slot (it reads Reference.level on waking) and the
+        // invite offer panel; their art is blank.
+        GameObject weapon = Blank("BeginScreenWeapon", null);
+        BeginScreenWeaponItem item = weapon.AddComponent<BeginScreenWeaponItem>();
+        item.damage = weapon.transform.Find("DamagePanel/Value").GetComponent<UnityEngine.UI.Text>();
+        item.ammo = weapon.transform.Find("AmmoPanel/Value").GetComponent<UnityEngine.UI.Text>();
+        Blank("InviteFriendsOffer", null).AddComponent<InviteFriendsOffer>();
+    }
+
+    /// <summary>The objectives window: a blank row per current objective (the page takes row i for objective i).</summary>
+    static GameObject Objectives()
+    {
+        GameObject go = Blank("GUI_Objectives", null);
+        Transform rows = go.transform.Find("ObjectivesWindow/Container/Content/ScrollPanel/TableBodyScroll");
+        for (int i = 0; i < 3; i++) Blank(i.ToString(), rows);
+        return go;
     }
 
     static GenerationObject Piece(string path)
@@ -59,7 +93,7 @@ public static partial class Scenes
         return Resources.Load<GameObject>(path).GetComponent<GenerationObject>();
     }
 
-    static SpawnEffect Effect(string name, Type mover)
+    static SpawnEffect Effect(string name)
     {
         return Resources.Load<GameObject>("Effects/" + name).GetComponent<SpawnEffect>();
     }
@@ -86,16 +120,48 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("Gen/Floor0S", () => Floor<FloorGeneration>("Floor0S", 256f, 256f));
         EngineHost.RegisterPrefab("Gen/Floor0", () => Floor<FloorGeneration>("Floor0", 512f, 256f));
         EngineHost.RegisterPrefab("Gen/StartPlace", StartPlace);
+        EngineHost.RegisterPrefab("Gen/Biomassa", Biomassa);
+        EngineHost.RegisterPrefab("Gen/EndPlace", EndPlace);
         EngineHost.RegisterPrefab("Gen/Trap2", () =>
         {
             GameObject go = Floor<FloorTrapGeneration>("Trap2", 256f, 256f);
             go.AddComponent<Sounds>();
-            Child(go, "_Zone");
-            Child(go, "_Collider");
-            go.AddComponent<Trap_2_Box>().xyzOffset = new Vector3(0f, -200f, 0f);
-            TouchZone(go, 256f, 256f);
+            // The box hangs over the way and squashes a clone that runs into it; a touch on it (its
+            // "_Collider" part) drops it into the floor, and the solved box is no longer touchable.
+            GameObject zone = Child(go, "_Zone/Box");
+            zone.transform.localPosition = new Vector3(0f, 228f, 0f);
+            DamageZone squash = zone.AddComponent<DamageZone>();
+            squash.timeType = DamageZone.DamageTimeType.DIE;
+            squash.effectType = DamageZone.EffectType.SQUASHED;
+            BoxCollider2D box = zone.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(200f, 200f);
+            go.AddComponent<Trap_2_Box>().xyzOffset = new Vector3(0f, -250f, 0f);
+            TouchZone(Child(go, "_Collider"), 256f, 256f);
             return go;
         });
+    }
+
+    /// <summary>A biomass pickup lying on a floor: collected when touched (or by the magnet).</summary>
+    static GameObject Biomassa()
+    {
+        GameObject go = new GameObject("Biomassa");
+        BiomassaGeneration piece = go.AddComponent<BiomassaGeneration>();
+        piece.nameId = "BiomassaOn";
+        piece.groupId = "Biomassa";
+        piece.chance = 1;
+        piece.type = BiomassaGeneration.Type.FLOOR_TOP;
+        piece.biomassaCount = 1;
+        piece.bounds = new Bounds(Vector3.zero, new Vector3(128f, 128f, 0f));
+        piece.renderBounds = piece.bounds;
+        BoxCollider2D zone = go.AddComponent<BoxCollider2D>();
+        zone.isTrigger = true;
+        zone.size = new Vector2(128f, 128f);
+        go.AddComponent<Sounds>();
+        Child(go, "Sprite").AddComponent<tk2dSpriteAnimator>();
+        go.AddComponent<Biomass>().count = 5;
+        TouchZone(go, 128f, 128f);
+        return go;
     }
 
     /// <summary>The clone: body, floor and look-ahead sensors, life bars and skeleton.</summary>
@@ -143,7 +209,112 @@ public static partial class Scenes
         upper.transform.localPosition = new Vector3(0f, 400f, 0f);
         Child(go, "Elevator/_Move/Persona").transform.localPosition = new Vector3(0f, 20f, 0f);
         go.AddComponent<StartPlaceSewage>();
+        // The weapon depot stands by the start lift.
+        GameObject arsenal = Child(go, "Arsenal");
+        arsenal.transform.localPosition = new Vector3(-160f, 228f, 0f);
+        arsenal.AddComponent<Sounds>();
+        arsenal.AddComponent<Arsenal>();
+        TouchZone(arsenal, 160f, 200f);
         return go;
+    }
+
+    /// <summary>The end place: the elevator to the other locations, its cabin between two stops.</summary>
+    static GameObject EndPlace()
+    {
+        GameObject go = Floor<EndPlaceGeneration>("EndPlace", 512f, 256f);
+        go.AddComponent<Sounds>();
+        Child(go, "Elevator/_Stop").transform.localPosition = new Vector3(0f, 128f, 0f);
+        GameObject upper = new GameObject("_Stop");
+        upper.transform.SetParent(Child(go, "Elevator").transform, false);
+        upper.transform.localPosition = new Vector3(0f, 600f, 0f);
+        Child(go, "Elevator/_Move");
+        Child(go, "Elevator/EndZone");
+        Child(go, "Elevator/ExitSign");
+        go.AddComponent<EndPlace>();
+        TouchZone(go, 512f, 512f);
+        return go;
+    }
+
+    /// <summary>The popups prefab of every scene with the windows of the run filled in: the elevator's
+    /// level choice, the arsenal (and its side panel), the clone revive.</summary>
+    static GameObject PopupsWithRunWindows()
+    {
+        GameObject go = Popups();
+        SelectLevelWindow(Window(go, "SelectLevelWindow"));
+        ArsenalWindow(Window(go, "ArsenalWindow"));
+        ArsenalWindow(Window(go, "ArsenalSidePanelWindow"));
+        Child(Window(go, "ArsenalSidePanelWindow"), "ContentPanels/RightPanel/PanelTimer/Text").AddComponent<UnityEngine.UI.Text>();
+        CloneRecoveryWindow(Window(go, "CloneRecoveryWindow"));
+        foreach (string name in new[] { "InviteTerms", "RewardBonusWindow" })
+            if (go.transform.Cast<Transform>().All(child => child.name != name)) Blank(name, go.transform);
+        return go;
+    }
+
+    /// <summary>The window of the popups prefab by name (made when missing).</summary>
+    static GameObject Window(GameObject popups, string name)
+    {
+        foreach (Transform child in popups.transform) if (child.name == name) return child.gameObject;
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(popups.transform, false);
+        return go;
+    }
+
+    static T Ui<T>(GameObject parent, string path) where T : Component
+    {
+        GameObject go = Child(parent, path);
+        return go.GetComponent<T>() ?? go.AddComponent<T>();
+    }
+
+    /// <summary>The elevator's window: a button per location (locked below its level), the fee and its
+    /// button, the ad choice and the close button.</summary>
+    static void SelectLevelWindow(GameObject window)
+    {
+        Ui<UnityEngine.UI.Button>(window, "ButtonClose");
+        Child(window, "BottomPanelMove/LabelTransportFee");
+        GameObject move = Ui<UnityEngine.UI.Button>(window, "BottomPanelMove/ButtonMove").gameObject;
+        Child(move, "Icons/Go");
+        Child(move, "Icons/Fee");
+        Ui<UnityEngine.UI.Text>(move, "Label");
+        Ui<UnityEngine.UI.Button>(window, "BottomPanelMove/ButtonMoveAd");
+        Ui<UnityEngine.UI.Text>(window, "PanelCurrentLevel/Panel/Text");
+        foreach (string location in LOCATIONS)
+        {
+            GameObject item = Child(window, "Levels/" + location);
+            item.AddComponent<UnityEngine.UI.Toggle>();
+            ElevatorButton button = item.AddComponent<ElevatorButton>();
+            button.levelToGo = location;
+            button.youAreHere = Child(item, "YouAreHere");
+            button.levelRequired = Child(item, "LevelRequired");
+            Ui<UnityEngine.UI.Text>(button.levelRequired, "Text").text = "Level";
+            button.levelFloorNumber = Ui<UnityEngine.UI.Text>(item, "Number");
+            button.levelFloorNumber.text = (Array.IndexOf(LOCATIONS, location) + 1).ToString();
+        }
+    }
+
+    /// <summary>The arsenal's window: a list with one ammunition button (the template the screen copies
+    /// for every weapon owned) and the close button.</summary>
+    static void ArsenalWindow(GameObject window)
+    {
+        Ui<UnityEngine.UI.Button>(window, "ButtonClose");
+        GameObject item = Child(window, "ContentPanels/RightPanel/ScrollRect/ScrollContent/AmmoButton");
+        item.AddComponent<UnityEngine.UI.Button>();
+        ArsenalAmmoButton button = item.AddComponent<ArsenalAmmoButton>();
+        button.weaponIcon = Ui<UnityEngine.UI.Image>(item, "WeaponIcon");
+        button.ammoIcon = Ui<UnityEngine.UI.Image>(item, "AmmoIcon");
+        button.ammoClip = Ui<UnityEngine.UI.Text>(item, "Clip");
+        button.ammoCost = Ui<UnityEngine.UI.Text>(item, "Cost");
+        button.checkmark = Child(item, "Checkmark");
+    }
+
+    /// <summary>The revive window: pay for a clone, watch an ad for one, or (network) spectate.</summary>
+    static void CloneRecoveryWindow(GameObject window)
+    {
+        RecoveryPersonaScreenManager manager = window.AddComponent<RecoveryPersonaScreenManager>();
+        manager.cloneButton = Ui<UnityEngine.UI.Button>(window, "Clone/Button");
+        manager.biomassLabel = Ui<UnityEngine.UI.Text>(window, "Clone/Cost");
+        manager.advertButton = Ui<UnityEngine.UI.Button>(window, "Advert/Button");
+        manager.timesLeftlabel = Ui<UnityEngine.UI.Text>(window, "Advert/TimesLeft");
+        manager.spectateButton = Ui<UnityEngine.UI.Button>(window, "Spectate/Button");
     }
 
     /// <summary>A generated piece standing on the floor layer, its bounds the size of its collider.</summary>
@@ -159,6 +330,8 @@ public static partial class Scenes
         piece.bounds = new Bounds(Vector3.zero, new Vector3(width, height, 0f));
         piece.renderBounds = piece.bounds;
         go.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
+        FloorGeneration level = piece as FloorGeneration;
+        if (level != null) level.isSwitchOffDeltaHeight = true; // level floors: the stand-in's plain physics has no climbing onto a step
         return go;
     }
 
@@ -167,7 +340,9 @@ public static partial class Scenes
     {
         GameObject go = Child(parent, "Touch");
         go.layer = LayerMask.NameToLayer("Touchable");
-        go.AddComponent<Touchable>();
+        Trap trap = parent.GetComponentInParent<Trap>();
+        if (trap != null) trap.touchable = go.AddComponent<Touchable>();
+        else go.AddComponent<Touchable>();
         BoxCollider2D zone = go.AddComponent<BoxCollider2D>();
         zone.isTrigger = true;
         zone.size = new Vector2(width, height);

@@ -9,8 +9,9 @@ public static partial class Scenes
     {
         EngineHost.RegisterScene(Runner.FIRST_SCENE, Init);
         EngineHost.RegisterScene(App.SCENE_START, Start);
-        EngineHost.RegisterScene(App.SCENE_GAME, Game);
         EngineHost.RegisterPrefab("UGUI/GUI_Social_DailyStats", DailyStats);
+        EngineHost.RegisterPrefab("UGUI/GUI_Popups", Popups);
+        EngineHost.RegisterPrefab("GUI_Popups", Popups);
         EngineHost.RegisterScene(App.SCENE_ABOUT, About);
         EngineHost.RegisterScene(App.SCENE_STORY, Story);
         EngineHost.RegisterScene(App.SCENE_STORY_LOCATION, StoryLocation);
@@ -26,18 +27,24 @@ public static partial class Scenes
         Root("Init", typeof(TextureMipmap)).GetComponent<TextureMipmap>().nextLevel = "Start";
     }
 
-    /// <summary>The start menu: the uGUI start screen (its buttons are placeholders) over the GUI, where
-    /// AppManager opens the StartScreen page.</summary>
+    /// <summary>The start menu: the uGUI start screen over the GUI, where AppManager opens the StartScreen page;
+    /// its buttons are placeholders but the single-player one, which shows a localized label.</summary>
     static void Start()
     {
         Common();
-        Root("StartScreen", typeof(StartScreenManager));
+        StartScreenManager start = Root("StartScreen", typeof(StartScreenManager)).GetComponent<StartScreenManager>();
+        start.singlePlayerButton = new GameObject("singlePlayerButton", typeof(UnityEngine.UI.Button), typeof(UnityEngine.EventSystems.EventTrigger)).GetComponent<UnityEngine.UI.Button>();
+        start.singlePlayerButton.transform.SetParent(start.transform, false);
+        Label(start.singlePlayerButton, "singlePlayer");
         Root("_MusicPlayer", typeof(AudioSource), typeof(Sounds), typeof(MusicPlayer));
+        Root("_LevelNetwork", typeof(LevelNetworkManager)); // the StartScreen page's click sets Reference.network
+        Root("_Services", typeof(ShopEventsHandler), typeof(SocialEventsHandler), typeof(RemindersManager), typeof(Parse.ParseInitializeBehaviour));
     }
 
-    /// <summary>The about screen: uGUI only, its buttons call the handler (as wired in the editor).</summary>
+    /// <summary>The about screen: uGUI over the common objects (the music player needs them); its buttons call the handler (as wired in the editor).</summary>
     static void About()
     {
+        Common();
         AboutScreenHandler about = Root("AboutScreen", typeof(AboutScreenHandler)).GetComponent<AboutScreenHandler>();
         Button(about, "EulaButton", about.EulaButtonPress);
         Button(about, "TosButton", about.TosButtonPress);
@@ -84,6 +91,32 @@ public static partial class Scenes
         return go;
     }
 
+    /// <summary>The popup windows (blank but the language window, which lists a button for each language of the scene's StorageProperty).</summary>
+    static GameObject Popups()
+    {
+        GameObject go = Blank("GUI_Popups", null);
+        foreach (string name in new[] { "Camera", "InviteTerms", "RewardBonusWindow", "SelectColorWindow", "CoopModeInfo", "WiFiPlayers", "UpdateRequiredWindow" })
+            Blank(name, go.transform); // the pages pick their window by name
+        GameObject window = new GameObject("SelectLanguageWindow", typeof(AnimationFadeInOut));
+        window.transform.SetParent(go.transform, false);
+        new GameObject("ButtonClose", typeof(UnityEngine.UI.Button)).transform.SetParent(window.transform, false);
+        foreach (StorageProperty.LanguageDetail language in Reference.storage.languages)
+        {
+            GameObject item = new GameObject(language.id, typeof(UnityEngine.UI.Toggle));
+            item.transform.SetParent(window.transform, false);
+            item.AddComponent<LanguageButton>().languageID = language.id;
+        }
+        return go;
+    }
+
+    /// <summary>A text under the component's object that Localizer fills with the key's phrase.</summary>
+    static void Label(Component parent, string key)
+    {
+        GameObject go = new GameObject("Label", typeof(UnityEngine.UI.Text));
+        go.transform.SetParent(parent.transform, false);
+        go.AddComponent<Localizer>().key = key;
+    }
+
     /// <summary>A blank object standing in for art that is not here (its missing parts are made when asked for).</summary>
     static GameObject Blank(string name, Transform parent)
     {
@@ -96,6 +129,8 @@ public static partial class Scenes
     /// camera and GUI, the network manager, the pool and the app's flow (AppManager survives loads).</summary>
     static GUIManager Common()
     {
+        // The GUI comes first: at a scene change it is destroyed first, while its pages can still reach Reference.
+        GUIManager gui = Root("_GUI", typeof(GUIManager), typeof(Sounds)).GetComponent<GUIManager>();
         Root("_Reference", typeof(Reference), typeof(MessageManager), typeof(StorageProperty),
             typeof(AchievementManager), typeof(Sprites), typeof(PoolManager));
         Root("_Audio", typeof(AudioManager));
@@ -104,7 +139,7 @@ public static partial class Scenes
         camera.transform.parent = system.transform;
         Root("_Network", typeof(PhotonView), typeof(GameNetworkManager));
         if (UnityEngine.Object.FindObjectOfType<AppManager>() == null) Root("_App", typeof(AppManager));
-        return Root("_GUI", typeof(GUIManager), typeof(Sounds)).GetComponent<GUIManager>();
+        return gui;
     }
 
     /// <summary>A root object with the given components, each given its saved values from src/Resources/Data.</summary>

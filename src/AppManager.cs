@@ -148,6 +148,8 @@ public class AppManager : MonoBehaviour
     {
         _nextSceneName = sceneName;
         isSkipBeginScreen = true;
+        // The run's progress (the elevator's fee paid) is kept for the next location.
+        if (Reference.storage != null) Reference.storage.Save();
         _LoadScene(App.SCENE_STORY_LOCATION, StateGame.GAME);
     }
 
@@ -217,10 +219,12 @@ public class AppManager : MonoBehaviour
             return;
         }
 
-        // A story video goes on to the menu when asked to, otherwise straight into the run.
+        // A story video goes on to the menu when asked to, otherwise straight into the run. On a
+        // first start it goes to the menu too: the menu clears isFirstStart and starts the run.
         if (stateGame == StateGame.STORY || stateGame == StateGame.NONE)
         {
-            stateGame = StoryIntroHandler.gotoMenuAfterIntro || stateGame == StateGame.NONE ? StateGame.MENU : StateGame.GAME;
+            bool isFirstStart = Reference.storage != null && Reference.storage.isFirstStart;
+            stateGame = StoryIntroHandler.gotoMenuAfterIntro || isFirstStart || stateGame == StateGame.NONE ? StateGame.MENU : StateGame.GAME;
             StoryIntroHandler.gotoMenuAfterIntro = false;
         }
 

@@ -166,9 +166,9 @@ public class BridgeNetworkManager : MonoBehaviourExtension {
 		var path = "Network/" + prefabName;
 		GameObject prefab;
 
-		if(!_prefabCache.TryGetValue(path, out prefab)) {
+		if(!_prefabCache.TryGetValue(path, out prefab) || prefab == null) {
 			prefab = Resources.Load<GameObject>(path);
-			_prefabCache.Add(path, prefab);
+			_prefabCache[path] = prefab;
 		}
 
 		return prefab;

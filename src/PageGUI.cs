@@ -237,7 +237,7 @@ public class PageGUI : MonoBehaviourExtension
         MovieClipPlayer.unloadSwf(GUIManager.PATH_FLASH + path);
     }
 
-    public MovieClip CreateMC(string name, bool addToRoot = false)
+    public MovieClip CreateMC(string name, bool addToRoot = true)
     {
         return CreateMC(name, 0, addToRoot);
     }

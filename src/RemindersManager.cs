@@ -33,6 +33,7 @@ public class RemindersManager : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
+		ParsePlugin.FetchConfigIfNeeded();
 		ScheduleLocalNotifications();
 	}
 

@@ -107,12 +107,12 @@ public class ShopScreen : PageGUI
             StorePlugin.Instance.ConsumeProduct(productId);
     }
 
-    private void OnPurchaseCanceled(string productId)
+    private void OnPurchaseCanceled()
     {
         Debug.Log(LogPrefix + "OnPurchaseCanceled");
     }
 
-    private void OnPurchaseFailed(string productId)
+    private void OnPurchaseFailed()
     {
         Debug.Log(LogPrefix + "OnPurchaseFailed");
     }

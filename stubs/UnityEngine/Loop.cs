@@ -616,7 +616,7 @@ namespace UnityEngine
 
 		internal static void ResetAll()
 		{
-			foreach (var g in s_objects.ToArray()) if (g.m_transform.m_parent == null) DestroyGameObject(g, false);
+			foreach (var g in s_objects.ToArray()) if (g.m_transform.m_parent == null) DestroyGameObject(g, true); // as the app quitting: OnDisable and OnDestroy run, so handlers leave static events
 			foreach (var g in s_assets.ToArray()) if (g.m_transform.m_parent == null) DestroyGameObject(g, false);
 			s_objects.Clear(); s_assets.Clear(); s_behaviours.Clear(); s_coroutines.Clear(); s_invokes.Clear();
 			s_destroyQueue.Clear(); s_destroyLater.Clear(); s_startQueue.Clear(); s_pendingWake.Clear(); s_waitingOps.Clear();

@@ -174,7 +174,16 @@ namespace pumpkin.display
 		public override DisplayObject getChildByName(string name)
 		{
 			foreach (DisplayObject c in _children) if (c.name == name) return c;
-			return isPlaceholder && name != null ? addChild(NewPlaceholder(name)) : null;
+			return isPlaceholder && name != null && !BeyondBlankSeries(name) ? addChild(NewPlaceholder(name)) : null;
+		}
+
+		// Missing art has no real count of numbered children ("panel0", "panel1", ...): a blank clip makes the
+		// first ten of a series (0-9) and no more, so code that looks them up until one is missing comes to an end.
+		static bool BeyondBlankSeries(string name)
+		{
+			int n = name.Length;
+			while (n > 0 && char.IsDigit(name[n - 1])) n--;
+			return n > 0 && name.Length - n >= 2 && name[n] != '0';
 		}
 
 		/// <summary>The child at that index, or null. On a clip from missing art missing indices are filled with blank placeholders.</summary>

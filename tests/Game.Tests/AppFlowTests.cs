@@ -1,0 +1,128 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The app flow (issue 6) driven by the start program's typed lines.
+public class AppFlowTests
+{
+    static string Start(string data = null)
+    {
+        data ??= Directory.CreateTempSubdirectory().FullName;
+        Runner.Output.Clear();
+        Runner.Start(data);
+        // The server's answers come back on another thread: wait (in real time) for the daily bonus check.
+        Until(() => Runner.Output.Any(l => l.StartsWith("[SocialStorage] FetchDailyBonusDate result")));
+        Runner.Step(10);
+        return data;
+    }
+
+    static void Until(System.Func<bool> done)
+    {
+        for (int i = 0; i < 500 && !done(); i++)
+        {
+            System.Threading.Thread.Sleep(2);
+            Runner.Step(1);
+        }
+    }
+
+    static void Type(params string[] lines)
+    {
+        foreach (string line in lines) Runner.Execute(line);
+    }
+
+    [Fact]
+    public void StartScreenWakesWithLanguageAndDailyBonusCheck()
+    {
+        Start();
+        Assert.Equal("Start", Application.loadedLevelName);
+        Assert.Contains("StartScreen", Reference.gui.ActivePagesStack);
+        Assert.Equal("English", Reference.storage.activeLanguage);
+        Assert.Contains(Runner.Output, l => l.StartsWith("[SocialStorage] FetchDailyBonusDate result"));
+    }
+
+    [Fact]
+    public void SinglePlayerGoesThroughTheMenuToTheRun()
+    {
+        string data = Start();
+        Type("key Escape", "click StartScreen/singlePlayerButton", "frames 200");
+        Assert.Equal("Game", Application.loadedLevelName);
+        Assert.Equal("GameScreen", Reference.gui.TopActivePage); // first start: the begin screen lets the run start at once
+        Assert.False(Reference.storage.isFirstStart);
+
+        Start(data);
+        Type("click StartScreen/singlePlayerButton", "frames 200");
+        Assert.Equal("BeginScreen", Reference.gui.TopActivePage);
+        Type("click BeginScreen/*/right/down/runButton", "frames 10");
+        Assert.Equal("GameScreen", Reference.gui.TopActivePage);
+    }
+
+    [Fact]
+    public void AboutGoesBackToStartAndStoryGoesOnToTheGame()
+    {
+        Start();
+        Type("key Escape", "click StartScreen/aboutButton", "frames 5");
+        Assert.Equal("About", Application.loadedLevelName);
+        Type("click AboutScreen/BackButton", "frames 5");
+        Assert.Equal("Start", Application.loadedLevelName);
+        Type("click StartScreen/storyButton", "frames 5");
+        Assert.Contains(Runner.Output, l => l == "[StoryIntroHandler] Start()");
+        Type("frames 30");
+        Assert.Equal("Game", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void ChosenLanguageIsShownAndKeptAfterRestart()
+    {
+        string data = Start();
+        Type("key Escape", "click StartScreen/languageButton", "frames 5");
+        Assert.Equal("LanguageSelectionScreen", Reference.gui.TopActivePage);
+        Type("click GUI_Popups/SelectLanguageWindow/English", "click GUI_Popups/SelectLanguageWindow/ButtonClose", "frames 30");
+        Assert.Equal("StartScreen", Reference.gui.TopActivePage);
+        Assert.Equal("Single player", GameObject.Find("StartScreen/singlePlayerButton/Label").GetComponent<UnityEngine.UI.Text>().text);
+
+        Start(data);
+        Assert.Equal("English", Reference.storage.activeLanguage);
+        Assert.Equal("English", Localization.activeLanguageName);
+    }
+
+    [Fact]
+    public void EscapeQuitsOnTheStartScreenAndGoesBackElsewhere()
+    {
+        string data = Start();
+        Type("key Escape", "frames 5"); // first start: the daily stats window is on top and closes
+        Assert.False(Runner.Quit);
+        Assert.DoesNotContain("SocialDailyStatsScreen", Reference.gui.ActivePagesStack);
+        Type("click StartScreen/singlePlayerButton", "frames 200"); // the first start skips the begin screen
+        Start(data);
+        Type("click StartScreen/singlePlayerButton", "frames 200", "key Escape", "frames 10");
+        Assert.Equal("Start", Application.loadedLevelName); // the begin screen goes home
+        Type("click StartScreen/aboutButton", "frames 5", "key Escape", "frames 5");
+        Assert.Equal("Start", Application.loadedLevelName);
+        Type("key Escape");
+        Assert.True(Runner.Quit);
+        Assert.Contains("Application.Quit", Runner.Output);
+    }
+
+    [Fact]
+    public void DailyStatsOpenOnlyWhenTheBonusDateChanged()
+    {
+        string data = Start();
+        Assert.Equal("SocialDailyStatsScreen", Reference.gui.TopActivePage);
+        Start(data);
+        Assert.Equal("StartScreen", Reference.gui.TopActivePage);
+    }
+
+    [Fact]
+    public void NextLocationGoesThroughTheLocationVideoStraightIntoTheRun()
+    {
+        Start();
+        Reference.app.LoadNext(App.SCENE_GAME);
+        Type("frames 3");
+        Assert.Contains(Runner.Output, l => l == "[StoryLocationHandler] Start()");
+        Type("frames 30");
+        Assert.Equal("Game", Application.loadedLevelName);
+        Assert.Equal("GameScreen", Reference.gui.TopActivePage);
+        Assert.False(AppManager.isSkipBeginScreen);
+    }
+}

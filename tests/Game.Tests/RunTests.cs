@@ -1,0 +1,444 @@
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The run in the Game scene (issue 8): played through the start program's set-up and typed lines.</summary>
+public class RunTests
+{
+    const string PAUSE = "click GameScreen/PauseButton";
+    const string REVIVE = "click GameScreen/RecoveryPersona/container/icon/button";
+
+    /// <summary>Starts the program, seeds the random numbers and loads the Game scene (the menu; on the first
+    /// start the run begins at once).</summary>
+    static void Menu(int biomassa = 0, bool isFirstStart = true)
+    {
+        Runner.Start(Directory.CreateTempSubdirectory().FullName);
+        Persona.instCounter.Clear(); // the clones of an earlier test's world (the engine's reset sends no OnDestroy)
+        Random.InitState(7);
+        Reference.storage.biomassa = biomassa;
+        Reference.storage.isFirstStart = isFirstStart;
+        Reference.storage.Save();
+        Reference.app.LoadMenu();
+        Runner.Step(5);
+    }
+
+    /// <summary>Steps the loop until the condition holds (at most the given frames); true when it did.</summary>
+    static bool RunUntil(System.Func<bool> condition, int frames)
+    {
+        for (int i = 0; i < frames && !condition(); i += 5) Runner.Step(5);
+        return condition();
+    }
+
+    /// <summary>Plays until the clones are out and then until none is left (the untouched boxes squash them).</summary>
+    static bool UntilNoClone()
+    {
+        return RunUntil(() => Persona.instCounter.Count > 0, 300) && RunUntil(() => Persona.instCounter.Count == 0, 1500);
+    }
+
+    static bool Page(string name) => Reference.gui.TopActivePage == name;
+
+    /// <summary>The game screen's button of a manual item, in the order the screen lays them out.</summary>
+    static string Item(string name)
+    {
+        string[] order = Reference.storage.gameItems.Where(p => p.isActive && p.isGameEnable && p.isManualActivate && p.isSingleItem).Select(p => p.name).ToArray();
+        return "click GameScreen/#" + (System.Array.IndexOf(order, name) + 1) + "/multiButton/button";
+    }
+
+    /// <summary>A touch, as the typed line gives it (screen point of the object, then the InputManager
+    /// raycast), on the nearest touch zone of a T that still lies ahead of the clones.</summary>
+    static bool TouchAhead<T>() where T : Component
+    {
+        Persona persona = Persona.instCounter.FirstOrDefault();
+        if (persona == null) return false;
+        Touchable target = Object.FindObjectsOfType<Touchable>()
+            .Where(t => t.gameObject.activeInHierarchy && t.GetComponentInParent<T>() != null && t.transform.position.x > persona.transform.position.x - 60f)
+            .OrderBy(t => t.transform.position.x).FirstOrDefault();
+        if (target == null) return false;
+        Vector2 screen = Camera.main.WorldToScreenPoint(target.transform.position);
+        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
+        Runner.Step(1);
+        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
+        Runner.Step(1);
+        Input.SetTouches();
+        Runner.Step(1);
+        return true;
+    }
+
+    /// <summary>Plays on, solving every box and taking every biomass ahead of the clones.</summary>
+    static void PlaySafely(int frames)
+    {
+        for (int i = 0; i < frames; i += 5)
+        {
+            TouchAhead<Trap_2_Box>();
+            TouchAhead<Biomass>();
+            Runner.Step(5);
+        }
+    }
+
+    /// <summary>Touches every box still unsolved on the screen.</summary>
+    static void SolveBoxesOnScreen()
+    {
+        foreach (Trap_2_Box box in Object.FindObjectsOfType<Trap_2_Box>().Where(b => !BoxSolved(b)))
+        {
+            Vector2 screen = Camera.main.WorldToScreenPoint(box.transform.position);
+            if (screen.x < 0f || screen.x > Screen.width) continue;
+            Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
+            Runner.Step(1);
+            Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
+            Runner.Step(1);
+            Input.SetTouches();
+            Runner.Step(1);
+        }
+        Runner.Step(10);
+    }
+
+    static bool BoxSolved(Trap_2_Box box) => !box.transform.Find("_Collider").gameObject.activeSelf;
+
+    [Fact]
+    public void ARunIsPlayed()
+    {
+        Menu();
+        Runner.Step(60);
+        Assert.Equal("Game", Application.loadedLevelName);
+        Assert.Equal("GameScreen", Reference.gui.TopActivePage);
+        Persona clone = Assert.Single(Persona.instCounter);
+        StartPlaceGeneration start = Object.FindObjectOfType<StartPlaceGeneration>();
+        Assert.InRange(clone.transform.position.x, start.transform.position.x - 256f, start.transform.position.x + 256f);
+        float startX = clone.transform.position.x;
+        float lastPiece = Object.FindObjectsOfType<GenerationObject>().Max(p => p.transform.position.x);
+
+        PlaySafely(60);
+        Assert.True(RunUntil(() => Object.FindObjectsOfType<Trap_2_Box>().Length > 0, 300));
+        int solved = Object.FindObjectsOfType<Trap_2_Box>().Count(BoxSolved);
+        Runner.Execute("touch Trap2/_Collider/Touch");
+        Runner.Step(10);
+        Assert.Equal(solved + 1, Object.FindObjectsOfType<Trap_2_Box>().Count(BoxSolved));
+
+        PlaySafely(410);
+        StorageProperty storage = Reference.storage;
+        Assert.NotEmpty(Persona.instCounter);
+        Assert.True(Persona.instCounter[0].transform.position.x > startX + 3000f, "x " + Persona.instCounter[0].transform.position.x);
+        Assert.True(Object.FindObjectsOfType<GenerationObject>().Max(p => p.transform.position.x) > lastPiece + 2000f);
+        Assert.True(storage.trapsCompleted >= 2, "traps " + storage.trapsCompleted);
+        Assert.True(storage.level >= 2, "level " + storage.level);
+        Assert.Equal(storage.level - 1, storage.skillPoint);
+        Assert.True(storage.biomassa > 0, "biomassa " + storage.biomassa);
+        Assert.True(storage.distance > 30.0, "distance " + storage.distance);
+    }
+
+    [Fact]
+    public void WhenNoCloneIsLeftTheFinishScreenGivesTheBonus()
+    {
+        Menu();
+        Assert.True(UntilNoClone()); // the clone runs into the first box it does not touch
+        Runner.Step(30);
+        Assert.Equal("GameScreen", Reference.gui.TopActivePage);
+        Assert.Equal(0.1f, Time.timeScale); // the slow time of the revive offer
+        StorageProperty storage = Reference.storage;
+        int bonus = FinishScreen.bonus;
+        Assert.Equal(Mathf.RoundToInt((float)(storage.trapsCompleted * storage.trapsCompletedCost + storage.clonesDie * storage.clonesDieCost + storage.distance * storage.distanceCost)), bonus);
+
+        Assert.True(RunUntil(() => Page("FinishScreen"), 2000)); // LevelManager.FAIL_TIME in slow time
+        Runner.Step(10);
+        Assert.Equal("FinishScreen", Reference.gui.TopActivePage);
+        Assert.Equal(bonus, storage.biomassa);
+        Assert.Equal(storage.distance, storage.distanceRecord);
+        Assert.Contains(EngineHost.PlayerPrefsValues(), p => p.Key == "StorageProperty/biomassa" && p.Value.ToString() == bonus.ToString());
+
+        Runner.Execute("click FinishScreen/*/mainPanel/continueButton");
+        Runner.Step(30);
+        Assert.Equal("Game", Application.loadedLevelName);
+        Assert.Equal("BeginScreen", Reference.gui.TopActivePage);
+        Assert.Equal(bonus, Reference.storage.biomassa);
+        Assert.True(Reference.storage.distanceRecord > 0.0);
+    }
+
+    [Fact]
+    public void BoostersPickedOnTheBeginScreenAreBoughtWhenTheRunStarts()
+    {
+        Menu(1000, false);
+        Runner.Step(20);
+        Assert.Equal("BeginScreen", Reference.gui.TopActivePage);
+        // The blocks stand in the order of their level: health, magnet, coolDown, fist, bioPlus, ... gun (level 5).
+        Runner.Execute("click BeginScreen/*/helpers/#0/#0");
+        Runner.Execute("click BeginScreen/*/helpers/#0/#1");
+        Runner.Execute("click BeginScreen/*/helpers/#0/#2");
+        Runner.Execute("click BeginScreen/*/helpers/#0/#3");
+        Assert.Equal(1000, Reference.storage.biomassa); // paid only when the run starts
+
+        Runner.Execute("click BeginScreen/*/right/down/runButton");
+        Runner.Step(20);
+        Assert.Equal("GameScreen", Reference.gui.TopActivePage);
+        Assert.Equal(new[] { "health", "magnet", "coolDown" }, Reference.storage.activeBonus.Select(p => p.name));
+        Assert.Equal(1000 - 100 - 100 - 150, Reference.storage.biomassa);
+        Assert.True(Reference.level.isAutoCollectBiomassa); // the magnet is on in the run
+        Assert.Contains(Reference.storage.activeTimeBonus, p => p.item.name == "magnet");
+    }
+
+    [Fact]
+    public void ManualItemsAreUsedFromTheGameScreenAndPaidFor()
+    {
+        Menu(1000);
+        Runner.Step(100);
+        Runner.Execute(Item("addClone"));
+        Assert.Equal(2, Persona.instCounter.Count);
+        Assert.Equal(950, Reference.storage.biomassa);
+        Runner.Execute(Item("defence"));
+        Assert.Equal(880, Reference.storage.biomassa);
+        StorageProperty.ItemDetail fist = Reference.storage.GetGameItemDetail("fist");
+        int amount = fist.amount;
+        Runner.Execute(Item("fist"));
+        Assert.Equal(amount + 3, fist.amount);
+        Assert.Equal(840, Reference.storage.biomassa);
+
+        Reference.storage.biomassa = 10;
+        Runner.Execute(Item("addClone"));
+        Assert.Equal("NotBiomassMessageScreen", Reference.gui.TopActivePage);
+        Assert.True(Reference.level.isPause);
+        Assert.Equal(2, Persona.instCounter.Count);
+        Assert.Equal(10, Reference.storage.biomassa);
+    }
+
+    [Fact]
+    public void AClonelessRunIsRevivedForItsPrice()
+    {
+        Menu(500);
+        Assert.True(UntilNoClone());
+        Runner.Step(30);
+        SolveBoxesOnScreen();
+        int biomassa = Reference.storage.biomassa, price = Reference.storage.GetGameItemDetail("addClone").fullCost;
+        Runner.Execute(REVIVE);
+        Assert.Single(Persona.instCounter);
+        Assert.Equal(biomassa - price, Reference.storage.biomassa);
+        Runner.Step(10);
+        Assert.Equal(1f, Time.timeScale); // the revive offer is gone
+        Assert.Equal("GameScreen", Reference.gui.TopActivePage);
+    }
+
+    [Fact]
+    public void PauseResumeRestartAndTheSwitchesThatStay()
+    {
+        Menu();
+        Runner.Step(100);
+        Runner.Execute(PAUSE);
+        Runner.Step(30);
+        Assert.Equal("PauseScreen", Reference.gui.TopActivePage);
+        Assert.Equal(0f, Time.timeScale);
+        Runner.Execute("click PauseScreen/PlayButton/musicButton");
+        Runner.Execute("click PauseScreen/PlayButton/soundButton");
+        Assert.False(Reference.sound.GetLocal(AudioOption.MUSIC).active);
+        Assert.False(Reference.sound.GetLocal(AudioOption.SFX).active);
+        Runner.Execute("click PauseScreen/PlayButton/playButton");
+        Runner.Step(20);
+        Assert.Equal("GameScreen", Reference.gui.TopActivePage);
+        Assert.True(Reference.level.isPlay);
+
+        Runner.Execute(PAUSE);
+        Runner.Step(30);
+        Runner.Execute("click PauseScreen/PlayButton/restartButton");
+        Assert.Equal("RestartMessageScreen", Reference.gui.TopActivePage);
+        Runner.Execute("click RestartMessageScreen/*/window/okButton");
+        Runner.Step(30);
+        Assert.Equal("BeginScreen", Reference.gui.TopActivePage);
+        Assert.False(Reference.sound.GetLocal(AudioOption.MUSIC).active);
+        Assert.False(Reference.sound.GetLocal(AudioOption.SFX).active);
+        Assert.False(Reference.sound.GetLocal(AudioOption.GUI).active);
+    }
+
+    [Fact]
+    public void TheReviveScreenSellsACloneAndFindsNoAd()
+    {
+        Menu(500);
+        Assert.True(UntilNoClone());
+        Runner.Step(30);
+        RecoveryPersonaScreen.Create("GameScreen"); // opened by the uGUI game screen of another version
+        Runner.Step(10);
+        Assert.Equal("RecoveryPersonaScreen", Reference.gui.TopActivePage);
+        Assert.False(GameObject.Find("GUI_Popups/CloneRecoveryWindow/Advert") != null, "no ad is loaded: the ad choice is hidden");
+        int biomassa = Reference.storage.biomassa, price = Reference.storage.GetGameItemDetail("addClone").fullCost;
+        Runner.Execute("click GUI_Popups/CloneRecoveryWindow/Clone/Button");
+        Assert.Single(Persona.instCounter);
+        Assert.Equal(biomassa - price, Reference.storage.biomassa);
+        Assert.True(RunUntil(() => Page("GameScreen"), 100)); // the window closes once a clone lives
+    }
+
+    /// <summary>Plays on safely until an end place stands on the screen.</summary>
+    static bool UntilEndPlaceOnScreen()
+    {
+        for (int i = 0; i < 1500; i += 5)
+        {
+            EndPlace end = Object.FindObjectsOfType<EndPlace>().Where(e => e.gameObject.activeInHierarchy).OrderBy(e => e.transform.position.x).FirstOrDefault();
+            if (end != null && Camera.main.WorldToScreenPoint(end.transform.position).x < Screen.width * 0.8f) return true;
+            PlaySafely(5);
+        }
+        return false;
+    }
+
+    [Fact]
+    public void TheElevatorOffersTheLocationsOpenAtTheLevel()
+    {
+        Menu(1000);
+        Assert.True(UntilEndPlaceOnScreen());
+        int biomassa = Reference.storage.biomassa;
+        Runner.Execute("touch EndPlace/Touch");
+        Runner.Step(20);
+        Assert.Equal("ElevatorControlsScreen", Reference.gui.TopActivePage);
+        UnityEngine.UI.Toggle here = GameObject.Find("GUI_Popups/SelectLevelWindow/Levels/Game").GetComponent<UnityEngine.UI.Toggle>();
+        UnityEngine.UI.Toggle next = GameObject.Find("GUI_Popups/SelectLevelWindow/Levels/Location2").GetComponent<UnityEngine.UI.Toggle>();
+        Assert.True(here.isOn);
+        Assert.False(next.interactable); // Location2 needs level 3
+        Assert.NotNull(GameObject.Find("GUI_Popups/SelectLevelWindow/Levels/Location2/LevelRequired"));
+        Runner.Execute("click GUI_Popups/SelectLevelWindow/Levels/Location2");
+        Assert.False(next.isOn);
+        Assert.Null(GameObject.Find("GUI_Popups/SelectLevelWindow/BottomPanelMove/ButtonMoveAd"));
+
+        Runner.Execute("click GUI_Popups/SelectLevelWindow/BottomPanelMove/ButtonMove"); // run further
+        Assert.True(RunUntil(() => Page("GameScreen"), 100));
+        Assert.Equal(biomassa, Reference.storage.biomassa);
+        Assert.Equal("Game", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void TheElevatorTakesItsFeeToTheNextLocation()
+    {
+        Menu(1000);
+        Reference.storage.level = 3;
+        Assert.True(UntilEndPlaceOnScreen());
+        Runner.Execute("touch EndPlace/Touch");
+        Runner.Step(20);
+        Runner.Execute("click GUI_Popups/SelectLevelWindow/Levels/Location2");
+        Assert.Equal("200", GameObject.Find("GUI_Popups/SelectLevelWindow/BottomPanelMove/ButtonMove/Label").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Null(GameObject.Find("GUI_Popups/SelectLevelWindow/BottomPanelMove/ButtonMoveAd")); // the ad choice finds no ad
+        int biomassa = Reference.storage.biomassa;
+        Runner.Execute("click GUI_Popups/SelectLevelWindow/BottomPanelMove/ButtonMove");
+        Assert.Equal(biomassa - 200, Reference.storage.biomassa);
+        Assert.True(RunUntil(() => Application.loadedLevelName == "Location2" && Page("GameScreen") && Persona.instCounter.Count > 0, 900));
+        Assert.Equal(biomassa - 200, Reference.storage.biomassa);
+        Reference.app.RestartLoadMenuAndStartLocation(); // back to the start location (the app's flow state is static)
+        Runner.Step(10);
+        Assert.Equal("Game", Application.loadedLevelName);
+    }
+
+    [Fact]
+    public void TheArsenalSellsAmmunition()
+    {
+        Menu(1000);
+        StorageProperty.WeaponDetail.Weapon pistol = StorageProperty.WeaponDetail.Weapon.PISTOL;
+        Reference.storage.SetHaveWeapons(pistol, true);
+        Runner.Step(60);
+        Runner.Execute("touch Arsenal/Touch");
+        Runner.Step(20);
+        Assert.Equal("ArsenalScreen", Reference.gui.TopActivePage);
+        Assert.True(Reference.level.isPause);
+        StorageProperty.WeaponDetail detail = Reference.storage.GetWeaponDetail(pistol);
+        int ammunition = Reference.storage.GetWeaponAmmunition(pistol);
+        Runner.Execute("click GUI_Popups/ArsenalWindow/ContentPanels/RightPanel/ScrollRect/ScrollContent/AmmoButton(Clone)");
+        Assert.Equal(ammunition + detail.ammunitionClip, Reference.storage.GetWeaponAmmunition(pistol));
+        Assert.Equal(1000 - Mathf.FloorToInt(detail.ammunitionCost), Reference.storage.biomassa);
+        Runner.Execute("click GUI_Popups/ArsenalWindow/ButtonClose");
+        Assert.True(RunUntil(() => Page("GameScreen"), 100));
+        Assert.True(Reference.level.isPlay);
+    }
+
+    [Fact]
+    public void AmmunitionIsNotSoldForTooLittleBiomass()
+    {
+        Menu(10);
+        Reference.storage.SetHaveWeapons(StorageProperty.WeaponDetail.Weapon.PISTOL, true);
+        Runner.Step(60);
+        Runner.Execute("touch Arsenal/Touch");
+        Runner.Step(20);
+        int ammunition = Reference.storage.GetWeaponAmmunition(StorageProperty.WeaponDetail.Weapon.PISTOL);
+        Runner.Execute("click GUI_Popups/ArsenalWindow/ContentPanels/RightPanel/ScrollRect/ScrollContent/AmmoButton(Clone)");
+        Assert.Equal(ammunition, Reference.storage.GetWeaponAmmunition(StorageProperty.WeaponDetail.Weapon.PISTOL));
+        Assert.Equal(10, Reference.storage.biomassa);
+        Assert.Equal("NoBiomassMessageScreen", Reference.gui.TopActivePage);
+    }
+
+    // Rules the jobs rest on.
+
+    [Fact]
+    public void BoostersAboveTheLevelAreShownLockedAndAFourthIsNotPicked()
+    {
+        Menu(1000, false);
+        Runner.Step(20);
+        // The lock is the block's "locked" frame (a click on it is refused by the label the art keeps).
+        Assert.Equal("locked", ((pumpkin.display.MovieClip)pumpkin.display.MovieClipInput.Find("BeginScreen/*/helpers/#0/#10")).currentLabel);
+        Assert.NotEqual("locked", ((pumpkin.display.MovieClip)pumpkin.display.MovieClipInput.Find("BeginScreen/*/helpers/#0/#0")).currentLabel);
+        for (int i = 0; i < 4; i++) Runner.Execute("click BeginScreen/*/helpers/#0/#" + i);
+        Runner.Execute("click BeginScreen/*/right/down/runButton");
+        Runner.Step(20);
+        Assert.Equal(3, Reference.storage.activeBonus.Count);
+        Assert.DoesNotContain(Reference.storage.activeBonus, p => p.name == "fist");
+    }
+
+    [Fact]
+    public void APickedBoosterIsDroppedByASecondClick()
+    {
+        Menu(1000, false);
+        Runner.Step(20);
+        Runner.Execute("click BeginScreen/*/helpers/#0/#1");
+        Runner.Execute("click BeginScreen/*/helpers/#0/#1");
+        Runner.Execute("click BeginScreen/*/right/down/runButton");
+        Runner.Step(20);
+        Assert.Empty(Reference.storage.activeBonus);
+        Assert.False(Reference.level.isAutoCollectBiomassa);
+    }
+
+    [Fact]
+    public void EveryBoughtCloneRaisesThePriceOfTheNext()
+    {
+        Menu(1000);
+        Runner.Step(100);
+        StorageProperty.ItemDetail addClone = Reference.storage.GetGameItemDetail("addClone");
+        Runner.Execute(Item("addClone"));
+        Assert.Equal(100, addClone.fullCost);
+        Runner.Execute(Item("addClone"));
+        Assert.Equal(850, Reference.storage.biomassa);
+        Assert.Equal(3, Persona.instCounter.Count);
+    }
+
+    [Fact]
+    public void HealthIsNotPaidWhileNoCloneIsHurt()
+    {
+        Menu(1000);
+        Runner.Step(100);
+        Runner.Execute(Item("health"));
+        Assert.Equal(1000, Reference.storage.biomassa);
+    }
+
+    [Fact]
+    public void WeaponsCycleThroughTheOwnedOnesAndSpendTheirAmmunition()
+    {
+        Menu(1000);
+        Runner.Step(100);
+        StorageProperty storage = Reference.storage;
+        LevelManager level = Reference.level;
+        level.SelectWeapon(StorageProperty.WeaponDetail.Weapon.NONE); // the choice is static: an earlier run's may be there
+        Assert.Equal(1f, level.GetWeaponDamage(false)); // bare hands
+        StorageProperty.WeaponDetail pistol = storage.weapons.First(p => p.weapon != StorageProperty.WeaponDetail.Weapon.NONE && !p.isAutomatic && p.isActive);
+        storage.SetHaveWeapons(pistol.weapon, true);
+        level.SelectNextWeapon();
+        Assert.Equal(pistol.weapon, level.selectedWeapon);
+        int ammunition = storage.GetWeaponAmmunition(pistol.weapon);
+        Assert.True(level.isUseWeapon);
+        Assert.Equal(pistol.damage, level.GetWeaponDamage(false));
+        Assert.Equal(0f, level.GetWeaponDamage(true)); // a single-shot weapon does nothing while held
+        Assert.Equal(ammunition - 1, storage.GetWeaponAmmunition(pistol.weapon));
+        level.SelectNextWeapon();
+        Assert.Equal(StorageProperty.WeaponDetail.Weapon.NONE, level.selectedWeapon);
+    }
+
+    [Fact]
+    public void TheReviveOfferSlowsTheTimeAndAFinishWaitsForIt()
+    {
+        Menu();
+        Assert.True(UntilNoClone());
+        Runner.Step(30);
+        Assert.Equal(0.1f, Time.timeScale);
+        Runner.Step(1200); // the 6 seconds of LevelManager.FAIL_TIME are 60 in slow time
+        Assert.Equal("GameScreen", Reference.gui.TopActivePage);
+        Assert.True(RunUntil(() => Page("FinishScreen"), 600));
+    }
+}

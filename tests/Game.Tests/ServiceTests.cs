@@ -1,0 +1,332 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Parse;
+using UnityEngine;
+using Xunit;
+using ZenmeNix;
+
+/// <summary>The service-facing jobs (issue 9) driven through the start program's typed lines.</summary>
+public class ServiceTests
+{
+    const string REWARD_YESTERDAY = "click GUI_Social_DailyStats/RowRewards/6/RewardButton";
+
+    /// <summary>A new start of the game on its own saved data. What the game keeps in statics for the
+    /// app's run (the daily stats columns, the reminders' once-a-run flags, the chosen weapon) starts afresh, as in a new process.</summary>
+    static void NewStart()
+    {
+        typeof(SocialDailyStatsScreen).GetField("_dataColumnes", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        typeof(RemindersManager).GetField("isLocalNotificationsScheduled", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        typeof(RemindersManager).GetField("canScheduleLocalNotifications", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+        typeof(RemindersManager).GetField("useLocalNotifications", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
+        typeof(LevelManager).GetField("_selectedWeapon", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, StorageProperty.WeaponDetail.Weapon.NONE);
+        Runner.Output.Clear();
+        Runner.Start(Directory.CreateTempSubdirectory().FullName);
+    }
+
+    /// <summary>Steps frames until the condition holds (backend answers come back from the thread pool).</summary>
+    static bool StepUntil(Func<bool> done, int frames = 300)
+    {
+        for (int i = 0; i < frames && !done(); i++)
+        {
+            Runner.Step(1);
+            Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    /// <summary>The saved value of a StorageProperty field, as the saved-values file holds it.</summary>
+    static string Saved(string field)
+    {
+        object value = EngineHost.PlayerPrefsValues().FirstOrDefault(p => p.Key == "StorageProperty/" + field).Value;
+        return value == null ? null : Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
+    }
+
+    static string Label(string path)
+    {
+        GameObject go = GameObject.Find(path);
+        UnityEngine.UI.Text text = go != null ? go.GetComponent<UnityEngine.UI.Text>() : null;
+        return text != null ? text.text : null;
+    }
+
+    static bool Printed(string text)
+    {
+        return Runner.Output.Any(line => line.Contains(text));
+    }
+
+    /// <summary>The backend holds a daily score of the (not signed-in) player for yesterday.</summary>
+    static void ReportScoreYesterday(int score)
+    {
+        Func<DateTime> clock = ParseCloud.Clock;
+        try
+        {
+            ParseCloud.Clock = () => clock().AddDays(-1);
+            ParseCloud.CallFunctionAsync<string>("reportDailyScore", new System.Collections.Generic.Dictionary<string, object> { { "value", score } }).Wait();
+        }
+        finally
+        {
+            ParseCloud.Clock = clock;
+        }
+    }
+
+    // (8) The command console: each command runs its body and prints its answer.
+    [Fact]
+    public void ConsoleCommandsRunAndAnswer()
+    {
+        NewStart();
+        Runner.Execute("console help");
+        Assert.True(Printed("gb -des = Get 10k units of biomass"));
+        Runner.Execute("console gb");
+        Assert.True(Printed("[Console] Get 10k units of biomass"));
+        Assert.Equal(10000, Reference.storage.biomassa);
+        Assert.Equal("10000", Saved("biomassa"));
+        string[][] answers =
+        {
+            new[] { "bi", "[Console] id = " }, new[] { "lu", "[Console] last update was: " }, new[] { "sv", "[Console] System version is " },
+            new[] { "sl", "[Console] System language is " }, new[] { "sc", "[Console] System country is " }, new[] { "pp", "[Console] persistent data path = " },
+            new[] { "ms", "[Console] RAM: " }, new[] { "mi", "[Console] MemoryInfo" }, new[] { "wi", "[Console] WifiInfo" },
+            new[] { "os", "[Console] Operating System: " }, new[] { "lng", "[Console] System language is English" }, new[] { "dpi", "[Console] Screen dpi is " },
+            new[] { "ds", "[Console] Scripting Define Symbols: GOOGLE_STORE, UGUI" }, new[] { "tp", "[StorePlugin] purchase cancelled: android.test.purchased" },
+            new[] { "tr", "[StorePlugin] purchase cancelled: android.test.refunded" }, new[] { "pb", "[StorePlugin] purchase cancelled: ru.zenmenix.clonefactory.biomass_0" },
+            new[] { "cb", "[Console] Consume biomass" }, new[] { "sli", "[Console] LogIn to Social network" }, new[] { "slo", "[SocialPlugin] StopService" },
+            new[] { "sld", "[SocialPlugin] ShowLeaderboardUI skipped: not signed in" }, new[] { "ssg", "[Console] Show Select Saved Game UI" },
+            new[] { "ra05", "[Console] Report Achievement 0.5" }, new[] { "ra100", "[Console] Report Achievement 100%" },
+            new[] { "dts", "[Console] Fetch latest daily top scores from Parse.com" }, new[] { "dus", "[Console] Fetch latest daily user scores from Parse.com" },
+            new[] { "fsd", "[SocialStorage] FetchServerDate result = " }, new[] { "tts", "[Console] Fetch todays top scores from Parse.com" },
+            new[] { "ai", "[Console] Open App Invites Window" }, new[] { "ci", "[Console] Check Invitations" }, new[] { "sad", "[Console] Show Advert" },
+            new[] { "xx", "[Console] Save game data to Cloud" }, new[] { "nosuch", "[Console] nosuch: bad command" },
+        };
+        foreach (string[] answer in answers)
+        {
+            Runner.Output.Clear();
+            Runner.Execute("console " + answer[0]);
+            Assert.True(StepUntil(() => Printed(answer[1]), 20), answer[0]);
+        }
+        Assert.Equal(10000, Reference.storage.biomassa);
+        Runner.Execute("console rd");
+        Assert.True(Printed("[Console] Resets all player's data"));
+        Assert.Null(Saved("biomassa"));
+    }
+
+    // (4) Daily stats and rewards.
+    [Fact]
+    public void DailyStatsOpenOnNewBonusDateAndRewardIsPaidOnce()
+    {
+        ReportScoreYesterday(300);
+        NewStart();
+        Assert.True(StepUntil(() => Reference.gui.TopActivePage == "SocialDailyStatsScreen"));
+        // Yesterday's column is filled once the backend's scores and date are in: the player's score is the top one, so the reward is 500.
+        Assert.True(StepUntil(() => Label("GUI_Social_DailyStats/RowRewards/6/RewardButton/LabelBiomass") == "500"));
+        int before = Reference.storage.biomassa;
+        Runner.Execute(REWARD_YESTERDAY);
+        Runner.Execute(REWARD_YESTERDAY);
+        Assert.Equal(before + 500, Reference.storage.biomassa);
+        Assert.Equal((before + 500).ToString(), Saved("biomassa"));
+    }
+
+    const string BUY_PACK1 = "click ShopScreen/*/panels/dragContainer/panel0/buyButton";
+
+    /// <summary>With TestPays set only for this call, the typed line buys for real (the stand-in's switch is reset after).</summary>
+    static void Paid(string line)
+    {
+        StorePlugin.TestPays = true;
+        try
+        {
+            Runner.Execute(line);
+            Runner.Step(5);
+        }
+        finally
+        {
+            StorePlugin.TestPays = false;
+        }
+    }
+
+    /// <summary>From the start menu into the Game scene: the first start plays a run at once, later ones open the begin screen.</summary>
+    static void StartSingle(string page)
+    {
+        Runner.Execute("click StartScreen/singlePlayerButton");
+        Assert.True(StepUntil(() => Application.loadedLevelName == "Game" && Reference.gui != null && Reference.gui.TopActivePage == page, 600),
+            Application.loadedLevelName + " " + (Reference.gui != null ? Reference.gui.TopActivePage : "-"));
+        Runner.Step(10);
+    }
+
+    // (1) Buy biomass in the shop.
+    [Fact]
+    public void ShopPurchaseIsCancelledUnlessPaidThenCreditedOnce()
+    {
+        NewStart();
+        StartSingle("GameScreen");
+        int purchased = 0;
+        Reference.mess.Listen(GameEvent.BIOMASS_PURCHASED, e => purchased++);
+        int before = Reference.storage.biomassa;
+        Runner.Execute("click GameScreen/ShopButton");
+        Assert.True(StepUntil(() => Reference.gui.TopActivePage == "ShopScreen"));
+        Runner.Execute(BUY_PACK1);
+        Runner.Step(3);
+        Assert.True(Printed("[StorePlugin] purchase cancelled: inapp.biomass_1"));
+        Assert.Equal(before, Reference.storage.biomassa);
+        Paid(BUY_PACK1);
+        Assert.Equal(before + 1000, Reference.storage.biomassa);
+        Assert.Equal((before + 1000).ToString(), Saved("biomassa"));
+        Assert.Equal(1, purchased);
+        Runner.Execute("click ShopScreen/*/head/backButton");
+        Assert.True(StepUntil(() => Reference.gui.TopActivePage == "GameScreen"));
+    }
+
+    [Fact]
+    public void CompromisedPurchaseIsNotCredited()
+    {
+        NewStart();
+        Reference.storage.isFirstStart = false;
+        Reference.storage.Save();
+        StartSingle("BeginScreen");
+        int before = Reference.storage.biomassa;
+        Runner.Execute("click BeginScreen/*/head/plusButton");
+        Assert.True(StepUntil(() => Reference.gui.TopActivePage == "ShopScreen"));
+        // The purchase data is altered after the store signed it (as a tampered receipt would be).
+        StorePlugin.PurchaseSuccessfulEvent += Tamper;
+        try
+        {
+            Paid(BUY_PACK1);
+        }
+        finally
+        {
+            StorePlugin.PurchaseSuccessfulEvent -= Tamper;
+        }
+        Assert.True(Printed("[ShopEventsHandler] OnConsumeSuccessful, productId = inapp.biomass_1"));
+        Assert.Equal(before, Reference.storage.biomassa);
+        Runner.Execute("click ShopScreen/*/head/backButton");
+        Assert.True(StepUntil(() => Reference.gui.TopActivePage == "BeginScreen"));
+    }
+
+    static void Tamper(string productId)
+    {
+        StorePurchase purchase = StorePlugin.Instance.GetProduct(productId).Purchase;
+        purchase.OriginalJson = purchase.OriginalJson.Replace("biomass_1", "biomass_3");
+    }
+
+    // (2) Choose, unlock or buy a weapon on the begin screen.
+    [Fact]
+    public void WeaponIsChosenUnlockedWithBiomassAndPremiumGoesToBilling()
+    {
+        NewStart();
+        Reference.storage.isFirstStart = false;
+        Runner.Execute("console gb");
+        StartSingle("BeginScreen");
+        Runner.Execute("click BeginScreenWeapon");
+        Runner.Execute("click BeginScreenWeapon/unlockButton");
+        Assert.True(Reference.storage.GetHaveWeapons(StorageProperty.WeaponDetail.Weapon.PISTOL));
+        Assert.Equal(10000 - 300, Reference.storage.biomassa);
+        Assert.Equal(StorageProperty.WeaponDetail.Weapon.PISTOL, Reference.level.selectedWeapon);
+        Runner.Execute("click BeginScreenWeapon");
+        Runner.Execute("click BeginScreenWeapon");
+        Runner.Execute("click BeginScreenWeapon/purchaseButton");
+        Runner.Step(2);
+        Assert.True(Printed("[StorePlugin] purchase cancelled: inapp.premium_weapon_rifle"));
+        Assert.False(Reference.storage.GetHaveWeapons(StorageProperty.WeaponDetail.Weapon.RIFLE));
+        Paid("click BeginScreenWeapon/purchaseButton");
+        Assert.True(Reference.storage.GetHaveWeapons(StorageProperty.WeaponDetail.Weapon.RIFLE));
+        Assert.Equal(StorageProperty.WeaponDetail.Weapon.RIFLE, Reference.level.selectedWeapon);
+    }
+
+    // (3) Achievements and leaderboards.
+    [Fact]
+    public void AchievementIsRecordedAndButtonsTakeTheNotSignedInPath()
+    {
+        NewStart();
+        Runner.Execute("click StartScreen/achievementsButton");
+        Runner.Execute("click StartScreen/leaderboardButton");
+        Assert.Equal(3, Runner.Output.Count(line => line.StartsWith("[SocialPlugin] StartService") && line.EndsWith("not signed in")));
+        Runner.Execute("console gb");
+        StartSingle("GameScreen");
+        Assert.True(StepUntil(() => Reference.gui.TopActivePage == "FinishScreen", 3000));
+        Runner.Step(30);
+        Assert.True(Printed("[AchievementManager] Achievement reached: groupBiomassCollector achievement_biomass_1000"));
+        Assert.Contains("achievement_biomass_1000", Reference.storage.failToSendAchievements);
+    }
+
+    const string OBJECTIVE_ROWS = "GUI_Objectives/ObjectivesWindow/Container/Content/ScrollPanel/TableBodyScroll/";
+
+    // (5) Objectives.
+    [Fact]
+    public void RunEventsAdvanceObjectivesAndAFinishedOneIsClaimedOnce()
+    {
+        NewStart();
+        Reference.storage.SetCurrentObjective(0, "distance", 0, 1, 0);
+        Reference.storage.SetCurrentObjective(1, "buyBiomassa", 0, 1, 0);
+        Reference.storage.SetCurrentObjective(2, "collectCountBiomassa", 0, 1, 0);
+        Reference.storage.Save();
+        StartSingle("GameScreen");
+        Assert.True(StepUntil(() => Reference.storage.GetCurrentObjective(0).progress > 0, 600));
+        Runner.Execute("click GameScreen/ShopButton");
+        Assert.True(StepUntil(() => Reference.gui.TopActivePage == "ShopScreen"));
+        Paid(BUY_PACK1);
+        Assert.Equal(1f, Reference.storage.GetCurrentObjective(1).progress);
+        int before = Reference.storage.biomassa;
+        ObjectivesScreen.Create(Reference.gui.TopActivePage, true);
+        Runner.Step(10);
+        string reward = "click " + OBJECTIVE_ROWS + "1/Goal/ColStatus/PanelDone/RewardButton";
+        Runner.Execute(reward);
+        Runner.Execute(reward);
+        Assert.Equal(before + 200, Reference.storage.biomassa);
+        Assert.Equal((before + 200).ToString(), Saved("biomassa"));
+        Assert.StartsWith("distance;buyBiomassa;", Saved("currentObjectiveIds"));
+    }
+
+    // (6) Invite friends.
+    [Fact]
+    public void InviteOfferShowsTheTermsFirstThenTheInvitePlugin()
+    {
+        NewStart();
+        StartSingle("GameScreen");
+        Runner.Execute("click InviteFriendsOffer/inviteButton");
+        Assert.True(StepUntil(() => Reference.gui.TopActivePage == "InviteTermsScreen"));
+        Runner.Execute("click GUI_Popups/InviteTerms/ButtonInvite");
+        Assert.True(StepUntil(() => Reference.gui.TopActivePage != "InviteTermsScreen"));
+        Assert.True(Printed("[AppInvitesPlugin] Starting service..."));
+        // Once an invitation was reported, the offer goes straight to the plug-in.
+        SocialStorage.Instance.InvitationsReported = 1;
+        Runner.Execute("click InviteFriendsOffer/inviteButton");
+        Runner.Step(5);
+        Assert.False(Reference.gui.IsActivatePage("InviteTermsScreen"));
+    }
+
+    // (7) Reminders.
+    [Fact]
+    public void RemindersAreScheduledOnceWhenTheConfigAllows()
+    {
+        NewStart();
+        StartSingle("GameScreen");
+        Assert.True(StepUntil(() => Printed("[Parse Plugin] GetValue: prod_useLocalNotifications=True")));
+        Runner.Step(5);
+        Assert.Equal(1, Runner.Output.Count(line => line == "[RemindersManager] reset old sheduled reminders with new ones"));
+    }
+
+    [Fact]
+    public void ConfigThatForbidsRemindersIsLogged()
+    {
+        Parse.ParseConfig.SetServerValue("prod_useLocalNotifications", false);
+        try
+        {
+            NewStart();
+            StartSingle("GameScreen");
+            Assert.True(StepUntil(() => Printed("[RemindersManager] scheduled reminders not set because of Parse config")));
+        }
+        finally
+        {
+            Parse.ParseConfig.SetServerValue("prod_useLocalNotifications", null);
+        }
+    }
+
+    [Fact]
+    public void SocialLeaderboardScreenFetchesTheBackendsScoresOfToday()
+    {
+        ParseCloud.CallFunctionAsync<string>("reportDailyScore", new System.Collections.Generic.Dictionary<string, object> { { "value", 70 }, { "gpgsUserId", "p1" } }).Wait();
+        NewStart();
+        Reference.gui.ActivatePage("SocialLeaderboardScreen");
+        Assert.True(StepUntil(() => Printed("FetchTodaysTopScores [") && Printed("user: p1, value: 70]")));
+        Assert.Equal("SocialLeaderboardScreen", Reference.gui.TopActivePage);
+    }
+}
