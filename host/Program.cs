@@ -101,15 +101,27 @@ public static class Runner
 
     static void Touch(string path)
     {
-        GameObject go = GameObject.Find(path);
-        if (go == null || Camera.main == null) { Print("nothing to touch at " + path); return; }
-        Vector2 screen = Camera.main.WorldToScreenPoint(go.transform.position);
+        // Generated pieces share names: the one on screen nearest the left edge is touched.
+        Camera camera = Camera.main;
+        GameObject go = camera == null ? null : UnityEngine.Object.FindObjectsOfType<Transform>()
+            .Where(t => t.gameObject.activeInHierarchy && (PathOf(t) == path || PathOf(t).EndsWith("/" + path)))
+            .Select(t => t.gameObject)
+            .Where(g => { Vector3 p = camera.WorldToScreenPoint(g.transform.position); return p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height; })
+            .OrderBy(g => camera.WorldToScreenPoint(g.transform.position).x)
+            .FirstOrDefault();
+        if (go == null) { Print("nothing to touch at " + path); return; }
+        Vector2 screen = camera.WorldToScreenPoint(go.transform.position);
         Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
         Step(1);
         Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
         Step(1);
         Input.SetTouches();
         Step(1);
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
     }
 
     static void State()
