@@ -101,13 +101,13 @@ public static class Runner
 
     static void Touch(string path)
     {
-        // Generated pieces share names: the one on screen nearest the left edge is touched.
+        // Generated pieces share names: the one nearest the left edge is touched, on screen first.
         Camera camera = Camera.main;
         GameObject go = camera == null ? null : UnityEngine.Object.FindObjectsOfType<Transform>()
             .Where(t => t.gameObject.activeInHierarchy && (PathOf(t) == path || PathOf(t).EndsWith("/" + path)))
             .Select(t => t.gameObject)
-            .Where(g => { Vector3 p = camera.WorldToScreenPoint(g.transform.position); return p.x >= 0 && p.x <= Screen.width && p.y >= 0 && p.y <= Screen.height; })
-            .OrderBy(g => camera.WorldToScreenPoint(g.transform.position).x)
+            .OrderBy(g => { Vector3 p = camera.WorldToViewportPoint(g.transform.position); return p.x >= 0 && p.x <= 1 && p.y >= 0 && p.y <= 1 ? 0 : 1; })
+            .ThenBy(g => camera.WorldToScreenPoint(g.transform.position).x)
             .FirstOrDefault();
         if (go == null) { Print("nothing to touch at " + path); return; }
         Vector2 screen = camera.WorldToScreenPoint(go.transform.position);
