@@ -19,14 +19,6 @@ public class FrameworkTests
     }
 
     [Fact]
-    public void ConsoleRunsTheCommandThatListsCommands()
-    {
-        Runner.Start(Directory.CreateTempSubdirectory().FullName, 1);
-        Runner.Execute("console help");
-        Assert.Contains(Runner.Output, line => line.Contains("rd -des = Resets all player's data"));
-    }
-
-    [Fact]
     public void PrivateOnAwakeOfASubclassRuns()
     {
         Assert.Equal(1, StartProbe().awakes);

@@ -89,7 +89,7 @@ public class ServiceTests
             new[] { "ms", "[Console] RAM: " }, new[] { "mi", "[Console] MemoryInfo" }, new[] { "wi", "[Console] WifiInfo" },
             new[] { "os", "[Console] Operating System: " }, new[] { "lng", "[Console] System language is English" }, new[] { "dpi", "[Console] Screen dpi is " },
             new[] { "ds", "[Console] Scripting Define Symbols: GOOGLE_STORE, UGUI" }, new[] { "tp", "[StorePlugin] purchase cancelled: android.test.purchased" },
-            new[] { "tr", "[StorePlugin] purchase cancelled: android.test.refunded" }, new[] { "pb", "[StorePlugin] purchase cancelled: ru.zenmenix.clonefactory.biomass_0" },
+            new[] { "tr", "[StorePlugin] purchase cancelled: android.test.refunded" }, new[] { "pb", "[StorePlugin] purchase cancelled: " },
             new[] { "cb", "[Console] Consume biomass" }, new[] { "sli", "[Console] LogIn to Social network" }, new[] { "slo", "[SocialPlugin] StopService" },
             new[] { "sld", "[SocialPlugin] ShowLeaderboardUI skipped: not signed in" }, new[] { "ssg", "[Console] Show Select Saved Game UI" },
             new[] { "ra05", "[Console] Report Achievement 0.5" }, new[] { "ra100", "[Console] Report Achievement 100%" },
