@@ -91,6 +91,8 @@ public class BeginScreen : PageGUI
 
 	private int _biomassa;
 
+	private int _storageBiomassa;
+
 	private bool _isSubSettingOpen;
 
 	private bool _isSettingBackgroundShifted;
@@ -216,6 +218,7 @@ public class BeginScreen : PageGUI
 		_purchasesButton.click += _PurchasesButton_Click_Event;
 		_purchasesButton.mc.visible = false;
 		_biomassa = Reference.storage.biomassa;
+		_storageBiomassa = _biomassa;
 		// The height is cached once after all blocks are added; the scroll limits and the arrow
 		// state depend on it.
 		_helpers_height = _helpers.height;
@@ -446,6 +449,13 @@ public class BeginScreen : PageGUI
 	{
 		if (_helpers != null)
 		{
+			// Biomass spent or added beside this page (the weapon slot) moves the page's balance too.
+			if (Reference.storage.biomassa != _storageBiomassa)
+			{
+				_biomassa += Reference.storage.biomassa - _storageBiomassa;
+				_storageBiomassa = Reference.storage.biomassa;
+				_RefreshStateElement();
+			}
 			// Input only applies while the GUI state names this page; when another screen is on
 			// top, presses are dropped below.
 			base.root.isActive = Reference.gui.state == name;
@@ -780,6 +790,7 @@ public class BeginScreen : PageGUI
 			// loads.
 			Reference.storage.activeBonus = _selectBonus.Select((SelectDetail p) => p.detail).ToList();
 			Reference.storage.biomassa = _biomassa;
+			_storageBiomassa = _biomassa;
 			Reference.storage.Save();
 			Reference.app.LoadGame();
 		}

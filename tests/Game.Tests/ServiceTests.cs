@@ -229,6 +229,8 @@ public class ServiceTests
         Paid("click BeginScreenWeapon/purchaseButton");
         Assert.True(Reference.storage.GetHaveWeapons(StorageProperty.WeaponDetail.Weapon.RIFLE));
         Assert.Equal(StorageProperty.WeaponDetail.Weapon.RIFLE, Reference.level.selectedWeapon);
+        Runner.Execute("click BeginScreen/*/right/down/runButton");
+        Assert.Equal(10000 - 300, Reference.storage.biomassa); // the begin screen's balance saw the unlock
     }
 
     // (3) Achievements and leaderboards.
