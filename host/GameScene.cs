@@ -18,6 +18,19 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("UGUI/GUI_Popups", PopupsWithRunWindows);
         EngineHost.RegisterPrefab("GUI_Popups", PopupsWithRunWindows);
         EngineHost.RegisterPrefab("UGUI/GUI_Objectives", Objectives);
+        EngineHost.RegisterPrefab("UGUI/GUI_Begin_Coop", BeginCoop);
+    }
+
+    /// <summary>The co-op lobby (blank art; its parts are made when the page looks them up) with its settings panel.</summary>
+    static GameObject BeginCoop()
+    {
+        GameObject go = Blank("GUI_Begin_Coop", null);
+        BeginScreenSettingsPanel settings = go.transform.Find("TopPanel/Right/SettingsPanel").gameObject.AddComponent<BeginScreenSettingsPanel>();
+        settings.settingsButton = go.transform.Find("TopPanel/Right/ToggleSettings").GetComponent<UnityEngine.UI.Toggle>();
+        settings.musicButton = settings.transform.Find("musicButton").GetComponent<UnityEngine.UI.Toggle>();
+        settings.soundButton = settings.transform.Find("soundButton").GetComponent<UnityEngine.UI.Toggle>();
+        settings.feedbackButton = settings.transform.Find("feedbackButton").GetComponent<UnityEngine.UI.Button>();
+        return go;
     }
 
     /// <summary>The start location: the GUI objects of every scene, the run's managers, the camera that

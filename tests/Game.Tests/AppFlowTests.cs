@@ -125,4 +125,34 @@ public class AppFlowTests
         Assert.Equal("GameScreen", Reference.gui.TopActivePage);
         Assert.False(AppManager.isSkipBeginScreen);
     }
+
+    [Fact]
+    public void MultiplayerOpensTheCoopLobbyAndWaitsForAPartnerInALocalRoom()
+    {
+        try
+        {
+            Start();
+            Type("key Escape", "click StartScreen/multiPlayerButton", "frames 300");
+            Assert.Equal("Game", Application.loadedLevelName);
+            Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
+            Type("click GUI_Begin_Coop/TopPanel/CoopPanel/ButtonInfo", "frames 30");
+            Assert.Equal("CoopInfoScreen", Reference.gui.TopActivePage);
+            Type("click GUI_Popups/CoopModeInfo/ButtonClose", "frames 30");
+            Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
+            string lobby = "GUI_Begin_Coop/MiddlePanel/";
+            Type("click " + lobby + "Player2/RightMenu/ChooseHelpersPanel/PanelOptions/PanelButtons/QuickPlayPanel/BorderQuickPlay/ButtonQuickPlay",
+                "frames 30", "click " + lobby + "Player1/BottomPanel/Panel/ButtonReadyBorder/ButtonReady", "frames 300");
+            Assert.True(PhotonNetwork.inRoom); // offline: a local room of its own, as master client
+            Assert.True(PhotonNetwork.isMasterClient);
+            Assert.True(Reference.net.local.Value.isReady);
+            Assert.Single(Reference.net.players); // no partner comes: the lobby waits
+            Assert.False(Reference.net.isReady);
+            Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
+            Assert.DoesNotContain(Runner.Output, l => l.StartsWith("Exception"));
+        }
+        finally
+        {
+            NetworkManager.isStaticSelectNetwork = false; // the choice is static and would outlive this test's program
+        }
+    }
 }
