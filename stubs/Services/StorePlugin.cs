@@ -132,12 +132,6 @@ namespace ZenmeNix
 			set { _failed = value ?? new ProductEvent(); }
 		}
 
-		/// <summary>Puts a product (with its price) in the store's catalogue.</summary>
-		public void AddProduct(StoreProduct product)
-		{
-			if (product != null && !string.IsNullOrEmpty(product.ProductId)) _products[product.ProductId] = product;
-		}
-
 		/// <summary>The product with that id; an id not in the catalogue yet is listed with price 0 in the local currency. Null for an empty id.</summary>
 		public StoreProduct GetProduct(string productId)
 		{

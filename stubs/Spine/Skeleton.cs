@@ -248,8 +248,6 @@ namespace Spine
 	{
 		/// <summary>Stand-in only: length in seconds of an animation that has no known length.</summary>
 		public static float DefaultAnimationDuration = 1f;
-		/// <summary>Stand-in only: known animation lengths by animation name (the host or a test may fill it).</summary>
-		public static readonly Dictionary<string, float> AnimationDurations = new Dictionary<string, float>();
 
 		public string name;
 		public List<BoneData> bones = new List<BoneData>();
@@ -310,9 +308,7 @@ namespace Spine
 			if (animationName == null) throw new ArgumentNullException("animationName");
 			Animation a = FindAnimation(animationName);
 			if (a != null) return a;
-			float duration;
-			if (!AnimationDurations.TryGetValue(animationName, out duration)) duration = DefaultAnimationDuration;
-			a = new Animation(animationName, new List<Timeline>(), duration);
+			a = new Animation(animationName, new List<Timeline>(), DefaultAnimationDuration);
 			animations.Add(a);
 			return a;
 		}

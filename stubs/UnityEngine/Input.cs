@@ -33,10 +33,8 @@ namespace UnityEngine
 
 		public static void PressKey(KeyCode key) { lock (s_next) s_next.Add(key); }
 		public static void SetTouches(params Touch[] touches) { s_nextTouches = touches ?? new Touch[0]; }
-		public static void SetMousePosition(Vector3 p) { s_mouse = p; }
 		static int s_nextMouse = -1; static Vector3 s_nextMousePos; static int s_releaseMouse = -1;
 		// A mouse click: the button is down (and held) in the next frame and up in the frame after.
-		public static void PressMouseButton(int button, Vector3 position) { s_nextMouse = button; s_nextMousePos = position; }
 
 		internal static void BeginFrame()
 		{

@@ -32,10 +32,7 @@ namespace UnityEngine
 		// The saved PlayerPrefs values (key order), as stored: int, float or string.
 		public static KeyValuePair<string, object>[] PlayerPrefsValues() => PlayerPrefs.All();
 		// Raised by Reset() after the engine state is cleared, so other stand-ins can drop theirs.
-		public static event Action OnReset;
-		internal static void RaiseReset() { try { OnReset?.Invoke(); } catch (Exception e) { Debug.LogException(e); } }
 		// Sends OnApplicationPause(paused) to every live object, as a device does when the app goes to the background and back.
-		public static void SendApplicationPause(bool paused) { foreach (var g in Engine.LiveObjects()) Engine.SendMessageTo(g, "OnApplicationPause", paused); }
 		internal static void RaiseFrame()
 		{
 			if (OnFrame == null) return;
@@ -629,7 +626,6 @@ namespace UnityEngine
 			Physics2D.ResetAll();
 			Camera.ResetAll();
 			EngineHost.QuitRequested = false;
-			EngineHost.RaiseReset();
 		}
 
 		internal static GameObject MakePlaceholder(string name, Transform parent)

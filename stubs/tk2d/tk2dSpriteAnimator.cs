@@ -21,8 +21,6 @@ public class tk2dSpriteAnimationClip
 	/// <summary>Stand-in only: frames and rate of a clip that has no art here (10 frames at 10 fps: one second).</summary>
 	public static int PlaceholderFrameCount = 10;
 	public static float PlaceholderFps = 10f;
-	/// <summary>Stand-in only: wrap mode of placeholder clips by clip name (the host or a test may fill it); Once when not listed.</summary>
-	public static readonly Dictionary<string, WrapMode> PlaceholderWrapModes = new Dictionary<string, WrapMode>();
 
 	public string name = "";
 	public tk2dSpriteAnimationFrame[] frames = new tk2dSpriteAnimationFrame[0];
@@ -139,9 +137,7 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	{
 		foreach (var c in _placeholderClips) if (c.name == name) return c;
 		if (!create) return null;
-		tk2dSpriteAnimationClip.WrapMode mode;
-		if (!tk2dSpriteAnimationClip.PlaceholderWrapModes.TryGetValue(name, out mode)) mode = tk2dSpriteAnimationClip.WrapMode.Once;
-		var clip = tk2dSpriteAnimationClip.Placeholder(name, mode);
+		var clip = tk2dSpriteAnimationClip.Placeholder(name, tk2dSpriteAnimationClip.WrapMode.Once);
 		_placeholderClips.Add(clip);
 		return clip;
 	}

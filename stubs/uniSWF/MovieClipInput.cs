@@ -1,6 +1,5 @@
-// Stand-in only (no uniSWF counterpart): the host's hook to click display objects by path and list the display trees.
+// Stand-in only (no uniSWF counterpart): the host's hook to click display objects by path.
 using System.Collections.Generic;
-using System.Text;
 using pumpkin.events;
 using pumpkin.swf;
 using pumpkin.text;
@@ -49,7 +48,7 @@ namespace pumpkin.display
 		}
 
 		/// <summary>Where the pointer is, in stage units (what Stage.mouseX/mouseY answer).</summary>
-		public static void MoveMouse(float stageX, float stageY)
+		static void MoveMouse(float stageX, float stageY)
 		{
 			foreach (Stage s in Stage.Live()) { s.pointerX = stageX; s.pointerY = stageY; }
 		}
@@ -84,33 +83,6 @@ namespace pumpkin.display
 				target.dispatchEvent(e);
 			}
 			return true;
-		}
-
-		/// <summary>One line per display object under the stages: its path, kind, frame/label/playing, text, hidden.</summary>
-		public static IEnumerable<string> DescribeTree()
-		{
-			var lines = new List<string>();
-			foreach (Stage s in Stage.Live())
-				foreach (DisplayObject k in s.childrenSnapshot()) Describe(k, "", lines);
-			return lines;
-		}
-
-		static void Describe(DisplayObject d, string prefix, List<string> lines)
-		{
-			if (lines.Count >= 5000) return;
-			string path = string.IsNullOrEmpty(d.name) ? prefix : (prefix.Length > 0 ? prefix + "/" + d.name : d.name);
-			var sb = new StringBuilder(path.Length > 0 ? path : "(unnamed)");
-			sb.Append(d is TextField ? (d.isPlaceholder ? " [blank]" : " [TextField]") : " [" + d.GetType().Name + "]");
-			MovieClipPlayer p = d as MovieClipPlayer;
-			if (p != null && (p.totalFrames > 1 || p.currentLabel != null))
-				sb.Append(" frame ").Append(p.currentFrame).Append('/').Append(p.totalFrames)
-				  .Append(p.currentLabel != null ? " \"" + p.currentLabel + "\"" : "").Append(p.isPlaying ? " playing" : "");
-			TextField t = d as TextField;
-			if (t != null && t.text.Length > 0) sb.Append(" text=\"").Append(t.text).Append('"');
-			if (!d.visible) sb.Append(" hidden");
-			if (!string.IsNullOrEmpty(d.name)) lines.Add(sb.ToString());
-			DisplayObjectContainer c = d as DisplayObjectContainer;
-			if (c != null) foreach (DisplayObject k in c.childrenSnapshot()) Describe(k, path, lines);
 		}
 	}
 }
