@@ -177,7 +177,7 @@ public static partial class Scenes
         return go;
     }
 
-    /// <summary>The clone: body, floor and look-ahead sensors, life bars and skeleton.</summary>
+    /// <summary>The clone: body, floor and look-ahead sensors, life bars, skeleton and its network view.</summary>
     static GameObject Persona()
     {
         GameObject go = new GameObject("Persona");
@@ -200,6 +200,9 @@ public static partial class Scenes
         Child(go, "Body/LifeBarFront2").AddComponent<tk2dClippedSprite>();
         Child(go, "Body/SkeletonSprite").AddComponent<Spine.Unity.SkeletonAnimation>();
         go.AddComponent<Persona>();
+        go.AddComponent<PhotonView>();
+        go.AddComponent<PhotonTransformView>();
+        go.AddComponent<PersonaNetworkProxy>(); // the clone's network side (it removes itself outside a network game)
         return go;
     }
 

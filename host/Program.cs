@@ -52,7 +52,7 @@ public static class Runner
         if (EngineHost.QuitRequested) Quit = true;
     }
 
-    /// <summary>Carries out one typed line: frames N, key NAME, click PATH, touch PATH, console TEXT, state, quit.</summary>
+    /// <summary>Carries out one typed line: frames N, key NAME, click PATH, touch PATH, console TEXT, partner KEY=VALUE..., network on|off, state, quit.</summary>
     public static void Execute(string line)
     {
         line = line.Trim();
@@ -79,6 +79,13 @@ public static class Runner
                 ZenmeNix.Console.Type(rest);
                 Step(1);
                 break;
+            case "partner":
+                Partner(rest);
+                break;
+            case "network":
+                Application.internetReachability = rest == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                Step(1);
+                break;
             case "state":
                 State();
                 break;
@@ -86,7 +93,7 @@ public static class Runner
                 Quit = true;
                 break;
             default:
-                Print("lines: frames N | key NAME | click PATH | touch PATH | console TEXT | state | quit");
+                Print("lines: frames N | key NAME | click PATH | touch PATH | console TEXT | partner KEY=VALUE... | network on|off | state | quit");
                 break;
         }
     }
@@ -116,6 +123,23 @@ public static class Runner
         Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
         Step(1);
         Input.SetTouches();
+        Step(1);
+    }
+
+    /// <summary>The player of another device in the Photon room (joined on its first line) sets its shared values, as its game would.</summary>
+    static void Partner(string values)
+    {
+        PhotonPlayer partner = PhotonNetwork.playerList.FirstOrDefault(p => !p.isLocal) ?? PhotonNetwork.JoinOtherPlayer("Partner");
+        if (partner == null) { Print("partner: not in a room"); return; }
+        var properties = new ExitGames.Client.Photon.Hashtable();
+        foreach (string pair in values.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+        {
+            string[] kv = pair.Split('=', 2);
+            string text = kv.Length > 1 ? kv[1] : "true";
+            properties[kv[0]] = bool.TryParse(text, out bool b) ? b : int.TryParse(text, out int i) ? i
+                : float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float f) ? f : (object)text;
+        }
+        partner.SetCustomProperties(properties);
         Step(1);
     }
 

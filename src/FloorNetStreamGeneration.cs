@@ -115,9 +115,9 @@ public class FloorNetStreamGeneration : FloorStreamGeneration {
 		_isGenerateAllow = true;
 
 		if (_isGenerateAllow) {
-			if (net.isSelectNetwork) {
-				// In network games every peer seeds from the PRIMARY connection's cpuTime, so all
-				// of them build the same chunk sequence; First throws if no PRIMARY exists.
+			if (net.isSelectNetwork && net.isActivatedNetwork) {
+				// In network games of the old real-time network every peer seeds from the PRIMARY
+				// connection's cpuTime, so all of them build the same chunk sequence.
 				randomSeed	= (int)net.connects.First(p => p.role == ConnectDetail.GameRole.PRIMARY).cpuTime;
 				_random		= new System.Random (randomSeed);
 			}

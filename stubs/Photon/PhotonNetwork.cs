@@ -1,4 +1,4 @@
-// Stand-in for Photon PUN's PhotonNetwork (and its NetworkingPeer): works offline; the local player is the master client of a room that only exists here, PUN's callbacks are sent as messages on the next frame.
+// Stand-in for Photon PUN's PhotonNetwork (and its NetworkingPeer): works offline; the local player is the master client of a room that only exists here, PUN's callbacks are sent as messages on the next frame. No connection is made while the device has no internet (Application.internetReachability). A player of another device joins the room only when the host's `partner` line brings one (JoinOtherPlayer); what is sent to Others reaches nobody.
 using System;
 using System.Collections.Generic;
 using Stopwatch = System.Diagnostics.Stopwatch;
@@ -32,6 +32,7 @@ public static class PhotonNetwork
 	static readonly HashSet<int> _allocated = new HashSet<int>();
 	static readonly Stopwatch _clock = Stopwatch.StartNew();
 	static Room _room;
+	static readonly List<PhotonPlayer> _others = new List<PhotonPlayer>();
 	static bool _insideLobby;
 	static bool _offlineMode;
 	static int _lastAllocated;
@@ -54,6 +55,7 @@ public static class PhotonNetwork
 	static void _ResetState()
 	{
 		_room = null;
+		_others.Clear();
 		_insideLobby = false;
 		_offlineMode = false;
 		_views.Clear();
@@ -139,7 +141,17 @@ public static class PhotonNetwork
 		}
 	}
 
-	public static PhotonPlayer[] playerList { get { return inRoom ? new[] { _localPlayer } : new PhotonPlayer[0]; } }
+	public static PhotonPlayer[] playerList { get { return inRoom ? new[] { _localPlayer }.Concat(_others).ToArray() : new PhotonPlayer[0]; } }
+
+	/// <summary>Stand-in only: a player of another device joins the room (OnPhotonPlayerConnected on the next frame); null when not in a room.</summary>
+	public static PhotonPlayer JoinOtherPlayer(string name)
+	{
+		if (!inRoom) return null;
+		var player = new PhotonPlayer(false, _localPlayer.ID + 1 + _others.Count, name);
+		_others.Add(player);
+		_SendToAllLater("OnPhotonPlayerConnected", player);
+		return player;
+	}
 
 	public static PhotonPlayer[] otherPlayers { get { return new PhotonPlayer[0]; } }
 
@@ -197,6 +209,12 @@ public static class PhotonNetwork
 		_Later(() =>
 		{
 			if (networkingPeer.state != ClientState.ConnectingToMasterserver) return;
+			if (Application.internetReachability == NetworkReachability.NotReachable)
+			{
+				networkingPeer.state = ClientState.Disconnected;
+				_SendToAll("OnFailedToConnectToPhoton");
+				return;
+			}
 			networkingPeer.state = ClientState.ConnectedToMaster;
 			_SendToAll("OnConnectedToPhoton");
 			_OnMaster();
@@ -371,6 +389,7 @@ public static class PhotonNetwork
 			}
 		}
 		_room = null;
+		_others.Clear();
 	}
 
 	public static void Disconnect()
@@ -555,7 +574,7 @@ public static class PhotonNetwork
 
 	internal static PhotonPlayer _FindPlayer(int id)
 	{
-		return id == _localPlayer.ID ? _localPlayer : null;
+		return id == _localPlayer.ID ? _localPlayer : _others.FirstOrDefault(p => p.ID == id);
 	}
 
 	static void _Later(Action action)

@@ -126,33 +126,89 @@ public class AppFlowTests
         Assert.False(AppManager.isSkipBeginScreen);
     }
 
+    const string LOBBY = "GUI_Begin_Coop/MiddlePanel/";
+    const string QUICK_PLAY = "click " + LOBBY + "Player2/RightMenu/ChooseHelpersPanel/PanelOptions/PanelButtons/QuickPlayPanel/BorderQuickPlay/ButtonQuickPlay";
+
+    static void OpenCoopLobby()
+    {
+        Start();
+        Type("key Escape", "click StartScreen/multiPlayerButton", "frames 300");
+        Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
+    }
+
     [Fact]
-    public void MultiplayerOpensTheCoopLobbyAndWaitsForAPartnerInALocalRoom()
+    public void CoopQuickMatchWaitsForAPartnerThenBeginsTheNetworkGame()
     {
         try
         {
-            Start();
-            Type("key Escape", "click StartScreen/multiPlayerButton", "frames 300");
-            Assert.Equal("Game", Application.loadedLevelName);
-            Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
+            OpenCoopLobby();
             Type("click GUI_Begin_Coop/TopPanel/CoopPanel/ButtonInfo", "frames 30");
             Assert.Equal("CoopInfoScreen", Reference.gui.TopActivePage);
             Type("click GUI_Popups/CoopModeInfo/ButtonClose", "frames 30");
-            Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
-            string lobby = "GUI_Begin_Coop/MiddlePanel/";
-            Type("click " + lobby + "Player2/RightMenu/ChooseHelpersPanel/PanelOptions/PanelButtons/QuickPlayPanel/BorderQuickPlay/ButtonQuickPlay",
-                "frames 30", "click " + lobby + "Player1/BottomPanel/Panel/ButtonReadyBorder/ButtonReady", "frames 300");
-            Assert.True(PhotonNetwork.inRoom); // offline: a local room of its own, as master client
+            Type(QUICK_PLAY, "frames 30", "click " + LOBBY + "Player1/BottomPanel/Panel/ButtonReadyBorder/ButtonReady", "frames 100");
+            Assert.True(PhotonNetwork.inRoom); // no room to join: a room of its own, as master client
             Assert.True(PhotonNetwork.isMasterClient);
             Assert.True(Reference.net.local.Value.isReady);
-            Assert.Single(Reference.net.players); // no partner comes: the lobby waits
-            Assert.False(Reference.net.isReady);
+            Assert.Single(Reference.net.players); // alone, the lobby waits
             Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
+
+            Type("partner actual=true level=2", "frames 10", "partner isReady=true", "frames 30");
+            Assert.Equal(2, Reference.net.players.Count);
+            Assert.True(Reference.net.isReady);
+            Assert.Equal("GameScreen", Reference.gui.TopActivePage); // both ready: the network game loads, paused
+            Assert.Equal(0f, Time.timeScale);
+            Assert.True(Reference.net.local.Value.isLoadedChunk); // its floors are ready: it waits for the partner's
+
+            Type("partner isChunk=true isLoaded=true", "frames 300"); // the partner has loaded too: _BeginGame to all
+            Assert.Equal(1f, Time.timeScale);
+            Assert.False(Reference.net.local.Value.isLoadedAndWaitOther);
+            Assert.NotEmpty(Persona.instCounter);
+            Assert.All(Persona.instCounter, p => Assert.Contains(p.GetComponent<PersonaNetworkProxy>(), PersonaNetworkProxy.insts));
             Assert.DoesNotContain(Runner.Output, l => l.StartsWith("Exception"));
         }
         finally
         {
             NetworkManager.isStaticSelectNetwork = false; // the choice is static and would outlive this test's program
+        }
+    }
+
+    [Fact]
+    public void CoopWifiChoiceJoinsTheRoomOfTheAccessPointAndListsNoOtherPlayer()
+    {
+        try
+        {
+            OpenCoopLobby();
+            Type("click " + LOBBY + "Player2/RightMenu/ChooseHelpersPanel/PanelOptions/PanelButtons/PlayWithFriendsPanel/PanelButtons/WiFiPlayPanel/ButtonLanPlay", "frames 60");
+            Assert.True(Reference.net.isModeLocal);
+            Assert.Equal(ZenmeNix.AndroidTools.GetWifiInfo().bssid.Replace(":", ""), PhotonNetwork.room.name);
+            Assert.Equal("SelectPlayerWifiMessageScreen", Reference.gui.TopActivePage);
+            Assert.Single(Reference.net.players);
+        }
+        finally
+        {
+            NetworkManager.isStaticSelectNetwork = false;
+        }
+    }
+
+    [Fact]
+    public void CoopConnectionThatFailsShowsTheErrorAndReloadsTheLobby()
+    {
+        try
+        {
+            OpenCoopLobby();
+            Type("network off", QUICK_PLAY, "frames 30");
+            Assert.False(PhotonNetwork.connected);
+            Assert.Equal("HelpersMessageScreen", Reference.gui.TopActivePage);
+            Assert.Equal(0f, Time.timeScale);
+            Type("network on", "click HelpersMessageScreen/*/window/closeButton", "frames 200");
+            Assert.Contains(Runner.Output, l => l == "[AppManager] Load Game (MENU)");
+            Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
+            Assert.DoesNotContain(Runner.Output, l => l.StartsWith("Exception"));
+        }
+        finally
+        {
+            NetworkManager.isStaticSelectNetwork = false;
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
         }
     }
 }
