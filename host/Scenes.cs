@@ -91,11 +91,23 @@ public static partial class Scenes
         return go;
     }
 
-    /// <summary>The popup windows (blank but the language window, which lists a button for each language of the scene's StorageProperty).</summary>
+    /// <summary>The popup windows (blank but the language window, which lists a button for each language of the scene's StorageProperty,
+    /// and the colour window, a toggle for each of the players' colours).</summary>
     static GameObject Popups()
     {
         GameObject go = Blank("GUI_Popups", null);
-        foreach (string name in new[] { "Camera", "InviteTerms", "RewardBonusWindow", "SelectColorWindow", "CoopModeInfo", "WiFiPlayers", "UpdateRequiredWindow" })
+        GameObject colorWindow = Blank("SelectColorWindow", go.transform);
+        colorWindow.AddComponent<GEAnim>(); // the window moves in and out
+        UnityEngine.UI.ToggleGroup colors = Blank("Content", colorWindow.transform).AddComponent<UnityEngine.UI.ToggleGroup>();
+        colors.allowSwitchOff = true;
+        for (int i = 0; i < SelectColorScreen.playerColors.Length; i++)
+        {
+            GameObject item = new GameObject("Color" + i, typeof(UnityEngine.UI.Toggle));
+            item.transform.SetParent(colors.transform, false);
+            item.GetComponent<UnityEngine.UI.Toggle>().group = colors;
+            Blank("ColorCircle", Blank("Background", item.transform).transform).AddComponent<UnityEngine.UI.Image>().color = SelectColorScreen.playerColors[i];
+        }
+        foreach (string name in new[] { "Camera", "InviteTerms", "RewardBonusWindow", "CoopModeInfo", "WiFiPlayers", "UpdateRequiredWindow" })
             Blank(name, go.transform); // the pages pick their window by name
         GameObject window = new GameObject("SelectLanguageWindow", typeof(AnimationFadeInOut));
         window.transform.SetParent(go.transform, false);

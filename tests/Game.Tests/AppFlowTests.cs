@@ -145,7 +145,11 @@ public class AppFlowTests
             Type("click GUI_Begin_Coop/TopPanel/CoopPanel/ButtonInfo", "frames 30");
             Assert.Equal("CoopInfoScreen", Reference.gui.TopActivePage);
             Type("click GUI_Popups/CoopModeInfo/ButtonClose", "frames 30");
-            Type(QUICK_PLAY, "frames 30", "click " + LOBBY + "Player1/BottomPanel/Panel/ButtonReadyBorder/ButtonReady", "frames 100");
+            Type(QUICK_PLAY, "frames 30", "click " + LOBBY + "Player1/SkillsPanel/ColorPanel/Color", "frames 30");
+            Assert.Equal("SelectColorScreen", Reference.gui.TopActivePage);
+            Type("click GUI_Popups/SelectColorWindow/Content/Color1", "frames 60");
+            Assert.Equal(SelectColorScreen.playerColors[1], Reference.net.local.Value.color);
+            Type("click " + LOBBY + "Player1/BottomPanel/Panel/ButtonReadyBorder/ButtonReady", "frames 100");
             Assert.True(PhotonNetwork.inRoom); // no room to join: a room of its own, as master client
             Assert.True(PhotonNetwork.isMasterClient);
             Assert.True(Reference.net.local.Value.isReady);
