@@ -192,9 +192,17 @@ public class GenerationManager : MonoBehaviourExtension
         return data == null ? head : head.Concat(data).ToArray();
     }
 
+    /// <summary>
+    /// Calls OnSpawnData on the object's behaviours, also while its chunk is still hidden (a message
+    /// would not reach an inactive object).
+    /// </summary>
     public void SendMessageToCustomObject(GameObject go, object[] data)
     {
-        go.SendMessage("OnSpawnData", data, SendMessageOptions.DontRequireReceiver);
+        foreach (MonoBehaviour behaviour in go.GetComponents<MonoBehaviour>())
+        {
+            var method = behaviour.GetType().GetMethod("OnSpawnData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            if (method != null) method.Invoke(behaviour, new object[] { data });
+        }
     }
 
     public void Stack_BackOne(GenerationState state)

@@ -356,7 +356,7 @@ public class Trap_28_Dron : Trap
 							if(dist < _ATTACK_DISTANCE)
 							{
 								f = false;
-								if(_timeToAttack > _TIME_WAIT_TO_ATTACK && _timeToAttack2 > _TIME_ATTACK)
+								if(_timeToAttack > _TIME_WAIT_TO_ATTACK && _timeToAttack2 >= _TIME_ATTACK)
 								{
 									_timeToAttack2 = 0f;
 									_Attack(p);
