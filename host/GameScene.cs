@@ -74,13 +74,27 @@ public static partial class Scenes
         stream.setting.containerPrefab = Resources.Load<GameObject>("Gen/Container").GetComponent<PoolObject>();
         GenerationObject start = Piece("Gen/StartPlace"), floor0S = Piece("Gen/Floor0S"), floor0 = Piece("Gen/Floor0"), box = Piece("Gen/Trap2"),
             biomassa = Piece("Gen/Biomassa"), end = Piece("Gen/EndPlace");
+        // Index 0 starts the run, index 1 is used while a bonus or record place is due (the stream's rule), the
+        // others are picked by chance; each group holds the floors its pieces' rules ask for by name.
+        GenerationObjectGroup[] special = SpecialPlacesGroups();
         stream.setting.prefabs = new[]
         {
-            new GenerationObjectGroup { name = "Start", chance = 0, prefabs = new[] { start, floor0S } },
-            new GenerationObjectGroup { name = "Special", chance = 1, prefabs = new[] { floor0S } },
+            special[0],
+            special[1],
             new GenerationObjectGroup { name = "Floors", chance = 3, prefabs = new[] { floor0S, floor0, box, biomassa } },
             new GenerationObjectGroup { name = "Elevator", chance = 1, prefabs = new[] { floor0S, end } },
-        };
+            special[2],
+        }.Concat(FloorTrapsGroups()).Concat(CeilingTrapsGroups()).Concat(MonsterTrapsGroups()).ToArray();
+        // The traps come in as the run gets harder (GenerationObject.difficult); the box is there from the start.
+        foreach ((string path, float difficult) in new[]
+        {
+            ("Gen/Trap5", 2f), ("Gen/Trap17", 2f), ("Gen/Trap8", 2f), ("Gen/Trap24", 2f),
+            ("Gen/Trap18", 3f), ("Gen/Trap20", 3f), ("Gen/Trap22", 3f), ("Gen/Trap16", 3f), ("Gen/Trap29Up", 3f), ("Gen/Trap29Down", 3f),
+            ("Gen/Trap23", 4f), ("Gen/Trap26", 4f), ("Gen/Trap27", 4f), ("Gen/Trap14", 4f), ("Gen/Trap0", 4f), ("Gen/Trap9", 4f),
+            ("Gen/Trap19", 5f), ("Gen/StandDron", 5f), ("Gen/Trap6", 5f), ("Gen/Trap7", 5f), ("Gen/Trap12", 5f), ("Gen/Trap11", 5f),
+        })
+            Piece(path).difficult = difficult;
+        SpecialPlacesBackground(generation);
         Data(generation.AddComponent<GenerationManager>());
 
         // The begin screen's uGUI parts: the weapon slot (it reads Reference.level on waking) and the
@@ -120,6 +134,13 @@ public static partial class Scenes
             EngineHost.RegisterPrefab("Effects/" + effect, () => new GameObject(effect, typeof(SpawnEffect),
                 effect == "effectExpa" ? typeof(MoveToScreenPosition) : typeof(SnapTransform)));
         }
+        EngineHost.RegisterPrefab("Effects/effectBlood", () => new GameObject("effectBlood", typeof(SpawnEffect)));
+        EngineHost.RegisterPrefab("Effects/PersonaDie", () =>
+        {
+            GameObject go = new GameObject("PersonaDie", typeof(PersonaDie));
+            Child(go, "SkeletonSprite").AddComponent<Spine.Unity.SkeletonAnimation>();
+            return go;
+        });
         EngineHost.RegisterPrefab("Effects/ExpaZone", () =>
         {
             GameObject go = new GameObject("ExpaZone", typeof(ExpaZone));
@@ -128,6 +149,10 @@ public static partial class Scenes
             zone.size = new Vector2(20f, 100000f); // it spawns at y = 0: the zone reaches the clones at any height
             return go;
         });
+        SpecialPlacesPrefabs();
+        FloorTrapsPrefabs();
+        CeilingTrapsPrefabs();
+        MonsterTrapsPrefabs();
         EngineHost.RegisterPrefab("Network/Persona", Persona);
         EngineHost.RegisterPrefab("Gen/Container", () => new GameObject("Container", typeof(PoolObject)));
         EngineHost.RegisterPrefab("Gen/Floor0S", () => Floor<FloorGeneration>("Floor0S", 256f, 256f));
@@ -138,6 +163,7 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("Gen/Trap2", () =>
         {
             GameObject go = Floor<FloorTrapGeneration>("Trap2", 256f, 256f);
+            go.GetComponent<FloorTrapGeneration>().nameId = "Trap_2_Box"; // the name other pieces' rules look for
             go.AddComponent<Sounds>();
             // The box hangs over the way and squashes a clone that runs into it; a touch on it (its
             // "_Collider" part) drops it into the floor, and the solved box is no longer touchable.
@@ -199,7 +225,9 @@ public static partial class Scenes
         Child(go, "Body/LifeBarFront").AddComponent<tk2dClippedSprite>();
         Child(go, "Body/LifeBarFront2").AddComponent<tk2dClippedSprite>();
         Child(go, "Body/SkeletonSprite").AddComponent<Spine.Unity.SkeletonAnimation>();
-        go.AddComponent<Persona>();
+        Persona persona = go.AddComponent<Persona>();
+        persona.personaDie = Resources.Load<GameObject>("Effects/PersonaDie"); // the body left where it dies
+        persona.effectBlood = Effect("effectBlood");
         go.AddComponent<PhotonView>();
         go.AddComponent<PhotonTransformView>();
         go.AddComponent<PersonaNetworkProxy>(); // the clone's network side (it removes itself outside a network game)

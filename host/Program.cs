@@ -52,7 +52,7 @@ public static class Runner
         if (EngineHost.QuitRequested) Quit = true;
     }
 
-    /// <summary>Carries out one typed line: frames N, key NAME, click PATH, touch PATH, console TEXT, partner KEY=VALUE..., network on|off, state, quit.</summary>
+    /// <summary>Carries out one typed line: frames N, key NAME, click PATH, touch PATH, drag PATH DX DY [HOLD], console TEXT, partner KEY=VALUE..., network on|off, state, quit.</summary>
     public static void Execute(string line)
     {
         line = line.Trim();
@@ -75,6 +75,9 @@ public static class Runner
             case "touch":
                 Touch(rest);
                 break;
+            case "drag":
+                Drag(rest);
+                break;
             case "console":
                 ZenmeNix.Console.Type(rest);
                 Step(1);
@@ -93,7 +96,7 @@ public static class Runner
                 Quit = true;
                 break;
             default:
-                Print("lines: frames N | key NAME | click PATH | touch PATH | console TEXT | partner KEY=VALUE... | network on|off | state | quit");
+                Print("lines: frames N | key NAME | click PATH | touch PATH | drag PATH DX DY [HOLD] | console TEXT | partner KEY=VALUE... | network on|off | state | quit");
                 break;
         }
     }
@@ -106,7 +109,9 @@ public static class Runner
         Step(2);
     }
 
-    static void Touch(string path)
+    /// <summary>A finger on the object at the path, moved by (dx, dy) screen pixels (20 a frame), held for the
+    /// given frames, then lifted; with no move and no hold, a tap.</summary>
+    static void Touch(string path, float dx = 0f, float dy = 0f, int hold = 0)
     {
         // Generated pieces share names: the one nearest the left edge is touched, on screen first.
         Camera camera = Camera.main;
@@ -120,10 +125,37 @@ public static class Runner
         Vector2 screen = camera.WorldToScreenPoint(go.transform.position);
         Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
         Step(1);
+        Vector2 move = new Vector2(dx, dy);
+        int steps = Mathf.CeilToInt(move.magnitude / 20f);
+        for (int i = 0; i < steps; i++)
+        {
+            screen += move / steps;
+            Input.SetTouches(new Touch { fingerId = 0, position = screen, deltaPosition = move / steps, phase = TouchPhase.Moved, tapCount = 1 });
+            Step(1);
+        }
+        for (int i = 0; i < hold; i++)
+        {
+            Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Stationary, tapCount = 1 });
+            Step(1);
+        }
         Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
         Step(1);
         Input.SetTouches();
         Step(1);
+    }
+
+    /// <summary>drag PATH DX DY [HOLD]: the finger moves by DX, DY screen pixels (y up) and stays HOLD frames.</summary>
+    static void Drag(string line)
+    {
+        string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        var invariant = System.Globalization.CultureInfo.InvariantCulture;
+        if (parts.Length < 3 || !float.TryParse(parts[1], System.Globalization.NumberStyles.Float, invariant, out float dx)
+            || !float.TryParse(parts[2], System.Globalization.NumberStyles.Float, invariant, out float dy))
+        {
+            Print("drag PATH DX DY [HOLD]");
+            return;
+        }
+        Touch(parts[0], dx, dy, parts.Length > 3 && int.TryParse(parts[3], out int hold) ? hold : 0);
     }
 
     /// <summary>The player of another device in the Photon room (joined on its first line) sets its shared values, as its game would.</summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -10,17 +11,21 @@ public class RunTests
     const string REVIVE = "click GameScreen/RecoveryPersona/container/icon/button";
 
     /// <summary>Starts the program, seeds the random numbers and loads the Game scene (the menu; on the first
-    /// start the run begins at once).</summary>
-    static void Menu(int biomassa = 0, bool isFirstStart = true)
+    /// start the run begins at once). The run's difficulty follows the player's level and does not rise: at
+    /// level 1 the box is its only trap.</summary>
+    static void Menu(int biomassa = 0, bool isFirstStart = true, int level = 1)
     {
         Runner.Start(Directory.CreateTempSubdirectory().FullName);
         Persona.instCounter.Clear(); // the clones of an earlier test's world (the engine's reset sends no OnDestroy)
         Random.InitState(7);
         Reference.storage.biomassa = biomassa;
         Reference.storage.isFirstStart = isFirstStart;
+        Reference.storage.level = level;
         Reference.storage.Save();
         Reference.app.LoadMenu();
-        Runner.Step(5);
+        Runner.Step(1);
+        Reference.level.difficultSpeedUp = 0f;
+        Runner.Step(4);
     }
 
     /// <summary>Steps the loop until the condition holds (at most the given frames); true when it did.</summary>
@@ -95,6 +100,57 @@ public class RunTests
 
     static bool BoxSolved(Trap_2_Box box) => !box.transform.Find("_Collider").gameObject.activeSelf;
 
+    /// <summary>Plays on as a player would: touches every trap part ahead of the leading clone (a toxic flow once,
+    /// a second touch turns it on again), swipes a hatch down, and sends a new clone from the game screen when
+    /// none is left. Returns the kinds of trap the run brought.</summary>
+    static HashSet<System.Type> PlayThrough(int frames)
+    {
+        var kinds = new HashSet<System.Type>();
+        var once = new HashSet<Touchable>();
+        for (int i = 0; i < frames; i += 10)
+        {
+            Runner.Step(10);
+            foreach (Trap trap in Object.FindObjectsOfType<Trap>()) kinds.Add(trap.GetType());
+            Persona lead = Persona.instCounter.OrderByDescending(p => p.transform.position.x).FirstOrDefault();
+            if (lead == null)
+            {
+                if (Page("GameScreen")) Runner.Execute(Item("addClone"));
+                continue;
+            }
+            foreach (Touchable part in Object.FindObjectsOfType<Touchable>().Where(t => t.gameObject.activeInHierarchy
+                && t.GetComponentInParent<Trap>() != null && t.GetComponentInParent<EndPlace>() == null && t.GetComponentInParent<Arsenal>() == null
+                && t.transform.position.x > lead.transform.position.x - 100f && t.transform.position.x < lead.transform.position.x + 900f).ToArray())
+            {
+                if (part.GetComponentInParent<Trap_6_Hatch>() != null)
+                {
+                    if (once.Add(part)) Runner.Execute("drag Trap6/Button/Touch 0 -200");
+                    continue;
+                }
+                if (part.GetComponentInParent<Trap_24_ToxicFlow>() != null && !once.Add(part)) continue;
+                Vector2 screen = Camera.main.WorldToScreenPoint(part.transform.position);
+                Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
+                Runner.Step(1);
+                Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
+                Runner.Step(1);
+                Input.SetTouches();
+            }
+        }
+        return kinds;
+    }
+
+    [Fact]
+    public void AHarderRunBringsTheOtherTrapsAndTouchesGetTheClonesThrough()
+    {
+        Menu(100000, level: 17); // difficulty 5.1: every kind of trap can come
+        Assert.Equal(5.1f, Reference.level.difficultFactor, 3);
+        HashSet<System.Type> kinds = PlayThrough(3000);
+        Assert.Contains(typeof(Trap_6_Hatch), kinds);
+        Assert.True(kinds.Count(k => k != typeof(Trap_2_Box) && k != typeof(Biomass) && k != typeof(EndPlace) && k != typeof(Arsenal)) >= 6, string.Join(", ", kinds.Select(k => k.Name)));
+        Assert.True(Reference.storage.trapsCompleted >= 20, "traps " + Reference.storage.trapsCompleted);
+        Assert.True(Reference.storage.distance > 150.0, "distance " + Reference.storage.distance);
+        Assert.DoesNotContain(Runner.Output, l => l.StartsWith("Exception"));
+    }
+
     [Fact]
     public void ARunIsPlayed()
     {
@@ -109,7 +165,7 @@ public class RunTests
         float lastPiece = Object.FindObjectsOfType<GenerationObject>().Max(p => p.transform.position.x);
 
         PlaySafely(60);
-        Assert.True(RunUntil(() => Object.FindObjectsOfType<Trap_2_Box>().Length > 0, 300));
+        Assert.True(RunUntil(() => Object.FindObjectsOfType<Trap_2_Box>().Length > 0, 900));
         int solved = Object.FindObjectsOfType<Trap_2_Box>().Count(BoxSolved);
         Runner.Execute("touch Trap2/_Collider/Touch");
         Runner.Step(10);
@@ -266,7 +322,7 @@ public class RunTests
     /// <summary>Plays on safely until an end place stands on the screen.</summary>
     static bool UntilEndPlaceOnScreen()
     {
-        for (int i = 0; i < 1500; i += 5)
+        for (int i = 0; i < 3000; i += 5)
         {
             EndPlace end = Object.FindObjectsOfType<EndPlace>().Where(e => e.gameObject.activeInHierarchy).OrderBy(e => e.transform.position.x).FirstOrDefault();
             if (end != null && Camera.main.WorldToScreenPoint(end.transform.position).x < Screen.width * 0.8f) return true;
@@ -280,6 +336,7 @@ public class RunTests
     {
         Menu(1000);
         Assert.True(UntilEndPlaceOnScreen());
+        Reference.storage.level = 2; // the run may have raised it: below Location2's level
         int biomassa = Reference.storage.biomassa;
         Runner.Execute("touch EndPlace/Touch");
         Runner.Step(20);
