@@ -63,32 +63,34 @@ namespace pumpkin.swf
 			if (_current > _total) _current = _total;
 		}
 
-		/// <summary>Frame of the label, 0 when the clip has none. A blank clip (missing art) has every label asked for: each new one gets the next PLACEHOLDER_LABEL_FRAMES frames.</summary>
+		/// <summary>Frame of the label, 0 when the clip has none. A blank clip (missing art) has every label asked for: each new one gets the next PLACEHOLDER_LABEL_FRAMES frames;
+		/// once the code has stopped it on a label (gotoAndStop), a clip that shows a state, it has only the labels it has by then.</summary>
 		public int getFrameLabel(string label)
 		{
 			if (string.IsNullOrEmpty(label)) return 0;
 			foreach (var kv in _labels) if (kv.Key == label) return kv.Value;
-			if (!isPlaceholder) return 0;
+			if (!isPlaceholder || _isState) return 0;
 			int frame = _labels.Count * PLACEHOLDER_LABEL_FRAMES + 1;
 			addFrameLabel(label, frame);
 			if (_total < frame + PLACEHOLDER_LABEL_FRAMES - 1) _total = frame + PLACEHOLDER_LABEL_FRAMES - 1;
 			return frame;
 		}
 
-		/// <summary>Shows the label's frame without changing whether the clip plays.</summary>
+		/// <summary>Shows the label's frame without changing whether the clip plays (nothing when the clip has no such label yet).</summary>
 		public void setFrameLabel(string label)
 		{
-			int f = getFrameLabel(label);
-			if (f > 0) setFrame(f);
+			foreach (var kv in _labels) if (kv.Key == label) { setFrame(kv.Value); return; }
 		}
+
+		bool _isState;
 
 		/// <summary>Shows the frame (clamped to 1..totalFrames) without changing whether the clip plays.</summary>
 		public void setFrame(int frame) { _current = Math.Max(1, Math.Min(frame, _total)); }
 
 		public void gotoAndStop(int frame) { setFrame(frame); playState = 0; }
-		public void gotoAndStop(string label) { setFrameLabel(label); playState = 0; }
+		public void gotoAndStop(string label) { int f = getFrameLabel(label); if (f > 0) setFrame(f); playState = 0; _isState = true; }
 		public void gotoAndPlay(int frame) { setFrame(frame); playState = 1; }
-		public void gotoAndPlay(string label) { setFrameLabel(label); playState = 1; }
+		public void gotoAndPlay(string label) { int f = getFrameLabel(label); if (f > 0) setFrame(f); playState = 1; }
 		public void play() { playState = 1; }
 		public void stop() { playState = 0; }
 		public void playBackwards() { playState = 2; }

@@ -213,7 +213,7 @@ public class RunTests
     [Fact]
     public void BoostersPickedOnTheBeginScreenAreBoughtWhenTheRunStarts()
     {
-        Menu(1000, false);
+        Menu(1000, false, 2);
         Runner.Step(20);
         Assert.Equal("BeginScreen", Reference.gui.TopActivePage);
         // The blocks stand in the order of their level: health, magnet, coolDown, fist, bioPlus, ... gun (level 5).
@@ -418,16 +418,16 @@ public class RunTests
     [Fact]
     public void BoostersAboveTheLevelAreShownLockedAndAFourthIsNotPicked()
     {
-        Menu(1000, false);
+        Menu(1000, false, 2);
         Runner.Step(20);
-        // The lock is the block's "locked" frame (a click on it is refused by the label the art keeps).
-        Assert.Equal("locked", ((pumpkin.display.MovieClip)pumpkin.display.MovieClipInput.Find("BeginScreen/*/helpers/#0/#10")).currentLabel);
+        // The lock is the block's "locked" frame: defence (#5) needs level 3.
+        Assert.Equal("locked", ((pumpkin.display.MovieClip)pumpkin.display.MovieClipInput.Find("BeginScreen/*/helpers/#0/#5")).currentLabel);
         Assert.NotEqual("locked", ((pumpkin.display.MovieClip)pumpkin.display.MovieClipInput.Find("BeginScreen/*/helpers/#0/#0")).currentLabel);
+        Runner.Execute("click BeginScreen/*/helpers/#0/#5");
         for (int i = 0; i < 4; i++) Runner.Execute("click BeginScreen/*/helpers/#0/#" + i);
         Runner.Execute("click BeginScreen/*/right/down/runButton");
         Runner.Step(20);
-        Assert.Equal(3, Reference.storage.activeBonus.Count);
-        Assert.DoesNotContain(Reference.storage.activeBonus, p => p.name == "fist");
+        Assert.Equal(new[] { "health", "magnet", "coolDown" }, Reference.storage.activeBonus.Select(p => p.name)); // not defence, not a fourth
     }
 
     [Fact]
