@@ -81,14 +81,14 @@ public static partial class Scenes
         {
             special[0],
             special[1],
-            new GenerationObjectGroup { name = "Floors", chance = 3, prefabs = new[] { floor0S, floor0, box, biomassa } },
+            new GenerationObjectGroup { name = "Floors", chance = 3, prefabs = new[] { floor0S, floor0, box, biomassa, Piece("Gen/Trap1") } },
             new GenerationObjectGroup { name = "Elevator", chance = 1, prefabs = new[] { floor0S, end } },
             special[2],
         }.Concat(FloorTrapsGroups()).Concat(CeilingTrapsGroups()).Concat(MonsterTrapsGroups()).ToArray();
         // The traps come in as the run gets harder (GenerationObject.difficult); the box is there from the start.
         foreach ((string path, float difficult) in new[]
         {
-            ("Gen/Trap5", 2f), ("Gen/Trap17", 2f), ("Gen/Trap8", 2f), ("Gen/Trap24", 2f),
+            ("Gen/Trap1", 2f), ("Gen/Trap5", 2f), ("Gen/Trap17", 2f), ("Gen/Trap8", 2f), ("Gen/Trap24", 2f),
             ("Gen/Trap18", 3f), ("Gen/Trap20", 3f), ("Gen/Trap22", 3f), ("Gen/Trap16", 3f), ("Gen/Trap29Up", 3f), ("Gen/Trap29Down", 3f),
             ("Gen/Trap23", 4f), ("Gen/Trap26", 4f), ("Gen/Trap27", 4f), ("Gen/Trap14", 4f), ("Gen/Trap0", 4f), ("Gen/Trap9", 4f),
             ("Gen/Trap19", 5f), ("Gen/StandDron", 5f), ("Gen/Trap6", 5f), ("Gen/Trap7", 5f), ("Gen/Trap12", 5f), ("Gen/Trap11", 5f),
@@ -160,6 +160,22 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("Gen/StartPlace", StartPlace);
         EngineHost.RegisterPrefab("Gen/Biomassa", Biomassa);
         EngineHost.RegisterPrefab("Gen/EndPlace", EndPlace);
+        EngineHost.RegisterPrefab("Gen/Trap1", () =>
+        {
+            GameObject go = Floor<FloorTrapGeneration>("Trap1", 512f, 256f);
+            go.AddComponent<Sounds>();
+            // The conveyor slows the clones on it while it runs; a touch switches it off and on.
+            GameObject zone = Child(go, "_Zone");
+            zone.transform.localPosition = new Vector3(0f, 228f, 0f);
+            zone.AddComponent<TurboZone>();
+            BoxCollider2D box = zone.AddComponent<BoxCollider2D>();
+            box.isTrigger = true;
+            box.size = new Vector2(512f, 200f);
+            Child(go, "AnimSprite").AddComponent<tk2dSpriteAnimator>();
+            go.AddComponent<Trap_1_Conveyor>();
+            TouchZone(go, 512f, 256f);
+            return go;
+        });
         EngineHost.RegisterPrefab("Gen/Trap2", () =>
         {
             GameObject go = Floor<FloorTrapGeneration>("Trap2", 256f, 256f);

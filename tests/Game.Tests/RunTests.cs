@@ -100,8 +100,8 @@ public class RunTests
 
     static bool BoxSolved(Trap_2_Box box) => !box.transform.Find("_Collider").gameObject.activeSelf;
 
-    /// <summary>Plays on as a player would: touches every trap part ahead of the leading clone (a toxic flow once,
-    /// a second touch turns it on again), swipes a hatch down, and sends a new clone from the game screen when
+    /// <summary>Plays on as a player would: touches every trap part ahead of the leading clone (a toxic flow and a
+    /// conveyor once: a second touch turns them on again), swipes a hatch down, and sends a new clone from the game screen when
     /// none is left. Returns the kinds of trap the run brought.</summary>
     static HashSet<System.Type> PlayThrough(int frames)
     {
@@ -126,7 +126,7 @@ public class RunTests
                     if (once.Add(part)) Runner.Execute("drag Trap6/Button/Touch 0 -200");
                     continue;
                 }
-                if (part.GetComponentInParent<Trap_24_ToxicFlow>() != null && !once.Add(part)) continue;
+                if ((part.GetComponentInParent<Trap_24_ToxicFlow>() != null || part.GetComponentInParent<Trap_1_Conveyor>() != null) && !once.Add(part)) continue;
                 Vector2 screen = Camera.main.WorldToScreenPoint(part.transform.position);
                 Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
                 Runner.Step(1);
@@ -147,7 +147,7 @@ public class RunTests
         Assert.Contains(typeof(Trap_6_Hatch), kinds);
         Assert.True(kinds.Count(k => k != typeof(Trap_2_Box) && k != typeof(Biomass) && k != typeof(EndPlace) && k != typeof(Arsenal)) >= 6, string.Join(", ", kinds.Select(k => k.Name)));
         Assert.True(Reference.storage.trapsCompleted >= 20, "traps " + Reference.storage.trapsCompleted);
-        Assert.True(Reference.storage.distance > 150.0, "distance " + Reference.storage.distance);
+        Assert.True(Reference.storage.distance > 120.0, "distance " + Reference.storage.distance);
         Assert.DoesNotContain(Runner.Output, l => l.StartsWith("Exception"));
     }
 
