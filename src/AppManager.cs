@@ -148,8 +148,14 @@ public class AppManager : MonoBehaviour
     {
         _nextSceneName = sceneName;
         isSkipBeginScreen = true;
-        // The run's progress (the elevator's fee paid) is kept for the next location.
-        if (Reference.storage != null) Reference.storage.Save();
+        // The run's progress (the elevator's fee paid) is kept for the next location, with what the run
+        // carries there: its clones and the price of the next clone.
+        if (Reference.storage != null)
+        {
+            Reference.storage.personaBetweenLocation = Persona.instCounter.Count;
+            Reference.storage.tempBonusAddCloneCostFactor = Reference.storage.GetGameItemDetail("addClone").costFactor;
+            Reference.storage.Save();
+        }
         _LoadScene(App.SCENE_STORY_LOCATION, StateGame.GAME);
     }
 

@@ -361,7 +361,10 @@ public class RunTests
     {
         Menu(1000);
         Reference.storage.level = 3;
+        Runner.Step(60);
+        Runner.Execute(Item("addClone"));
         Assert.True(UntilEndPlaceOnScreen());
+        int clones = Persona.instCounter.Count;
         Runner.Execute("touch EndPlace/Touch");
         Runner.Step(20);
         Runner.Execute("click GUI_Popups/SelectLevelWindow/Levels/Location2");
@@ -372,6 +375,8 @@ public class RunTests
         Assert.Equal(biomassa - 200, Reference.storage.biomassa);
         Assert.True(RunUntil(() => Application.loadedLevelName == "Location2" && Page("GameScreen") && Persona.instCounter.Count > 0, 900));
         Assert.Equal(biomassa - 200, Reference.storage.biomassa);
+        Assert.Equal(2, clones);
+        Assert.Equal(clones, Persona.instCounter.Count); // the clones ride on to the next location
         Reference.app.RestartLoadMenuAndStartLocation(); // back to the start location (the app's flow state is static)
         Runner.Step(10);
         Assert.Equal("Game", Application.loadedLevelName);
