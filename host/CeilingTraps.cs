@@ -42,13 +42,7 @@ public static partial class Scenes
     static GameObject Ceiling(string name, string nameId, float width, float chance)
     {
         GameObject go = new GameObject(name);
-        CeilingTrapGeneration piece = go.AddComponent<CeilingTrapGeneration>();
-        piece.nameId = nameId;
-        piece.groupId = "CeilingTrap";
-        piece.altGroupId = "";
-        piece.chance = chance;
-        piece.bounds = new Bounds(new Vector3(0f, CEILING_HEIGHT / 2f, 0f), new Vector3(width, CEILING_HEIGHT, 0f));
-        piece.renderBounds = piece.bounds;
+        Place<CeilingTrapGeneration>(go, nameId, "CeilingTrap", width, CEILING_HEIGHT, CEILING_HEIGHT / 2f).chance = chance;
         go.AddComponent<Sounds>();
         return go;
     }
@@ -68,10 +62,7 @@ public static partial class Scenes
         DamageZone squash = zone.AddComponent<DamageZone>();
         squash.timeType = DamageZone.DamageTimeType.DIE;
         squash.effectType = DamageZone.EffectType.SQUASHED;
-        BoxCollider2D box = zone.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = new Vector2(220f, 200f);
-        box.offset = new Vector2(0f, 100f); // the head's underside is its pivot
+        Trigger(zone, new Vector2(220f, 200f), new Vector2(0f, 100f)); // the head's underside is its pivot
         go.AddComponent<Trap_5_Press>().chanceSpawnOff = 0f;
         TouchZone(go, 256f, CEILING_HEIGHT).transform.localPosition = new Vector3(0f, CEILING_HEIGHT / 2f, 0f);
         return go;
@@ -84,10 +75,7 @@ public static partial class Scenes
     {
         GameObject go = Ceiling(name, nameId, 256f, 0.3f);
         go.layer = LayerMask.NameToLayer("Ignore Raycast"); // the clones' floor rays must not stop on its zone
-        BoxCollider2D sensor = go.AddComponent<BoxCollider2D>(); // the lunge starts when a clone enters it
-        sensor.isTrigger = true;
-        sensor.size = new Vector2(250f, 200f);
-        sensor.offset = new Vector2(-25f, 100f);
+        Trigger(go, new Vector2(250f, 200f), new Vector2(-25f, 100f)); // the lunge starts when a clone enters it
         Child(go, "Point");
         go.AddComponent<AttackMarker>().markerGroup = "CeilingMonster"; // the weapon marker the trap hides when it dies
         GameObject monster = Child(go, "Monster");
@@ -96,9 +84,7 @@ public static partial class Scenes
         GameObject catcher = Child(monster, "CatchZone");
         catcher.transform.localPosition = new Vector3(0f, -290f, 0f); // its jaws: above the clones at rest, down to their knees in the lunge
         catcher.AddComponent<CatchZone>();
-        BoxCollider2D jaws = catcher.AddComponent<BoxCollider2D>();
-        jaws.isTrigger = true;
-        jaws.size = new Vector2(200f, 180f);
+        Trigger(catcher, new Vector2(200f, 180f), Vector2.zero);
         SpawnEffect hit = Resources.Load<GameObject>("Effects/CeilingHit").GetComponent<SpawnEffect>();
         T trap = go.AddComponent<T>();
         Trap_18_CeilingMonster ceilingMonster = trap as Trap_18_CeilingMonster;

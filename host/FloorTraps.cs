@@ -86,10 +86,7 @@ public static partial class Scenes
         go.layer = LayerMask.NameToLayer("Trigger");
         go.AddComponent<Sounds>();
         // The pit's mouth: entering it wakes the monster (Trap_17_Pit first, then its DamageZone).
-        BoxCollider2D mouth = go.AddComponent<BoxCollider2D>();
-        mouth.isTrigger = true;
-        mouth.offset = new Vector2(0f, FT_TOP - 70f);
-        mouth.size = new Vector2(400f, 100f);
+        Trigger(go, new Vector2(400f, 100f), new Vector2(0f, FT_TOP - 70f));
         FtSolid(Child(go, "Bottom"), new Vector2(0f, FT_TOP - 150f - 20f), new Vector2(512f, 40f));
         Child(go, "SkeletonSprite").AddComponent<Spine.Unity.SkeletonAnimation>();
         Trap_17_Pit pit = go.AddComponent<Trap_17_Pit>();
@@ -150,11 +147,7 @@ public static partial class Scenes
     static GameObject FtBridge()
     {
         GameObject go = new GameObject("Trap_7_Bridge");
-        CeilingTrapBridgeGeneration piece = go.AddComponent<CeilingTrapBridgeGeneration>();
-        piece.nameId = "Trap_7_Bridge";
-        piece.groupId = "Trap";
-        piece.chance = 1;
-        piece.bounds = new Bounds(Vector3.zero, new Vector3(CeilingTrapBridgeGeneration.PIT_WIDTH, 256f, 0f));
+        CeilingTrapBridgeGeneration piece = Place<CeilingTrapBridgeGeneration>(go, "Trap_7_Bridge", "Trap", CeilingTrapBridgeGeneration.PIT_WIDTH, 256f);
         piece.renderBounds = new Bounds(new Vector3(0f, -320f, 0f), new Vector3(700f, 900f, 0f));
         go.AddComponent<Sounds>();
         Child(go, "_Point");
@@ -186,14 +179,9 @@ public static partial class Scenes
     static GameObject FtPlatform(bool isDown)
     {
         GameObject go = new GameObject("Platform");
-        PlatformTrapGeneration piece = go.AddComponent<PlatformTrapGeneration>();
-        piece.nameId = GenerationObjectNameId.Platform;
-        piece.groupId = "Trap";
+        PlatformTrapGeneration piece = Place<PlatformTrapGeneration>(go, GenerationObjectNameId.Platform, "Trap", 512f, 64f);
         piece.altGroupId = isDown ? GenerationObjectAltGroupId.PlatformDown : GenerationObjectAltGroupId.PlatformUp;
         piece.isDown = isDown;
-        piece.chance = 1;
-        piece.bounds = new Bounds(Vector3.zero, new Vector3(512f, 64f, 0f));
-        piece.renderBounds = piece.bounds;
         FtSolid(go, Vector2.zero, new Vector2(512f, 64f));
         go.AddComponent<Trap_29_Platform>();
         return go;
@@ -204,11 +192,7 @@ public static partial class Scenes
     static GameObject FtToxicFlow()
     {
         GameObject go = new GameObject("Trap_24_ToxicFlow");
-        TopFloorTrapGeneration piece = go.AddComponent<TopFloorTrapGeneration>();
-        piece.nameId = "Trap_24_ToxicFlow";
-        piece.groupId = "Trap";
-        piece.chance = 1;
-        piece.bounds = new Bounds(Vector3.zero, new Vector3(192f, 264f, 0f)); // the pivot is 132 above the floor
+        TopFloorTrapGeneration piece = Place<TopFloorTrapGeneration>(go, "Trap_24_ToxicFlow", "Trap", 192f, 264f); // the pivot is 132 above the floor
         piece.renderBounds = new Bounds(new Vector3(0f, 213f, 0f), new Vector3(256f, 690f, 0f));
         go.AddComponent<Sounds>();
         GameObject floor = Child(go, "_SnapFloor");
@@ -231,12 +215,8 @@ public static partial class Scenes
     static GameObject FtPipeGas()
     {
         GameObject go = new GameObject("Trap_11_PipeGas");
-        CeilingTrapGeneration piece = go.AddComponent<CeilingTrapGeneration>();
-        piece.nameId = "Trap_11_PipeGas";
-        piece.groupId = "Trap";
-        piece.chance = 1;
+        CeilingTrapGeneration piece = Place<CeilingTrapGeneration>(go, "Trap_11_PipeGas", "Trap", 512f, 256f);
         piece.ignoreSlideBridge = true; // the outlet needs a floor under it
-        piece.bounds = new Bounds(Vector3.zero, new Vector3(512f, 256f, 0f));
         piece.renderBounds = new Bounds(new Vector3(0f, -320f, 0f), new Vector3(900f, 900f, 0f));
         go.AddComponent<Sounds>();
         GameObject hose = Child(go, "_Hose");
@@ -268,13 +248,7 @@ public static partial class Scenes
     static GameObject FtGap<T>(string nameId, float width, string groupId, string altGroupId, bool isDeep = true) where T : GenerationObject
     {
         GameObject go = new GameObject(nameId);
-        T piece = go.AddComponent<T>();
-        piece.nameId = nameId;
-        piece.groupId = groupId;
-        piece.altGroupId = altGroupId;
-        piece.chance = 1;
-        piece.bounds = new Bounds(Vector3.zero, new Vector3(width, 256f, 0f));
-        piece.renderBounds = piece.bounds;
+        Place<T>(go, nameId, groupId, width, 256f).altGroupId = altGroupId;
         if (!isDeep) return go;
         DamageZone deep = FtTrigger(Child(go, "Deep"), new Vector2(256f, -300f), new Vector2(width + 512f, 120f)).AddComponent<DamageZone>();
         deep.timeType = DamageZone.DamageTimeType.DIE;
@@ -305,10 +279,7 @@ public static partial class Scenes
     static GameObject FtTrigger(GameObject go, Vector2 offset, Vector2 size)
     {
         go.layer = LayerMask.NameToLayer("Trigger");
-        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.offset = offset;
-        box.size = size;
+        Trigger(go, size, offset);
         return go;
     }
 

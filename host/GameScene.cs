@@ -188,9 +188,7 @@ public static partial class Scenes
             DamageZone squash = zone.AddComponent<DamageZone>();
             squash.timeType = DamageZone.DamageTimeType.DIE;
             squash.effectType = DamageZone.EffectType.SQUASHED;
-            BoxCollider2D box = zone.AddComponent<BoxCollider2D>();
-            box.isTrigger = true;
-            box.size = new Vector2(200f, 200f);
+            Trigger(zone, new Vector2(200f, 200f), Vector2.zero);
             go.AddComponent<Trap_2_Box>().xyzOffset = new Vector3(0f, -250f, 0f);
             TouchZone(Child(go, "_Collider"), 256f, 256f);
             return go;
@@ -201,17 +199,10 @@ public static partial class Scenes
     static GameObject Biomassa()
     {
         GameObject go = new GameObject("Biomassa");
-        BiomassaGeneration piece = go.AddComponent<BiomassaGeneration>();
-        piece.nameId = "BiomassaOn";
-        piece.groupId = "Biomassa";
-        piece.chance = 1;
+        BiomassaGeneration piece = Place<BiomassaGeneration>(go, "BiomassaOn", "Biomassa", 128f, 128f);
         piece.type = BiomassaGeneration.Type.FLOOR_TOP;
         piece.biomassaCount = 1;
-        piece.bounds = new Bounds(Vector3.zero, new Vector3(128f, 128f, 0f));
-        piece.renderBounds = piece.bounds;
-        BoxCollider2D zone = go.AddComponent<BoxCollider2D>();
-        zone.isTrigger = true;
-        zone.size = new Vector2(128f, 128f);
+        Trigger(go, new Vector2(128f, 128f), Vector2.zero);
         go.AddComponent<Sounds>();
         Child(go, "Sprite").AddComponent<tk2dSpriteAnimator>();
         go.AddComponent<Biomass>().count = 5;
@@ -377,18 +368,36 @@ public static partial class Scenes
         manager.spectateButton = Ui<UnityEngine.UI.Button>(window, "Spectate/Button");
     }
 
+    /// <summary>The generation rule of a piece: its names, chance 1, and bounds (and render bounds) of the size,
+    /// centred centreY above the pivot.</summary>
+    static T Place<T>(GameObject go, string nameId, string groupId, float width, float height, float centreY = 0f) where T : GenerationObject
+    {
+        T piece = go.AddComponent<T>();
+        piece.nameId = nameId;
+        piece.groupId = groupId;
+        piece.chance = 1;
+        piece.bounds = new Bounds(new Vector3(0f, centreY, 0f), new Vector3(width, height, 0f));
+        piece.renderBounds = piece.bounds;
+        return piece;
+    }
+
+    /// <summary>A trigger box of the object (a zone that does not carry the clones).</summary>
+    static BoxCollider2D Trigger(GameObject go, Vector2 size, Vector2 offset)
+    {
+        BoxCollider2D zone = go.AddComponent<BoxCollider2D>();
+        zone.isTrigger = true;
+        zone.size = size;
+        zone.offset = offset;
+        return zone;
+    }
+
     /// <summary>A generated piece standing on the floor layer, its bounds the size of its collider.</summary>
     static GameObject Floor<T>(string nameId, float width, float height) where T : GenerationObject
     {
         GameObject go = new GameObject(nameId);
         go.layer = LayerMask.NameToLayer("JumpClimb");
-        T piece = go.AddComponent<T>();
-        piece.nameId = nameId;
-        piece.groupId = "Floor";
+        T piece = Place<T>(go, nameId, "Floor", width, height);
         piece.altGroupId = "SnapFloor";
-        piece.chance = 1;
-        piece.bounds = new Bounds(Vector3.zero, new Vector3(width, height, 0f));
-        piece.renderBounds = piece.bounds;
         go.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
         FloorGeneration level = piece as FloorGeneration;
         if (level != null) level.isSwitchOffDeltaHeight = true; // level floors: the stand-in's plain physics has no climbing onto a step
@@ -403,9 +412,7 @@ public static partial class Scenes
         Trap trap = parent.GetComponentInParent<Trap>();
         if (trap != null) trap.touchable = go.AddComponent<Touchable>();
         else go.AddComponent<Touchable>();
-        BoxCollider2D zone = go.AddComponent<BoxCollider2D>();
-        zone.isTrigger = true;
-        zone.size = new Vector2(width, height);
+        Trigger(go, new Vector2(width, height), Vector2.zero);
         return go;
     }
 

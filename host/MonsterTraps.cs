@@ -39,12 +39,7 @@ public static partial class Scenes
     {
         GameObject go = new GameObject(nameId);
         go.layer = LayerMask.NameToLayer(layer);
-        T piece = go.AddComponent<T>();
-        piece.nameId = nameId;
-        piece.groupId = "Monster";
-        piece.chance = 1;
-        piece.bounds = new Bounds(new Vector3(0f, height / 2f, 0f), new Vector3(width, height, 0f));
-        piece.renderBounds = piece.bounds;
+        Place<T>(go, nameId, "Monster", width, height, height / 2f);
         go.AddComponent<Sounds>();
         return go;
     }
@@ -64,10 +59,7 @@ public static partial class Scenes
     {
         GameObject zone = Child(go, path);
         zone.layer = LayerMask.NameToLayer("Monster");
-        BoxCollider2D box = zone.AddComponent<BoxCollider2D>();
-        box.isTrigger = true;
-        box.size = size;
-        box.offset = offset;
+        Trigger(zone, size, offset);
         return zone;
     }
 
@@ -151,14 +143,9 @@ public static partial class Scenes
     {
         const float WIDTH = 512f, PIT = 256f, HEIGHT = 256f;
         GameObject go = new GameObject("Trap22");
-        FloorTrapGeneration piece = go.AddComponent<FloorTrapGeneration>();
-        piece.nameId = "Trap22";
-        piece.groupId = "Pit"; // a pit: the traps that hang over floors do not count it as one
+        FloorTrapGeneration piece = Place<FloorTrapGeneration>(go, "Trap22", "Pit", WIDTH, HEIGHT); // a pit: the traps that hang over floors do not count it as one
         piece.altGroupId = "SnapFloor";
-        piece.chance = 1;
         piece.isSwitchOffDeltaHeight = true;
-        piece.bounds = new Bounds(Vector3.zero, new Vector3(WIDTH, HEIGHT, 0f));
-        piece.renderBounds = piece.bounds;
         go.AddComponent<Sounds>();
         foreach (float side in new[] { -1f, 1f })
         {
@@ -188,10 +175,7 @@ public static partial class Scenes
         GameObject go = MonsterPiece<MonsterRunGeneration>("Trap23", "Monster", 160f, 120f);
         Rigidbody2D body = go.AddComponent<Rigidbody2D>();
         body.isKinematic = true;
-        BoxCollider2D reach = go.AddComponent<BoxCollider2D>();
-        reach.isTrigger = true;
-        reach.size = new Vector2(240f, 200f);
-        reach.offset = new Vector2(0f, 100f);
+        Trigger(go, new Vector2(240f, 200f), new Vector2(0f, 100f));
         MonsterSkeleton(go, "SkeletonSprite");
         go.AddComponent<AttackMarker>().markerGroup = "RunMonster";
         Trap_23_Crab crab = go.AddComponent<Trap_23_Crab>();
@@ -208,18 +192,10 @@ public static partial class Scenes
     {
         GameObject go = new GameObject("Trap27");
         go.layer = LayerMask.NameToLayer("Monster");
-        CeilingTrapGeneration piece = go.AddComponent<CeilingTrapGeneration>();
-        piece.nameId = "Trap27";
-        piece.groupId = "Monster";
-        piece.chance = 1;
-        piece.bounds = new Bounds(Vector3.zero, new Vector3(256f, 256f, 0f));
-        piece.renderBounds = piece.bounds;
+        Place<CeilingTrapGeneration>(go, "Trap27", "Monster", 256f, 256f);
         go.AddComponent<Sounds>();
         // What it sees: a tall trigger from the monster down to the floors under it.
-        BoxCollider2D sight = go.AddComponent<BoxCollider2D>();
-        sight.isTrigger = true;
-        sight.size = new Vector2(1000f, 1400f);
-        sight.offset = new Vector2(-300f, -600f);
+        Trigger(go, new Vector2(1000f, 1400f), new Vector2(-300f, -600f));
         GameObject monster = Child(go, "Monster");
         MonsterSkeleton(monster, "SkeletonSprite");
         Child(monster, "Point").transform.localPosition = new Vector3(0f, -110f, 0f);
@@ -289,12 +265,7 @@ public static partial class Scenes
     static GameObject SpecialAttack(string nameId, Trap_SpecialAttack.TypeAttack type, params string[] monsters)
     {
         GameObject go = new GameObject(nameId);
-        SpecialAttackGeneration piece = go.AddComponent<SpecialAttackGeneration>();
-        piece.nameId = nameId;
-        piece.groupId = GenerationObjectGroupId.SpecialAttack;
-        piece.chance = 1;
-        piece.bounds = new Bounds(new Vector3(0f, 150f, 0f), new Vector3(200f, 300f, 0f));
-        piece.renderBounds = piece.bounds;
+        Place<SpecialAttackGeneration>(go, nameId, GenerationObjectGroupId.SpecialAttack, 200f, 300f, 150f);
         go.AddComponent<Sounds>();
         Trap_SpecialAttack attack = go.AddComponent<Trap_SpecialAttack>();
         attack.type = type;

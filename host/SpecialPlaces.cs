@@ -60,28 +60,6 @@ public static partial class Scenes
         };
     }
 
-    /// <summary>A generated piece without a body of its own (it stands on the floors).</summary>
-    static T Place<T>(GameObject go, string nameId, string groupId, float width, float height) where T : GenerationObject
-    {
-        T piece = go.AddComponent<T>();
-        piece.nameId = nameId;
-        piece.groupId = groupId;
-        piece.chance = 1;
-        piece.bounds = new Bounds(Vector3.zero, new Vector3(width, height, 0f));
-        piece.renderBounds = piece.bounds;
-        return piece;
-    }
-
-    /// <summary>A trigger box of the object (a zone that does not carry the clones).</summary>
-    static BoxCollider2D Trigger(GameObject go, Vector2 size, Vector2 offset)
-    {
-        BoxCollider2D zone = go.AddComponent<BoxCollider2D>();
-        zone.isTrigger = true;
-        zone.size = size;
-        zone.offset = offset;
-        return zone;
-    }
-
     /// <summary>The record mark: a clone figure that a passing clone touches, and the biomass it pays. Its
     /// trigger lies right of the centre, above the floor and inside the bounds, so that only a clone enters it
     /// (the trap's expa zone stands at its centre, the pieces beside it touch its bounds).</summary>

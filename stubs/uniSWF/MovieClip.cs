@@ -15,6 +15,7 @@ namespace pumpkin.swf
 
 		int _current = 1, _total = 1;
 		readonly List<KeyValuePair<string, int>> _labels = new List<KeyValuePair<string, int>>();
+		bool _isState; // stopped by the code on a label: a blank clip gets no more labels
 
 		/// <summary>0 stopped, 1 playing forward, 2 playing backward.</summary>
 		public int playState = 1;
@@ -81,8 +82,6 @@ namespace pumpkin.swf
 		{
 			foreach (var kv in _labels) if (kv.Key == label) { setFrame(kv.Value); return; }
 		}
-
-		bool _isState;
 
 		/// <summary>Shows the frame (clamped to 1..totalFrames) without changing whether the clip plays.</summary>
 		public void setFrame(int frame) { _current = Math.Max(1, Math.Min(frame, _total)); }
