@@ -252,6 +252,8 @@ public class AppManager : MonoBehaviour
     private void _ShowMenu()
     {
         stateGame = StateGame.MENU;
+        // The level's time stands still while the menu is shown; the run's start sets it going.
+        Time.timeScale = 0f;
         StorageProperty storage = Reference.storage;
         string page;
         if (storage != null && storage.isFirstStart && storage.classDetail != null && storage.classDetail.Length > 1)

@@ -94,7 +94,8 @@ public class MonoBehaviourExtension : MonoBehaviour {
 
     /// <summary>
     /// Calls the action after the given seconds of game time (a delegate counterpart of
-    /// Invoke(string, float)).
+    /// Invoke(string, float)); the GUI's own calls count real time, so they run while the level's
+    /// time stands still (the menus, the pause).
     /// </summary>
     public void Invoke(Action act, float seconds) {
         Coroutine c = null;
@@ -103,7 +104,7 @@ public class MonoBehaviourExtension : MonoBehaviour {
     }
 
     IEnumerator _CoroutineInvoke(Action act, float seconds, Func<Coroutine> self) {
-        if (seconds > 0f) yield return new WaitForSeconds(seconds);
+        if (seconds > 0f) yield return this is PageGUI || this is GUIManager ? new WaitForSecondsRealtime(seconds) : (object)new WaitForSeconds(seconds);
         else yield return null;
         Coroutine c = self();
         _actionInvokes.RemoveAll(p => p.Value == c);

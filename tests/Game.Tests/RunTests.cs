@@ -211,6 +211,17 @@ public class RunTests
     }
 
     [Fact]
+    public void ARunStartedAfterAWaitOnTheBeginScreenReachesTheFinish()
+    {
+        Menu(isFirstStart: false);
+        Runner.Step(300); // the level's time stands still while the menu is shown
+        Assert.Empty(Persona.instCounter);
+        Runner.Execute("click BeginScreen/*/right/down/runButton");
+        Assert.True(RunUntil(() => Page("FinishScreen"), 4000));
+        Assert.True(Reference.storage.distanceRecord > 0.0);
+    }
+
+    [Fact]
     public void BoostersPickedOnTheBeginScreenAreBoughtWhenTheRunStarts()
     {
         Menu(1000, false, 2);
