@@ -74,16 +74,19 @@ public class AppFlowTests
     [Fact]
     public void ChosenLanguageIsShownAndKeptAfterRestart()
     {
+        string Label() => GameObject.Find("StartScreen/singlePlayerButton/Label").GetComponent<UnityEngine.UI.Text>().text;
         string data = Start();
         Type("key Escape", "click StartScreen/languageButton", "frames 5");
         Assert.Equal("LanguageSelectionScreen", Reference.gui.TopActivePage);
-        Type("click GUI_Popups/SelectLanguageWindow/English", "click GUI_Popups/SelectLanguageWindow/ButtonClose", "frames 30");
+        Type("click GUI_Popups/SelectLanguageWindow/Russian", "click GUI_Popups/SelectLanguageWindow/ButtonClose", "frames 30");
         Assert.Equal("StartScreen", Reference.gui.TopActivePage);
-        Assert.Equal("Single player", GameObject.Find("StartScreen/singlePlayerButton/Label").GetComponent<UnityEngine.UI.Text>().text);
+        Assert.Equal("Одиночная игра", Label());
 
         Start(data);
-        Assert.Equal("English", Reference.storage.activeLanguage);
-        Assert.Equal("English", Localization.activeLanguageName);
+        Assert.Equal("Russian", Reference.storage.activeLanguage);
+        Assert.Equal("Одиночная игра", Label());
+        Type("click StartScreen/languageButton", "frames 5", "click GUI_Popups/SelectLanguageWindow/English", "frames 5");
+        Assert.Equal("Single player", Label());
     }
 
     [Fact]
