@@ -2,19 +2,14 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The log of the in-game console (ZenmeNix.Console shows it): LogConsole adds a line and writes
-/// it to the game's log too; Clear empties it.
+/// The log of the in-game console: LogConsole adds a line and writes it to the game's log too;
+/// Clear empties it.
 /// </summary>
 public static class DebugConsole
 {
     private const int MAX_LINES = 200;
 
     private static List<string> _lines = new List<string>();
-
-    public static IList<string> lines
-    {
-        get { return _lines.AsReadOnly(); }
-    }
 
     public static void LogConsole(object message)
     {

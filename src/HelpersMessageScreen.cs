@@ -10,7 +10,6 @@ public class HelpersMessageScreen : PageGUI {
 	private string _description;
 	private string _head;
 	private int _ico;
-	private Sprite _icoSprite;
 	private bool _isLocalizeHead = true;
 	private bool _isLocalizeDescription = true;
 	private Action _closeCallback;
@@ -51,7 +50,6 @@ public class HelpersMessageScreen : PageGUI {
 		Create (screenCall, head, description, 0);
 		if (isNew) {
 			HelpersMessageScreen helpersMessage = (Reference.gui.GetPage (typeof(HelpersMessageScreen).Name) as HelpersMessageScreen);
-			helpersMessage._icoSprite = ico;
 			helpersMessage._isLocalizeHead = isLocalizeHead;
 			helpersMessage._isLocalizeDescription = isLocalizeDescription;
 			helpersMessage._closeCallback = closeCallback;

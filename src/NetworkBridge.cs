@@ -25,7 +25,6 @@ public class NetworkBridge : MonoBehaviour
     private bool _isRegistered;
 
     public Address netAddress { get { return _address; } }
-    public bool isRemote { get { return _isRemote; } }
     public LevelNetworkManager net { get { return Reference.network; } }
 
     static string _Key(Address a)

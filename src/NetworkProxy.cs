@@ -1,10 +1,6 @@
 using UnityEngine;
 
 /// <summary>
-/// Base for networked objects; subclasses override the side-specific hooks instead of the Unity
-/// messages.
-/// </summary>
-/// <summary>
 /// Older name of the proxy type of objects that make their network copy themselves.
 /// </summary>
 public static class PhotonNetworkType
@@ -12,6 +8,10 @@ public static class PhotonNetworkType
 	public const NetworkProxy.Type MULTIPLAY = NetworkProxy.Type.BRIDGE;
 }
 
+/// <summary>
+/// Base for networked objects; subclasses override the side-specific hooks instead of the Unity
+/// messages.
+/// </summary>
 public class NetworkProxy : Photon.MonoBehaviour
 {
 	//-----------------------------------

@@ -7,8 +7,8 @@ namespace ZenmeNix
 {
 	/// <summary>
 	/// The in-game command console. It makes a CommandConsoleControl for itself, runs each typed
-	/// line through it (the first word is the command, the rest its parameters) and shows the
-	/// output that commands write with DebugConsole.LogConsole. Its options (virtual keyboard size,
+	/// line through it (the first word is the command, the rest its parameters); the commands write
+	/// their output with DebugConsole.LogConsole. Its options (virtual keyboard size,
 	/// start on load, pause while open) are kept in PlayerPrefs under "Console/". The host types a
 	/// line with Console.Type.
 	/// </summary>
@@ -81,19 +81,6 @@ namespace ZenmeNix
 				}
 				return _control;
 			}
-		}
-
-		public bool isOpen
-		{
-			get { return _isOpen; }
-		}
-
-		/// <summary>
-		/// What the console shows: the lines written with DebugConsole.LogConsole.
-		/// </summary>
-		public IList<string> output
-		{
-			get { return DebugConsole.lines; }
 		}
 
 		public void Open()
