@@ -52,7 +52,7 @@ public static class Runner
         if (EngineHost.QuitRequested) Quit = true;
     }
 
-    /// <summary>Carries out one typed line: frames N, key NAME, click PATH, touch PATH, drag PATH DX DY [HOLD], console TEXT, partner KEY=VALUE..., network on|off, state, quit.</summary>
+    /// <summary>Carries out one typed line: frames N, key NAME, click PATH, touch PATH, drag PATH DX DY [HOLD], console TEXT, partner KEY=VALUE...|leave, network on|off, state, quit.</summary>
     public static void Execute(string line)
     {
         line = line.Trim();
@@ -96,7 +96,7 @@ public static class Runner
                 Quit = true;
                 break;
             default:
-                Print("lines: frames N | key NAME | click PATH | touch PATH | drag PATH DX DY [HOLD] | console TEXT | partner KEY=VALUE... | network on|off | state | quit");
+                Print("lines: frames N | key NAME | click PATH | touch PATH | drag PATH DX DY [HOLD] | console TEXT | partner KEY=VALUE...|leave | network on|off | state | quit");
                 break;
         }
     }
@@ -158,10 +158,12 @@ public static class Runner
         Touch(parts[0], dx, dy, parts.Length > 3 && int.TryParse(parts[3], out int hold) ? hold : 0);
     }
 
-    /// <summary>The player of another device in the Photon room (joined on its first line) sets its shared values, as its game would.</summary>
+    /// <summary>The player of another device in the Photon room (joined on its first line) sets its shared values, as its game would; `leave` takes it out of the room.</summary>
     static void Partner(string values)
     {
-        PhotonPlayer partner = PhotonNetwork.playerList.FirstOrDefault(p => !p.isLocal) ?? PhotonNetwork.JoinOtherPlayer("Partner");
+        PhotonPlayer partner = PhotonNetwork.playerList.FirstOrDefault(p => !p.isLocal);
+        if (values == "leave") { if (!PhotonNetwork.LeaveOtherPlayer(partner)) Print("partner: not in a room"); Step(1); return; }
+        partner ??= PhotonNetwork.JoinOtherPlayer("Partner");
         if (partner == null) { Print("partner: not in a room"); return; }
         var properties = new ExitGames.Client.Photon.Hashtable();
         foreach (string pair in values.Split(' ', StringSplitOptions.RemoveEmptyEntries))

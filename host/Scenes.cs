@@ -12,6 +12,7 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("UGUI/GUI_Social_DailyStats", DailyStats);
         EngineHost.RegisterPrefab("UGUI/GUI_Popups", Popups);
         EngineHost.RegisterPrefab("GUI_Popups", Popups);
+        EngineHost.RegisterPrefab("GUI_Messages", Messages);
         EngineHost.RegisterScene(App.SCENE_ABOUT, About);
         EngineHost.RegisterScene(App.SCENE_STORY, Story);
         EngineHost.RegisterScene(App.SCENE_STORY_LOCATION, StoryLocation);
@@ -118,6 +119,19 @@ public static partial class Scenes
             item.transform.SetParent(window.transform, false);
             item.AddComponent<LanguageButton>().languageID = language.id;
         }
+        return go;
+    }
+
+    /// <summary>The popup messages: the manager, its camera and a popup for each message the game shows, with the header,
+    /// title and icon it fills (blank art).</summary>
+    static GameObject Messages()
+    {
+        GameObject go = Blank("GUI_Messages", null);
+        go.AddComponent<PopupMessagesManager>();
+        Blank("Camera", go.transform);
+        foreach (string name in new[] { "RewardMessage", "NewLocationMessage", "NewWeaponMessage", "NewBoosterMessage", "MutantAttackMessage",
+            "DronAttackMessage", "Coop_Player2ConnectedBackMessage", "Coop_WaitingForPlayer2Message", "Coop_Player2KilledMessage", "Coop_Player2DisconnectedMessage" })
+            Blank(name, go.transform).AddComponent<PopupMessage>(); // its header, title and icon: blank children of those names
         return go;
     }
 

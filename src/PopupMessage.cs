@@ -101,6 +101,7 @@ public class PopupMessage : MonoBehaviour
             yield return null;
         }
 
+        D.Log("[PopupMessage] Shown: " + _data);
         yield return StartCoroutine(Helpers.PauseForSeconds(ttl));
         GUIManager.PlaySoundNotChannel(audioOnHide);
 
@@ -110,6 +111,7 @@ public class PopupMessage : MonoBehaviour
             yield return null;
         }
 
+        D.Log("[PopupMessage] Hidden: " + _data);
         Reference.mess.Send(GameEvent.POPUP_MESSAGE_HIDDEN, new MessageEvent(_data));
     }
 }

@@ -33,7 +33,7 @@ public class PopupMessagesManager : MonoBehaviour
     {
         GUIAnimSystem.Instance.m_AutoAnimation = false;
         Helpers.InstantiateFromResources("EventSystem");
-        _guiContainer = Helpers.InstantiateFromResources("GUI_Messages");
+        if (_guiContainer == null) _guiContainer = Helpers.InstantiateFromResources("GUI_Messages");
 
         if (_msgQueue == null)
         {

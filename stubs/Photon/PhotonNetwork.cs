@@ -153,6 +153,14 @@ public static class PhotonNetwork
 		return player;
 	}
 
+	/// <summary>Stand-in only: the player of another device leaves the room (OnPhotonPlayerDisconnected on the next frame); false when it is not in it.</summary>
+	public static bool LeaveOtherPlayer(PhotonPlayer player)
+	{
+		if (!_others.Remove(player)) return false;
+		_SendToAllLater("OnPhotonPlayerDisconnected", player);
+		return true;
+	}
+
 	public static PhotonPlayer[] otherPlayers { get { return new PhotonPlayer[0]; } }
 
 	public static int countOfPlayers { get { return inRoom ? 1 : 0; } }

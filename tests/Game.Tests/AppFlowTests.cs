@@ -168,6 +168,10 @@ public class AppFlowTests
             Assert.False(Reference.net.local.Value.isLoadedAndWaitOther);
             Assert.NotEmpty(Persona.instCounter);
             Assert.All(Persona.instCounter, p => Assert.Contains(p.GetComponent<PersonaNetworkProxy>(), PersonaNetworkProxy.insts));
+
+            Type("partner leave", "frames 150"); // its popup, then the lobby again
+            Assert.Contains(Runner.Output, l => l.StartsWith("[PopupMessage] Hidden: PopupMessageData object: [name=Coop_Player2DisconnectedMessage"));
+            Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
             Assert.DoesNotContain(Runner.Output, l => l.StartsWith("Exception"));
         }
         finally

@@ -110,6 +110,18 @@ public class ServiceTests
         Assert.Null(Saved("biomassa"));
     }
 
+    // The GUI_Messages popups: the console's location popups are shown one after the other, each with its location's name.
+    [Fact]
+    public void PopupMessagesShowOneAfterTheOther()
+    {
+        NewStart();
+        Runner.Execute("console pml");
+        Runner.Step(200);
+        Func<string, string, string> popup = (shown, title) => "[PopupMessage] " + shown + ": PopupMessageData object: [name=NewLocationMessage, header=, title=" + title + ", sprite(is null?)=True]";
+        Assert.Equal(new[] { popup("Shown", "Sewers"), popup("Hidden", "Sewers"), popup("Shown", "Location 2"), popup("Hidden", "Location 2") },
+            Runner.Output.Where(l => l.StartsWith("[PopupMessage]")));
+    }
+
     // (4) Daily stats and rewards.
     [Fact]
     public void DailyStatsOpenOnNewBonusDateAndRewardIsPaidOnce()
