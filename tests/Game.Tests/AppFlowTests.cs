@@ -166,11 +166,15 @@ public class AppFlowTests
             Assert.Equal(0f, Time.timeScale);
             Assert.True(Reference.net.local.Value.isLoadedChunk); // its floors are ready: it waits for the partner's
 
-            Type("partner isChunk=true isLoaded=true", "frames 300"); // the partner has loaded too: _BeginGame to all
+            Type("partner isChunk=true isLoaded=true", "frames 60"); // the partner has loaded too: _BeginGame to all
             Assert.Equal(1f, Time.timeScale);
             Assert.False(Reference.net.local.Value.isLoadedAndWaitOther);
             Assert.NotEmpty(Persona.instCounter);
             Assert.All(Persona.instCounter, p => Assert.Contains(p.GetComponent<PersonaNetworkProxy>(), PersonaNetworkProxy.insts));
+
+            Type("partner leave", "frames 150"); // its popup, then the lobby again
+            Assert.Contains(Runner.Output, l => l.StartsWith("[PopupMessage] Hidden: PopupMessageData object: [name=Coop_Player2DisconnectedMessage"));
+            Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
             Assert.DoesNotContain(Runner.Output, l => l.StartsWith("Exception"));
         }
         finally
