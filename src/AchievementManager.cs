@@ -41,16 +41,23 @@ public class AchievementManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Progress only grows: a lower value than the kept one is ignored.
+    /// Progress only grows: a lower value than the kept one is ignored. A change is saved, as the
+    /// callers set achievements after their save.
     /// </summary>
     public void SetAchievement(string name, float value)
     {
+        bool changed = false;
         for (int i = 0; i < achievements.Length; i++)
         {
             if (achievements[i].name == name && value > _GetProgress(i))
             {
                 _SetProgress(i, value);
+                changed = true;
             }
+        }
+        if (changed)
+        {
+            Reference.storage.Save();
         }
     }
 
@@ -98,6 +105,7 @@ public class AchievementManager : MonoBehaviour
         {
             _Send(id);
         }
+        storage.Save();
     }
 
     private double _GetProgress(int index)

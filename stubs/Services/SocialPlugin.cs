@@ -1,8 +1,10 @@
-// Stand-in for the game platform's SocialPlugin plug-in (Google Play Games sign-in, leaderboards, achievements, saved games): the player is never signed in; sign-in attempts raise AuthenticationEvent(false) and loads answer with nothing found.
+// Stand-in for the game platform's SocialPlugin plug-in (Google Play Games sign-in, leaderboards, achievements, saved games): it signs the player in through the Play Games stand-in while the device has internet, and reports and loads go there (kept in memory); no saved games.
 using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
+using UnityEngine.SocialPlatforms.Impl;
+using GooglePlayGames;
 using GooglePlayGames.BasicApi;
 
 namespace ZenmeNix
@@ -22,21 +24,23 @@ namespace ZenmeNix
 			}
 		}
 
-		/// <summary>True once the player is signed in: never, here.</summary>
+		/// <summary>True while the player is signed in.</summary>
 		public static bool Init { get; private set; }
 
 		/// <summary>Raised after each sign-in attempt with its result.</summary>
 		public static event Action<bool> AuthenticationEvent;
 
-		/// <summary>Activates Play Games as the social platform and tries to sign the player in; on the next frame AuthenticationEvent(false) is raised, as no account can be reached.</summary>
+		static PlayGamesPlatform Games { get { return PlayGamesPlatform.Instance; } }
+
+		/// <summary>Activates Play Games as the social platform and signs the player in (it succeeds while the device has internet); on the next frame AuthenticationEvent gets the result.</summary>
 		public void StartService(bool silent = false, bool enableSavedGames = false)
 		{
-			Debug.Log(LogPrefix + "StartService (silent = " + silent + ", savedGames = " + enableSavedGames + "): no Play Games account, not signed in");
-			GooglePlayGames.PlayGamesPlatform.Activate();
-			StandInFrameQueue.Next(() =>
+			Debug.Log(LogPrefix + "StartService (silent = " + silent + ", savedGames = " + enableSavedGames + ")");
+			PlayGamesPlatform.Activate().localUser.Authenticate(success =>
 			{
-				Init = false;
-				if (AuthenticationEvent != null) AuthenticationEvent(false);
+				Init = success;
+				Debug.Log(LogPrefix + (success ? "signed in as " + Games.localUser.userName : "not signed in: no internet"));
+				if (AuthenticationEvent != null) AuthenticationEvent(success);
 			});
 		}
 
@@ -44,41 +48,42 @@ namespace ZenmeNix
 		{
 			Debug.Log(LogPrefix + "StopService");
 			Init = false;
+			Games.SignOut();
 		}
 
 		public void ShowLeaderboardUI()
 		{
-			Debug.Log(LogPrefix + "ShowLeaderboardUI skipped: not signed in");
+			if (Init) Games.ShowLeaderboardUI();
+			else Debug.Log(LogPrefix + "ShowLeaderboardUI skipped: not signed in");
 		}
 
 		public void ShowAchievementsUI()
 		{
-			Debug.Log(LogPrefix + "ShowAchievementsUI skipped: not signed in");
+			if (Init) Games.ShowAchievementsUI();
+			else Debug.Log(LogPrefix + "ShowAchievementsUI skipped: not signed in");
 		}
 
 		public void ShowSelectSavedGameUI(string title, int maxDisplayedSavedGames, bool showCreateSaveUI, bool showDeleteSaveUI)
 		{
-			Debug.Log(LogPrefix + "ShowSelectSavedGameUI '" + title + "' skipped: not signed in");
+			Debug.Log(LogPrefix + "ShowSelectSavedGameUI '" + title + "' skipped: no saved games here");
 		}
 
-		/// <summary>Achievement progress needs a signed-in player: it is not recorded.</summary>
+		/// <summary>Sends an achievement's progress to Play Games, which keeps it while the player is signed in.</summary>
 		public void ReportProgress(string achievementId, double progress)
 		{
-			Debug.Log(LogPrefix + "ReportProgress " + achievementId + " = " + progress + " skipped: not signed in");
+			Games.ReportProgress(achievementId, progress, success => Debug.Log(LogPrefix + "ReportProgress " + achievementId + " = " + progress + ": " + (success ? "sent" : "not signed in")));
 		}
 
-		/// <summary>Loads the top scores of a leaderboard: none can be loaded, the callback gets an empty list on the next frame.</summary>
+		/// <summary>Loads the top scores of a leaderboard (the player's own row, when one was reported) on the next frame.</summary>
 		public void LoadTopScores(string leaderboardId, LeaderboardCollection collection, LeaderboardTimeSpan timeSpan, int rowCount, Action<IScore[]> callback)
 		{
-			Debug.Log(LogPrefix + "LoadTopScores " + leaderboardId + ": not signed in, no scores");
-			if (callback != null) StandInFrameQueue.Next(() => callback(new IScore[0]));
+			Games.LoadScores(leaderboardId, callback);
 		}
 
-		/// <summary>Loads the player's own score: fails (success false, no leaderboard) on the next frame.</summary>
+		/// <summary>Loads the player's own score on the next frame: success and the leaderboard with it, or false and null when there is none.</summary>
 		public void LoadLocalUserScore(string leaderboardId, UserScope userScope, TimeScope timeScope, Action<ILeaderboard, bool> callback)
 		{
-			Debug.Log(LogPrefix + "LoadLocalUserScore " + leaderboardId + ": not signed in");
-			if (callback != null) StandInFrameQueue.Next(() => callback(null, false));
+			Games.LoadScores(leaderboardId, scores => callback?.Invoke(scores.Length > 0 ? new Leaderboard(scores[0]) : null, scores.Length > 0));
 		}
 
 		/// <summary>The score of that user in the list, or null.</summary>

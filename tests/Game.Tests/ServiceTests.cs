@@ -14,8 +14,8 @@ public class ServiceTests
     const string REWARD_YESTERDAY = "click GUI_Social_DailyStats/RowRewards/6/RewardButton";
 
     /// <summary>A new start of the game on its own saved data. What the game keeps in statics for the
-    /// app's run (the daily stats columns, the reminders' once-a-run flags, the chosen weapon) starts afresh, as in a new process.</summary>
-    static void NewStart()
+    /// app's run (the daily stats columns, the reminders' once-a-run flags, the chosen weapon) starts afresh, as in a new process; data keeps the saved values of an earlier start.</summary>
+    static string NewStart(string data = null)
     {
         typeof(SocialDailyStatsScreen).GetField("_dataColumnes", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         typeof(RemindersManager).GetField("isLocalNotificationsScheduled", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
@@ -23,7 +23,8 @@ public class ServiceTests
         typeof(RemindersManager).GetField("useLocalNotifications", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
         typeof(LevelManager).GetField("_selectedWeapon", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, StorageProperty.WeaponDetail.Weapon.NONE);
         Runner.Output.Clear();
-        Runner.Start(Directory.CreateTempSubdirectory().FullName);
+        Runner.Start(data ??= Directory.CreateTempSubdirectory().FullName);
+        return data;
     }
 
     /// <summary>Steps frames until the condition holds (backend answers come back from the thread pool).</summary>
@@ -56,14 +57,14 @@ public class ServiceTests
         return Runner.Output.Any(line => line.Contains(text));
     }
 
-    /// <summary>The backend holds a daily score of the (not signed-in) player for yesterday.</summary>
+    /// <summary>The backend holds a daily score of the (signed-in) player for yesterday.</summary>
     static void ReportScoreYesterday(int score)
     {
         Func<DateTime> clock = ParseCloud.Clock;
         try
         {
             ParseCloud.Clock = () => clock().AddDays(-1);
-            ParseCloud.CallFunctionAsync<string>("reportDailyScore", new System.Collections.Generic.Dictionary<string, object> { { "value", score } }).Wait();
+            ParseCloud.CallFunctionAsync<string>("reportDailyScore", new System.Collections.Generic.Dictionary<string, object> { { "value", score }, { "gpgsUserId", Environment.UserName } }).Wait();
         }
         finally
         {
@@ -233,20 +234,49 @@ public class ServiceTests
         Assert.Equal(10000 - 300, Reference.storage.biomassa); // the begin screen's balance saw the unlock
     }
 
-    // (3) Achievements and leaderboards.
+    // (3) Achievements and leaderboards: signed in at the start (the device has internet), a run sends what it reached and its score.
     [Fact]
-    public void AchievementIsRecordedAndButtonsTakeTheNotSignedInPath()
+    public void SignedInRunSendsItsAchievementsAndScoreThatTheButtonsShow()
     {
         NewStart();
-        Runner.Execute("click StartScreen/achievementsButton");
-        Runner.Execute("click StartScreen/leaderboardButton");
-        Assert.Equal(3, Runner.Output.Count(line => line.StartsWith("[SocialPlugin] StartService") && line.EndsWith("not signed in")));
+        Assert.True(StepUntil(() => SocialPlugin.Init));
         Runner.Execute("console gb");
         StartSingle("GameScreen");
         Assert.True(StepUntil(() => Reference.gui.TopActivePage == "FinishScreen", 3000));
         Runner.Step(30);
-        Assert.True(Printed("[AchievementManager] Achievement reached: groupBiomassCollector achievement_biomass_1000"));
-        Assert.Contains("achievement_biomass_1000", Reference.storage.failToSendAchievements);
+        Assert.True(Printed("[SocialPlugin] ReportProgress achievement_biomass_1000 = 100: sent"));
+        Runner.Execute("click FinishScreen/*/mainPanel/achievementsButton");
+        Runner.Execute("click FinishScreen/*/mainPanel/leaderboardButton");
+        Assert.True(Printed("achievement_biomass_1000 100%"));
+        Assert.True(Printed("leaderboard_distance: 1. " + Environment.UserName));
+    }
+
+    // Signed out and offline, what a run reached waits in failToSendAchievements (saved); after a restart online it is sent at the finish.
+    [Fact]
+    public void OfflineAchievementsWaitSavedAndAreSentAtALaterFinish()
+    {
+        string data = NewStart();
+        try
+        {
+            Runner.Execute("console slo");
+            Runner.Execute("network off");
+            Runner.Execute("console gb");
+            StartSingle("GameScreen");
+            Assert.True(StepUntil(() => Reference.gui.TopActivePage == "FinishScreen", 3000));
+            Runner.Step(30);
+            Assert.Equal("achievement_biomass_1000;achievement_biomass_10000;", Saved("failToSendAchievements"));
+        }
+        finally
+        {
+            Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+        }
+        NewStart(data);
+        StartSingle("BeginScreen");
+        Runner.Execute("click BeginScreen/*/right/down/runButton");
+        Assert.True(StepUntil(() => Reference.gui.TopActivePage == "FinishScreen", 3000));
+        Runner.Step(30);
+        Assert.True(Printed("[SocialPlugin] ReportProgress achievement_biomass_10000 = 100: sent"));
+        Assert.Equal("", Saved("failToSendAchievements"));
     }
 
     const string OBJECTIVE_ROWS = "GUI_Objectives/ObjectivesWindow/Container/Content/ScrollPanel/TableBodyScroll/";
