@@ -80,6 +80,7 @@ public class AppManager : MonoBehaviour
     #region Load
     public void LoadStartMenu()
     {
+        _LeaveNetworkGame();
         if (Application.loadedLevelName != App.SCENE_START)
         {
             _LoadScene(App.SCENE_START, StateGame.START_MENU);
@@ -186,6 +187,7 @@ public class AppManager : MonoBehaviour
     /// </summary>
     public void RestartLoadMenu()
     {
+        _LeaveNetworkGame();
         isSkipBeginScreen = false;
         string scene = Reference.level != null ? Application.loadedLevelName : App.SCENE_GAME;
         _LoadScene(scene, StateGame.MENU);
@@ -202,6 +204,18 @@ public class AppManager : MonoBehaviour
     #endregion
 
     #region Util
+    /// <summary>
+    /// Home, or the menu after a run, ends a network game: the Photon room is left the way the
+    /// network manager's error shut-down leaves it, so the next co-op game starts from a new room.
+    /// </summary>
+    private static void _LeaveNetworkGame()
+    {
+        if (Reference.net != null && Reference.net.isConnectToRoom)
+        {
+            Reference.net.Disconnect();
+        }
+    }
+
     private void _LoadScene(string sceneName, StateGame state)
     {
         Debug.Log("[AppManager] Load " + sceneName + " (" + state + ")");

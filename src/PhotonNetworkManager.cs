@@ -136,6 +136,9 @@ public abstract class PhotonNetworkManager : NetworkManager
     {
         _isWaitRoom = false;
         Debug.Log(_PREFIX + "OnJoinedRoom: " + PhotonNetwork.room.name);
+        // A new room starts from this player's info alone: what an earlier room shared (ready,
+        // loaded, paused) is dropped.
+        PhotonNetwork.SetPlayerCustomProperties(null);
         PhotonNetwork.SetPlayerCustomProperties(GetPlayerInfo());
         foreach (PhotonPlayer p in PhotonNetwork.playerList)
         {

@@ -135,6 +135,7 @@ public class AppFlowTests
     static void OpenCoopLobby()
     {
         Start();
+        Random.InitState(7); // which pieces the network game meets (and whether its clones die) is random
         Type("key Escape", "click StartScreen/multiPlayerButton", "frames 300");
         Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
     }
@@ -176,6 +177,38 @@ public class AppFlowTests
         finally
         {
             NetworkManager.isStaticSelectNetwork = false; // the choice is static and would outlive this test's program
+        }
+    }
+
+    /// <summary>Quick play makes a new room as master; a partner joins and is ready; the lobby waits for this
+    /// player's ready, then the network game begins and runs.</summary>
+    static void PlayCoopGame(string oldRoom)
+    {
+        Type(QUICK_PLAY, "frames 30", "partner actual=true level=2", "partner isReady=true", "frames 30");
+        Assert.True(PhotonNetwork.isMasterClient);
+        Assert.NotEqual(oldRoom, PhotonNetwork.room.name);
+        Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage);
+        Type("click " + LOBBY + "Player1/BottomPanel/Panel/ButtonReadyBorder/ButtonReady", "frames 30", "partner isChunk=true isLoaded=true", "frames 100");
+        Assert.Equal("GameScreen", Reference.gui.TopActivePage);
+        Assert.NotEqual(0f, Time.timeScale); // it runs (slowed when all clones have died)
+    }
+
+    [Fact]
+    public void CoopAgainAfterAGameAndHomeBeginsASecondNetworkGameInANewRoom()
+    {
+        try
+        {
+            OpenCoopLobby();
+            PlayCoopGame(null);
+            string room = PhotonNetwork.room.name;
+            Type("click GameScreen/PauseButton", "frames 30", "click PauseScreen/PlayButton/restartButton", "click RestartMessageScreen/*/window/okButton", "frames 100");
+            Type("click GUI_Begin_Coop/TopPanel/Left/ButtonHome", "frames 100", "click StartScreen/multiPlayerButton", "frames 300");
+            PlayCoopGame(room);
+            Assert.DoesNotContain(Runner.Output, l => l.StartsWith("Exception"));
+        }
+        finally
+        {
+            NetworkManager.isStaticSelectNetwork = false;
         }
     }
 
