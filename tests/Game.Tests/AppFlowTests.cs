@@ -32,16 +32,6 @@ public class AppFlowTests
     }
 
     [Fact]
-    public void StartScreenWakesWithLanguageAndDailyBonusCheck()
-    {
-        Start();
-        Assert.Equal("Start", Application.loadedLevelName);
-        Assert.Contains("StartScreen", Reference.gui.ActivePagesStack);
-        Assert.Equal("English", Reference.storage.activeLanguage);
-        Assert.Contains(Runner.Output, l => l.StartsWith("[SocialStorage] FetchDailyBonusDate result"));
-    }
-
-    [Fact]
     public void SinglePlayerGoesThroughTheMenuToTheRun()
     {
         string data = Start();

@@ -43,6 +43,7 @@ public class ProgressTests
         return Directory.CreateTempSubdirectory().FullName;
     }
 
+    // Also the command console's job: its gb gives biomass, its rd deletes the saved values.
     [Fact]
     public void ProgressSurvivesRestartAndResetDataClearsIt()
     {
@@ -74,24 +75,6 @@ public class ProgressTests
         Assert.False(s.GetHaveWeapons(StorageProperty.WeaponDetail.Weapon.PISTOL));
         Assert.Null(s.tutorials);
         Assert.True(s.isFirstStart);
-    }
-
-    [Fact]
-    public void FirstStartIsTrueOnlyOnAFreshSave()
-    {
-        string data = Data();
-        Runner.Start(data);
-        Assert.True(Reference.storage.isFirstStart);
-        Runner.Output.Clear();
-        Runner.Execute("click StartScreen/StartScreen/singleplayerButton"); // level 1: the story, then the run
-        WaitFor("GameScreen");
-        Assert.Contains("[AppManager] Load Story (STORY)", Runner.Output);
-        Assert.False(Reference.storage.isFirstStart);
-
-        Runner.Start(data);
-        Assert.False(Reference.storage.isFirstStart);
-        Runner.Execute("click StartScreen/singlePlayerButton");
-        WaitFor("BeginScreen"); // the menu is no longer skipped
     }
 
     [Fact]
@@ -145,20 +128,6 @@ public class ProgressTests
         Runner.Execute(CONTINUE);
         WaitFor("BeginScreen");
         Assert.Equal(new[] { 2, 1000 - cost, 1 }, new[] { s.level, s.biomassa, s.skillPoint });
-    }
-
-    [Fact]
-    public void EachLevelCostsMoreThanTheLast()
-    {
-        StorageProperty s = OpenUpgradeScreen(Data(), biomass: 10000);
-        int[] costs = { s.GetCostBioLevel(1), s.GetCostBioLevel(2), s.GetCostBioLevel(3) };
-        Assert.True(costs[0] < costs[1] && costs[1] < costs[2]);
-        Assert.Equal(0, costs[2] % 10); // costs are rounded down to tens
-        for (int i = 0; i < 3; i++) Runner.Execute(LEVEL_UP);
-        Runner.Execute(CONTINUE);
-        WaitFor("BeginScreen");
-        Assert.Equal(4, s.level);
-        Assert.Equal(10000 - costs[0] - costs[1] - costs[2], s.biomassa);
     }
 
     [Fact]

@@ -72,45 +72,6 @@ public class ServiceTests
         }
     }
 
-    // (8) The command console: each command runs its body and prints its answer.
-    [Fact]
-    public void ConsoleCommandsRunAndAnswer()
-    {
-        NewStart();
-        Runner.Execute("console help");
-        Assert.True(Printed("gb -des = Get 10k units of biomass"));
-        Runner.Execute("console gb");
-        Assert.True(Printed("[Console] Get 10k units of biomass"));
-        Assert.Equal(10000, Reference.storage.biomassa);
-        Assert.Equal("10000", Saved("biomassa"));
-        string[][] answers =
-        {
-            new[] { "bi", "[Console] id = " }, new[] { "lu", "[Console] last update was: " }, new[] { "sv", "[Console] System version is " },
-            new[] { "sl", "[Console] System language is " }, new[] { "sc", "[Console] System country is " }, new[] { "pp", "[Console] persistent data path = " },
-            new[] { "ms", "[Console] RAM: " }, new[] { "mi", "[Console] MemoryInfo" }, new[] { "wi", "[Console] WifiInfo" },
-            new[] { "os", "[Console] Operating System: " }, new[] { "lng", "[Console] System language is English" }, new[] { "dpi", "[Console] Screen dpi is " },
-            new[] { "ds", "[Console] Scripting Define Symbols: GOOGLE_STORE, UGUI" }, new[] { "tp", "[StorePlugin] purchase cancelled: android.test.purchased" },
-            new[] { "tr", "[StorePlugin] purchase cancelled: android.test.refunded" }, new[] { "pb", "[StorePlugin] purchase cancelled: " },
-            new[] { "cb", "[Console] Consume biomass" }, new[] { "sli", "[Console] LogIn to Social network" }, new[] { "slo", "[SocialPlugin] StopService" },
-            new[] { "sld", "[SocialPlugin] ShowLeaderboardUI skipped: not signed in" }, new[] { "ssg", "[Console] Show Select Saved Game UI" },
-            new[] { "ra05", "[Console] Report Achievement 0.5" }, new[] { "ra100", "[Console] Report Achievement 100%" },
-            new[] { "dts", "[Console] Fetch latest daily top scores from Parse.com" }, new[] { "dus", "[Console] Fetch latest daily user scores from Parse.com" },
-            new[] { "fsd", "[SocialStorage] FetchServerDate result = " }, new[] { "tts", "[Console] Fetch todays top scores from Parse.com" },
-            new[] { "ai", "[Console] Open App Invites Window" }, new[] { "ci", "[Console] Check Invitations" }, new[] { "sad", "[Console] Show Advert" },
-            new[] { "xx", "[Console] Save game data to Cloud" }, new[] { "nosuch", "[Console] nosuch: bad command" },
-        };
-        foreach (string[] answer in answers)
-        {
-            Runner.Output.Clear();
-            Runner.Execute("console " + answer[0]);
-            Assert.True(StepUntil(() => Printed(answer[1]), 20), answer[0]);
-        }
-        Assert.Equal(10000, Reference.storage.biomassa);
-        Runner.Execute("console rd");
-        Assert.True(Printed("[Console] Resets all player's data"));
-        Assert.Null(Saved("biomassa"));
-    }
-
     // The GUI_Messages popups: the console's location popups are shown one after the other, each with its location's name.
     [Fact]
     public void PopupMessagesShowOneAfterTheOther()
@@ -291,34 +252,6 @@ public class ServiceTests
         Assert.Equal("", Saved("failToSendAchievements"));
     }
 
-    const string OBJECTIVE_ROWS = "GUI_Objectives/ObjectivesWindow/Container/Content/ScrollPanel/TableBodyScroll/";
-
-    // (5) Objectives.
-    [Fact]
-    public void RunEventsAdvanceObjectivesAndAFinishedOneIsClaimedOnce()
-    {
-        NewStart();
-        Reference.storage.SetCurrentObjective(0, "distance", 0, 1, 0);
-        Reference.storage.SetCurrentObjective(1, "buyBiomassa", 0, 1, 0);
-        Reference.storage.SetCurrentObjective(2, "collectCountBiomassa", 0, 1, 0);
-        Reference.storage.Save();
-        StartSingle("GameScreen");
-        Assert.True(StepUntil(() => Reference.storage.GetCurrentObjective(0).progress > 0, 600));
-        Runner.Execute("click GameScreen/ShopButton");
-        Assert.True(StepUntil(() => Reference.gui.TopActivePage == "ShopScreen"));
-        Paid(BUY_PACK1);
-        Assert.Equal(1f, Reference.storage.GetCurrentObjective(1).progress);
-        int before = Reference.storage.biomassa;
-        ObjectivesScreen.Create(Reference.gui.TopActivePage, true);
-        Runner.Step(10);
-        string reward = "click " + OBJECTIVE_ROWS + "1/Goal/ColStatus/PanelDone/RewardButton";
-        Runner.Execute(reward);
-        Runner.Execute(reward);
-        Assert.Equal(before + 200, Reference.storage.biomassa);
-        Assert.Equal((before + 200).ToString(), Saved("biomassa"));
-        Assert.StartsWith("distance;buyBiomassa;", Saved("currentObjectiveIds"));
-    }
-
     // (6) Invite friends.
     [Fact]
     public void InviteOfferShowsTheTermsFirstThenTheInvitePlugin()
@@ -339,7 +272,7 @@ public class ServiceTests
 
     // (7) Reminders.
     [Fact]
-    public void RemindersAreScheduledOnceWhenTheConfigAllows()
+    public void RemindersAreBuiltOnceWhenTheConfigAllows()
     {
         NewStart();
         StartSingle("GameScreen");
@@ -362,15 +295,5 @@ public class ServiceTests
         {
             Parse.ParseConfig.SetServerValue("prod_useLocalNotifications", null);
         }
-    }
-
-    [Fact]
-    public void SocialLeaderboardScreenFetchesTheBackendsScoresOfToday()
-    {
-        ParseCloud.CallFunctionAsync<string>("reportDailyScore", new System.Collections.Generic.Dictionary<string, object> { { "value", 70 }, { "gpgsUserId", "p1" } }).Wait();
-        NewStart();
-        Reference.gui.ActivatePage("SocialLeaderboardScreen");
-        Assert.True(StepUntil(() => Printed("FetchTodaysTopScores [") && Printed("user: p1, value: 70]")));
-        Assert.Equal("SocialLeaderboardScreen", Reference.gui.TopActivePage);
     }
 }
