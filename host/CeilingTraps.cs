@@ -77,7 +77,7 @@ public static partial class Scenes
         go.layer = LayerMask.NameToLayer("Ignore Raycast"); // the clones' floor rays must not stop on its zone
         Trigger(go, new Vector2(250f, 200f), new Vector2(-25f, 100f)); // the lunge starts when a clone enters it
         Child(go, "Point");
-        go.AddComponent<AttackMarker>().markerGroup = "CeilingMonster"; // the weapon marker the trap hides when it dies
+        Marker(go, "CeilingMonster", 150f, 450f);
         GameObject monster = Child(go, "Monster");
         monster.transform.localPosition = new Vector3(0f, 760f, 0f); // hung at the ceiling, body downwards
         Child(monster, "SkeletonSprite").AddComponent<Spine.Unity.SkeletonAnimation>();

@@ -47,6 +47,7 @@ public static partial class Scenes
         GameObject network = GameObject.Find("_Network");
         Data(network.AddComponent<BridgeNetworkManager>());
         Reference.storage.GetGameItemDetail("addClone").prefab = Resources.Load<GameObject>("Network/Persona");
+        foreach (string name in new[] { "bomb", "gun" }) Reference.storage.GetGameItemDetail(name).prefab = Resources.Load<GameObject>("Items/" + name);
 
         GameObject camera = new GameObject("Camera");
         camera.tag = "MainCamera";

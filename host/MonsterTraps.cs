@@ -17,6 +17,9 @@ public static partial class Scenes
         EngineHost.RegisterPrefab("Gen/StandDron", () => Dron("StandDron", Trap_28_Dron.Mode.STAND));
         EngineHost.RegisterPrefab("Gen/Trap28Runner", () => Dron("Trap28Runner", Trap_28_Dron.Mode.RUNNER));
         EngineHost.RegisterPrefab("Gen/SpecialAttack", () => SpecialAttack("SpecialAttack", Trap_SpecialAttack.TypeAttack.MUTANT, "Gen/Trap23", "Gen/Trap20"));
+        EngineHost.RegisterPrefab("Items/AttackMarker", MarkerPrefab);
+        EngineHost.RegisterPrefab("Items/bomb", () => ItemBall("bomb", 1f, true));
+        EngineHost.RegisterPrefab("Items/gun", () => ItemBall("gun", 0f, false));
         EngineHost.RegisterPrefab("Gen/SpecialAttackDron", () => SpecialAttack("SpecialAttackDron", Trap_SpecialAttack.TypeAttack.DRON, "Gen/Trap28Runner"));
     }
 
@@ -63,6 +66,55 @@ public static partial class Scenes
         return zone;
     }
 
+    /// <summary>The weapon marker of a monster: the pooled marker shown y above it while a held item can hit
+    /// it (gunY: the height the gun's line of sight to the leading clone starts from).</summary>
+    static void Marker(GameObject go, string group, float y, float gunY)
+    {
+        AttackMarker marker = go.AddComponent<AttackMarker>();
+        marker.markerGroup = group;
+        marker.marker = Resources.Load<GameObject>("Items/AttackMarker");
+        marker.delta = new Vector2(0f, y);
+        marker.gunDelta = new Vector2(0f, gunY);
+    }
+
+    /// <summary>The marker: its background and a button per item (named as the item); a touch on a
+    /// button uses the item from the leading clone on the monster.</summary>
+    static GameObject MarkerPrefab()
+    {
+        GameObject go = new GameObject("AttackMarker");
+        Child(go, "Background").AddComponent<tk2dSlicedSprite>();
+        foreach (string item in new[] { "fist", "bomb", "gun" })
+        {
+            GameObject button = Child(go, "Markers/" + item);
+            button.layer = LayerMask.NameToLayer("Touchable");
+            button.AddComponent<tk2dSpriteAnimator>();
+            button.AddComponent<Touchable>();
+            Trigger(button, new Vector2(180f, 180f), Vector2.zero);
+        }
+        go.AddComponent<AttackMarkerController>();
+        return go;
+    }
+
+    /// <summary>A thrown or shot item, held 40 above the clone's feet: a ball that bursts on the first solid thing;
+    /// its damage zone (the bomb's burst, the gun's ball) hits what it meets (OnDamageGun).</summary>
+    static GameObject ItemBall(string name, float gravityScale, bool isBurstZone)
+    {
+        GameObject go = new GameObject(name);
+        go.AddComponent<Rigidbody2D>().gravityScale = gravityScale;
+        CircleCollider2D ball = go.AddComponent<CircleCollider2D>();
+        ball.isTrigger = true;
+        ball.radius = 20f;
+        ball.offset = new Vector2(0f, 40f);
+        Child(go, "Body").transform.localPosition = new Vector3(0f, 40f, 0f);
+        Child(go, "Body/BodyActive");
+        GameObject burst = Child(go, "Body/BodyDie");
+        burst.SetActive(false);
+        if (isBurstZone) Trigger(burst, new Vector2(240f, 240f), Vector2.zero);
+        (isBurstZone ? burst : go).AddComponent<DamageZoneMonster>().damage = 1f;
+        go.AddComponent<FlyBall>();
+        return go;
+    }
+
     /// <summary>The touch zone of a monster, raised to cover its body.</summary>
     static void MonsterTouch(GameObject parent, float width, float height, float y)
     {
@@ -101,7 +153,7 @@ public static partial class Scenes
         bite.effectType = DamageZone.EffectType.UNDEFINED; // BLOOD needs the clone prefab's effectBlood, which is not set
         bite.damage = 5f;
         MonsterLifeBar(go, 240f);
-        go.AddComponent<AttackMarker>().markerGroup = "RunMonster";
+        Marker(go, "RunMonster", 360f, 100f);
         go.AddComponent<Trap_19_RunMonster>().effectTouch = Effect("effectMonsterTouch");
         MonsterTouch(go, 220f, 240f, 110f);
         return go;
@@ -128,7 +180,7 @@ public static partial class Scenes
         sensor.layers = new[] { "Jump", "JumpClimb" };
         sensor.direction = new Vector2(0f, -20f);
         sensor.delay = 1;
-        go.AddComponent<AttackMarker>().markerGroup = "RunMonster";
+        Marker(go, "RunMonster", 260f, 50f);
         Trap_20_BombWorm worm = go.AddComponent<Trap_20_BombWorm>();
         worm.effectTouch = Effect("effectMonsterTouch");
         worm.effectExplode = Effect("effectMonsterExplode");
@@ -169,7 +221,7 @@ public static partial class Scenes
     }
 
     /// <summary>The crab: waits on the floor and leaps on the clone that comes near, riding it and
-    /// draining its life; touches kill it. Only triggers: the dead crab falls away.</summary>
+    /// draining its life; touches kill it. Only triggers: the dead crab falls away (and no item hurts it: no marker).</summary>
     static GameObject Crab()
     {
         GameObject go = MonsterPiece<MonsterRunGeneration>("Trap23", "Monster", 160f, 120f);
@@ -177,7 +229,6 @@ public static partial class Scenes
         body.isKinematic = true;
         Trigger(go, new Vector2(240f, 200f), new Vector2(0f, 100f));
         MonsterSkeleton(go, "SkeletonSprite");
-        go.AddComponent<AttackMarker>().markerGroup = "RunMonster";
         Trap_23_Crab crab = go.AddComponent<Trap_23_Crab>();
         crab.effectTouch = Effect("effectMonsterTouch");
         crab.damage = 3f;
@@ -196,10 +247,11 @@ public static partial class Scenes
         go.AddComponent<Sounds>();
         // What it sees: a tall trigger from the monster down to the floors under it.
         Trigger(go, new Vector2(1000f, 1400f), new Vector2(-300f, -600f));
+        Trigger(go, new Vector2(100f, 100f), Vector2.zero).isTrigger = false; // its body, solid for the bomb (clear of its own shots)
         GameObject monster = Child(go, "Monster");
         MonsterSkeleton(monster, "SkeletonSprite");
         Child(monster, "Point").transform.localPosition = new Vector3(0f, -110f, 0f);
-        go.AddComponent<AttackMarker>().markerGroup = "FlyingMonster";
+        Marker(go, "FlyingMonster", 220f, 0f);
         Trap_27_FlyingAss ass = go.AddComponent<Trap_27_FlyingAss>();
         ass.effectTouch = Effect("effectMonsterTouch");
         ass.effectExplode = Effect("effectMonsterExplode");

@@ -186,6 +186,8 @@ public static class Runner
         Print("roots: " + string.Join(", ", EngineHost.RootObjects().Select(o => o.name)));
         Print("page: " + (Reference.gui != null ? Reference.gui.TopActivePage : "-"));
         Print("saved: " + string.Join(", ", EngineHost.PlayerPrefsValues().Select(p => p.Key + "=" + p.Value)));
+        if (Reference.storage != null) // the manual items a run shows, with their stock
+            Print("items: " + string.Join(", ", Reference.storage.gameItems.Where(p => p.isGameEnable && p.isManualActivate).Select(p => p.name + "=" + p.amount)));
     }
 
     static string FindResources()

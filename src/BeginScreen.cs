@@ -116,6 +116,8 @@ public class BeginScreen : PageGUI
 
 	protected void OnStart()
 	{
+		// A run from this page starts at the first location: what an elevator carried is dropped.
+		Reference.storage.ClearLocationParam();
 		// On the first launch this screen is skipped and the game starts at once.
 		if (Reference.storage.isFirstStart)
 		{

@@ -386,6 +386,12 @@ public class GameScreen : PageGUI {
 			}
 		}
 
+		// The monsters' markers follow the stock of the items shown here and the clones' places.
+		foreach (MultiButtonLabelGUI button in _bonusButton) {
+			StorageProperty.ItemDetail itemDetail = Reference.storage.GetGameItemDetail (button.name);
+			AttackMarker.instCounter.ForEach (marker => marker.Refresh (itemDetail));
+		}
+
 		if (Reference.level.isLevelStart) {
 			if (Persona.instCounter.Count == 0) {
 				// Recovery offer waits one second and rechecks the count, so a character appearing

@@ -102,12 +102,13 @@ public class RunTests
 
     /// <summary>Plays on as a player would: touches every trap part ahead of the leading clone (a toxic flow and a
     /// conveyor once: a second touch turns them on again), swipes a hatch down, and sends a new clone from the game screen when
-    /// none is left. Returns the kinds of trap the run brought.</summary>
-    static HashSet<System.Type> PlayThrough(int frames)
+    /// none is left. Returns the kinds of trap the run brought. With a condition it stops once that holds, and leaves the
+    /// monsters that have a weapon marker to the items.</summary>
+    static HashSet<System.Type> PlayThrough(int frames, System.Func<bool> until = null)
     {
         var kinds = new HashSet<System.Type>();
         var once = new HashSet<Touchable>();
-        for (int i = 0; i < frames; i += 10)
+        for (int i = 0; i < frames && (until == null || !until()); i += 10)
         {
             Runner.Step(10);
             foreach (Trap trap in Object.FindObjectsOfType<Trap>()) kinds.Add(trap.GetType());
@@ -119,6 +120,7 @@ public class RunTests
             }
             foreach (Touchable part in Object.FindObjectsOfType<Touchable>().Where(t => t.gameObject.activeInHierarchy
                 && t.GetComponentInParent<Trap>() != null && t.GetComponentInParent<EndPlace>() == null && t.GetComponentInParent<Arsenal>() == null
+                && (until == null || t.GetComponentInParent<AttackMarker>() == null)
                 && t.transform.position.x > lead.transform.position.x - 100f && t.transform.position.x < lead.transform.position.x + 900f).ToArray())
             {
                 if (part.GetComponentInParent<Trap_6_Hatch>() != null)
@@ -246,18 +248,22 @@ public class RunTests
     [Fact]
     public void ManualItemsAreUsedFromTheGameScreenAndPaidFor()
     {
-        Menu(1000);
+        Menu(1000, false, 3);
+        Runner.Step(20);
+        Runner.Execute("click BeginScreen/*/helpers/#0/#5"); // defence (120)
+        Runner.Execute("click BeginScreen/*/helpers/#0/#3"); // fist (80)
+        Runner.Execute("click BeginScreen/*/right/down/runButton");
         Runner.Step(100);
         Runner.Execute(Item("addClone"));
         Assert.Equal(2, Persona.instCounter.Count);
-        Assert.Equal(950, Reference.storage.biomassa);
+        Assert.Equal(750, Reference.storage.biomassa);
         Runner.Execute(Item("defence"));
-        Assert.Equal(880, Reference.storage.biomassa);
+        Assert.Equal(680, Reference.storage.biomassa);
         StorageProperty.ItemDetail fist = Reference.storage.GetGameItemDetail("fist");
         int amount = fist.amount;
         Runner.Execute(Item("fist"));
         Assert.Equal(amount + 3, fist.amount);
-        Assert.Equal(840, Reference.storage.biomassa);
+        Assert.Equal(640, Reference.storage.biomassa);
 
         Reference.storage.biomassa = 10;
         Runner.Execute(Item("addClone"));
@@ -265,6 +271,25 @@ public class RunTests
         Assert.True(Reference.level.isPause);
         Assert.Equal(2, Persona.instCounter.Count);
         Assert.Equal(10, Reference.storage.biomassa);
+    }
+
+    [Fact]
+    public void AFistPickedForTheRunHitsAMonsterThroughItsMarker()
+    {
+        Menu(1000, false, 10); // difficulty 3: the bomb worm comes
+        Runner.Step(20);
+        Runner.Execute("click BeginScreen/*/helpers/#0/#3");
+        Runner.Execute("click BeginScreen/*/right/down/runButton");
+        StorageProperty.ItemDetail fist = Reference.storage.GetGameItemDetail("fist");
+        Trap_20_BombWorm worm = null;
+        PlayThrough(3000, () => Persona.instCounter.Count > 0 && (worm = Object.FindObjectsOfType<Trap_20_BombWorm>().FirstOrDefault(w => !w.isDeath
+            && (w.transform.position - Persona.GetInstByFirstPosition().transform.position).magnitude < 300f)) != null);
+        Assert.True(worm.transform.Find("AttackMarker/Markers/fist").gameObject.activeInHierarchy);
+        Assert.False(worm.transform.Find("AttackMarker/Markers/bomb").gameObject.activeSelf); // not picked: no bomb from the marker
+        int amount = fist.amount;
+        Runner.Execute("touch AttackMarker/Markers/fist");
+        Assert.Equal(amount - 1, fist.amount);
+        Assert.True(worm.isDeath);
     }
 
     [Fact]
@@ -391,6 +416,9 @@ public class RunTests
         Reference.app.RestartLoadMenuAndStartLocation(); // back to the start location (the app's flow state is static)
         Runner.Step(10);
         Assert.Equal("Game", Application.loadedLevelName);
+        Runner.Execute("click BeginScreen/*/right/down/runButton"); // a new run: the ride's clones stay behind
+        Assert.True(RunUntil(() => Persona.instCounter.Count > 0, 300));
+        Assert.Single(Persona.instCounter);
     }
 
     [Fact]
@@ -475,10 +503,13 @@ public class RunTests
     [Fact]
     public void HealthIsNotPaidWhileNoCloneIsHurt()
     {
-        Menu(1000);
+        Menu(1000, false);
+        Runner.Step(20);
+        Runner.Execute("click BeginScreen/*/helpers/#0/#0"); // health (100)
+        Runner.Execute("click BeginScreen/*/right/down/runButton");
         Runner.Step(100);
         Runner.Execute(Item("health"));
-        Assert.Equal(1000, Reference.storage.biomassa);
+        Assert.Equal(900, Reference.storage.biomassa);
     }
 
     [Fact]
