@@ -9,8 +9,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
-	public enum PersistentListenerMode { EventDefined, Void, Object, Int, Float, String, Bool }
-	public enum UnityEventCallState { Off, EditorAndRuntime, RuntimeOnly }
 
 	[Serializable]
 	public abstract class UnityEventBase
@@ -18,10 +16,6 @@ namespace UnityEngine.Events
 		[NonSerialized] internal List<Delegate> m_calls = new List<Delegate>();
 		internal List<Delegate> Calls => m_calls ?? (m_calls = new List<Delegate>());
 		public void RemoveAllListeners() => Calls.Clear();
-		public int GetPersistentEventCount() => 0;
-		public string GetPersistentMethodName(int index) => "";
-		public Object GetPersistentTarget(int index) => null;
-		public void SetPersistentListenerState(int index, UnityEventCallState state) { }
 		internal void InvokeAll(Action<Delegate> call)
 		{
 			foreach (var d in Calls.ToArray())
@@ -33,25 +27,21 @@ namespace UnityEngine.Events
 	[Serializable] public class UnityEvent : UnityEventBase
 	{
 		public void AddListener(UnityAction call) => Calls.Add(call);
-		public void RemoveListener(UnityAction call) => Calls.Remove(call);
 		public void Invoke() => InvokeAll(d => ((UnityAction)d)());
 	}
 	[Serializable] public abstract class UnityEvent<T0> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0> call) => Calls.Add(call);
-		public void RemoveListener(UnityAction<T0> call) => Calls.Remove(call);
 		public void Invoke(T0 a) => InvokeAll(d => ((UnityAction<T0>)d)(a));
 	}
 	[Serializable] public abstract class UnityEvent<T0, T1> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1> call) => Calls.Add(call);
-		public void RemoveListener(UnityAction<T0, T1> call) => Calls.Remove(call);
 		public void Invoke(T0 a, T1 b) => InvokeAll(d => ((UnityAction<T0, T1>)d)(a, b));
 	}
 	[Serializable] public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
 	{
 		public void AddListener(UnityAction<T0, T1, T2> call) => Calls.Add(call);
-		public void RemoveListener(UnityAction<T0, T1, T2> call) => Calls.Remove(call);
 		public void Invoke(T0 a, T1 b, T2 c) => InvokeAll(d => ((UnityAction<T0, T1, T2>)d)(a, b, c));
 	}
 }

@@ -7,7 +7,6 @@ using UnityEngine.SceneManagement;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
-	public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
 
 	public sealed class GameObject : Object
 	{
@@ -43,7 +42,6 @@ namespace UnityEngine
 		public bool activeSelf => m_active;
 		public bool activeInHierarchy { get { var t = m_transform; while (t != null) { if (!t.m_go.m_active) return false; t = t.m_parent; } return true; } }
 		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public bool isStatic;
 		public Scene scene => m_asset ? default(Scene) : SceneManager.GetActiveScene();
 		internal bool IsLive => !m_destroyed && !m_asset && activeInHierarchy;
 
@@ -58,11 +56,9 @@ namespace UnityEngine
 		public bool CompareTag(string t) => m_tag == t;
 		[Obsolete] public AudioSource audio => GetComponent<AudioSource>();
 		[Obsolete] public Rigidbody2D rigidbody2D => GetComponent<Rigidbody2D>();
-		[Obsolete] public Rigidbody rigidbody => GetComponent<Rigidbody>();
 		[Obsolete] public Collider2D collider2D => GetComponent<Collider2D>();
 		[Obsolete] public Collider collider => GetComponent<Collider>();
 		[Obsolete] public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-		[Obsolete] public Renderer renderer => GetComponent<Renderer>();
 		[Obsolete] public Animation animation => GetComponent<Animation>();
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -181,10 +177,6 @@ namespace UnityEngine
 		}
 
 		public static GameObject Find(string name) => Engine.FindGameObject(name);
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-		public static GameObject FindGameObjectWithTag(string tag) => Engine.LiveObjects().FirstOrDefault(g => g.m_tag == tag);
-		public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.LiveObjects().Where(g => g.m_tag == tag).ToArray();
-		public static GameObject CreatePrimitive(PrimitiveType type) { var g = new GameObject(type.ToString()); g.AddComponent<MeshFilter>(); g.AddComponent<MeshRenderer>(); return g; }
 	}
 
 	public class Component : Object
@@ -197,11 +189,9 @@ namespace UnityEngine
 		public bool CompareTag(string t) => m_go.CompareTag(t);
 		[Obsolete] public AudioSource audio => GetComponent<AudioSource>();
 		[Obsolete] public Rigidbody2D rigidbody2D => GetComponent<Rigidbody2D>();
-		[Obsolete] public Rigidbody rigidbody => GetComponent<Rigidbody>();
 		[Obsolete] public Collider2D collider2D => GetComponent<Collider2D>();
 		[Obsolete] public Collider collider => GetComponent<Collider>();
 		[Obsolete] public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-		[Obsolete] public Renderer renderer => GetComponent<Renderer>();
 		[Obsolete] public Animation animation => GetComponent<Animation>();
 
 		public T GetComponent<T>() => m_go.GetComponent<T>();

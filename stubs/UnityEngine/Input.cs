@@ -7,19 +7,15 @@ namespace UnityEngine
 {
 	public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
 	public enum TouchType { Direct, Indirect, Stylus }
-	public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
 
 	public struct Touch
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 rawPosition { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public float deltaTime { get; set; }
 		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
-		public float pressure { get; set; }
-		public float maximumPossiblePressure { get; set; }
 		public TouchType type { get; set; }
 		public float radius { get; set; }
 	}
@@ -71,32 +67,8 @@ namespace UnityEngine
 		public static bool GetKeyDown(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyDown(k);
 		public static bool GetKey(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKey(k);
 		public static bool GetKeyUp(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyUp(k);
-		public static bool GetButtonDown(string name) => false;
-		public static bool GetButton(string name) => false;
-		public static bool GetButtonUp(string name) => false;
-		public static float GetAxis(string name) => 0f;
-		public static float GetAxisRaw(string name) => 0f;
-		public static bool anyKey => s_held.Count > 0 || s_touches.Length > 0;
-		public static bool anyKeyDown => s_down.Count > 0 || s_mouseDown[0];
-		public static string inputString => "";
-		public static bool GetMouseButtonDown(int b) => b >= 0 && b < 3 && s_mouseDown[b];
-		public static bool GetMouseButton(int b) => b >= 0 && b < 3 && s_mouseHeld[b];
-		public static bool GetMouseButtonUp(int b) => b >= 0 && b < 3 && s_mouseUp[b];
-		public static Vector3 mousePosition => s_mouse;
-		public static Vector2 mouseScrollDelta => Vector2.zero;
-		public static bool mousePresent => false;
-		public static int touchCount => s_touches.Length;
 		public static Touch[] touches => (Touch[])s_touches.Clone();
-		public static Touch GetTouch(int index) => s_touches[index];
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool touchSupported => true;
-		public static Vector3 acceleration => new Vector3(0, 0, -1);
-		public static DeviceOrientation deviceOrientation => DeviceOrientation.LandscapeLeft;
-		public static void ResetInputAxes() { s_held.Clear(); s_down.Clear(); }
-		public static Compass compass { get; } = new Compass();
 	}
-	public class Compass { public bool enabled { get; set; } public float trueHeading => 0f; public float magneticHeading => 0f; }
 
 	public enum KeyCode
 	{

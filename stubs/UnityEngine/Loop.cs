@@ -26,7 +26,6 @@ namespace UnityEngine
 		public static event Action OnFrame;
 		public static void Step() => Engine.Step();
 		public static void Reset() => Engine.ResetAll();
-		public static string ActiveScene => Engine.s_activeScene;
 		// The root objects of the loaded scene (and DontDestroyOnLoad ones), in creation order; inactive ones included.
 		public static GameObject[] RootObjects() => Engine.s_objects.Where(g => !g.m_destroyed && g.m_transform.m_parent == null).ToArray();
 		// The saved PlayerPrefs values (key order), as stored: int, float or string.
@@ -45,26 +44,17 @@ namespace UnityEngine
 
 	public static class Time
 	{
-		internal static double s_time, s_unscaled, s_fixedTime, s_levelLoadTime;
+		internal static double s_time, s_unscaled, s_levelLoadTime;
 		internal static float s_dt, s_udt;
 		static float s_timeScale = 1f;
 		public static float deltaTime => s_dt;
 		public static float unscaledDeltaTime => s_udt;
-		public static float smoothDeltaTime => s_dt;
 		public static float time => (float)s_time;
 		public static float unscaledTime => (float)s_unscaled;
 		public static float realtimeSinceStartup => (float)s_unscaled;
 		public static float timeSinceLevelLoad => (float)(s_time - s_levelLoadTime);
-		public static float fixedTime => (float)s_time;
-		public static float fixedUnscaledTime => (float)s_unscaled;
-		public static float fixedUnscaledDeltaTime => s_udt;
 		public static float timeScale { get { return s_timeScale; } set { s_timeScale = Math.Max(0f, value); } }
 		public static int frameCount => Engine.s_frame;
-		public static int renderedFrameCount => Engine.s_frame;
-		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
-		public static int captureFramerate { get; set; }
-		public static bool inFixedTimeStep => false;
 	}
 
 	internal static class Engine
@@ -108,7 +98,6 @@ namespace UnityEngine
 			foreach (var c in go.m_transform.m_children.ToArray()) foreach (var g in Subtree(c.m_go)) yield return g;
 		}
 		internal static IEnumerable<GameObject> LiveObjects() => s_objects.ToArray().Where(g => !g.m_destroyed && g.activeInHierarchy);
-		internal static int RootIndex(GameObject go) { int i = 0; foreach (var g in s_objects) { if (g == go) return i; if (g.m_transform.m_parent == null) i++; } return 0; }
 
 		internal static IEnumerable<Object> FindObjects(Type type, bool all)
 		{

@@ -5,8 +5,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	[Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		static int s_nextId = 1;
@@ -14,7 +12,6 @@ namespace UnityEngine
 		string m_name = "";
 		internal bool m_destroyed;
 		internal bool m_destroyPending;
-		public HideFlags hideFlags;
 		internal Object ShallowCopy() { var o = (Object)MemberwiseClone(); o.m_id = s_nextId++; o.m_destroyed = false; o.m_destroyPending = false; return o; }
 
 		public virtual string name { get { return m_name; } set { m_name = value ?? ""; } }
@@ -60,8 +57,6 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type type) => Engine.FindObjects(type, false).FirstOrDefault();
 		public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T), false).Cast<T>().ToArray();
 		public static Object[] FindObjectsOfType(Type type) => Engine.FindObjects(type, false).ToArray();
-		public static T[] FindObjectsOfTypeAll<T>() where T : Object => Engine.FindObjects(typeof(T), true).Cast<T>().ToArray();
-		public static Object[] FindObjectsOfTypeAll(Type type) => Engine.FindObjects(type, true).ToArray();
 	}
 
 	public class ScriptableObject : Object

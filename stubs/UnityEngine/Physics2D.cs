@@ -8,13 +8,9 @@ namespace UnityEngine
 	public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
 	public enum ForceMode2D { Force = 0, Impulse = 1 }
 	public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
-	public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
-	public enum CollisionDetectionMode2D { None = 0, Discrete = 0, Continuous = 1 }
-	public enum RigidbodySleepMode2D { NeverSleep, StartAwake, StartAsleep }
 
 	public class PhysicsMaterial2D : Object
 	{
-		public float friction = 0.4f, bounciness;
 		public PhysicsMaterial2D() { }
 		public PhysicsMaterial2D(string name) { this.name = name; }
 	}
@@ -22,14 +18,10 @@ namespace UnityEngine
 	public abstract class Collider2D : Behaviour
 	{
 		public bool isTrigger;
-		public bool usedByEffector;
-		public float density = 1f;
-		public PhysicsMaterial2D sharedMaterial;
 		public Vector2 offset;
 		[NonSerialized] internal bool m_registered;
 		internal void Register() { if (!m_registered) { m_registered = true; Physics2D.s_colliders.Add(this); } }
 		internal void Unregister() { m_registered = false; Physics2D.s_colliders.Remove(this); }
-		public Rigidbody2D attachedRigidbody => m_go == null ? null : m_go.GetComponentInParent<Rigidbody2D>();
 		internal bool Active => !m_destroyed && m_enabled && m_go != null && m_go.IsLive;
 		public Bounds bounds { get { var b = LocalBounds(); return b; } }
 		internal abstract Bounds LocalBounds();
@@ -37,15 +29,11 @@ namespace UnityEngine
 		internal Vector3 AbsScale { get { var s = transform.lossyScale; return new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)); } }
 		public virtual bool OverlapPoint(Vector2 p) { var b = bounds; return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y; }
 		public bool IsTouching(Collider2D other) => other != null && Physics2D.Overlap2D(bounds, other.bounds);
-		public bool IsTouchingLayers(int layerMask = -1) => Physics2D.s_colliders.Any(c => c != this && c.Active && ((1 << c.gameObject.layer) & layerMask) != 0 && Physics2D.Overlap2D(bounds, c.bounds));
-		public int shapeCount => 1;
 	}
 
 	public class BoxCollider2D : Collider2D
 	{
 		public Vector2 size = Vector2.one;
-		public float edgeRadius;
-		public bool autoTiling;
 		internal override Bounds LocalBounds() { var s = AbsScale; return new Bounds(Center, new Vector3(size.x * s.x, size.y * s.y, 0f)); }
 		[Obsolete] public Vector2 center { get { return offset; } set { offset = value; } }
 	}
@@ -56,28 +44,6 @@ namespace UnityEngine
 		public override bool OverlapPoint(Vector2 p) { var s = AbsScale; float r = radius * Math.Max(s.x, s.y); return ((Vector2)Center - p).sqrMagnitude <= r * r; }
 		[Obsolete] public Vector2 center { get { return offset; } set { offset = value; } }
 	}
-	public class PolygonCollider2D : Collider2D
-	{
-		public Vector2[] points = { new Vector2(-0.5f, -0.5f), new Vector2(0.5f, -0.5f), new Vector2(0.5f, 0.5f), new Vector2(-0.5f, 0.5f) };
-		public int pathCount { get { return 1; } set { } }
-		public Vector2[] GetPath(int i) => points;
-		public void SetPath(int i, Vector2[] p) { points = p; }
-		internal override Bounds LocalBounds() => PointBounds(this, points);
-		internal static Bounds PointBounds(Collider2D c, Vector2[] pts)
-		{
-			if (pts == null || pts.Length == 0) return new Bounds(c.Center, Vector3.zero);
-			var b = new Bounds(c.transform.TransformPoint(pts[0] + c.offset), Vector3.zero);
-			foreach (var p in pts) b.Encapsulate(c.transform.TransformPoint(p + c.offset));
-			return b;
-		}
-	}
-	public class EdgeCollider2D : Collider2D
-	{
-		public Vector2[] points = { new Vector2(-0.5f, 0f), new Vector2(0.5f, 0f) };
-		public float edgeRadius;
-		public int pointCount => points.Length;
-		internal override Bounds LocalBounds() => PolygonCollider2D.PointBounds(this, points);
-	}
 
 	public class Rigidbody2D : Component
 	{
@@ -85,23 +51,15 @@ namespace UnityEngine
 		public float angularVelocity;
 		public float gravityScale = 1f;
 		public float mass = 1f;
-		public float drag, angularDrag = 0.05f;
-		public bool fixedAngle, freezeRotation;
+		public float drag;
 		public bool simulated = true;
 		public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
 		public RigidbodyConstraints2D constraints;
-		public RigidbodyInterpolation2D interpolation;
-		public CollisionDetectionMode2D collisionDetectionMode;
-		public RigidbodySleepMode2D sleepMode = RigidbodySleepMode2D.StartAwake;
-		public PhysicsMaterial2D sharedMaterial;
-		public bool useAutoMass;
 		[NonSerialized] internal Vector2 m_force;
 		[NonSerialized] internal bool m_sleeping;
 		public bool isKinematic { get { return bodyType == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
 		public Vector2 position { get { return transform.position; } set { var p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); } }
 		public float rotation { get { return transform.eulerAngles.z; } set { transform.rotation = Quaternion.Euler(0, 0, value); } }
-		public Vector2 centerOfMass => Vector2.zero;
-		public Vector2 worldCenterOfMass => position;
 		internal void Register() { if (!Physics2D.s_bodies.Contains(this)) Physics2D.s_bodies.Add(this); }
 		internal void Unregister() { Physics2D.s_bodies.Remove(this); }
 		public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
@@ -111,18 +69,9 @@ namespace UnityEngine
 			if (mode == ForceMode2D.Impulse) velocity += force / m; else m_force += force;
 			m_sleeping = false;
 		}
-		public void AddRelativeForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force) => AddForce(transform.TransformDirection(force), mode);
-		public void AddForceAtPosition(Vector2 force, Vector2 pos, ForceMode2D mode = ForceMode2D.Force) => AddForce(force, mode);
-		public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { }
-		public void MovePosition(Vector2 p) => position = p;
-		public void MoveRotation(float angle) => rotation = angle;
-		public bool IsSleeping() => m_sleeping;
-		public bool IsAwake() => !m_sleeping;
 		public void Sleep() { m_sleeping = true; }
-		public void WakeUp() { m_sleeping = false; }
 		public bool IsTouching(Collider2D c) { var own = GetComponent<Collider2D>(); return own != null && own.IsTouching(c); }
 		public Vector2 GetPoint(Vector2 p) => transform.InverseTransformPoint(p);
-		public Vector2 GetRelativePoint(Vector2 p) => transform.TransformPoint(p);
 	}
 
 	public struct RaycastHit2D
@@ -133,7 +82,6 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public float fraction { get; set; }
 		public Collider2D collider { get; set; }
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
 		public Transform transform => collider != null ? collider.transform : null;
 		public static implicit operator bool(RaycastHit2D h) => h.collider != null;
 	}
@@ -143,7 +91,6 @@ namespace UnityEngine
 	{
 		public Collider2D collider { get; internal set; }
 		public Collider2D otherCollider { get; internal set; }
-		public Rigidbody2D rigidbody => collider != null ? collider.attachedRigidbody : null;
 		public Transform transform => collider != null ? collider.transform : null;
 		public GameObject gameObject => collider != null ? collider.gameObject : null;
 		public Vector2 relativeVelocity { get; internal set; }
@@ -153,22 +100,15 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
-		public const int IgnoreRaycastLayer = 4;
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 		public static Vector2 gravity = new Vector2(0f, -9.81f);
 		public static bool queriesHitTriggers = true;
 		public static bool queriesStartInColliders = true;
-		public static bool raycastsHitTriggers { get { return queriesHitTriggers; } set { queriesHitTriggers = value; } }
 		internal static readonly List<Collider2D> s_colliders = new List<Collider2D>();
 		internal static readonly List<Rigidbody2D> s_bodies = new List<Rigidbody2D>();
 		static readonly HashSet<(Collider2D, Collider2D)> s_contacts = new HashSet<(Collider2D, Collider2D)>();
 		static readonly HashSet<(Collider2D, Collider2D)> s_collisions = new HashSet<(Collider2D, Collider2D)>();
 		static readonly bool[,] s_ignore = new bool[32, 32];
-
-		public static void IgnoreLayerCollision(int a, int b, bool ignore = true) { s_ignore[a, b] = s_ignore[b, a] = ignore; }
-		public static bool GetIgnoreLayerCollision(int a, int b) => s_ignore[a, b];
-		public static void IgnoreCollision(Collider2D a, Collider2D b, bool ignore = true) { }
 
 		internal static bool Overlap2D(Bounds a, Bounds b) => a.min.x <= b.max.x && a.max.x >= b.min.x && a.min.y <= b.max.y && a.max.y >= b.min.y;
 		static bool InMask(Collider2D c, int mask) => ((1 << c.gameObject.layer) & mask) != 0;
@@ -222,29 +162,12 @@ namespace UnityEngine
 			}
 			return l.OrderBy(h => h.distance).ToArray();
 		}
-		public static int RaycastNonAlloc(Vector2 origin, Vector2 direction, RaycastHit2D[] results, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
-		{
-			var all = RaycastAll(origin, direction, distance, layerMask); int n = Math.Min(all.Length, results.Length); Array.Copy(all, results, n); return n;
-		}
-		public static RaycastHit2D Linecast(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) => Raycast(start, end - start, (end - start).magnitude, layerMask);
-		public static RaycastHit2D[] LinecastAll(Vector2 start, Vector2 end, int layerMask = DefaultRaycastLayers) => RaycastAll(start, end - start, (end - start).magnitude, layerMask);
-		public static RaycastHit2D BoxCast(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(origin, direction, distance, layerMask);
-		public static RaycastHit2D CircleCast(Vector2 origin, float radius, Vector2 direction, float distance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(origin, direction, distance, layerMask);
 
 		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) => OverlapPointAll(point, layerMask, minDepth, maxDepth).FirstOrDefault();
 		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
 			=> Candidates(layerMask, minDepth, maxDepth).Where(c => c.OverlapPoint(point)).ToArray();
-		public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) => OverlapCircleAll(point, radius, layerMask, minDepth, maxDepth).FirstOrDefault();
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
 			=> Candidates(layerMask, minDepth, maxDepth).Where(c => { var cp = (Vector2)c.bounds.ClosestPoint(new Vector3(point.x, point.y, c.bounds.center.z)); return (cp - point).sqrMagnitude <= radius * radius; }).ToArray();
-		public static Collider2D OverlapArea(Vector2 a, Vector2 b, int layerMask = DefaultRaycastLayers) => OverlapAreaAll(a, b, layerMask).FirstOrDefault();
-		public static Collider2D[] OverlapAreaAll(Vector2 a, Vector2 b, int layerMask = DefaultRaycastLayers)
-		{
-			var box = new Bounds(); box.SetMinMax(Vector2.Min(a, b), Vector2.Max(a, b));
-			return Candidates(layerMask, float.NegativeInfinity, float.PositiveInfinity).Where(c => Overlap2D(box, c.bounds)).ToArray();
-		}
-		public static Collider2D OverlapBox(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => OverlapArea(point - size / 2f, point + size / 2f, layerMask);
-		public static Collider2D[] OverlapBoxAll(Vector2 point, Vector2 size, float angle, int layerMask = DefaultRaycastLayers) => OverlapAreaAll(point - size / 2f, point + size / 2f, layerMask);
 
 		internal static void ResetAll() { s_colliders.Clear(); s_bodies.Clear(); s_contacts.Clear(); s_collisions.Clear(); }
 
@@ -354,7 +277,6 @@ namespace UnityEngine
 		public bool isTrigger;
 		public bool enabled = true;
 		public abstract Bounds bounds { get; }
-		public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
 	}
 	public class BoxCollider : Collider
 	{
@@ -362,13 +284,6 @@ namespace UnityEngine
 		public Vector3 center;
 		public override Bounds bounds { get { var s = transform.lossyScale; return new Bounds(transform.TransformPoint(center), new Vector3(Math.Abs(size.x * s.x), Math.Abs(size.y * s.y), Math.Abs(size.z * s.z))); } }
 	}
-	public class SphereCollider : Collider
-	{
-		public float radius = 0.5f;
-		public Vector3 center;
-		public override Bounds bounds { get { var s = transform.lossyScale; float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); return new Bounds(transform.TransformPoint(center), Vector3.one * 2 * r); } }
-	}
-	public class Rigidbody : Component { public Vector3 velocity; public bool isKinematic; public bool useGravity = true; public float mass = 1f; public void AddForce(Vector3 f) { velocity += f / (mass <= 0 ? 1 : mass); } }
 	public struct RaycastHit
 	{
 		public Vector3 point { get; set; }
@@ -376,12 +291,10 @@ namespace UnityEngine
 		public float distance { get; set; }
 		public Collider collider { get; set; }
 		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;
-		public const int AllLayers = -1;
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		static IEnumerable<RaycastHit> Hits(Ray ray, float maxDistance, int mask)
 		{

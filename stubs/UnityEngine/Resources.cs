@@ -118,8 +118,6 @@ namespace UnityEngine
 			return l.ToArray();
 		}
 		public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Finish(); return op; }
-		public static void UnloadAsset(Object assetToUnload) { }
-		public static T GetBuiltinResource<T>(string path) where T : Object => (T)Blank(typeof(T), path);
 	}
 
 	public static class JsonUtility

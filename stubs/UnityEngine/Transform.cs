@@ -65,17 +65,6 @@ namespace UnityEngine
 		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
 		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
 		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-		public Matrix4x4 localToWorldMatrix => Matrix4x4.TRS(position, rotation, lossyScale);
-		public Matrix4x4 worldToLocalMatrix
-		{
-			get
-			{
-				var m = Matrix4x4.identity; var o = InverseTransformPoint(Vector3.zero);
-				var x = InverseTransformVector(Vector3.right); var y = InverseTransformVector(Vector3.up); var z = InverseTransformVector(Vector3.forward);
-				m.m00 = x.x; m.m10 = x.y; m.m20 = x.z; m.m01 = y.x; m.m11 = y.y; m.m21 = y.z; m.m02 = z.x; m.m12 = z.y; m.m22 = z.z; m.m03 = o.x; m.m13 = o.y; m.m23 = o.z; return m;
-			}
-		}
 
 		public Vector3 TransformPoint(Vector3 p)
 		{
@@ -103,7 +92,6 @@ namespace UnityEngine
 		}
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 TransformDirection(float x, float y, float z) => rotation * new Vector3(x, y, z);
-		public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
 
 		public void Translate(Vector3 t) => Translate(t, Space.Self);
 		public void Translate(Vector3 t, Space relativeTo) { if (relativeTo == Space.World) position += t; else position += TransformDirection(t); }
@@ -125,12 +113,6 @@ namespace UnityEngine
 			var q = Quaternion.AngleAxis(angle, axis);
 			if (relativeTo == Space.Self) localRotation = m_localRotation * q;
 			else rotation = q * rotation;
-		}
-		public void RotateAround(Vector3 point, Vector3 axis, float angle)
-		{
-			var q = Quaternion.AngleAxis(angle, axis);
-			position = point + q * (position - point);
-			rotation = q * rotation;
 		}
 		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
 		public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
@@ -157,38 +139,25 @@ namespace UnityEngine
 		}
 		[Obsolete] public Transform FindChild(string n) => Find(n);
 		public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.m_parent) if (ReferenceEquals(t, p)) return true; return false; }
-		public void DetachChildren() { foreach (var c in m_children.ToArray()) c.SetParent(null, true); }
-		public int GetSiblingIndex() => m_parent == null ? Engine.RootIndex(m_go) : m_parent.m_children.IndexOf(this);
 		public void SetSiblingIndex(int index)
 		{
 			if (m_parent == null) return;
 			var l = m_parent.m_children; l.Remove(this); index = Mathf.Clamp(index, 0, l.Count); l.Insert(index, this);
 		}
-		public void SetAsFirstSibling() => SetSiblingIndex(0);
 		public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
 		public IEnumerator GetEnumerator() => m_children.ToArray().GetEnumerator();
 	}
 
 	public sealed class RectTransform : Transform
 	{
-		public enum Axis { Horizontal = 0, Vertical = 1 }
-		public enum Edge { Left = 0, Right = 1, Top = 2, Bottom = 3 }
 		Vector2 m_anchorMin = new Vector2(0.5f, 0.5f), m_anchorMax = new Vector2(0.5f, 0.5f), m_pivot = new Vector2(0.5f, 0.5f), m_sizeDelta = new Vector2(100f, 100f);
-		public Vector2 anchorMin { get { return m_anchorMin; } set { var a = anchoredPosition; m_anchorMin = value; anchoredPosition = a; } }
-		public Vector2 anchorMax { get { return m_anchorMax; } set { var a = anchoredPosition; m_anchorMax = value; anchoredPosition = a; } }
 		public Vector2 pivot { get { return m_pivot; } set { m_pivot = value; } }
-		public Vector2 sizeDelta { get { return m_sizeDelta; } set { m_sizeDelta = value; } }
 		Rect ParentRect => m_parent is RectTransform pr ? pr.rect : new Rect(0, 0, 0, 0);
 		Vector2 AnchorRef { get { var r = ParentRect; var a = new Vector2(m_anchorMin.x + (m_anchorMax.x - m_anchorMin.x) * m_pivot.x, m_anchorMin.y + (m_anchorMax.y - m_anchorMin.y) * m_pivot.y); return new Vector2(r.x + a.x * r.width, r.y + a.y * r.height); } }
 		public Vector2 anchoredPosition
 		{
 			get { var r = AnchorRef; return new Vector2(m_localPosition.x - r.x, m_localPosition.y - r.y); }
 			set { var r = AnchorRef; localPosition = new Vector3(value.x + r.x, value.y + r.y, m_localPosition.z); }
-		}
-		public Vector3 anchoredPosition3D
-		{
-			get { var a = anchoredPosition; return new Vector3(a.x, a.y, m_localPosition.z); }
-			set { anchoredPosition = value; var p = m_localPosition; p.z = value.z; localPosition = p; }
 		}
 		public Rect rect
 		{
@@ -212,26 +181,6 @@ namespace UnityEngine
 			get { return anchoredPosition + Vector2.Scale(m_sizeDelta, Vector2.one - m_pivot); }
 			set { var d = value - offsetMax; m_sizeDelta += d; anchoredPosition += Vector2.Scale(d, m_pivot); }
 		}
-		public void SetSizeWithCurrentAnchors(Axis axis, float size)
-		{
-			var pr = ParentRect; int i = (int)axis; var s = m_sizeDelta;
-			s[i] = size - (i == 0 ? pr.width * (m_anchorMax.x - m_anchorMin.x) : pr.height * (m_anchorMax.y - m_anchorMin.y));
-			m_sizeDelta = s;
-		}
-		public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-		{
-			int axis = (edge == Edge.Top || edge == Edge.Bottom) ? 1 : 0; bool end = edge == Edge.Top || edge == Edge.Right; float anchor = end ? 1f : 0f;
-			var amin = m_anchorMin; var amax = m_anchorMax; amin[axis] = anchor; amax[axis] = anchor; m_anchorMin = amin; m_anchorMax = amax;
-			var sd = m_sizeDelta; sd[axis] = size; m_sizeDelta = sd;
-			var ap = anchoredPosition; ap[axis] = end ? -inset - size * (1f - m_pivot[axis]) : inset + size * m_pivot[axis]; anchoredPosition = ap;
-		}
-		public void GetLocalCorners(Vector3[] corners)
-		{
-			var r = rect;
-			corners[0] = new Vector3(r.xMin, r.yMin, 0); corners[1] = new Vector3(r.xMin, r.yMax, 0); corners[2] = new Vector3(r.xMax, r.yMax, 0); corners[3] = new Vector3(r.xMax, r.yMin, 0);
-		}
-		public void GetWorldCorners(Vector3[] corners) { GetLocalCorners(corners); for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]); }
-		public void ForceUpdateRectTransforms() { }
 		internal void CopyRect(RectTransform o) { m_anchorMin = o.m_anchorMin; m_anchorMax = o.m_anchorMax; m_pivot = o.m_pivot; m_sizeDelta = o.m_sizeDelta; }
 	}
 }

@@ -4,8 +4,6 @@ namespace UnityEngine.EventSystems
 	public abstract class AbstractEventData
 	{
 		protected bool m_Used;
-		public virtual bool used { get { return m_Used; } }
-		public virtual void Use() { m_Used = true; }
 		public virtual void Reset() { m_Used = false; }
 	}
 
@@ -13,11 +11,6 @@ namespace UnityEngine.EventSystems
 	{
 		private readonly EventSystem m_EventSystem;
 		public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-		public GameObject selectedObject
-		{
-			get { return m_EventSystem != null ? m_EventSystem.currentSelectedGameObject : null; }
-			set { if (m_EventSystem != null) m_EventSystem.SetSelectedGameObject(value, this); }
-		}
 	}
 
 	public class PointerEventData : BaseEventData
@@ -29,7 +22,6 @@ namespace UnityEngine.EventSystems
 		public GameObject pointerEnter { get; set; }
 		public GameObject pointerPress { get; set; }
 		public GameObject rawPointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
 		public bool eligibleForClick { get; set; }
 		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
@@ -37,7 +29,6 @@ namespace UnityEngine.EventSystems
 		public Vector2 pressPosition { get; set; }
 		public float clickTime { get; set; }
 		public int clickCount { get; set; }
-		public bool dragging { get; set; }
 		public InputButton button { get; set; }
 		public override string ToString() { return "PointerEventData " + button + " at " + position + " on " + (pointerPress != null ? pointerPress.name : "null"); }
 	}

@@ -14,12 +14,9 @@ namespace UnityEngine.EventSystems
 			return t;
 		}
 
-		public static readonly EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, d) => h.OnPointerEnter(ValidateEventData<PointerEventData>(d));
-		public static readonly EventFunction<IPointerExitHandler> pointerExitHandler = (h, d) => h.OnPointerExit(ValidateEventData<PointerEventData>(d));
 		public static readonly EventFunction<IPointerDownHandler> pointerDownHandler = (h, d) => h.OnPointerDown(ValidateEventData<PointerEventData>(d));
 		public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, d) => h.OnPointerUp(ValidateEventData<PointerEventData>(d));
 		public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, d) => h.OnPointerClick(ValidateEventData<PointerEventData>(d));
-		public static readonly EventFunction<ISubmitHandler> submitHandler = (h, d) => h.OnSubmit(d);
 
 		/// <summary>The components on target that implement T and are live (a Behaviour must be active and enabled).</summary>
 		public static List<T> GetHandlers<T>(GameObject target) where T : IEventSystemHandler
@@ -36,8 +33,6 @@ namespace UnityEngine.EventSystems
 			return list;
 		}
 
-		public static bool CanHandleEvent<T>(GameObject go) where T : IEventSystemHandler { return GetHandlers<T>(go).Count > 0; }
-
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
 		{
 			var handlers = GetHandlers<T>(target);
@@ -47,20 +42,6 @@ namespace UnityEngine.EventSystems
 				catch (System.Exception e) { Debug.LogException(e); }
 			}
 			return handlers.Count > 0;
-		}
-
-		public static GameObject GetEventHandler<T>(GameObject root) where T : IEventSystemHandler
-		{
-			for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
-				if (CanHandleEvent<T>(t.gameObject)) return t.gameObject;
-			return null;
-		}
-
-		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> callbackFunction) where T : IEventSystemHandler
-		{
-			GameObject go = GetEventHandler<T>(root);
-			if (go != null) Execute(go, eventData, callbackFunction);
-			return go;
 		}
 	}
 }

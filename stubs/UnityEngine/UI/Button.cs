@@ -28,7 +28,5 @@ namespace UnityEngine.UI
 			if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
 			Press();
 		}
-
-		public virtual void OnSubmit(BaseEventData eventData) { Press(); }
 	}
 }

@@ -7,27 +7,13 @@ namespace UnityEngine.UI
 	public abstract class Graphic : UIBehaviour
 	{
 		[SerializeField] private Color m_Color = Color.white;
-		[SerializeField] private bool m_RaycastTarget = true;
 
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-		public virtual bool raycastTarget { get { return m_RaycastTarget; } set { m_RaycastTarget = value; } }
-		public RectTransform rectTransform { get { return GetComponent<RectTransform>(); } }
 
 		/// <summary>Whether a pointer at sp hits this graphic; the stand-in has no layout, so an active graphic is hit.</summary>
 		public virtual bool Raycast(Vector2 sp, Camera eventCamera) { return isActiveAndEnabled; }
 
-		public virtual void SetAllDirty() { SetVerticesDirty(); }
-		public virtual void SetVerticesDirty() { }
-
 		/// <summary>Builds the mesh into a VertexHelper (as Unity does before drawing); answers its vertex count.</summary>
-		public int Rebuild()
-		{
-			using (var vh = new VertexHelper())
-			{
-				OnPopulateMesh(vh);
-				return vh.currentVertCount;
-			}
-		}
 
 		/// <summary>The base graphic is one quad of its colour.</summary>
 		protected virtual void OnPopulateMesh(VertexHelper vh)
@@ -44,8 +30,6 @@ namespace UnityEngine.UI
 
 	public abstract class MaskableGraphic : Graphic
 	{
-		[SerializeField] private bool m_Maskable = true;
-		public bool maskable { get { return m_Maskable; } set { m_Maskable = value; } }
 	}
 
 	public class VertexHelper : System.IDisposable
@@ -54,9 +38,6 @@ namespace UnityEngine.UI
 		private readonly List<Color> m_Colors = new List<Color>();
 		private readonly List<Vector2> m_Uv0 = new List<Vector2>();
 		private readonly List<int> m_Indices = new List<int>();
-
-		public int currentVertCount { get { return m_Positions.Count; } }
-		public int currentIndexCount { get { return m_Indices.Count; } }
 
 		public void Clear() { m_Positions.Clear(); m_Colors.Clear(); m_Uv0.Clear(); m_Indices.Clear(); }
 		public void AddVert(Vector3 position, Color color, Vector2 uv0) { m_Positions.Add(position); m_Colors.Add(color); m_Uv0.Add(uv0); }

@@ -6,15 +6,11 @@ namespace UnityEngine.UI
 		public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
 
 		[SerializeField] private Sprite m_Sprite;
-		[System.NonSerialized] private Sprite m_OverrideSprite;
 		[SerializeField] private Type m_Type = Type.Simple;
 		[SerializeField] private float m_FillAmount = 1f;
-		[SerializeField] private bool m_PreserveAspect;
 
 		public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-		public Sprite overrideSprite { get { return m_OverrideSprite != null ? m_OverrideSprite : m_Sprite; } set { m_OverrideSprite = value; } }
 		public Type type { get { return m_Type; } set { m_Type = value; } }
 		public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-		public bool preserveAspect { get { return m_PreserveAspect; } set { m_PreserveAspect = value; } }
 	}
 }

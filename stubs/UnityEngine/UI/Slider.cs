@@ -17,14 +17,8 @@ namespace UnityEngine.UI
 
 		public float minValue { get { return m_MinValue; } set { if (m_MinValue == value) return; m_MinValue = value; Set(m_Value, true); } }
 		public float maxValue { get { return m_MaxValue; } set { if (m_MaxValue == value) return; m_MaxValue = value; Set(m_Value, true); } }
-		public bool wholeNumbers { get { return m_WholeNumbers; } set { if (m_WholeNumbers == value) return; m_WholeNumbers = value; Set(m_Value, true); } }
 
 		public virtual float value { get { return ClampValue(m_Value); } set { Set(value, true); } }
-		public float normalizedValue
-		{
-			get { return Mathf.Approximately(minValue, maxValue) ? 0f : Mathf.InverseLerp(minValue, maxValue, value); }
-			set { this.value = Mathf.Lerp(minValue, maxValue, value); }
-		}
 
 		public SliderEvent onValueChanged
 		{
@@ -33,8 +27,6 @@ namespace UnityEngine.UI
 		}
 
 		protected override void OnEnable() { base.OnEnable(); Set(m_Value, false); }
-
-		public virtual void SetValueWithoutNotify(float input) { Set(input, false); }
 
 		private float ClampValue(float input)
 		{

@@ -5,11 +5,9 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] protected string m_Text = "";
 		[SerializeField] private int m_FontSize = 14;
-		[SerializeField] private bool m_RichText = true;
 
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
 		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
-		public bool supportRichText { get { return m_RichText; } set { m_RichText = value; } }
 		public override string ToString() { return name + " (Text: \"" + m_Text + "\")"; }
 	}
 }

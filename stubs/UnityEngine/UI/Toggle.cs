@@ -52,8 +52,6 @@ namespace UnityEngine.UI
 			InternalToggle();
 		}
 
-		public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
-
 		protected override void OnEnable() { base.OnEnable(); if (m_Group != null) m_Group.RegisterToggle(this); }
 		protected override void OnDisable() { if (m_Group != null) m_Group.UnregisterToggle(this); base.OnDisable(); }
 	}

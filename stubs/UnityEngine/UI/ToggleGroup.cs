@@ -32,20 +32,7 @@ namespace UnityEngine.UI
 			finally { m_AllowSwitchOff = allow; }
 		}
 
-		public bool AnyTogglesOn() { return m_Toggles.Any(t => t != null && t.isOn); }
 		internal bool AnyTogglesOnExcept(Toggle toggle) { return m_Toggles.Any(t => t != null && t != toggle && t.isOn); }
 		public IEnumerable<Toggle> ActiveToggles() { return m_Toggles.Where(t => t != null && t.isOn); }
-
-		public void SetAllTogglesOff(bool sendCallback = true)
-		{
-			bool allow = m_AllowSwitchOff;
-			m_AllowSwitchOff = true;
-			try
-			{
-				foreach (Toggle t in m_Toggles.ToArray())
-					if (t != null) { if (sendCallback) t.isOn = false; else t.SetIsOnWithoutNotify(false); }
-			}
-			finally { m_AllowSwitchOff = allow; }
-		}
 	}
 }
