@@ -11,10 +11,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetInt(key, defaultValue) : defaultValue; }
 
-		public static void SetFloat(string key, float value) { PlayerPrefs.SetFloat(key, value); }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetFloat(key, defaultValue) : defaultValue; }
-
 		public static void SetString(string key, string value) { PlayerPrefs.SetString(key, value); }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetString(key, defaultValue) : defaultValue; }
@@ -30,7 +26,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 		}
 
 		/// <summary>A double is kept as its round-trip text.</summary>
-		public static void SetDouble(string key, double value) { PlayerPrefs.SetString(key, value.ToString("R", CultureInfo.InvariantCulture)); }
 		public static double GetDouble(string key) { return GetDouble(key, 0.0); }
 		public static double GetDouble(string key, double defaultValue)
 		{

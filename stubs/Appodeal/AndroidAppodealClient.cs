@@ -43,19 +43,6 @@ namespace AppodealAds.Unity.Android
 			return false;
 		}
 
-		public void cache(int adTypes)
-		{
-			_TryLoad(adTypes & _initializedTypes);
-		}
-
-		public void hide(int adTypes) { }
-
-		public void setAutoCache(int adTypes, bool autoCache)
-		{
-			if (autoCache) _autoCacheOff &= ~adTypes;
-			else _autoCacheOff |= adTypes;
-		}
-
 		public void confirm(int adTypes) { }
 
 		public void disableNetwork(string network)
@@ -64,8 +51,6 @@ namespace AppodealAds.Unity.Android
 		}
 
 		public void setTesting(bool test) { _testing = test; }
-
-		public void setLogging(bool logging) { _logging = logging; }
 
 		public void setInterstitialCallbacks(IInterstitialAdListener listener) { _interstitial = listener; }
 

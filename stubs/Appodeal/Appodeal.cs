@@ -8,10 +8,6 @@ namespace AppodealAds.Unity.Api
 		public const int NONE = 0;
 		public const int INTERSTITIAL = 1;
 		public const int SKIPPABLE_VIDEO = 2;
-		public const int BANNER = 4;
-		public const int BANNER_BOTTOM = 8;
-		public const int BANNER_TOP = 16;
-		public const int REWARDED_VIDEO = 128;
 		public const int NON_SKIPPABLE_VIDEO = 128;
 
 		static IAppodealAdsClient _client;
@@ -33,19 +29,11 @@ namespace AppodealAds.Unity.Api
 
 		public static bool isLoaded(int adTypes) { return client.isLoaded(adTypes); }
 
-		public static void cache(int adTypes) { client.cache(adTypes); }
-
-		public static void hide(int adTypes) { client.hide(adTypes); }
-
-		public static void setAutoCache(int adTypes, bool autoCache) { client.setAutoCache(adTypes, autoCache); }
-
 		public static void confirm(int adTypes) { client.confirm(adTypes); }
 
 		public static void disableNetwork(string network) { client.disableNetwork(network); }
 
 		public static void setTesting(bool test) { client.setTesting(test); }
-
-		public static void setLogging(bool logging) { client.setLogging(logging); }
 
 		public static void setInterstitialCallbacks(IInterstitialAdListener listener) { client.setInterstitialCallbacks(listener); }
 

@@ -34,13 +34,9 @@ namespace AppodealAds.Unity.Common
 		bool show(int adTypes);
 		bool show(int adTypes, string placement);
 		bool isLoaded(int adTypes);
-		void cache(int adTypes);
-		void hide(int adTypes);
-		void setAutoCache(int adTypes, bool autoCache);
 		void confirm(int adTypes);
 		void disableNetwork(string network);
 		void setTesting(bool test);
-		void setLogging(bool logging);
 		void setInterstitialCallbacks(IInterstitialAdListener listener);
 		void setSkippableVideoCallbacks(ISkippableVideoAdListener listener);
 		void setNonSkippableVideoCallbacks(INonSkippableVideoAdListener listener);

@@ -32,8 +32,6 @@ namespace DG.Tweening
 			if (logBehaviour.HasValue) DOTween.logBehaviour = logBehaviour.Value;
 		}
 
-		public static void SetTweensCapacity(int tweenersCapacity, int sequencesCapacity) { }
-
 		// --- value tweens through a getter and a setter -----------------------------------------
 		public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
 		{
@@ -65,14 +63,6 @@ namespace DG.Tweening
 		{
 			float v = startValue;
 			return To(() => v, x => { v = x; setter(x); }, endValue, duration);
-		}
-
-		public static Tweener ToAlpha(DOGetter<Color> getter, DOSetter<Color> setter, float endValue, float duration)
-		{
-			return Make(getter, setter, new Color(0f, 0f, 0f, endValue), duration,
-				(a, b, t) => new Color(a.r, a.g, a.b, a.a + (b.a - a.a) * t),
-				(a, b) => new Color(a.r, a.g, a.b, a.a + b.a),
-				(a, b) => new Color(a.r, a.g, a.b, a.a - b.a));
 		}
 
 		static Tweener Make<T>(DOGetter<T> getter, DOSetter<T> setter, T endValue, float duration,
@@ -118,13 +108,6 @@ namespace DG.Tweening
 			return n;
 		}
 
-		public static int KillAll(bool complete = false)
-		{
-			int n = 0;
-			foreach (Tween t in TweenManager.All) { t.Kill(complete); n++; }
-			return n;
-		}
-
 		public static int Complete(object targetOrId, bool withCallbacks = false)
 		{
 			int n = 0;
@@ -143,22 +126,6 @@ namespace DG.Tweening
 		{
 			int n = 0;
 			foreach (Tween t in TweenManager.All) if (Matches(t, targetOrId) && !t.IsPlaying()) { t.Play(); n++; }
-			return n;
-		}
-
-		public static int PauseAll() { int n = 0; foreach (Tween t in TweenManager.All) if (t.IsPlaying()) { t.Pause(); n++; } return n; }
-		public static int PlayAll() { int n = 0; foreach (Tween t in TweenManager.All) if (!t.IsPlaying()) { t.Play(); n++; } return n; }
-
-		public static bool IsTweening(object targetOrId)
-		{
-			foreach (Tween t in TweenManager.All) if (Matches(t, targetOrId) && t.IsPlaying()) return true;
-			return false;
-		}
-
-		public static int TotalPlayingTweens()
-		{
-			int n = 0;
-			foreach (Tween t in TweenManager.All) if (t.IsPlaying()) n++;
 			return n;
 		}
 
@@ -193,19 +160,14 @@ namespace DG.Tweening
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
 		public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
 		public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.isRelative = isRelative; return t; }
-		public static T SetSpeedBased<T>(this T t, bool isSpeedBased = true) where T : Tween { t.isSpeedBased = isSpeedBased; return t; }
 		/// <summary>With true the tween runs on unscaled time (it goes on while Time.timeScale is 0).</summary>
 		public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.isIndependentUpdate = isIndependentUpdate; return t; }
 		public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween { t.isIndependentUpdate = isIndependentUpdate; return t; }
 
 		public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-		public static T OnPlay<T>(this T t, TweenCallback action) where T : Tween { t.onPlay = action; return t; }
-		public static T OnPause<T>(this T t, TweenCallback action) where T : Tween { t.onPause = action; return t; }
-		public static T OnRewind<T>(this T t, TweenCallback action) where T : Tween { t.onRewind = action; return t; }
 		public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
 		public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t.onStepComplete = action; return t; }
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-		public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
 
 		/// <summary>Makes the tween go from the given end value back to the value it has now.</summary>
 		public static Tweener From(this Tweener t, bool isRelative = false)
@@ -224,15 +186,6 @@ namespace DG.Tweening
 			return s;
 		}
 
-		public static Sequence Prepend(this Sequence s, Tween t)
-		{
-			float d = t == null ? 0f : t.delay + t.Duration(true);
-			foreach (var it in s.items) it.start += d;
-			s.Add(0f, t);
-			s.LastAppendStart = 0f;
-			return s;
-		}
-
 		public static Sequence Join(this Sequence s, Tween t)
 		{
 			s.Add(s.LastAppendStart, t);
@@ -242,34 +195,6 @@ namespace DG.Tweening
 		public static Sequence Insert(this Sequence s, float atPosition, Tween t)
 		{
 			s.Add(atPosition, t);
-			return s;
-		}
-
-		public static Sequence AppendInterval(this Sequence s, float interval)
-		{
-			float at = s.AppendStart();
-			s.LastAppendStart = at;
-			var gap = new CallbackTween(interval);
-			gap.parent = s;
-			s.items.Add(new Sequence.Item { start = at, tween = gap });
-			return s;
-		}
-
-		public static Sequence PrependInterval(this Sequence s, float interval)
-		{
-			foreach (var it in s.items) it.start += interval;
-			return s;
-		}
-
-		public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
-		{
-			s.AddCallback(s.AppendStart(), callback);
-			return s;
-		}
-
-		public static Sequence InsertCallback(this Sequence s, float atPosition, TweenCallback callback)
-		{
-			s.AddCallback(atPosition, callback);
 			return s;
 		}
 	}
@@ -290,16 +215,6 @@ namespace DG.Tweening
 		public static Tweener DOMoveY(this Transform target, float endValue, float duration, bool snapping = false)
 		{
 			return DOTween.MakeFor(target, () => target.position.y, v => { Vector3 p = target.position; p.y = v; target.position = p; }, endValue, duration, TweenMath.Lerp, TweenMath.Add, TweenMath.Sub);
-		}
-
-		public static Tweener DOMoveZ(this Transform target, float endValue, float duration, bool snapping = false)
-		{
-			return DOTween.MakeFor(target, () => target.position.z, v => { Vector3 p = target.position; p.z = v; target.position = p; }, endValue, duration, TweenMath.Lerp, TweenMath.Add, TweenMath.Sub);
-		}
-
-		public static Tweener DOLocalMove(this Transform target, Vector3 endValue, float duration, bool snapping = false)
-		{
-			return DOTween.MakeFor(target, () => target.localPosition, v => target.localPosition = v, endValue, duration, TweenMath.Lerp, TweenMath.Add, TweenMath.Sub);
 		}
 
 		/// <summary>Rotates to the Euler angles by the shortest way (RotateMode.Fast) or by the given amount.</summary>
@@ -336,19 +251,9 @@ namespace DG.Tweening
 			return DOScale(target, new Vector3(endValue, endValue, endValue), duration);
 		}
 
-		public static Tweener DOScaleX(this Transform target, float endValue, float duration)
-		{
-			return DOTween.MakeFor(target, () => target.localScale.x, v => { Vector3 s = target.localScale; s.x = v; target.localScale = s; }, endValue, duration, TweenMath.Lerp, TweenMath.Add, TweenMath.Sub);
-		}
-
 		public static Tweener DOScaleY(this Transform target, float endValue, float duration)
 		{
 			return DOTween.MakeFor(target, () => target.localScale.y, v => { Vector3 s = target.localScale; s.y = v; target.localScale = s; }, endValue, duration, TweenMath.Lerp, TweenMath.Add, TweenMath.Sub);
-		}
-
-		public static Tweener DOScaleZ(this Transform target, float endValue, float duration)
-		{
-			return DOTween.MakeFor(target, () => target.localScale.z, v => { Vector3 s = target.localScale; s.z = v; target.localScale = s; }, endValue, duration, TweenMath.Lerp, TweenMath.Add, TweenMath.Sub);
 		}
 
 		/// <summary>Kills the tweens whose target is this component (with <paramref name="complete"/>, first jumps them to their end).</summary>

@@ -20,7 +20,6 @@ namespace DG.Tweening
 	public enum UpdateType { Normal, Late, Fixed, Manual }
 	public enum LogBehaviour { Default, Verbose, ErrorsOnly }
 	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
-	public enum PathType { Linear, CatmullRom }
 
 	public abstract class Tween
 	{
@@ -28,7 +27,7 @@ namespace DG.Tweening
 		public object id;
 		public float timeScale = 1f;
 		public bool isBackwards;
-		public TweenCallback onPlay, onPause, onRewind, onUpdate, onStepComplete, onComplete, onKill;
+		public TweenCallback onPlay, onPause, onUpdate, onStepComplete, onComplete, onKill;
 		internal TweenCallback onStart;
 
 		internal float duration;
@@ -40,7 +39,6 @@ namespace DG.Tweening
 		internal bool isFrom;
 		internal bool isIndependentUpdate = DOTween.defaultTimeScaleIndependent;
 		internal bool autoKill = DOTween.defaultAutoKill;
-		internal bool isSpeedBased;
 
 		internal bool active = true;
 		internal bool playing = DOTween.defaultAutoPlay != AutoPlay.None;
@@ -65,7 +63,6 @@ namespace DG.Tweening
 		public bool IsActive() { return active; }
 		public bool IsPlaying() { return active && playing; }
 		public bool IsComplete() { return completed; }
-		public bool IsBackwards() { return isBackwards; }
 		public float Delay() { return delay; }
 		public int Loops() { return loops; }
 		public int CompletedLoops() { float d = LoopDuration; return d > 0f ? (int)(position / d) : (completed ? 1 : 0); }
@@ -74,11 +71,6 @@ namespace DG.Tweening
 			if (includeLoops) return position;
 			float d = LoopDuration;
 			return d > 0f ? position - d * CompletedLoops() : 0f;
-		}
-		public float ElapsedPercentage(bool includeLoops = true)
-		{
-			float total = Duration(includeLoops);
-			return total > 0f ? Mathf.Clamp01(Elapsed(includeLoops) / total) : 1f;
 		}
 
 		/// <summary>Seconds of the tween, all loops (infinite loops answer +Infinity), without the delay.</summary>
@@ -101,8 +93,6 @@ namespace DG.Tweening
 			if (playing) { playing = false; if (onPause != null) onPause(); }
 		}
 
-		public void TogglePause() { if (playing) Pause(); else Play(); }
-
 		public void Restart(bool includeDelay = true)
 		{
 			if (!active) return;
@@ -111,17 +101,6 @@ namespace DG.Tweening
 			delayElapsed = 0f;
 			SetPosition(0f, false);
 			playing = true;
-		}
-
-		public void Rewind(bool includeDelay = true)
-		{
-			if (!active) return;
-			completed = false;
-			playing = false;
-			delayDone = !includeDelay;
-			delayElapsed = 0f;
-			if (started) SetPosition(0f, false);
-			if (onRewind != null) onRewind();
 		}
 
 		/// <summary>Jumps to the end and completes (an infinitely looping tween goes to the end of its current loop).</summary>
@@ -134,15 +113,6 @@ namespace DG.Tweening
 			delayDone = true;
 			if (loops < 0) { SetPosition(end, withCallbacks); FinishNow(); }
 			else SetPosition(end, true);
-		}
-
-		public void Goto(float to, bool andPlay = false)
-		{
-			if (!active) return;
-			delayDone = true;
-			completed = false;
-			SetPosition(Mathf.Max(0f, to), false);
-			playing = andPlay;
 		}
 
 		/// <summary>Stops the tween for good (with <paramref name="complete"/>, first jumps to its end).</summary>
@@ -159,10 +129,6 @@ namespace DG.Tweening
 		}
 
 		internal virtual void OnKilled() { }
-
-		public void PlayForward() { isBackwards = false; Play(); }
-		public void PlayBackwards() { isBackwards = true; Play(); }
-		public void Flip() { isBackwards = !isBackwards; }
 
 		// --- stepping -----------------------------------------------------------------------
 		/// <summary>One frame of a top-level tween: the delay first, then the position.</summary>
@@ -274,7 +240,6 @@ namespace DG.Tweening
 		internal Tweener() { }
 
 		/// <summary>Changes the end value (and restarts from the current value when <paramref name="snapStartValue"/>).</summary>
-		public abstract Tweener ChangeEndValue(object newEndValue, bool snapStartValue = false);
 	}
 
 	/// <summary>Tween of a value of type T through a getter and a setter.</summary>
@@ -314,26 +279,9 @@ namespace DG.Tweening
 			for (int i = 0; i < loopIndex; i++) { s = add(s, changeValue); e = add(e, changeValue); }
 			setter(lerp(s, e, easedT));
 		}
-
-		public override Tweener ChangeEndValue(object newEndValue, bool snapStartValue = false)
-		{
-			endInput = (T)newEndValue;
-			if (started)
-			{
-				if (snapStartValue) { startValue = getter(); position = 0f; completed = false; }
-				endValue = isRelative ? add(startValue, endInput) : endInput;
-				changeValue = subtract(endValue, startValue);
-			}
-			return this;
-		}
 	}
 
 	/// <summary>A tween that only calls back (a sequence interval or callback).</summary>
-	internal sealed class CallbackTween : Tween
-	{
-		internal CallbackTween(float duration) { this.duration = duration; }
-		internal override void Apply(float easedT, int loopIndex) { }
-	}
 
 	public sealed class Sequence : Tween
 	{
@@ -372,11 +320,6 @@ namespace DG.Tweening
 			t.parent = this;
 			t.playing = true;
 			items.Add(new Item { start = at, tween = t });
-		}
-
-		internal void AddCallback(float at, TweenCallback cb)
-		{
-			items.Add(new Item { start = at, callback = cb });
 		}
 
 		internal float AppendStart() { return LoopDuration; }

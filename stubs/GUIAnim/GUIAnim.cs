@@ -78,7 +78,6 @@ public class GUIAnim : MonoBehaviour
 	Tweener _scaleLoop, _fadeLoop;
 
 	/// <summary>Alpha that the fade parts give (1 shown); nothing is drawn here.</summary>
-	public float CurrentAlpha { get { return _alpha; } }
 
 	protected virtual void Awake()
 	{
@@ -104,7 +103,6 @@ public class GUIAnim : MonoBehaviour
 
 	// --- what the game calls --------------------------------------------------------------------
 	public bool IsAnimating() { return _animating; }
-	public bool IsShown() { return _shown; }
 
 	public void MoveIn() { MoveIn(eGUIMove.SelfAndChildren); }
 

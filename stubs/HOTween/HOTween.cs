@@ -68,7 +68,6 @@ namespace Holoville.HOTween
 		public TSelf Loops(int loops, LoopType loopType) { this.loops = loops; this.loopType = loopType; return Self; }
 		public TSelf UpdateType(UpdateType updateType) { this.updateType = updateType; return Self; }
 		public TSelf AutoKill(bool active) { autoKill = active; return Self; }
-		public TSelf Id(object id) { this.id = id; return Self; }
 		public TSelf TimeScale(float timeScale) { this.timeScale = timeScale; return Self; }
 
 		public TSelf OnStart(TweenDelegate.TweenCallback function) { onStart.Add(c => function()); return Self; }
@@ -102,7 +101,6 @@ namespace Holoville.HOTween
 		internal readonly List<PropSetting> props = new List<PropSetting>();
 		internal EaseType easeType = HOTween.defEaseType;
 		internal bool isFrom;
-		internal bool speedBased;
 
 		internal class PropSetting
 		{
@@ -122,9 +120,6 @@ namespace Holoville.HOTween
 		}
 
 		public TweenParms Ease(EaseType easeType) { this.easeType = easeType; return this; }
-		public TweenParms IsFrom() { isFrom = true; return this; }
-		public TweenParms SpeedBased() { speedBased = true; return this; }
-		public TweenParms SpeedBased(bool speedBased) { this.speedBased = speedBased; return this; }
 	}
 
 	public class SequenceParms : ABSTweenParms<SequenceParms>
@@ -171,8 +166,6 @@ namespace Holoville.HOTween
 		public void Kill() { driver.Kill(); }
 		public void Complete() { driver.Complete(true); }
 		public void Restart() { driver.Restart(); }
-		public void Rewind() { driver.Rewind(); }
-		public void GoTo(float time) { driver.Goto(time); }
 	}
 
 	public class Sequence : IHOTweenComponent
@@ -196,20 +189,12 @@ namespace Holoville.HOTween
 			return driver.Duration(false);
 		}
 
-		public float AppendInterval(float duration)
-		{
-			driver.AppendInterval(duration);
-			return driver.Duration(false);
-		}
-
 		public float Insert(float time, IHOTweenComponent twMember)
 		{
 			DG.Tweening.Tween t = Driver(twMember);
 			if (t != null) driver.Insert(time, t);
 			return driver.Duration(false);
 		}
-
-		public void AppendCallback(TweenDelegate.TweenCallback callback) { driver.AppendCallback(() => callback()); }
 
 		static DG.Tweening.Tween Driver(IHOTweenComponent c)
 		{
@@ -227,7 +212,6 @@ namespace Holoville.HOTween
 		public void Kill() { driver.Kill(); }
 		public void Complete() { driver.Complete(true); }
 		public void Restart() { driver.Restart(); }
-		public void Rewind() { driver.Rewind(); }
 	}
 
 	public static class HOTween
@@ -304,12 +288,6 @@ namespace Holoville.HOTween
 		public static int Pause(object target) { int n = 0; foreach (var t in tweens.ToArray()) if (Equals(t.target, target)) { t.Pause(); n++; } return n; }
 		public static int Play(object target) { int n = 0; foreach (var t in tweens.ToArray()) if (Equals(t.target, target)) { t.Play(); n++; } return n; }
 		public static int Complete(object target) { int n = 0; foreach (var t in tweens.ToArray()) if (Equals(t.target, target)) { t.Complete(); n++; } return n; }
-
-		public static bool IsTweening(object target)
-		{
-			foreach (var t in tweens) if (Equals(t.target, target) && t.driver.IsPlaying()) return true;
-			return false;
-		}
 
 		internal static Ease ToDOTweenEase(EaseType e)
 		{

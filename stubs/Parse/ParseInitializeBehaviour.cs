@@ -5,9 +5,6 @@ namespace Parse
 {
 	public class ParseInitializeBehaviour : MonoBehaviour
 	{
-		public string applicationID;
-		public string dotnetKey;
-
 		public static bool IsInitialized { get; private set; }
 
 		public virtual void Awake()

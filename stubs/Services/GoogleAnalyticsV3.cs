@@ -4,12 +4,9 @@ using UnityEngine;
 public class GoogleAnalyticsV3 : MonoBehaviour
 {
 	public string androidTrackingCode;
-	public string IOSTrackingCode;
-	public string otherTrackingCode;
 	public string productName;
 	public string bundleIdentifier;
 	public string bundleVersion;
-	public bool dryRun;
 
 	public static GoogleAnalyticsV3 instance;
 
@@ -36,8 +33,6 @@ public class GoogleAnalyticsV3 : MonoBehaviour
 		_sessionStarted = false;
 		_Hit("StopSession");
 	}
-
-	public bool IsSessionStarted { get { return _sessionStarted; } }
 
 	public void LogScreen(string title)
 	{

@@ -35,7 +35,6 @@ namespace ZenmeNix
 
 		public string ProductId { get; private set; }
 		public string Title { get; set; }
-		public string Description { get; set; }
 		public decimal Price { get; set; }
 		public string CurrencyCode { get; set; }
 
@@ -83,8 +82,6 @@ namespace ZenmeNix
 				if (e != null) e._plain -= handler;
 				return e;
 			}
-
-			public bool HasHandlers { get { return _withId != null || _plain != null; } }
 
 			internal void Raise(string productId)
 			{

@@ -9,7 +9,6 @@ public class UniRate : MonoBehaviour
 	public event OnUserAttemptToRateDelegate OnUserAttemptToRate;
 
 	public string appName = string.Empty;
-	public string marketPackageName = string.Empty;
 
 	const string RatedVersionKey = "UniRateRatedVersion";
 

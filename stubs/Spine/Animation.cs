@@ -19,7 +19,6 @@ namespace Spine
 		}
 
 		public string Name { get { return name; } }
-		public List<Timeline> Timelines { get { return timelines; } set { timelines = value; } }
 		public float Duration { get { return duration; } set { duration = value; } }
 
 		/// <summary>Poses the skeleton at the given time; a looping animation wraps both times by its duration.</summary>
@@ -74,7 +73,7 @@ namespace Spine
 	/// <summary>A timeline whose frames are joined by linear, stepped or Bezier curves.</summary>
 	public abstract class CurveTimeline : Timeline
 	{
-		const int LINEAR = 0, STEPPED = 1, BEZIER = 2;
+		const int LINEAR = 0, STEPPED = 1;
 		// Per segment between frame i and i+1: the kind, then the two control points.
 		readonly float[] curves;
 
@@ -88,16 +87,7 @@ namespace Spine
 
 		public abstract void Apply(Skeleton skeleton, float lastTime, float time, List<Event> firedEvents, float alpha);
 
-		public void SetLinear(int frameIndex) { curves[frameIndex * 5] = LINEAR; }
-		public void SetStepped(int frameIndex) { curves[frameIndex * 5] = STEPPED; }
-
 		/// <summary>A cubic Bezier from (0,0) to (1,1) with control points (cx1,cy1) and (cx2,cy2).</summary>
-		public void SetCurve(int frameIndex, float cx1, float cy1, float cx2, float cy2)
-		{
-			int i = frameIndex * 5;
-			curves[i] = BEZIER;
-			curves[i + 1] = cx1; curves[i + 2] = cy1; curves[i + 3] = cx2; curves[i + 4] = cy2;
-		}
 
 		/// <summary>The eased fraction (0..1) of the segment after frame <paramref name="frameIndex"/> at linear fraction <paramref name="percent"/>.</summary>
 		public float GetCurvePercent(int frameIndex, float percent)

@@ -120,9 +120,7 @@ namespace Spine
 		}
 
 		public SkeletonData SkeletonData { get { return skeletonData; } }
-		public float DefaultMix { get { return defaultMix; } set { defaultMix = value; } }
 
-		public void SetMix(string fromName, string toName, float duration) { mixes[fromName + "\n" + toName] = duration; }
 		public float GetMix(Animation from, Animation to)
 		{
 			float d;
@@ -151,8 +149,6 @@ namespace Spine
 		public bool Loop { get { return loop; } set { loop = value; } }
 		public float Delay { get { return delay; } set { delay = value; } }
 		public float Time { get { return time; } set { time = value; } }
-		public float LastTime { get { return lastTime; } set { lastTime = value; } }
-		public float EndTime { get { return endTime; } set { endTime = value; } }
 		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
 		public float Mix { get { return mix; } set { mix = value; } }
 		public int TrackIndex { get { return trackIndex; } }
@@ -183,7 +179,6 @@ namespace Spine
 
 		public AnimationStateData Data { get { return data; } }
 		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
-		public List<TrackEntry> Tracks { get { return tracks; } }
 
 		/// <summary>Advances every track by <paramref name="delta"/> seconds (scaled by the state's and the entry's time scale).</summary>
 		public void Update(float delta)

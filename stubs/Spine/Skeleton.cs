@@ -21,9 +21,6 @@ namespace Spine
 		public BoneData Parent { get { return parent; } }
 		public float X { get { return x; } set { x = value; } }
 		public float Y { get { return y; } set { y = value; } }
-		public float Rotation { get { return rotation; } set { rotation = value; } }
-		public float ScaleX { get { return scaleX; } set { scaleX = value; } }
-		public float ScaleY { get { return scaleY; } set { scaleY = value; } }
 		public override string ToString() { return name; }
 	}
 
@@ -50,14 +47,6 @@ namespace Spine
 		public Bone Parent { get { return parent; } }
 		public float X { get { return x; } set { x = value; } }
 		public float Y { get { return y; } set { y = value; } }
-		public float Rotation { get { return rotation; } set { rotation = value; } }
-		public float ScaleX { get { return scaleX; } set { scaleX = value; } }
-		public float ScaleY { get { return scaleY; } set { scaleY = value; } }
-		public float WorldX { get { return worldX; } }
-		public float WorldY { get { return worldY; } }
-		public float WorldRotation { get { return worldRotation; } }
-		public float WorldScaleX { get { return worldScaleX; } }
-		public float WorldScaleY { get { return worldScaleY; } }
 
 		public void SetToSetupPose()
 		{
@@ -114,7 +103,6 @@ namespace Spine
 
 		public string Name { get { return name; } }
 		public BoneData BoneData { get { return boneData; } }
-		public string AttachmentName { get { return attachmentName; } set { attachmentName = value; } }
 		public override string ToString() { return name; }
 	}
 
@@ -267,12 +255,7 @@ namespace Spine
 		}
 
 		public string Name { get { return name; } set { name = value; } }
-		public List<BoneData> Bones { get { return bones; } }
-		public List<SlotData> Slots { get { return slots; } }
-		public List<Skin> Skins { get { return skins; } }
-		public Skin DefaultSkin { get { return defaultSkin; } set { defaultSkin = value; } }
 		public List<EventData> Events { get { return events; } }
-		public List<Animation> Animations { get { return animations; } }
 
 		public BoneData FindBone(string boneName) { int i = FindBoneIndex(boneName); return i < 0 ? null : bones[i]; }
 		public int FindBoneIndex(string boneName)
@@ -289,11 +272,6 @@ namespace Spine
 		public Skin FindSkin(string skinName)
 		{
 			foreach (Skin s in skins) if (s.name == skinName) return s;
-			return null;
-		}
-		public EventData FindEvent(string eventDataName)
-		{
-			foreach (EventData e in events) if (e.name == eventDataName) return e;
 			return null;
 		}
 		public Animation FindAnimation(string animationName)
@@ -325,7 +303,6 @@ namespace Spine
 		public Skin skin;
 		public float r = 1f, g = 1f, b = 1f, a = 1f;
 		public float time;
-		public bool flipX, flipY;
 		public float x, y;
 
 		public Skeleton(SkeletonData data)
@@ -347,9 +324,6 @@ namespace Spine
 		}
 
 		public SkeletonData Data { get { return data; } }
-		public List<Bone> Bones { get { return bones; } }
-		public List<Slot> Slots { get { return slots; } }
-		public List<Slot> DrawOrder { get { return drawOrder; } }
 		public Skin Skin { get { return skin; } set { SetSkin(value); } }
 		public float R { get { return r; } set { r = value; } }
 		public float G { get { return g; } set { g = value; } }
@@ -358,9 +332,6 @@ namespace Spine
 		public float Time { get { return time; } set { time = value; } }
 		public float X { get { return x; } set { x = value; } }
 		public float Y { get { return y; } set { y = value; } }
-		public bool FlipX { get { return flipX; } set { flipX = value; } }
-		public bool FlipY { get { return flipY; } set { flipY = value; } }
-		public Bone RootBone { get { return bones.Count == 0 ? null : bones[0]; } }
 
 		public void Update(float delta) { time += delta; }
 

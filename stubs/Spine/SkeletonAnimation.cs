@@ -62,12 +62,6 @@ public class SkeletonAnimation : Spine.Unity.SkeletonRenderer, ISkeletonAnimatio
 		if (!string.IsNullOrEmpty(_animationName)) _state.SetAnimation(0, _animationName, loop);
 	}
 
-	public override void ClearState()
-	{
-		base.ClearState();
-		if (_state != null) _state.ClearTracks();
-	}
-
 	void Update()
 	{
 		Update(Time.deltaTime);
@@ -143,11 +137,6 @@ namespace Spine.Unity
 			_skeleton = new Skeleton(data);
 			valid = true;
 			if (!string.IsNullOrEmpty(initialSkinName) && initialSkinName != "default") _skeleton.SetSkin(initialSkinName);
-		}
-
-		public virtual void ClearState()
-		{
-			if (_skeleton != null) _skeleton.SetToSetupPose();
 		}
 	}
 

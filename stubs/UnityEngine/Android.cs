@@ -15,10 +15,4 @@ namespace UnityEngine
 		public void Dispose() { }
 	}
 	public class AndroidJavaClass : AndroidJavaObject { public AndroidJavaClass(string className) : base(className) { } }
-	public class AndroidJavaProxy
-	{
-		public readonly string javaInterface;
-		public AndroidJavaProxy(string javaInterface) { this.javaInterface = javaInterface; }
-		public virtual AndroidJavaObject Invoke(string methodName, object[] args) => null;
-	}
 }

@@ -89,9 +89,6 @@ namespace UnityEngine
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
 		public static float dpi { get; set; } = 320f;
-		public static bool fullScreen { get; set; } = true;
-		public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-		public static void SetResolution(int w, int h, bool full, int refresh) => SetResolution(w, h, full);
 	}
 
 	public static class SystemInfo
@@ -125,27 +122,6 @@ namespace UnityEngine
 		public static int Range(int min, int max) => max <= min ? min : s_rng.Next(min, max);
 		public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
 	}
-
-	public sealed class WWW : IDisposable
-	{
-		public WWW(string url) { this.url = url; error = "No network here"; }
-		public WWW(string url, WWWForm form) : this(url) { }
-		public WWW(string url, byte[] postData) : this(url) { }
-		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url) { }
-		public string url { get; }
-		public string error { get; }
-		public bool isDone => true;
-		public float progress => 1f;
-		public string text => "";
-		public byte[] bytes => new byte[0];
-		public Texture2D texture => new Texture2D(1, 1);
-		public void Dispose() { }
-	}
-	public sealed class WWWForm
-	{
-		public Dictionary<string, string> headers { get; } = new Dictionary<string, string>();
-		public byte[] data => new byte[0];
-	}
 }
 
 namespace UnityEngine
@@ -177,6 +153,5 @@ namespace UnityEngine
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 	}
 	public class GUIStyleState { public Texture2D background { get; set; } }
-	public class GUIContent { public string text; public Texture image; public string tooltip; public GUIContent() { } public GUIContent(string text) { this.text = text; } public GUIContent(Texture image) { this.image = image; } }
 	public sealed class GUISkin : ScriptableObject { public GUIStyle label { get; set; } = new GUIStyle(); public GUIStyle button { get; set; } = new GUIStyle(); public GUIStyle box { get; set; } = new GUIStyle(); public GUIStyle textField { get; set; } = new GUIStyle(); }
 }

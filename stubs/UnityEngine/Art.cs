@@ -31,16 +31,8 @@ namespace UnityEngine
 		public void Apply(bool updateMipmaps) { }
 		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 		public bool Resize(int w, int h) { width = Math.Max(1, w); height = Math.Max(1, h); m_pixels = new Color[width * height]; return true; }
-		public bool LoadImage(byte[] data) => data != null && data.Length > 0;
-		public bool LoadImage(byte[] data, bool markNonReadable) => LoadImage(data);
 		public byte[] GetRawTextureData() { var b = new byte[m_pixels.Length * 4]; for (int i = 0; i < m_pixels.Length; i++) { Color32 c = m_pixels[i]; b[i * 4] = c.r; b[i * 4 + 1] = c.g; b[i * 4 + 2] = c.b; b[i * 4 + 3] = c.a; } return b; }
 		public void LoadRawTextureData(byte[] data) { if (data == null) return; for (int i = 0; i < m_pixels.Length && i * 4 + 3 < data.Length; i++) m_pixels[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]); }
-	}
-	public class RenderTexture : Texture
-	{
-		public RenderTexture(int width, int height, int depth) { this.width = width; this.height = height; }
-		public static RenderTexture active { get; set; }
-		public bool Create() => true;
 	}
 
 	public sealed class Sprite : Object
@@ -83,10 +75,6 @@ namespace UnityEngine
 		public void SetColor(int id, Color c) => m_props[id.ToString()] = c;
 		public Color GetColor(string n) => Get(n, Color.white);
 		public Color GetColor(int id) => Get(id.ToString(), Color.white);
-		public void SetFloat(string n, float f) => m_props[n] = f;
-		public void SetFloat(int id, float f) => m_props[id.ToString()] = f;
-		public float GetFloat(string n) => Get(n, 0f);
-		public float GetFloat(int id) => Get(id.ToString(), 0f);
 		public void SetInt(string n, int v) => m_props[n] = (float)v;
 		public int GetInt(string n) => (int)Get(n, 0f);
 	}
@@ -157,8 +145,6 @@ namespace UnityEngine
 		public void Stop() { m_startedAt = -1; m_pausedAt = -1; m_oneShotUntil = 0; }
 		public void Pause() { if (m_startedAt >= 0 && m_pausedAt < 0) m_pausedAt = Time.s_unscaled; }
 		public void UnPause() { if (m_pausedAt >= 0) { m_startedAt += Time.s_unscaled - m_pausedAt; m_pausedAt = -1; } }
-		public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
-		public void PlayOneShot(AudioClip c, float volumeScale) { if (c != null) m_oneShotUntil = Math.Max(m_oneShotUntil, (float)Time.s_unscaled + c.length); }
 		void Awake() { if (playOnAwake && clip != null) Play(); }
 	}
 
@@ -198,8 +184,6 @@ namespace UnityEngine
 		public bool Play(string animation, PlayMode mode) => Play(animation);
 		public void Stop() { m_playing = null; }
 		public void Stop(string name) { if (m_playing == name) m_playing = null; }
-		public void Rewind() { m_startedAt = Time.s_time; }
-		public void Rewind(string name) { if (m_playing == name) m_startedAt = Time.s_time; }
 		public IEnumerator GetEnumerator() => m_states.Values.ToList().GetEnumerator();
 	}
 	public class Animator : Behaviour
@@ -216,18 +200,12 @@ namespace UnityEngine
 		public void SetBool(int id, bool v) => m_params[id] = v;
 		public bool GetBool(string name) => Get(StringToHash(name), false);
 		public bool GetBool(int id) => Get(id, false);
-		public void SetFloat(string name, float v) => m_params[StringToHash(name)] = v;
-		public void SetFloat(int id, float v) => m_params[id] = v;
-		public void SetFloat(string name, float v, float dampTime, float deltaTime) => SetFloat(name, v);
-		public float GetFloat(string name) => Get(StringToHash(name), 0f);
-		public float GetFloat(int id) => Get(id, 0f);
 		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => Play(StringToHash(stateName), layer, normalizedTime);
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { m_state = stateNameHash; m_stateStart = Time.s_time; }
 		public void Update(float deltaTime) { }
 	}
 
 	public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
-	public enum ParticleSystemSimulationSpace { Local, World, Custom }
 	public class ParticleSystem : Component
 	{
 		[NonSerialized] bool m_playing, m_paused; [NonSerialized] double m_startedAt;
@@ -241,13 +219,8 @@ namespace UnityEngine
 		public bool loop { get { return main.loop; } set { main.loop = value; } }
 		public float duration => main.duration;
 		public float startLifetime { get { return main.startLifetime.constant; } set { main.startLifetime = value; } }
-		public float startSpeed { get { return main.startSpeed.constant; } set { main.startSpeed = value; } }
-		public float startSize { get { return main.startSize.constant; } set { main.startSize = value; } }
-		public Color startColor { get { return main.startColor.color; } set { main.startColor = value; } }
 		public bool enableEmission { get { return emission.enabled; } set { emission.enabled = value; } }
 		public bool playOnAwake { get { return main.playOnAwake; } set { main.playOnAwake = value; } }
-		public int maxParticles { get { return main.maxParticles; } set { main.maxParticles = value; } }
-		public ParticleSystemSimulationSpace simulationSpace { get { return main.simulationSpace; } set { main.simulationSpace = value; } }
 		public void Play() => Play(true);
 		public void Play(bool withChildren) { if (!m_playing || !isPlaying) m_startedAt = Time.s_time; m_playing = true; m_paused = false; if (withChildren) foreach (var c in Kids()) c.Play(false); }
 		public void Stop() => Stop(true);
@@ -273,25 +246,12 @@ namespace UnityEngine
 			public float Evaluate(float t) => constant;
 			public static implicit operator MinMaxCurve(float c) => new MinMaxCurve(c);
 		}
-		public struct MinMaxGradient
-		{
-			public Color color { get; set; }
-			public Color colorMin { get; set; }
-			public Color colorMax { get; set; }
-			public MinMaxGradient(Color c) { color = c; colorMin = c; colorMax = c; }
-			public static implicit operator MinMaxGradient(Color c) => new MinMaxGradient(c);
-		}
 		public class MainModule
 		{
 			public float duration { get; set; } = 5f;
 			public bool loop { get; set; } = true;
 			public bool playOnAwake { get; set; } = true;
 			public MinMaxCurve startLifetime { get; set; } = 5f;
-			public MinMaxCurve startSpeed { get; set; } = 5f;
-			public MinMaxCurve startSize { get; set; } = 1f;
-			public MinMaxGradient startColor { get; set; } = Color.white;
-			public int maxParticles { get; set; } = 1000;
-			public ParticleSystemSimulationSpace simulationSpace { get; set; }
 		}
 		public class EmissionModule
 		{

@@ -52,7 +52,6 @@ namespace UnityEngine
 			m_active = value;
 			Engine.OnLiveChanged(this, before);
 		}
-		[Obsolete] public void SetActiveRecursively(bool state) { SetActive(state); foreach (Transform c in transform) c.gameObject.SetActiveRecursively(state); }
 		public bool CompareTag(string t) => m_tag == t;
 		[Obsolete] public AudioSource audio => GetComponent<AudioSource>();
 		[Obsolete] public Rigidbody2D rigidbody2D => GetComponent<Rigidbody2D>();
@@ -83,7 +82,6 @@ namespace UnityEngine
 			foreach (var c in m_components) if (!c.m_destroyed && Engine.TypeMatchesName(c.GetType(), type)) return c;
 			return null;
 		}
-		public bool TryGetComponent<T>(out T component) { component = default(T); foreach (var c in m_components) if (c is T t && !c.m_destroyed) { component = t; return true; } return false; }
 		public T[] GetComponents<T>() => m_components.Where(c => c is T && !c.m_destroyed).Cast<T>().ToArray();
 		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 		public Component[] GetComponents(Type type) => m_components.Where(c => type.IsInstanceOfType(c) && !c.m_destroyed).ToArray();
@@ -125,23 +123,6 @@ namespace UnityEngine
 				foreach (var c in t.m_go.m_components) if (type.IsInstanceOfType(c) && !c.m_destroyed) return c;
 			return null;
 		}
-		public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			var l = new List<T>();
-			for (var t = m_transform; t != null; t = t.m_parent)
-				if (includeInactive || t.m_go.activeInHierarchy)
-					foreach (var c in t.m_go.m_components) if (c is T x && !c.m_destroyed) l.Add(x);
-			return l.ToArray();
-		}
-		public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
-		{
-			var l = new List<Component>();
-			for (var t = m_transform; t != null; t = t.m_parent)
-				if (includeInactive || t.m_go.activeInHierarchy)
-					foreach (var c in t.m_go.m_components) if (type.IsInstanceOfType(c) && !c.m_destroyed) l.Add(c);
-			return l.ToArray();
-		}
 
 		public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
@@ -149,15 +130,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			bool any = Engine.SendMessageTo(this, methodName, value);
-			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-		public void SendMessageUpwards(string methodName) => SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver);
-		public void SendMessageUpwards(string methodName, object value) => SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver);
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-		{
-			bool any = false;
-			for (var t = m_transform; t != null; t = t.m_parent) any |= Engine.SendMessageTo(t.m_go, methodName, value);
 			if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
 		public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
@@ -197,7 +169,6 @@ namespace UnityEngine
 		public T GetComponent<T>() => m_go.GetComponent<T>();
 		public Component GetComponent(Type type) => m_go.GetComponent(type);
 		public Component GetComponent(string type) => m_go.GetComponent(type);
-		public bool TryGetComponent<T>(out T component) => m_go.TryGetComponent(out component);
 		public T[] GetComponents<T>() => m_go.GetComponents<T>();
 		public void GetComponents<T>(List<T> results) => m_go.GetComponents(results);
 		public Component[] GetComponents(Type type) => m_go.GetComponents(type);
@@ -213,17 +184,11 @@ namespace UnityEngine
 		public Component[] GetComponentsInChildren(Type t, bool includeInactive) => m_go.GetComponentsInChildren(t, includeInactive);
 		public T GetComponentInParent<T>() => m_go.GetComponentInParent<T>();
 		public Component GetComponentInParent(Type t) => m_go.GetComponentInParent(t);
-		public T[] GetComponentsInParent<T>() => m_go.GetComponentsInParent<T>();
-		public T[] GetComponentsInParent<T>(bool includeInactive) => m_go.GetComponentsInParent<T>(includeInactive);
 
 		public void SendMessage(string methodName) => m_go.SendMessage(methodName);
 		public void SendMessage(string methodName, object value) => m_go.SendMessage(methodName, value);
 		public void SendMessage(string methodName, SendMessageOptions options) => m_go.SendMessage(methodName, options);
 		public void SendMessage(string methodName, object value, SendMessageOptions options) => m_go.SendMessage(methodName, value, options);
-		public void SendMessageUpwards(string methodName) => m_go.SendMessageUpwards(methodName);
-		public void SendMessageUpwards(string methodName, object value) => m_go.SendMessageUpwards(methodName, value);
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) => m_go.SendMessageUpwards(methodName, options);
-		public void SendMessageUpwards(string methodName, object value, SendMessageOptions options) => m_go.SendMessageUpwards(methodName, value, options);
 		public void BroadcastMessage(string methodName) => m_go.BroadcastMessage(methodName);
 		public void BroadcastMessage(string methodName, object parameter) => m_go.BroadcastMessage(methodName, parameter);
 		public void BroadcastMessage(string methodName, SendMessageOptions options) => m_go.BroadcastMessage(methodName, options);

@@ -62,11 +62,7 @@ namespace UnityEngine
 		}
 
 		public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-		public static bool GetKey(KeyCode key) => s_held.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => s_up.Contains(key);
 		public static bool GetKeyDown(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyDown(k);
-		public static bool GetKey(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKey(k);
-		public static bool GetKeyUp(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyUp(k);
 		public static Touch[] touches => (Touch[])s_touches.Clone();
 	}
 

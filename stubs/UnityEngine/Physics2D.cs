@@ -28,7 +28,6 @@ namespace UnityEngine
 		internal Vector3 Center => transform.TransformPoint(offset);
 		internal Vector3 AbsScale { get { var s = transform.lossyScale; return new Vector3(Math.Abs(s.x), Math.Abs(s.y), Math.Abs(s.z)); } }
 		public virtual bool OverlapPoint(Vector2 p) { var b = bounds; return p.x >= b.min.x && p.x <= b.max.x && p.y >= b.min.y && p.y <= b.max.y; }
-		public bool IsTouching(Collider2D other) => other != null && Physics2D.Overlap2D(bounds, other.bounds);
 	}
 
 	public class BoxCollider2D : Collider2D
@@ -70,7 +69,6 @@ namespace UnityEngine
 			m_sleeping = false;
 		}
 		public void Sleep() { m_sleeping = true; }
-		public bool IsTouching(Collider2D c) { var own = GetComponent<Collider2D>(); return own != null && own.IsTouching(c); }
 		public Vector2 GetPoint(Vector2 p) => transform.InverseTransformPoint(p);
 	}
 

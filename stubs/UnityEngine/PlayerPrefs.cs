@@ -6,8 +6,6 @@ using System.Text.Json;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception { public PlayerPrefsException(string m) : base(m) { } }
-
 	public static class PlayerPrefs
 	{
 		static readonly object s_lock = new object();
@@ -47,12 +45,9 @@ namespace UnityEngine
 		static T Get<T>(string key, T def) { lock (s_lock) { return Data.TryGetValue(key, out var v) && v is T t ? t : def; } }
 
 		public static void SetInt(string key, int value) => Set(key, value);
-		public static void SetFloat(string key, float value) => Set(key, value);
 		public static void SetString(string key, string value) => Set(key, value ?? "");
 		public static int GetInt(string key) => Get(key, 0);
 		public static int GetInt(string key, int defaultValue) => Get(key, defaultValue);
-		public static float GetFloat(string key) => Get(key, 0f);
-		public static float GetFloat(string key, float defaultValue) => Get(key, defaultValue);
 		public static string GetString(string key) => Get(key, "");
 		public static string GetString(string key, string defaultValue) => Get(key, defaultValue);
 		public static bool HasKey(string key) { lock (s_lock) return Data.ContainsKey(key); }

@@ -92,9 +92,6 @@ namespace UnityEngine
 			if (s_blankTypes.Contains(t) || (typeof(Object).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null && !typeof(ScriptableObject).IsAssignableFrom(t))) return Blank(t, path);
 			return null;
 		}
-		public static ResourceRequest LoadAsync(string path) => LoadAsync(path, typeof(Object));
-		public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-		public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest(); r.m_asset = Load(path, type); r.Finish(); return r; }
 		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
 		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).OfType<T>().ToArray();
 		public static Object[] LoadAll(string path, Type type)

@@ -16,8 +16,6 @@ namespace UnityEngine.SceneManagement
 		public int buildIndex => m_name == null ? -1 : Engine.s_sceneNames.IndexOf(m_name);
 		public bool isLoaded => m_name != null && m_name == Engine.s_activeScene;
 		public int handle => buildIndex;
-		public GameObject[] GetRootGameObjects() => m_name == null ? new GameObject[0] : Engine.s_objects.Where(g => !g.m_destroyed && g.m_transform.m_parent == null).ToArray();
-		public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
 		public static bool operator ==(Scene a, Scene b) => a.m_name == b.m_name;
 		public static bool operator !=(Scene a, Scene b) => a.m_name != b.m_name;
 		public bool Equals(Scene o) => m_name == o.m_name;

@@ -79,17 +79,6 @@ namespace UnityEngine
 			return new Vector3(Div(l.x, m_localScale.x), Div(l.y, m_localScale.y), Div(l.z, m_localScale.z));
 		}
 		public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
-		public Vector3 TransformVector(Vector3 v)
-		{
-			var l = m_localRotation * Vector3.Scale(m_localScale, v);
-			return m_parent == null ? l : m_parent.TransformVector(l);
-		}
-		public Vector3 InverseTransformVector(Vector3 v)
-		{
-			var l = m_parent == null ? v : m_parent.InverseTransformVector(v);
-			l = Quaternion.Inverse(m_localRotation) * l;
-			return new Vector3(Div(l.x, m_localScale.x), Div(l.y, m_localScale.y), Div(l.z, m_localScale.z));
-		}
 		public Vector3 TransformDirection(Vector3 d) => rotation * d;
 		public Vector3 TransformDirection(float x, float y, float z) => rotation * new Vector3(x, y, z);
 
@@ -114,10 +103,6 @@ namespace UnityEngine
 			if (relativeTo == Space.Self) localRotation = m_localRotation * q;
 			else rotation = q * rotation;
 		}
-		public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-		public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-		public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp) { var d = worldPosition - position; if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d, worldUp); }
 
 		public Transform Find(string n)
 		{
@@ -170,11 +155,6 @@ namespace UnityEngine
 				var size = new Vector2(m_sizeDelta.x + pr.width * (m_anchorMax.x - m_anchorMin.x), m_sizeDelta.y + pr.height * (m_anchorMax.y - m_anchorMin.y));
 				return new Rect(-m_pivot.x * size.x, -m_pivot.y * size.y, size.x, size.y);
 			}
-		}
-		public Vector2 offsetMin
-		{
-			get { return anchoredPosition - Vector2.Scale(m_sizeDelta, m_pivot); }
-			set { var d = value - offsetMin; m_sizeDelta -= d; anchoredPosition += Vector2.Scale(d, Vector2.one - m_pivot); }
 		}
 		public Vector2 offsetMax
 		{

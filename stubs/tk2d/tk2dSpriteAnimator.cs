@@ -8,9 +8,6 @@ public class tk2dSpriteAnimationFrame
 {
 	public int spriteId;
 	public bool triggerEvent;
-	public string eventInfo = "";
-	public int eventInt;
-	public float eventFloat;
 }
 
 [Serializable]
@@ -43,7 +40,6 @@ public class tk2dSpriteAnimationClip
 	}
 
 	public bool Empty { get { return frames == null || frames.Length == 0; } }
-	public tk2dSpriteAnimationFrame GetFrame(int frame) { return frames[frame]; }
 	public override string ToString() { return name; }
 }
 
@@ -56,13 +52,6 @@ public class tk2dSpriteAnimation : MonoBehaviour
 		if (clips == null) return null;
 		foreach (var c in clips) if (c != null && c.name == name) return c;
 		return null;
-	}
-
-	public int GetClipIdByName(string name)
-	{
-		if (clips == null) return -1;
-		for (int i = 0; i < clips.Length; i++) if (clips[i] != null && clips[i].name == name) return i;
-		return -1;
 	}
 
 	public tk2dSpriteAnimationClip GetClipById(int id)
@@ -89,8 +78,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	bool _playing;
 	bool _paused;
 
-	public tk2dSpriteAnimation Library { get { return library; } set { library = value; } }
-
 	public tk2dBaseSprite Sprite
 	{
 		get
@@ -112,12 +99,8 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		}
 	}
 
-	public tk2dSpriteAnimationClip CurrentClip { get { return _currentClip; } }
 	public bool Playing { get { return _playing; } }
-	public bool Paused { get { return _paused; } }
 	public float ClipFps { get { return _clipFps > 0f ? _clipFps : (_currentClip != null ? _currentClip.fps : 0f); } set { _clipFps = value; } }
-	public float ClipTimeSeconds { get { float fps = ClipFps; return fps > 0f ? _clipTime / fps : 0f; } }
-	public int CurrentFrame { get { return _frame < 0 ? 0 : _frame; } }
 
 	public bool IsPlaying(string name) { return _playing && _currentClip != null && _currentClip.name == name; }
 	public bool IsPlaying(tk2dSpriteAnimationClip clip) { return _playing && _currentClip == clip; }
@@ -128,8 +111,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		tk2dSpriteAnimationClip c = library != null ? library.GetClipByName(name) : null;
 		return c ?? FindPlaceholder(name, true);
 	}
-
-	public int GetClipIdByName(string name) { return library != null ? library.GetClipIdByName(name) : -1; }
 
 	public tk2dSpriteAnimationClip GetClipById(int id) { return library != null ? library.GetClipById(id) : null; }
 
@@ -159,21 +140,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		StartClip(clip, overrideFps, clipStartTime * (overrideFps > 0f ? overrideFps : clip.fps));
 	}
 
-	public void PlayFrom(string name, float clipStartTime) { PlayFrom(GetClipByName(name), clipStartTime); }
-	public void PlayFrom(tk2dSpriteAnimationClip clip, float clipStartTime)
-	{
-		if (clip == null) return;
-		StartClip(clip, -1f, clipStartTime * clip.fps);
-	}
-
-	public void PlayFromFrame(int frame) { PlayFromFrame(_currentClip ?? DefaultClip, frame); }
-	public void PlayFromFrame(string name, int frame) { PlayFromFrame(GetClipByName(name), frame); }
-	public void PlayFromFrame(tk2dSpriteAnimationClip clip, int frame)
-	{
-		if (clip == null) return;
-		StartClip(clip, -1f, frame);
-	}
-
 	void StartClip(tk2dSpriteAnimationClip clip, float overrideFps, float startFrameTime)
 	{
 		_currentClip = clip;
@@ -198,13 +164,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	}
 
 	public void Pause() { _paused = true; }
-	public void Resume() { _paused = false; }
-
-	public void StopAndResetFrame()
-	{
-		Stop();
-		if (_currentClip != null && !_currentClip.Empty) ShowFrame(0, false);
-	}
 
 	/// <summary>Shows frame <paramref name="currFrame"/> of the current clip (or the default one); playing goes on from there.</summary>
 	public void SetFrame(int currFrame) { SetFrame(currFrame, true); }

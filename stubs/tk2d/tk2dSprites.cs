@@ -12,10 +12,6 @@ public class tk2dBaseSprite : MonoBehaviour
 	public Color color { get { return _color; } set { _color = value; } }
 	public Vector3 scale { get { return _scale; } set { _scale = value; } }
 	public int spriteId { get { return _spriteId; } set { _spriteId = value; } }
-	public bool FlipX { get { return _scale.x < 0f; } set { _scale.x = value ? -Mathf.Abs(_scale.x) : Mathf.Abs(_scale.x); } }
-	public bool FlipY { get { return _scale.y < 0f; } set { _scale.y = value ? -Mathf.Abs(_scale.y) : Mathf.Abs(_scale.y); } }
-
-	public void SetSprite(int newSpriteId) { _spriteId = newSpriteId; }
 
 	/// <summary>Local bounds of the sprite, centred on the object (placeholder size times scale).</summary>
 	public virtual Bounds GetBounds()
@@ -23,8 +19,6 @@ public class tk2dBaseSprite : MonoBehaviour
 		Vector2 size = SizeAtScaleOne;
 		return new Bounds(Vector3.zero, new Vector3(Mathf.Abs(size.x * _scale.x), Mathf.Abs(size.y * _scale.y), 0f));
 	}
-
-	public Bounds GetUntrimmedBounds() { return GetBounds(); }
 
 	protected virtual Vector2 SizeAtScaleOne { get { return placeholderSize; } }
 }
@@ -58,9 +52,6 @@ public class tk2dClippedSprite : tk2dBaseSprite
 	[SerializeField] Vector2 _clipBottomLeft = Vector2.zero;
 	[SerializeField] Vector2 _clipTopRight = Vector2.one;
 
-	public Vector2 clipBottomLeft { get { return _clipBottomLeft; } set { _clipBottomLeft = value; } }
-	public Vector2 clipTopRight { get { return _clipTopRight; } set { _clipTopRight = value; } }
-
 	/// <summary>The visible part in 0..1 sprite coordinates.</summary>
 	public Rect ClipRect
 	{
@@ -77,8 +68,6 @@ public class tk2dClippedSprite : tk2dBaseSprite
 public class tk2dAnimatedSprite : tk2dSprite
 {
 	[SerializeField] int _currentFrame;
-
-	public int CurrentFrame { get { return _currentFrame; } }
 
 	public void SetFrame(int currFrame)
 	{

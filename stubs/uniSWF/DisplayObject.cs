@@ -12,7 +12,7 @@ namespace pumpkin.display
 		public string name = "";
 		public float x, y, rotation;
 		public float scaleX = 1f, scaleY = 1f, alpha = 1f;
-		public bool visible = true, mouseEnabled = true;
+		public bool visible = true;
 		public bool hasClipRect;
 		public Rect clipRect;
 		public Color colorTransform = Color.white;
@@ -87,9 +87,6 @@ namespace pumpkin.display
 			return new Vector2(gx, gy);
 		}
 
-		public Point localToGlobal(Point p) { Vector2 v = toGlobal(p.x, p.y); return new Point(v.x, v.y); }
-		public Point globalToLocal(Point p) { Vector2 v = toLocal(p.x, p.y); return new Point(v.x, v.y); }
-
 		/// <summary>Bounding box of this object in the units of targetCoordinateSpace (stage units when null).</summary>
 		public Rectangle getBounds(DisplayObject targetCoordinateSpace)
 		{
@@ -103,10 +100,6 @@ namespace pumpkin.display
 			return new Rectangle(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Abs(b.x - a.x), Math.Abs(b.y - a.y));
 		}
 
-		public Rectangle getRect(DisplayObject targetCoordinateSpace) { return getBounds(targetCoordinateSpace); }
-
-		public bool hitTestPoint(float gx, float gy) { return getBounds(null).contains(gx, gy); }
-
 		/// <summary>The pointer (last position the host gave) in this object's units.</summary>
 		public virtual float mouseX { get { Stage s = stage; return s == null ? 0 : toLocal(s.pointerX, s.pointerY).x; } }
 		public virtual float mouseY { get { Stage s = stage; return s == null ? 0 : toLocal(s.pointerX, s.pointerY).y; } }
@@ -117,7 +110,7 @@ namespace pumpkin.display
 	public class DisplayObjectContainer : DisplayObject
 	{
 		internal readonly List<DisplayObject> _children = new List<DisplayObject>();
-		public bool mouseChildren = true, buttonMode, useHandCursor;
+		public bool buttonMode;
 
 		public int numChildren { get { return _children.Count; } }
 
@@ -145,23 +138,11 @@ namespace pumpkin.display
 			return child;
 		}
 
-		public DisplayObject removeChildAt(int index)
-		{
-			return index >= 0 && index < _children.Count ? removeChild(_children[index]) : null;
-		}
-
-		public void removeAllChildren()
-		{
-			while (_children.Count > 0) removeChildAt(_children.Count - 1);
-		}
-
 		public bool contains(DisplayObject child)
 		{
 			for (DisplayObject d = child; d != null; d = d._parent) if (d == this) return true;
 			return false;
 		}
-
-		public int getChildIndex(DisplayObject child) { return _children.IndexOf(child); }
 
 		public void setChildIndex(DisplayObject child, int index)
 		{
@@ -236,8 +217,6 @@ namespace pumpkin.display
 		/// <summary>Width and height of the screen in stage units.</summary>
 		public override float width { get { return Screen.width / (scaleX != 0 ? scaleX : 1f); } set { } }
 		public override float height { get { return Screen.height / (scaleY != 0 ? scaleY : 1f); } set { } }
-		public float stageWidth { get { return width; } }
-		public float stageHeight { get { return height; } }
 
 		internal static void Register(Stage s, MonoBehaviour owner)
 		{

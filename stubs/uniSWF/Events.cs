@@ -9,11 +9,6 @@ namespace pumpkin.events
 	{
 		public const string ENTER_FRAME = "enterFrame";
 		public const string COMPLETE = "complete";
-		public const string CHANGE = "change";
-		public const string ADDED = "added";
-		public const string REMOVED = "removed";
-		public const string ADDED_TO_STAGE = "addedToStage";
-		public const string REMOVED_FROM_STAGE = "removedFromStage";
 
 		public string type;
 		public bool bubbles;
@@ -27,8 +22,6 @@ namespace pumpkin.events
 			this.type = type; this.bubbles = bubbles; this.cancelable = cancelable;
 		}
 
-		public void stopPropagation() { stopped = true; }
-		public void stopImmediatePropagation() { stopped = true; stoppedNow = true; }
 		/// <summary>Stops the event from going on to the parents (a button's handler keeps a click from reaching a screen-wide listener).</summary>
 		public void cancel() { stopped = true; }
 		public override string ToString() { return "[CEvent type=" + type + "]"; }
@@ -40,12 +33,7 @@ namespace pumpkin.events
 		public const string MOUSE_DOWN = "mouseDown";
 		public const string MOUSE_UP = "mouseUp";
 		public const string MOUSE_MOVE = "mouseMove";
-		public const string MOUSE_ENTER = "mouseEnter";
 		public const string MOUSE_LEAVE = "mouseLeave";
-		public const string MOUSE_OVER = "mouseOver";
-		public const string MOUSE_OUT = "mouseOut";
-		public const string ROLL_OVER = "rollOver";
-		public const string ROLL_OUT = "rollOut";
 
 		// Position on the screen in pixels (stage units times the stage scale) and in the target's own units.
 		public float stageX, stageY, localX, localY;
@@ -71,12 +59,6 @@ namespace pumpkin.events
 		{
 			List<EventDispatcherCallback> list;
 			if (_listeners != null && _listeners.TryGetValue(type, out list)) list.Remove(listener);
-		}
-
-		public void removeAllEventListeners(string type = null)
-		{
-			if (_listeners == null) return;
-			if (type == null) _listeners.Clear(); else _listeners.Remove(type);
 		}
 
 		public bool hasEventListener(string type)

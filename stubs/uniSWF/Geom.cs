@@ -3,14 +3,6 @@ using System;
 
 namespace pumpkin.geom
 {
-	public class Point
-	{
-		public float x, y;
-		public Point() { }
-		public Point(float x, float y) { this.x = x; this.y = y; }
-		public override string ToString() { return "(x=" + x + ", y=" + y + ")"; }
-	}
-
 	public class Rectangle
 	{
 		public float x, y, width, height;
@@ -23,7 +15,6 @@ namespace pumpkin.geom
 		public float bottom { get { return y + height; } }
 		public bool isEmpty() { return width <= 0 || height <= 0; }
 		public bool contains(float px, float py) { return px >= x && px < x + width && py >= y && py < y + height; }
-		public bool containsPoint(Point p) { return contains(p.x, p.y); }
 
 		public Rectangle union(Rectangle r)
 		{

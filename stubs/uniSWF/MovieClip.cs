@@ -24,7 +24,6 @@ namespace pumpkin.swf
 
 		public static void preloadSWF(string swf) { if (swf != null) _loaded.Add(swf); }
 		public static void unloadSwf(string swf) { if (swf != null) _loaded.Remove(swf); }
-		public static bool isSwfLoaded(string swf) { return swf != null && _loaded.Contains(swf); }
 
 		public int currentFrame { get { return _current; } }
 		public int totalFrames { get { return _total; } }
@@ -42,13 +41,6 @@ namespace pumpkin.swf
 			}
 		}
 
-		public string[] getLabels()
-		{
-			var names = new string[_labels.Count];
-			for (int i = 0; i < names.Length; i++) names[i] = _labels[i].Key;
-			return names;
-		}
-
 		/// <summary>Stand-in only: gives the clip a label at a frame (extends totalFrames if needed).</summary>
 		public void addFrameLabel(string label, int frame)
 		{
@@ -58,11 +50,6 @@ namespace pumpkin.swf
 		}
 
 		/// <summary>Stand-in only: sets the number of frames.</summary>
-		public void setTotalFrames(int frames)
-		{
-			_total = Math.Max(1, frames);
-			if (_current > _total) _current = _total;
-		}
 
 		/// <summary>Frame of the label, 0 when the clip has none. A blank clip (missing art) has every label asked for: each new one gets the next PLACEHOLDER_LABEL_FRAMES frames;
 		/// once the code has stopped it on a label (gotoAndStop), a clip that shows a state, it has only the labels it has by then.</summary>
@@ -93,12 +80,9 @@ namespace pumpkin.swf
 		public void play() { playState = 1; }
 		public void stop() { playState = 0; }
 		public void playBackwards() { playState = 2; }
-		public void nextFrame() { setFrame(_current + 1); playState = 0; }
-		public void prevFrame() { setFrame(_current - 1); playState = 0; }
 
 		/// <summary>Stops this clip and every clip below it.</summary>
 		public void stopAll() { SetAll(this, 0); }
-		public void playAll() { SetAll(this, 1); }
 
 		static void SetAll(DisplayObject d, int state)
 		{

@@ -13,7 +13,7 @@ namespace pumpkin.text
 		public float size = 12f;
 		public Color color = Color.black;
 		public TextFormatAlign align = TextFormatAlign.Left;
-		public float leading, letterSpacing;
+		public float letterSpacing;
 	}
 
 	/// <summary>A text field. In this stand-in it is also a MovieClip, so that a blank placeholder child looked up
@@ -22,12 +22,10 @@ namespace pumpkin.text
 	{
 		string _text = "";
 		public TextFormat textFormat = new TextFormat();
-		public bool wordWrap, multiline, selectable;
+		public bool wordWrap;
 
 		public string text { get { return _text; } set { _text = value ?? ""; } }
-		public string htmlText { get { return _text; } set { text = value; } }
 		public int length { get { return _text.Length; } }
-		public void appendText(string s) { text = _text + s; }
 		public override string ToString() { return "[TextField " + name + " \"" + _text + "\"]"; }
 	}
 }
