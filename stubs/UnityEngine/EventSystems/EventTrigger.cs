@@ -11,7 +11,7 @@ namespace UnityEngine.EventSystems
 		Submit = 15, Cancel = 16
 	}
 
-	public class EventTrigger : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler, ISubmitHandler
+	public class EventTrigger : MonoBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerClickHandler
 	{
 		[System.Serializable]
 		public class TriggerEvent : UnityEvent<BaseEventData> { }
