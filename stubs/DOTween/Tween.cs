@@ -238,8 +238,6 @@ namespace DG.Tweening
 	public abstract class Tweener : Tween
 	{
 		internal Tweener() { }
-
-		/// <summary>Changes the end value (and restarts from the current value when <paramref name="snapStartValue"/>).</summary>
 	}
 
 	/// <summary>Tween of a value of type T through a getter and a setter.</summary>
@@ -280,8 +278,6 @@ namespace DG.Tweening
 			setter(lerp(s, e, easedT));
 		}
 	}
-
-	/// <summary>A tween that only calls back (a sequence interval or callback).</summary>
 
 	public sealed class Sequence : Tween
 	{

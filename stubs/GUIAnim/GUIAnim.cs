@@ -77,8 +77,6 @@ public class GUIAnim : MonoBehaviour
 	float _alpha = 1f;
 	Tweener _scaleLoop, _fadeLoop;
 
-	/// <summary>Alpha that the fade parts give (1 shown); nothing is drawn here.</summary>
-
 	protected virtual void Awake()
 	{
 		SaveOrigin();

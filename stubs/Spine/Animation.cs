@@ -87,8 +87,6 @@ namespace Spine
 
 		public abstract void Apply(Skeleton skeleton, float lastTime, float time, List<Event> firedEvents, float alpha);
 
-		/// <summary>A cubic Bezier from (0,0) to (1,1) with control points (cx1,cy1) and (cx2,cy2).</summary>
-
 		/// <summary>The eased fraction (0..1) of the segment after frame <paramref name="frameIndex"/> at linear fraction <paramref name="percent"/>.</summary>
 		public float GetCurvePercent(int frameIndex, float percent)
 		{

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Camera, Canvas, CanvasGroup, CanvasRenderer and RectTransformUtility (no rendering here): orthographic screen/world math on a 1280x720 screen.
+// Stand-in for Unity's Camera and Canvas (no rendering here): orthographic screen/world math on a 1280x720 screen.
 using System;
 using System.Collections.Generic;
 using System.Linq;

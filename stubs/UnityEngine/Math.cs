@@ -1,4 +1,4 @@
-// Stand-in for Unity's math types (Vector2/3/4, Quaternion, Mathf, Color, Rect, Bounds, Ray, Plane, Matrix4x4): real math with Unity's semantics.
+// Stand-in for Unity's math types (Vector2/3/4, Quaternion, Mathf, Color, Rect, Bounds, Ray): real math with Unity's semantics.
 using System;
 using System.Globalization;
 

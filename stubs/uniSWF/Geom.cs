@@ -1,4 +1,4 @@
-// Stand-in for uniSWF's pumpkin.geom (Point, Rectangle): plain value holders with Flash's names.
+// Stand-in for uniSWF's pumpkin.geom (Rectangle): plain value holders with Flash's names.
 using System;
 
 namespace pumpkin.geom

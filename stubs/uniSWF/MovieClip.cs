@@ -49,8 +49,6 @@ namespace pumpkin.swf
 			if (frame > _total) _total = frame;
 		}
 
-		/// <summary>Stand-in only: sets the number of frames.</summary>
-
 		/// <summary>Frame of the label, 0 when the clip has none. A blank clip (missing art) has every label asked for: each new one gets the next PLACEHOLDER_LABEL_FRAMES frames;
 		/// once the code has stopped it on a label (gotoAndStop), a clip that shows a state, it has only the labels it has by then.</summary>
 		public int getFrameLabel(string label)

@@ -1,4 +1,4 @@
-// Stand-in for Unity's uGUI Graphic, MaskableGraphic and VertexHelper: colour and raycast target kept, the mesh is a plain vertex list (nothing draws).
+// Stand-in for Unity's uGUI Graphic, MaskableGraphic and VertexHelper: colour kept, the mesh is a plain vertex list (nothing draws).
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -12,8 +12,6 @@ namespace UnityEngine.UI
 
 		/// <summary>Whether a pointer at sp hits this graphic; the stand-in has no layout, so an active graphic is hit.</summary>
 		public virtual bool Raycast(Vector2 sp, Camera eventCamera) { return isActiveAndEnabled; }
-
-		/// <summary>Builds the mesh into a VertexHelper (as Unity does before drawing); answers its vertex count.</summary>
 
 		/// <summary>The base graphic is one quad of its colour.</summary>
 		protected virtual void OnPopulateMesh(VertexHelper vh)
