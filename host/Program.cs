@@ -31,6 +31,7 @@ public static class Runner
     public static void Start(string dataFolder = null, int frames = 30)
     {
         Quit = false;
+        Output.Clear();
         EngineHost.Log = Print;
         EngineHost.Reset();
         if (dataFolder != null) EngineHost.DataFolder = dataFolder;

@@ -77,9 +77,6 @@ public class GUIAnim : MonoBehaviour
 	float _alpha = 1f;
 	Tweener _scaleLoop, _fadeLoop;
 
-	/// <summary>Alpha that the fade parts give (1 shown); nothing is drawn here.</summary>
-	public float CurrentAlpha { get { return _alpha; } }
-
 	protected virtual void Awake()
 	{
 		SaveOrigin();
@@ -104,7 +101,6 @@ public class GUIAnim : MonoBehaviour
 
 	// --- what the game calls --------------------------------------------------------------------
 	public bool IsAnimating() { return _animating; }
-	public bool IsShown() { return _shown; }
 
 	public void MoveIn() { MoveIn(eGUIMove.SelfAndChildren); }
 

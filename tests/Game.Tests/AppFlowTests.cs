@@ -9,7 +9,6 @@ public class AppFlowTests
     static string Start(string data = null)
     {
         data ??= Directory.CreateTempSubdirectory().FullName;
-        Runner.Output.Clear();
         Runner.Start(data);
         // The server's answers come back on another thread: wait (in real time) for the daily bonus check.
         Until(() => Runner.Output.Any(l => l.StartsWith("[SocialStorage] FetchDailyBonusDate result")));

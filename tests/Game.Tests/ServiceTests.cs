@@ -22,7 +22,6 @@ public class ServiceTests
         typeof(RemindersManager).GetField("canScheduleLocalNotifications", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         typeof(RemindersManager).GetField("useLocalNotifications", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
         typeof(LevelManager).GetField("_selectedWeapon", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, StorageProperty.WeaponDetail.Weapon.NONE);
-        Runner.Output.Clear();
         Runner.Start(data ??= Directory.CreateTempSubdirectory().FullName);
         return data;
     }

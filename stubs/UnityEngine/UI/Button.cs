@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Button : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Button : Selectable, IPointerClickHandler
 	{
 		[System.Serializable]
 		public class ButtonClickedEvent : UnityEvent { }
@@ -28,7 +28,5 @@ namespace UnityEngine.UI
 			if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
 			Press();
 		}
-
-		public virtual void OnSubmit(BaseEventData eventData) { Press(); }
 	}
 }

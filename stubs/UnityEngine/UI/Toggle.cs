@@ -4,7 +4,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-	public class Toggle : Selectable, IPointerClickHandler, ISubmitHandler
+	public class Toggle : Selectable, IPointerClickHandler
 	{
 		[System.Serializable]
 		public class ToggleEvent : UnityEvent<bool> { }
@@ -51,8 +51,6 @@ namespace UnityEngine.UI
 			if (eventData != null && eventData.button != PointerEventData.InputButton.Left) return;
 			InternalToggle();
 		}
-
-		public virtual void OnSubmit(BaseEventData eventData) { InternalToggle(); }
 
 		protected override void OnEnable() { base.OnEnable(); if (m_Group != null) m_Group.RegisterToggle(this); }
 		protected override void OnDisable() { if (m_Group != null) m_Group.UnregisterToggle(this); base.OnDisable(); }
