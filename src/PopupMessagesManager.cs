@@ -20,15 +20,15 @@ public class PopupMessagesManager : MonoBehaviour
 
     static GameObject _guiContainer;
 
-    /// <summary>
-    /// A name with or without the "Message" suffix matches the same child, so "Reward" and
-    /// "RewardMessage" both find "RewardMessage".
-    /// </summary>
     public static void Create<T>(string messageName, T data)
     {
         Create(messageName, (object)data);
     }
 
+    /// <summary>
+    /// A name with or without the "Message" suffix matches the same child, so "Reward" and
+    /// "RewardMessage" both find "RewardMessage".
+    /// </summary>
     public static void Create(string messageName, object data = null)
     {
         GUIAnimSystem.Instance.m_AutoAnimation = false;

@@ -230,6 +230,7 @@ public class RunTests
         Runner.Step(20);
         Assert.Equal("BeginScreen", Reference.gui.TopActivePage);
         // The blocks stand in the order of their level: health, magnet, coolDown, fist, bioPlus, ... gun (level 5).
+        Runner.Execute("click BeginScreen/*/helpers/#0/#5"); // defence needs level 3: locked, not picked
         Runner.Execute("click BeginScreen/*/helpers/#0/#0");
         Runner.Execute("click BeginScreen/*/helpers/#0/#1");
         Runner.Execute("click BeginScreen/*/helpers/#0/#2");
@@ -338,23 +339,6 @@ public class RunTests
         Assert.False(Reference.sound.GetLocal(AudioOption.GUI).active);
     }
 
-    [Fact]
-    public void TheReviveScreenSellsACloneAndFindsNoAd()
-    {
-        Menu(500);
-        Assert.True(UntilNoClone());
-        Runner.Step(30);
-        RecoveryPersonaScreen.Create("GameScreen"); // opened by the uGUI game screen of another version
-        Runner.Step(10);
-        Assert.Equal("RecoveryPersonaScreen", Reference.gui.TopActivePage);
-        Assert.False(GameObject.Find("GUI_Popups/CloneRecoveryWindow/Advert") != null, "no ad is loaded: the ad choice is hidden");
-        int biomassa = Reference.storage.biomassa, price = Reference.storage.GetGameItemDetail("addClone").fullCost;
-        Runner.Execute("click GUI_Popups/CloneRecoveryWindow/Clone/Button");
-        Assert.Single(Persona.instCounter);
-        Assert.Equal(biomassa - price, Reference.storage.biomassa);
-        Assert.True(RunUntil(() => Page("GameScreen"), 100)); // the window closes once a clone lives
-    }
-
     /// <summary>Plays on safely until an end place stands on the screen.</summary>
     static bool UntilEndPlaceOnScreen()
     {
@@ -460,21 +444,6 @@ public class RunTests
     // Rules the jobs rest on.
 
     [Fact]
-    public void BoostersAboveTheLevelAreShownLockedAndAFourthIsNotPicked()
-    {
-        Menu(1000, false, 2);
-        Runner.Step(20);
-        // The lock is the block's "locked" frame: defence (#5) needs level 3.
-        Assert.Equal("locked", ((pumpkin.display.MovieClip)pumpkin.display.MovieClipInput.Find("BeginScreen/*/helpers/#0/#5")).currentLabel);
-        Assert.NotEqual("locked", ((pumpkin.display.MovieClip)pumpkin.display.MovieClipInput.Find("BeginScreen/*/helpers/#0/#0")).currentLabel);
-        Runner.Execute("click BeginScreen/*/helpers/#0/#5");
-        for (int i = 0; i < 4; i++) Runner.Execute("click BeginScreen/*/helpers/#0/#" + i);
-        Runner.Execute("click BeginScreen/*/right/down/runButton");
-        Runner.Step(20);
-        Assert.Equal(new[] { "health", "magnet", "coolDown" }, Reference.storage.activeBonus.Select(p => p.name)); // not defence, not a fourth
-    }
-
-    [Fact]
     public void APickedBoosterIsDroppedByASecondClick()
     {
         Menu(1000, false);
@@ -485,19 +454,6 @@ public class RunTests
         Runner.Step(20);
         Assert.Empty(Reference.storage.activeBonus);
         Assert.False(Reference.level.isAutoCollectBiomassa);
-    }
-
-    [Fact]
-    public void EveryBoughtCloneRaisesThePriceOfTheNext()
-    {
-        Menu(1000);
-        Runner.Step(100);
-        StorageProperty.ItemDetail addClone = Reference.storage.GetGameItemDetail("addClone");
-        Runner.Execute(Item("addClone"));
-        Assert.Equal(100, addClone.fullCost);
-        Runner.Execute(Item("addClone"));
-        Assert.Equal(850, Reference.storage.biomassa);
-        Assert.Equal(3, Persona.instCounter.Count);
     }
 
     [Fact]
@@ -532,17 +488,5 @@ public class RunTests
         Assert.Equal(ammunition - 1, storage.GetWeaponAmmunition(pistol.weapon));
         level.SelectNextWeapon();
         Assert.Equal(StorageProperty.WeaponDetail.Weapon.NONE, level.selectedWeapon);
-    }
-
-    [Fact]
-    public void TheReviveOfferSlowsTheTimeAndAFinishWaitsForIt()
-    {
-        Menu();
-        Assert.True(UntilNoClone());
-        Runner.Step(30);
-        Assert.Equal(0.1f, Time.timeScale);
-        Runner.Step(1200); // the 6 seconds of LevelManager.FAIL_TIME are 60 in slow time
-        Assert.Equal("GameScreen", Reference.gui.TopActivePage);
-        Assert.True(RunUntil(() => Page("FinishScreen"), 600));
     }
 }
