@@ -125,7 +125,7 @@ public class RunTests
             {
                 if (part.GetComponentInParent<Trap_6_Hatch>() != null)
                 {
-                    if (once.Add(part)) Runner.Execute("drag Trap6/Button/Touch 0 -200");
+                    if (once.Add(part)) Runner.Execute("drag Trap_6_Hatch/Button/Touch 0 -200");
                     continue;
                 }
                 if ((part.GetComponentInParent<Trap_24_ToxicFlow>() != null || part.GetComponentInParent<Trap_1_Conveyor>() != null) && !once.Add(part)) continue;
@@ -147,6 +147,7 @@ public class RunTests
         Assert.Equal(5.1f, Reference.level.difficultFactor, 3);
         HashSet<System.Type> kinds = PlayThrough(3000);
         Assert.Contains(typeof(Trap_6_Hatch), kinds);
+        Assert.DoesNotContain(Runner.Output, l => l.StartsWith("nothing to touch")); // the hatch was swiped
         Assert.True(kinds.Count(k => k != typeof(Trap_2_Box) && k != typeof(Biomass) && k != typeof(EndPlace) && k != typeof(Arsenal)) >= 6, string.Join(", ", kinds.Select(k => k.Name)));
         Assert.True(Reference.storage.trapsCompleted >= 20, "traps " + Reference.storage.trapsCompleted);
         Assert.True(Reference.storage.distance > 120.0, "distance " + Reference.storage.distance);
