@@ -49,28 +49,8 @@ namespace GooglePlayGames
 
 	class OfflineRealTimeClient : IRealTimeMultiplayerClient
 	{
-		public bool IsRoomConnected() { return false; }
-
 		public Participant GetSelf() { return null; }
 
 		public Participant GetParticipant(string participantId) { return null; }
-
-		public System.Collections.Generic.List<Participant> GetConnectedParticipants() { return new System.Collections.Generic.List<Participant>(); }
-
-		public void CreateQuickGame(uint minOpponents, uint maxOpponents, uint variant, RealTimeMultiplayerListener listener)
-		{
-			if (listener != null) OurUtils.PlayGamesHelperObject.RunOnGameThread(() => listener.OnRoomConnected(false));
-		}
-
-		public void AcceptFromInbox(RealTimeMultiplayerListener listener)
-		{
-			if (listener != null) OurUtils.PlayGamesHelperObject.RunOnGameThread(() => listener.OnRoomConnected(false));
-		}
-
-		public void SendMessageToAll(bool reliable, byte[] data) { }
-
-		public void SendMessage(bool reliable, string participantId, byte[] data) { }
-
-		public void LeaveRoom() { }
 	}
 }

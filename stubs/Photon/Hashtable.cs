@@ -7,8 +7,6 @@ namespace ExitGames.Client.Photon
 	{
 		public Hashtable() { }
 
-		public Hashtable(int capacity) : base(capacity) { }
-
 		// Reading a missing key gives null instead of throwing, as Photon's table does.
 		public new object this[object key]
 		{
@@ -18,13 +16,6 @@ namespace ExitGames.Client.Photon
 				return TryGetValue(key, out value) ? value : null;
 			}
 			set { base[key] = value; }
-		}
-
-		public object Clone()
-		{
-			var copy = new Hashtable(Count);
-			foreach (var pair in this) copy.Add(pair.Key, pair.Value);
-			return copy;
 		}
 
 		public override string ToString()

@@ -1,6 +1,5 @@
-// Stand-in for Photon PUN's Photon.MonoBehaviour / Photon.PunBehaviour (base classes that give a component its photonView and PUN's callbacks).
+// Stand-in for Photon PUN's Photon.MonoBehaviour (the base class that gives a component its photonView).
 using UnityEngine;
-using ExitGames.Client.Photon;
 
 namespace Photon
 {
@@ -11,33 +10,5 @@ namespace Photon
 		{
 			get { return PhotonView.Get(this); }
 		}
-	}
-
-	/// <summary>A MonoBehaviour whose PUN callbacks (sent as messages) are overridable methods.</summary>
-	public class PunBehaviour : MonoBehaviour
-	{
-		public virtual void OnConnectedToPhoton() { }
-		public virtual void OnLeftRoom() { }
-		public virtual void OnMasterClientSwitched(PhotonPlayer newMasterClient) { }
-		public virtual void OnPhotonCreateRoomFailed(object[] codeAndMsg) { }
-		public virtual void OnPhotonJoinRoomFailed(object[] codeAndMsg) { }
-		public virtual void OnCreatedRoom() { }
-		public virtual void OnJoinedLobby() { }
-		public virtual void OnLeftLobby() { }
-		public virtual void OnFailedToConnectToPhoton(DisconnectCause cause) { }
-		public virtual void OnConnectionFail(DisconnectCause cause) { }
-		public virtual void OnDisconnectedFromPhoton() { }
-		public virtual void OnPhotonInstantiate(PhotonMessageInfo info) { }
-		public virtual void OnReceivedRoomListUpdate() { }
-		public virtual void OnJoinedRoom() { }
-		public virtual void OnPhotonPlayerConnected(PhotonPlayer newPlayer) { }
-		public virtual void OnPhotonPlayerDisconnected(PhotonPlayer otherPlayer) { }
-		public virtual void OnPhotonRandomJoinFailed(object[] codeAndMsg) { }
-		public virtual void OnConnectedToMaster() { }
-		public virtual void OnPhotonMaxCccuReached() { }
-		public virtual void OnPhotonCustomRoomPropertiesChanged(Hashtable propertiesThatChanged) { }
-		public virtual void OnPhotonPlayerPropertiesChanged(object[] playerAndUpdatedProps) { }
-		public virtual void OnUpdatedFriendList() { }
-		public virtual void OnCustomAuthenticationFailed(string debugMessage) { }
 	}
 }

@@ -11,13 +11,10 @@ public class NetworkingPeer
 	internal ClientState state = ClientState.PeerCreated;
 
 	public ClientState State { get { StandInFrameQueue.CheckReset(); return state; } }
-
-	public string CurrentServerAddress { get { return state == ClientState.PeerCreated || state == ClientState.Disconnected ? string.Empty : "localhost"; } }
 }
 
 public static class PhotonNetwork
 {
-	public const string versionPUN = "1.x-offline";
 	public const int MAX_VIEW_IDS = 1000;
 
 	public delegate void EventCallback(byte eventCode, object content, int senderId);
@@ -38,11 +35,7 @@ public static class PhotonNetwork
 	static int _lastAllocated;
 
 	public static bool autoJoinLobby = true;
-	public static bool automaticallySyncScene;
 	public static bool autoCleanUpPlayerObjects = true;
-	public static int sendRate = 20;
-	public static int sendRateOnSerialize = 10;
-	public static bool isMessageQueueRunning = true;
 	public static string gameVersion = string.Empty;
 	public static TypedLobby lobby = TypedLobby.Default;
 
@@ -68,17 +61,9 @@ public static class PhotonNetwork
 
 	public static PhotonPlayer player { get { return _localPlayer; } }
 
-	public static string playerName
-	{
-		get { return _localPlayer.name; }
-		set { _localPlayer.name = value; }
-	}
-
 	public static PhotonPlayer masterClient { get { return inRoom ? _localPlayer : null; } }
 
 	public static bool isMasterClient { get { StandInFrameQueue.CheckReset(); return _offlineMode || masterClient == _localPlayer; } }
-
-	public static bool isNonMasterClientInRoom { get { return false; } }
 
 	public static Room room { get { StandInFrameQueue.CheckReset(); return _room; } }
 
@@ -106,8 +91,6 @@ public static class PhotonNetwork
 			}
 		}
 	}
-
-	public static ClientState connectionStateDetailed { get { return networkingPeer.State; } }
 
 	public static bool connected
 	{
@@ -161,45 +144,14 @@ public static class PhotonNetwork
 		return true;
 	}
 
-	public static PhotonPlayer[] otherPlayers { get { return new PhotonPlayer[0]; } }
-
-	public static int countOfPlayers { get { return inRoom ? 1 : 0; } }
-
-	public static int countOfPlayersInRooms { get { return inRoom ? 1 : 0; } }
-
-	public static int countOfPlayersOnMaster { get { return !inRoom && connected ? 1 : 0; } }
-
-	public static int countOfRooms { get { return inRoom ? 1 : 0; } }
-
-	/// <summary>Seconds on the "server" clock, which here is this machine's clock since start.</summary>
-	public static double time { get { return (uint)ServerTimestamp / 1000.0; } }
-
 	public static int ServerTimestamp { get { return (int)_clock.ElapsedMilliseconds; } }
 
 	/// <summary>Round-trip time in milliseconds: nothing travels, so 0.</summary>
 	public static int GetPing() { return 0; }
 
-	/// <summary>Rooms of other players seen in the lobby: there are none offline.</summary>
-	public static RoomInfo[] GetRoomList() { return new RoomInfo[0]; }
-
 	public static bool ConnectUsingSettings(string gameVersion)
 	{
 		if (!string.IsNullOrEmpty(gameVersion)) PhotonNetwork.gameVersion = gameVersion;
-		return _Connect();
-	}
-
-	public static bool ConnectToBestCloudServer(string gameVersion)
-	{
-		return ConnectUsingSettings(gameVersion);
-	}
-
-	public static bool ConnectToMaster(string masterServerAddress, int port, string appID, string gameVersion)
-	{
-		return ConnectUsingSettings(gameVersion);
-	}
-
-	public static bool Reconnect()
-	{
 		return _Connect();
 	}
 
@@ -265,24 +217,6 @@ public static class PhotonNetwork
 		return true;
 	}
 
-	public static bool LeaveLobby()
-	{
-		if (!_insideLobby) return false;
-		_Later(() =>
-		{
-			if (!_insideLobby) return;
-			_insideLobby = false;
-			networkingPeer.state = ClientState.ConnectedToMaster;
-			_SendToAll("OnLeftLobby");
-		});
-		return true;
-	}
-
-	public static bool CreateRoom(string roomName)
-	{
-		return CreateRoom(roomName, null, null);
-	}
-
 	public static bool CreateRoom(string roomName, RoomOptions roomOptions, TypedLobby typedLobby)
 	{
 		if (!_CanJoin("CreateRoom")) return false;
@@ -318,23 +252,6 @@ public static class PhotonNetwork
 			return true;
 		}
 		_Later(() => _SendToAll("OnPhotonRandomJoinFailed", new object[] { (short)32760, "No match found" }));
-		return true;
-	}
-
-	public static bool JoinRoom(string roomName)
-	{
-		if (!_CanJoin("JoinRoom")) return false;
-		if (string.IsNullOrEmpty(roomName))
-		{
-			Debug.LogError("JoinRoom failed. A roomname is required. If you don't know one, how will you join?");
-			return false;
-		}
-		if (_offlineMode)
-		{
-			_Later(() => _EnterRoom(roomName, null, false));
-			return true;
-		}
-		_Later(() => _SendToAll("OnPhotonJoinRoomFailed", new object[] { (short)32758, "Game does not exist" }));
 		return true;
 	}
 
@@ -460,16 +377,6 @@ public static class PhotonNetwork
 		return go;
 	}
 
-	public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation, int group, object[] data)
-	{
-		var go = Instantiate(prefabName, position, rotation, group, data);
-		if (go != null)
-		{
-			foreach (var view in go.GetComponentsInChildren<PhotonView>(true)) view.ownerId = 0;
-		}
-		return go;
-	}
-
 	public static void Destroy(GameObject targetGo)
 	{
 		if (targetGo == null) return;
@@ -479,11 +386,6 @@ public static class PhotonNetwork
 			_UnregisterView(view);
 		}
 		UnityEngine.Object.Destroy(targetGo);
-	}
-
-	public static void Destroy(PhotonView targetView)
-	{
-		if (targetView != null) Destroy(targetView.gameObject);
 	}
 
 	/// <summary>Reserves a view id of the local player (actor * MAX_VIEW_IDS + n).</summary>
@@ -541,23 +443,6 @@ public static class PhotonNetwork
 		_localPlayer.SetCustomProperties(customProperties);
 	}
 
-	public static void RemovePlayerCustomProperties(string[] customPropertiesToDelete)
-	{
-		if (customPropertiesToDelete == null)
-		{
-			_localPlayer.customProperties = new Hashtable();
-			return;
-		}
-		foreach (var key in customPropertiesToDelete) _localPlayer.customProperties.Remove(key);
-	}
-
-	public static void LoadLevel(string levelName)
-	{
-		isMessageQueueRunning = false;
-		Application.LoadLevel(levelName);
-		isMessageQueueRunning = true;
-	}
-
 	internal static void _RegisterView(PhotonView view)
 	{
 		_views[view.viewID] = view;
@@ -578,11 +463,6 @@ public static class PhotonNetwork
 			_views.Remove(viewID);
 		}
 		return null;
-	}
-
-	internal static PhotonPlayer _FindPlayer(int id)
-	{
-		return id == _localPlayer.ID ? _localPlayer : _others.FirstOrDefault(p => p.ID == id);
 	}
 
 	static void _Later(Action action)

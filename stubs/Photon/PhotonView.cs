@@ -10,7 +10,6 @@ public class PhotonView : Photon.MonoBehaviour
 	int _ownerId;
 	bool _ownerSet;
 
-	public int prefixBackup = -1;
 	public int group;
 	public int instantiationId;
 	public object[] instantiationData;
@@ -35,11 +34,6 @@ public class PhotonView : Photon.MonoBehaviour
 		set { _ownerId = value; _ownerSet = true; }
 	}
 
-	public PhotonPlayer owner
-	{
-		get { return PhotonNetwork._FindPlayer(ownerId); }
-	}
-
 	public bool isSceneView { get { return !_ownerSet || _ownerId == 0; } }
 
 	public bool isMine
@@ -57,17 +51,12 @@ public class PhotonView : Photon.MonoBehaviour
 		return component == null ? null : component.GetComponent<PhotonView>();
 	}
 
-	public static PhotonView Get(GameObject gameObj)
-	{
-		return gameObj == null ? null : gameObj.GetComponent<PhotonView>();
-	}
-
 	public static PhotonView Find(int viewID)
 	{
 		return PhotonNetwork._FindView(viewID);
 	}
 
-	/// <summary>Calls the [PunRPC] method "methodName" on this GameObject's components. All, AllBuffered, AllViaServer, AllBufferedViaServer and MasterClient (the local player is master) run here at once; Others and OthersBuffered have nobody to reach and are dropped.</summary>
+	/// <summary>Calls the [PunRPC] method "methodName" on this GameObject's components. AllViaServer and MasterClient (the local player is master) run here at once; Others and OthersBuffered have nobody to reach and are dropped.</summary>
 	public void RPC(string methodName, PhotonTargets target, params object[] parameters)
 	{
 		switch (target)
@@ -80,12 +69,6 @@ public class PhotonView : Photon.MonoBehaviour
 				break;
 		}
 		ExecuteRpc(methodName, parameters);
-	}
-
-	/// <summary>Sends to one player: runs here only when that player is the local one.</summary>
-	public void RPC(string methodName, PhotonPlayer targetPlayer, params object[] parameters)
-	{
-		if (targetPlayer != null && targetPlayer == PhotonNetwork.player) ExecuteRpc(methodName, parameters);
 	}
 
 	internal void ExecuteRpc(string methodName, object[] parameters)

@@ -6,8 +6,8 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.SocialPlatforms
 {
-	public enum UserScope { Global, FriendsOnly }
-	public enum TimeScope { Today, Week, AllTime }
+	public enum UserScope { Global }
+	public enum TimeScope { Today }
 
 	public interface IUserProfile { string userName { get; } string id { get; } Texture2D image { get; } }
 	public interface ILocalUser : IUserProfile { void Authenticate(Action<bool> callback); }
