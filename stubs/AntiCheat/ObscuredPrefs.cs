@@ -8,7 +8,6 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 	public static class ObscuredPrefs
 	{
 		public static void SetInt(string key, int value) { PlayerPrefs.SetInt(key, value); }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetInt(key, defaultValue) : defaultValue; }
 
 		public static void SetString(string key, string value) { PlayerPrefs.SetString(key, value); }
@@ -25,23 +24,12 @@ namespace CodeStage.AntiCheat.ObscuredTypes
 			return long.TryParse(PlayerPrefs.GetString(key, ""), NumberStyles.Integer, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
 		}
 
-		/// <summary>A double is kept as its round-trip text.</summary>
-		public static double GetDouble(string key) { return GetDouble(key, 0.0); }
-		public static double GetDouble(string key, double defaultValue)
-		{
-			if (!PlayerPrefs.HasKey(key)) return defaultValue;
-			double v;
-			return double.TryParse(PlayerPrefs.GetString(key, ""), NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : defaultValue;
-		}
-
 		/// <summary>A bool is kept as the int 1 or 0.</summary>
 		public static void SetBool(string key, bool value) { PlayerPrefs.SetInt(key, value ? 1 : 0); }
-		public static bool GetBool(string key) { return GetBool(key, false); }
 		public static bool GetBool(string key, bool defaultValue) { return PlayerPrefs.HasKey(key) ? PlayerPrefs.GetInt(key, defaultValue ? 1 : 0) != 0 : defaultValue; }
 
 		public static bool HasKey(string key) { return PlayerPrefs.HasKey(key); }
 		public static void DeleteKey(string key) { PlayerPrefs.DeleteKey(key); }
 		public static void DeleteAll() { PlayerPrefs.DeleteAll(); }
-		public static void Save() { PlayerPrefs.Save(); }
 	}
 }

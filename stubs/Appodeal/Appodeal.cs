@@ -25,8 +25,6 @@ namespace AppodealAds.Unity.Api
 
 		public static bool show(int adTypes) { return client.show(adTypes); }
 
-		public static bool show(int adTypes, string placement) { return client.show(adTypes, placement); }
-
 		public static bool isLoaded(int adTypes) { return client.isLoaded(adTypes); }
 
 		public static void confirm(int adTypes) { client.confirm(adTypes); }

@@ -32,7 +32,6 @@ namespace AppodealAds.Unity.Common
 	{
 		void initialize(string appKey, int adTypes);
 		bool show(int adTypes);
-		bool show(int adTypes, string placement);
 		bool isLoaded(int adTypes);
 		void confirm(int adTypes);
 		void disableNetwork(string network);

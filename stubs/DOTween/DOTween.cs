@@ -53,11 +53,6 @@ namespace DG.Tweening
 			return Make(getter, setter, endValue, duration, TweenMath.Lerp, TweenMath.Add, TweenMath.Sub);
 		}
 
-		public static Tweener To(DOGetter<Color> getter, DOSetter<Color> setter, Color endValue, float duration)
-		{
-			return Make(getter, setter, endValue, duration, TweenMath.Lerp, TweenMath.Add, TweenMath.Sub);
-		}
-
 		/// <summary>A "virtual" tween: calls the setter with values from <paramref name="startValue"/> to <paramref name="endValue"/>.</summary>
 		public static Tweener To(DOSetter<float> setter, float startValue, float endValue, float duration)
 		{
@@ -107,30 +102,6 @@ namespace DG.Tweening
 			foreach (Tween t in TweenManager.All) if (Matches(t, targetOrId)) { t.Kill(complete); n++; }
 			return n;
 		}
-
-		public static int Complete(object targetOrId, bool withCallbacks = false)
-		{
-			int n = 0;
-			foreach (Tween t in TweenManager.All) if (Matches(t, targetOrId)) { t.Complete(withCallbacks); n++; }
-			return n;
-		}
-
-		public static int Pause(object targetOrId)
-		{
-			int n = 0;
-			foreach (Tween t in TweenManager.All) if (Matches(t, targetOrId) && t.IsPlaying()) { t.Pause(); n++; }
-			return n;
-		}
-
-		public static int Play(object targetOrId)
-		{
-			int n = 0;
-			foreach (Tween t in TweenManager.All) if (Matches(t, targetOrId) && !t.IsPlaying()) { t.Play(); n++; }
-			return n;
-		}
-
-		/// <summary>Stand-in only: drops every tween without callbacks (for a host that resets the engine).</summary>
-		public static void Clear(bool destroy = false) { TweenManager.Clear(); }
 	}
 
 	internal static class TweenMath
@@ -141,9 +112,6 @@ namespace DG.Tweening
 		internal static Vector3 Lerp(Vector3 a, Vector3 b, float t) { return new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t); }
 		internal static Vector3 Add(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
 		internal static Vector3 Sub(Vector3 a, Vector3 b) { return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z); }
-		internal static Color Lerp(Color a, Color b, float t) { return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t); }
-		internal static Color Add(Color a, Color b) { return new Color(a.r + b.r, a.g + b.g, a.b + b.b, a.a + b.a); }
-		internal static Color Sub(Color a, Color b) { return new Color(a.r - b.r, a.g - b.g, a.b - b.b, a.a - b.a); }
 		internal static float Lerp(float a, float b, float t) { return a + (b - a) * t; }
 		internal static float Add(float a, float b) { return a + b; }
 		internal static float Sub(float a, float b) { return a - b; }
@@ -155,27 +123,17 @@ namespace DG.Tweening
 		public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
 		public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
 		public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
-		public static T SetLoops<T>(this T t, int loops) where T : Tween { t.loops = loops == 0 ? 1 : loops; return t; }
 		public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops == 0 ? 1 : loops; t.loopType = loopType; return t; }
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
 		public static T SetDelay<T>(this T t, float delay) where T : Tween { t.delay = delay; return t; }
 		public static T SetRelative<T>(this T t, bool isRelative = true) where T : Tween { t.isRelative = isRelative; return t; }
 		/// <summary>With true the tween runs on unscaled time (it goes on while Time.timeScale is 0).</summary>
 		public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.isIndependentUpdate = isIndependentUpdate; return t; }
-		public static T SetUpdate<T>(this T t, UpdateType updateType, bool isIndependentUpdate = false) where T : Tween { t.isIndependentUpdate = isIndependentUpdate; return t; }
 
 		public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
 		public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
 		public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t.onStepComplete = action; return t; }
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-
-		/// <summary>Makes the tween go from the given end value back to the value it has now.</summary>
-		public static Tweener From(this Tweener t, bool isRelative = false)
-		{
-			t.isFrom = true;
-			t.isRelative = isRelative;
-			return t;
-		}
 
 		// --- sequences -----------------------------------------------------------------------
 		public static Sequence Append(this Sequence s, Tween t)
@@ -244,11 +202,6 @@ namespace DG.Tweening
 		public static Tweener DOScale(this Transform target, Vector3 endValue, float duration)
 		{
 			return DOTween.MakeFor(target, () => target.localScale, v => target.localScale = v, endValue, duration, TweenMath.Lerp, TweenMath.Add, TweenMath.Sub);
-		}
-
-		public static Tweener DOScale(this Transform target, float endValue, float duration)
-		{
-			return DOScale(target, new Vector3(endValue, endValue, endValue), duration);
 		}
 
 		public static Tweener DOScaleY(this Transform target, float endValue, float duration)

@@ -63,8 +63,6 @@ namespace DG.Tweening
 		public bool IsActive() { return active; }
 		public bool IsPlaying() { return active && playing; }
 		public bool IsComplete() { return completed; }
-		public float Delay() { return delay; }
-		public int Loops() { return loops; }
 		public int CompletedLoops() { float d = LoopDuration; return d > 0f ? (int)(position / d) : (completed ? 1 : 0); }
 		public float Elapsed(bool includeLoops = true)
 		{
@@ -93,19 +91,7 @@ namespace DG.Tweening
 			if (playing) { playing = false; if (onPause != null) onPause(); }
 		}
 
-		public void Restart(bool includeDelay = true)
-		{
-			if (!active) return;
-			completed = false;
-			delayDone = !includeDelay;
-			delayElapsed = 0f;
-			SetPosition(0f, false);
-			playing = true;
-		}
-
 		/// <summary>Jumps to the end and completes (an infinitely looping tween goes to the end of its current loop).</summary>
-		public void Complete() { Complete(false); }
-
 		public void Complete(bool withCallbacks)
 		{
 			if (!active || completed) return;

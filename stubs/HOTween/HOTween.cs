@@ -1,4 +1,4 @@
-// Stand-in for HOTween (Holoville.HOTween): tweens a target's fields or properties by name (found by reflection) over the given time with the loop, with ease, loops, relative values, unscaled time and OnStart/OnUpdate/OnComplete; runs on the DOTween stand-in's loop.
+// Stand-in for HOTween (Holoville.HOTween): tweens a target's fields or properties by name (found by reflection) over the given time with the loop, with ease, loops, relative values, unscaled time and OnComplete; runs on the DOTween stand-in's loop.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -11,7 +11,6 @@ namespace Holoville.HOTween.Core
 	public class TweenDelegate
 	{
 		public delegate void TweenCallback();
-		public delegate void TweenCallbackWParms(TweenEvent p_callbackData);
 	}
 }
 
@@ -32,18 +31,6 @@ namespace Holoville.HOTween
 	{
 		bool isComplete { get; }
 		bool isPaused { get; }
-		void Play();
-		void Pause();
-		void Kill();
-		void Complete();
-		void Restart();
-	}
-
-	public class TweenEvent
-	{
-		internal TweenEvent(IHOTweenComponent tween, object[] parms) { this.tween = tween; this.parms = parms; }
-		public IHOTweenComponent tween { get; private set; }
-		public object[] parms { get; private set; }
 	}
 
 	/// <summary>Settings shared by tweens and sequences.</summary>
@@ -63,21 +50,11 @@ namespace Holoville.HOTween
 
 		TSelf Self { get { return (TSelf)this; } }
 
-		public TSelf Delay(float delay) { this.delay = delay; return Self; }
-		public TSelf Loops(int loops) { this.loops = loops; return Self; }
 		public TSelf Loops(int loops, LoopType loopType) { this.loops = loops; this.loopType = loopType; return Self; }
 		public TSelf UpdateType(UpdateType updateType) { this.updateType = updateType; return Self; }
 		public TSelf AutoKill(bool active) { autoKill = active; return Self; }
-		public TSelf TimeScale(float timeScale) { this.timeScale = timeScale; return Self; }
 
-		public TSelf OnStart(TweenDelegate.TweenCallback function) { onStart.Add(c => function()); return Self; }
-		public TSelf OnStart(TweenDelegate.TweenCallbackWParms function, params object[] parms) { onStart.Add(c => function(new TweenEvent(c, parms))); return Self; }
-		public TSelf OnUpdate(TweenDelegate.TweenCallback function) { onUpdate.Add(c => function()); return Self; }
-		public TSelf OnUpdate(TweenDelegate.TweenCallbackWParms function, params object[] parms) { onUpdate.Add(c => function(new TweenEvent(c, parms))); return Self; }
 		public TSelf OnComplete(TweenDelegate.TweenCallback function) { onComplete.Add(c => function()); return Self; }
-		public TSelf OnComplete(TweenDelegate.TweenCallbackWParms function, params object[] parms) { onComplete.Add(c => function(new TweenEvent(c, parms))); return Self; }
-		public TSelf OnStepComplete(TweenDelegate.TweenCallback function) { onStepComplete.Add(c => function()); return Self; }
-		public TSelf OnStepComplete(TweenDelegate.TweenCallbackWParms function, params object[] parms) { onStepComplete.Add(c => function(new TweenEvent(c, parms))); return Self; }
 
 		internal void ApplyTo(DG.Tweening.Tween t, IHOTweenComponent owner)
 		{
@@ -161,11 +138,7 @@ namespace Holoville.HOTween
 		public float duration { get { return driver.Duration(false); } }
 		public float elapsed { get { return driver.Elapsed(true); } }
 
-		public void Play() { driver.Play(); }
-		public void Pause() { driver.Pause(); }
 		public void Kill() { driver.Kill(); }
-		public void Complete() { driver.Complete(true); }
-		public void Restart() { driver.Restart(); }
 	}
 
 	public class Sequence : IHOTweenComponent
@@ -189,13 +162,6 @@ namespace Holoville.HOTween
 			return driver.Duration(false);
 		}
 
-		public float Insert(float time, IHOTweenComponent twMember)
-		{
-			DG.Tweening.Tween t = Driver(twMember);
-			if (t != null) driver.Insert(time, t);
-			return driver.Duration(false);
-		}
-
 		static DG.Tweening.Tween Driver(IHOTweenComponent c)
 		{
 			if (c is Tweener tw) return tw.driver;
@@ -208,10 +174,7 @@ namespace Holoville.HOTween
 		public float duration { get { return driver.Duration(false); } }
 
 		public void Play() { driver.Play(); }
-		public void Pause() { driver.Pause(); }
 		public void Kill() { driver.Kill(); }
-		public void Complete() { driver.Complete(true); }
-		public void Restart() { driver.Restart(); }
 	}
 
 	public static class HOTween
@@ -224,9 +187,6 @@ namespace Holoville.HOTween
 
 		static readonly List<Tweener> tweens = new List<Tweener>();
 
-		public static void Init() { }
-		public static void Init(bool p_permanentInstance, bool p_renameInstanceToCountTweens, bool p_allowOverwriteManager) { }
-
 		/// <summary>Tweens the target's properties (named in <paramref name="parms"/>) to their values over <paramref name="duration"/> seconds.</summary>
 		public static Tweener To(object target, float duration, TweenParms parms)
 		{
@@ -234,16 +194,6 @@ namespace Holoville.HOTween
 			var t = new Tweener(target, duration, parms ?? new TweenParms());
 			Track(t);
 			return t;
-		}
-
-		public static Tweener To(object target, float duration, string propName, object endValue)
-		{
-			return To(target, duration, new TweenParms().Prop(propName, endValue));
-		}
-
-		public static Tweener To(object target, float duration, string propName, object endValue, bool isRelative)
-		{
-			return To(target, duration, new TweenParms().Prop(propName, endValue, isRelative));
 		}
 
 		/// <summary>Sets the properties to the given values at once and tweens them back to the values they have now.</summary>
@@ -255,11 +205,6 @@ namespace Holoville.HOTween
 			var t = new Tweener(target, duration, parms);
 			Track(t);
 			return t;
-		}
-
-		public static Tweener From(object target, float duration, string propName, object fromValue)
-		{
-			return From(target, duration, new TweenParms().Prop(propName, fromValue));
 		}
 
 		static void Track(Tweener t)
@@ -276,18 +221,6 @@ namespace Holoville.HOTween
 			tweens.RemoveAll(x => !x.driver.IsActive());
 			return n;
 		}
-
-		public static int Kill()
-		{
-			int n = 0;
-			foreach (var t in tweens.ToArray()) if (t.driver.IsActive()) { t.Kill(); n++; }
-			tweens.Clear();
-			return n;
-		}
-
-		public static int Pause(object target) { int n = 0; foreach (var t in tweens.ToArray()) if (Equals(t.target, target)) { t.Pause(); n++; } return n; }
-		public static int Play(object target) { int n = 0; foreach (var t in tweens.ToArray()) if (Equals(t.target, target)) { t.Play(); n++; } return n; }
-		public static int Complete(object target) { int n = 0; foreach (var t in tweens.ToArray()) if (Equals(t.target, target)) { t.Complete(); n++; } return n; }
 
 		internal static Ease ToDOTweenEase(EaseType e)
 		{

@@ -47,14 +47,6 @@ namespace Parse
 
 		public object this[string key] { get { return _values[key]; } }
 
-		public T Get<T>(string key)
-		{
-			T result;
-			if (!_values.ContainsKey(key)) throw new KeyNotFoundException("Key '" + key + "' not found in ParseConfig.");
-			if (!ParseConvert.TryConvert(_values[key], out result)) throw new System.InvalidCastException("Config value of '" + key + "' is not " + typeof(T).Name);
-			return result;
-		}
-
 		public bool TryGetValue<T>(string key, out T result)
 		{
 			object value;

@@ -17,8 +17,6 @@ namespace Parse
 			ObjectId = Guid.NewGuid().ToString("N").Substring(0, 10);
 		}
 
-		public static ParseObject Create(string className) { return new ParseObject(className); }
-
 		public string ClassName { get; private set; }
 
 		public string ObjectId { get; set; }
@@ -46,14 +44,6 @@ namespace Parse
 
 		public bool ContainsKey(string key) { return _values.ContainsKey(key); }
 
-		public void Add(string key, object value)
-		{
-			if (_values.ContainsKey(key)) throw new ArgumentException("Key already exists", key);
-			this[key] = value;
-		}
-
-		public void Remove(string key) { _values.Remove(key); }
-
 		/// <summary>The value under key converted to T (numbers convert between numeric types); throws when the key is missing or does not convert.</summary>
 		public T Get<T>(string key)
 		{
@@ -61,14 +51,6 @@ namespace Parse
 			object value = this[key];
 			if (!ParseConvert.TryConvert(value, out result)) throw new InvalidCastException("Value of '" + key + "' is " + (value == null ? "null" : value.GetType().Name) + ", not " + typeof(T).Name);
 			return result;
-		}
-
-		public bool TryGetValue<T>(string key, out T result)
-		{
-			object value;
-			if (_values.TryGetValue(key, out value) && ParseConvert.TryConvert(value, out result)) return true;
-			result = default(T);
-			return false;
 		}
 
 		internal ParseObject Copy()

@@ -22,11 +22,6 @@ public class EtceteraAndroidManager : MonoBehaviour
 
 public static class EtceteraAndroid
 {
-	public static void showAlert(string title, string message, string positiveButton)
-	{
-		showAlert(title, message, positiveButton, null);
-	}
-
 	/// <summary>Shows a native alert: it is logged and answered with the positive button on the next frame.</summary>
 	public static void showAlert(string title, string message, string positiveButton, string negativeButton)
 	{

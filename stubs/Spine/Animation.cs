@@ -21,12 +21,6 @@ namespace Spine
 		public string Name { get { return name; } }
 		public float Duration { get { return duration; } set { duration = value; } }
 
-		/// <summary>Poses the skeleton at the given time; a looping animation wraps both times by its duration.</summary>
-		public void Apply(Skeleton skeleton, float lastTime, float time, bool loop, List<Event> events)
-		{
-			Mix(skeleton, lastTime, time, loop, events, 1f);
-		}
-
 		public void Mix(Skeleton skeleton, float lastTime, float time, bool loop, List<Event> events, float alpha)
 		{
 			if (skeleton == null) throw new ArgumentNullException("skeleton");
@@ -54,11 +48,6 @@ namespace Spine
 				if (values[mid * step] > target) high = mid; else lo = mid + 1;
 			}
 			return lo * step;
-		}
-
-		public static int binarySearch(float[] values, float target)
-		{
-			return binarySearch(values, target, 1);
 		}
 
 		public override string ToString() { return name; }
@@ -130,14 +119,6 @@ namespace Spine
 
 		public int BoneIndex { get { return boneIndex; } set { boneIndex = value; } }
 		public float[] Frames { get { return frames; } set { frames = value; } }
-
-		public void SetFrame(int frameIndex, float time, float x, float y)
-		{
-			frameIndex *= 3;
-			frames[frameIndex] = time;
-			frames[frameIndex + 1] = x;
-			frames[frameIndex + 2] = y;
-		}
 
 		public override void Apply(Skeleton skeleton, float lastTime, float time, List<Event> firedEvents, float alpha)
 		{

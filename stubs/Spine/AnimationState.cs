@@ -47,7 +47,6 @@ namespace Spine
 		}
 		internal Delegate[] Snapshot() { return handlers.ToArray(); }
 		public int Count { get { return handlers.Count; } }
-		public void Clear() { handlers.Clear(); }
 	}
 
 	public sealed class StartEndEvent : SpineEventHook

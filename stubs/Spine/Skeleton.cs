@@ -193,15 +193,6 @@ namespace Spine
 	public class EventData
 	{
 		public string name;
-		public int Int;
-		public float Float;
-		public string String;
-
-		public EventData(string name)
-		{
-			if (name == null) throw new ArgumentNullException("name");
-			this.name = name;
-		}
 
 		public string Name { get { return name; } }
 		public override string ToString() { return name; }
@@ -211,17 +202,6 @@ namespace Spine
 	{
 		public EventData data;
 		public float time;
-		public int Int;
-		public float Float;
-		public string String;
-
-		public Event(EventData data) : this(0f, data) { }
-		public Event(float time, EventData data)
-		{
-			this.time = time;
-			this.data = data;
-			if (data != null) { Int = data.Int; Float = data.Float; String = data.String; }
-		}
 
 		public EventData Data { get { return data; } }
 		public float Time { get { return time; } }
@@ -257,18 +237,6 @@ namespace Spine
 		public string Name { get { return name; } set { name = value; } }
 		public List<EventData> Events { get { return events; } }
 
-		public BoneData FindBone(string boneName) { int i = FindBoneIndex(boneName); return i < 0 ? null : bones[i]; }
-		public int FindBoneIndex(string boneName)
-		{
-			for (int i = 0; i < bones.Count; i++) if (bones[i].name == boneName) return i;
-			return -1;
-		}
-		public SlotData FindSlot(string slotName) { int i = FindSlotIndex(slotName); return i < 0 ? null : slots[i]; }
-		public int FindSlotIndex(string slotName)
-		{
-			for (int i = 0; i < slots.Count; i++) if (slots[i].name == slotName) return i;
-			return -1;
-		}
 		public Skin FindSkin(string skinName)
 		{
 			foreach (Skin s in skins) if (s.name == skinName) return s;

@@ -146,15 +146,5 @@ namespace Spine.Unity
 		{
 			slot.r = color.r; slot.g = color.g; slot.b = color.b; slot.a = color.a;
 		}
-
-		public static Color GetColor(this Slot slot)
-		{
-			return new Color(slot.r, slot.g, slot.b, slot.a);
-		}
-
-		public static void SetColor(this Skeleton skeleton, Color color)
-		{
-			skeleton.r = color.r; skeleton.g = color.g; skeleton.b = color.b; skeleton.a = color.a;
-		}
 	}
 }

@@ -12,7 +12,6 @@ public class LTDescr
 
 	/// <summary>Goes to the end value and back, forever.</summary>
 	public LTDescr setLoopPingPong() { tween.SetLoops(-1, LoopType.Yoyo); return this; }
-	public LTDescr setLoopPingPong(int loops) { tween.SetLoops(loops <= 0 ? -1 : loops * 2, LoopType.Yoyo); return this; }
 }
 
 public static class LeanTween
@@ -25,7 +24,4 @@ public static class LeanTween
 		t.SetTarget(gameObject).SetEase(Ease.Linear);
 		return new LTDescr(t);
 	}
-
-	/// <summary>Stops the tweens of the object.</summary>
-	public static void cancel(GameObject gameObject) { DOTween.Kill(gameObject); }
 }

@@ -1,4 +1,4 @@
-// Stand-in for iTween (ShakePosition, Stop): shakes a GameObject's position by a random offset that fades out over the given time with the loop (Time.deltaTime), then takes the offset away.
+// Stand-in for iTween (ShakePosition): shakes a GameObject's position by a random offset that fades out over the given time with the loop (Time.deltaTime), then takes the offset away.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -33,17 +33,6 @@ public class iTween
 		EngineHost.OnFrame += Tick;
 		DropIfEngineReset();
 		shakes.Add(new Shake { target = target, amount = amount, time = time });
-	}
-
-	/// <summary>Stops the shakes of the object and takes their offset away.</summary>
-	public static void Stop(GameObject target)
-	{
-		foreach (Shake s in shakes.ToArray()) if (s.target == target) End(s);
-	}
-
-	public static void Stop()
-	{
-		foreach (Shake s in shakes.ToArray()) End(s);
 	}
 
 	static void End(Shake s)

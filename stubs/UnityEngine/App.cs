@@ -23,11 +23,9 @@ namespace UnityEngine
 		public static void Log(object message) => Emit(LogType.Log, Str(message));
 		public static void Log(object message, Object context) => Emit(LogType.Log, Str(message));
 		public static void LogFormat(string format, params object[] args) => Emit(LogType.Log, string.Format(format, args));
-		public static void LogFormat(Object context, string format, params object[] args) => Emit(LogType.Log, string.Format(format, args));
 		public static void LogWarning(object message) => Emit(LogType.Warning, Str(message));
 		public static void LogWarning(object message, Object context) => Emit(LogType.Warning, Str(message));
 		public static void LogError(object message) => Emit(LogType.Error, Str(message));
-		public static void LogError(object message, Object context) => Emit(LogType.Error, Str(message));
 		public static void LogException(Exception exception) => Emit(LogType.Exception, exception == null ? "Null" : exception.GetType().Name + ": " + exception.Message + Trace(exception.StackTrace));
 		static string Trace(string st)
 		{
@@ -36,14 +34,6 @@ namespace UnityEngine
 			return "\n" + string.Join("\n", lines);
 		}
 		public static void LogException(Exception exception, Object context) => LogException(exception);
-		public static void Assert(bool condition) { if (!condition) Emit(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) Emit(LogType.Assert, Str(message)); }
-		public static void Assert(bool condition, string message) { if (!condition) Emit(LogType.Assert, message); }
-		public static void Assert(bool condition, object message, Object context) { if (!condition) Emit(LogType.Assert, Str(message)); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest) { }
 	}
 
 	public static class Application
@@ -79,9 +69,7 @@ namespace UnityEngine
 		}
 		public static string loadedLevelName => Engine.s_activeScene;
 		public static void LoadLevel(string name) => Engine.RequestScene(name, false);
-		public static void LoadLevel(int index) => Engine.RequestScene(SceneManagement.SceneManager.NameOf(index), false);
 		public static AsyncOperation LoadLevelAsync(string name) => Engine.RequestScene(name, true);
-		public static AsyncOperation LoadLevelAsync(int index) => Engine.RequestScene(SceneManagement.SceneManager.NameOf(index), true);
 	}
 
 	public static class Screen
@@ -134,21 +122,10 @@ namespace UnityEngine
 		public static int depth { get; set; }
 		public static GUISkin skin { get; set; } = new GUISkin();
 		public static bool Button(Rect position, string text) => false;
-		public static bool Button(Rect position, string text, GUIStyle style) => false;
-		public static bool Button(Rect position, Texture image) => false;
-		public static void Label(Rect position, string text) { }
-		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static string TextField(Rect position, string text) => text;
-		public static bool Toggle(Rect position, bool value, string text) => value;
 	}
 	public class GUIStyle
 	{
 		public GUIStyle() { }
-		public GUIStyle(GUIStyle other) { if (other != null) { fontSize = other.fontSize; alignment = other.alignment; fontStyle = other.fontStyle; wordWrap = other.wordWrap; } }
-		public int fontSize { get; set; }
-		public TextAnchor alignment { get; set; }
-		public FontStyle fontStyle { get; set; }
-		public bool wordWrap { get; set; }
 		public Font font { get; set; }
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 	}

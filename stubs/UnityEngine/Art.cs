@@ -1,16 +1,12 @@
 // Stand-in for Unity's art, rendering, audio and animation components (no GPU or sound here): blank assets with sizes, renderers that hold their settings, audio that "plays" for the clip's length, animators that keep their parameters.
 using System;
-using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, DXT1 = 10, DXT5 = 12, RGBA4444 = 13, BGRA32 = 14 }
 	public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 	public enum SpriteMeshType { FullRect, Tight }
-	public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
 	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
 
 	public class Texture : Object
@@ -26,11 +22,7 @@ namespace UnityEngine
 		public Texture2D() : this(2, 2) { }
 		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { this.width = Math.Max(1, width); this.height = Math.Max(1, height); this.format = format; m_pixels = new Color[this.width * this.height]; }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap, bool linear) : this(width, height, format, mipmap) { }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
-		public bool Resize(int w, int h) { width = Math.Max(1, w); height = Math.Max(1, h); m_pixels = new Color[width * height]; return true; }
 		public byte[] GetRawTextureData() { var b = new byte[m_pixels.Length * 4]; for (int i = 0; i < m_pixels.Length; i++) { Color32 c = m_pixels[i]; b[i * 4] = c.r; b[i * 4 + 1] = c.g; b[i * 4 + 2] = c.b; b[i * 4 + 3] = c.a; } return b; }
 		public void LoadRawTextureData(byte[] data) { if (data == null) return; for (int i = 0; i < m_pixels.Length && i * 4 + 3 < data.Length; i++) m_pixels[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]); }
 	}
@@ -44,13 +36,9 @@ namespace UnityEngine
 		public Vector4 border { get; private set; }
 		public Bounds bounds => new Bounds(new Vector3((rect.width / 2f - pivot.x) / pixelsPerUnit, (rect.height / 2f - pivot.y) / pixelsPerUnit, 0), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0));
 		public Vector2[] vertices => new Vector2[0];
-		public ushort[] triangles => new ushort[0];
-		public Vector2[] uv => new Vector2[0];
 		public Sprite() { texture = new Texture2D(2, 2); rect = new Rect(0, 0, 2, 2); pivot = new Vector2(1, 1); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f);
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) => Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero);
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero);
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border)
 		{
 			if (texture == null) return null;
@@ -60,28 +48,20 @@ namespace UnityEngine
 
 	public class Shader : Object
 	{
-		public static Shader Find(string name) => new Shader { name = name };
 	}
 	public class Material : Object
 	{
 		readonly Dictionary<string, object> m_props = new Dictionary<string, object>();
 		public Shader shader { get; set; }
 		public Material() { shader = new Shader(); }
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source) { shader = source?.shader; if (source != null) { foreach (var kv in source.m_props) m_props[kv.Key] = kv.Value; name = source.name; } }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		T Get<T>(string n, T d) => m_props.TryGetValue(n, out var v) && v is T t ? t : d;
 		public void SetColor(string n, Color c) => m_props[n] = c;
-		public void SetColor(int id, Color c) => m_props[id.ToString()] = c;
 		public Color GetColor(string n) => Get(n, Color.white);
-		public Color GetColor(int id) => Get(id.ToString(), Color.white);
-		public void SetInt(string n, int v) => m_props[n] = (float)v;
-		public int GetInt(string n) => (int)Get(n, 0f);
 	}
 	public class Font : Object
 	{
 		public Font() { }
-		public Font(string name) { this.name = name; }
 		public Material material { get; set; } = new Material();
 		public int fontSize => 16;
 		public bool dynamic => true;
@@ -89,11 +69,7 @@ namespace UnityEngine
 	public class Mesh : Object
 	{
 		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public int[] triangles { get; set; } = new int[0];
-		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Color[] colors { get; set; } = new Color[0];
 		public Bounds bounds { get { if (vertices.Length == 0) return new Bounds(); var b = new Bounds(vertices[0], Vector3.zero); foreach (var v in vertices) b.Encapsulate(v); return b; } set { } }
-		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; colors = new Color[0]; }
 	}
 
 	public class Renderer : Component
@@ -111,11 +87,6 @@ namespace UnityEngine
 	public class AudioClip : Object
 	{
 		public float length { get; set; } = 1f;
-		public int channels { get; set; } = 1;
-		public int frequency { get; set; } = 44100;
-		public bool GetData(float[] data, int offsetSamples) => true;
-		public bool SetData(float[] data, int offsetSamples) => true;
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) => new AudioClip { name = name, channels = channels, frequency = frequency, length = lengthSamples / (float)Math.Max(1, frequency) };
 	}
 	public class AudioSource : Behaviour
 	{
@@ -141,7 +112,6 @@ namespace UnityEngine
 			}
 		}
 		public void Play() { m_startedAt = Time.s_unscaled; m_pausedAt = -1; }
-		public void Play(ulong delay) => Play();
 		public void Stop() { m_startedAt = -1; m_pausedAt = -1; m_oneShotUntil = 0; }
 		public void Pause() { if (m_startedAt >= 0 && m_pausedAt < 0) m_pausedAt = Time.s_unscaled; }
 		public void UnPause() { if (m_pausedAt >= 0) { m_startedAt += Time.s_unscaled - m_pausedAt; m_pausedAt = -1; } }
@@ -150,7 +120,6 @@ namespace UnityEngine
 
 	public class RuntimeAnimatorController : Object { }
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 	public class AnimationClip : Object
 	{
 		public float length { get; set; } = 1f;
@@ -160,59 +129,34 @@ namespace UnityEngine
 	{
 		public string name { get; set; }
 		public AnimationClip clip { get; set; }
-		public float time { get; set; }
-		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
 		public float speed { get; set; } = 1f;
 		public float length => clip != null ? clip.length : 1f;
-		public bool enabled { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public int layer { get; set; }
 	}
-	public class Animation : Behaviour, IEnumerable
+	public class Animation : Behaviour
 	{
 		readonly Dictionary<string, AnimationState> m_states = new Dictionary<string, AnimationState>();
-		public AnimationClip clip { get; set; }
 		public bool playAutomatically { get; set; } = true;
 		public WrapMode wrapMode { get; set; }
 		[NonSerialized] string m_playing; [NonSerialized] double m_startedAt;
 		public AnimationState this[string name] { get { if (!m_states.TryGetValue(name, out var s)) m_states[name] = s = new AnimationState { name = name, clip = new AnimationClip { name = name } }; return s; } }
 		public bool isPlaying => m_playing != null && IsPlaying(m_playing);
 		public bool IsPlaying(string name) { if (m_playing != name) return false; var s = this[name]; return s.wrapMode == WrapMode.Loop || wrapMode == WrapMode.Loop || Time.s_time - m_startedAt < s.length / Math.Max(0.0001f, Math.Abs(s.speed)); }
-		public bool Play() => Play(clip != null ? clip.name : m_states.Keys.FirstOrDefault() ?? "");
-		public bool Play(string animation) { m_playing = animation; m_startedAt = Time.s_time; this[animation].enabled = true; return true; }
-		public bool Play(PlayMode mode) => Play();
-		public bool Play(string animation, PlayMode mode) => Play(animation);
-		public void Stop() { m_playing = null; }
-		public void Stop(string name) { if (m_playing == name) m_playing = null; }
-		public IEnumerator GetEnumerator() => m_states.Values.ToList().GetEnumerator();
 	}
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<int, object> m_params = new Dictionary<int, object>();
-		[NonSerialized] int m_state; [NonSerialized] double m_stateStart;
 		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public float speed { get; set; } = 1f;
 		public static int StringToHash(string name) { unchecked { int h = (int)2166136261; foreach (var c in name ?? "") h = (h ^ c) * 16777619; return h; } }
-		T Get<T>(int id, T d) => m_params.TryGetValue(id, out var v) && v is T t ? t : d;
-		public void SetTrigger(string name) => m_params[StringToHash(name)] = true;
 		public void SetTrigger(int id) => m_params[id] = true;
-		public void SetBool(string name, bool v) => m_params[StringToHash(name)] = v;
-		public void SetBool(int id, bool v) => m_params[id] = v;
-		public bool GetBool(string name) => Get(StringToHash(name), false);
-		public bool GetBool(int id) => Get(id, false);
-		public void Play(string stateName, int layer = -1, float normalizedTime = 0f) => Play(StringToHash(stateName), layer, normalizedTime);
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = 0f) { m_state = stateNameHash; m_stateStart = Time.s_time; }
-		public void Update(float deltaTime) { }
 	}
 
-	public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 	public class ParticleSystem : Component
 	{
 		[NonSerialized] bool m_playing, m_paused; [NonSerialized] double m_startedAt;
-		public bool isPlaying => m_playing && !m_paused && (main.loop || Time.s_time - m_startedAt < main.duration + main.startLifetime.constant);
 		public bool isPaused => m_paused;
-		public bool IsAlive() => isPlaying;
-		public bool IsAlive(bool withChildren) => isPlaying;
 		public float time { get { return m_playing ? (float)(Time.s_time - m_startedAt) : 0f; } set { m_startedAt = Time.s_time - value; } }
 		public MainModule main { get; } = new MainModule();
 		public EmissionModule emission { get; } = new EmissionModule();
@@ -221,19 +165,9 @@ namespace UnityEngine
 		public float startLifetime { get { return main.startLifetime.constant; } set { main.startLifetime = value; } }
 		public bool enableEmission { get { return emission.enabled; } set { emission.enabled = value; } }
 		public bool playOnAwake { get { return main.playOnAwake; } set { main.playOnAwake = value; } }
-		public void Play() => Play(true);
-		public void Play(bool withChildren) { if (!m_playing || !isPlaying) m_startedAt = Time.s_time; m_playing = true; m_paused = false; if (withChildren) foreach (var c in Kids()) c.Play(false); }
-		public void Stop() => Stop(true);
-		public void Stop(bool withChildren) { m_playing = false; m_paused = false; if (withChildren) foreach (var c in Kids()) c.Stop(false); }
-		public void Stop(bool withChildren, ParticleSystemStopBehavior b) => Stop(withChildren);
-		public void Pause() => Pause(true);
-		public void Pause(bool withChildren) { if (m_playing) m_paused = true; if (withChildren) foreach (var c in Kids()) c.Pause(false); }
 		public void Clear() { }
-		public void Clear(bool withChildren) { }
 		public void Emit(int count) { }
-		public void Simulate(float t) { }
 		public void Simulate(float t, bool withChildren, bool restart = true) { }
-		IEnumerable<ParticleSystem> Kids() => GetComponentsInChildren<ParticleSystem>(true).Where(p => p != this);
 
 		public struct MinMaxCurve
 		{
@@ -242,8 +176,6 @@ namespace UnityEngine
 			public float constantMax { get; set; }
 			public float curveMultiplier { get; set; }
 			public MinMaxCurve(float c) { constant = c; constantMin = c; constantMax = c; curveMultiplier = 1f; }
-			public MinMaxCurve(float min, float max) { constant = max; constantMin = min; constantMax = max; curveMultiplier = 1f; }
-			public float Evaluate(float t) => constant;
 			public static implicit operator MinMaxCurve(float c) => new MinMaxCurve(c);
 		}
 		public class MainModule

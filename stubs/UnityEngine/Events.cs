@@ -7,7 +7,6 @@ namespace UnityEngine.Events
 	public delegate void UnityAction();
 	public delegate void UnityAction<T0>(T0 arg0);
 	public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-	public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
 	public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
 	[Serializable]
@@ -33,15 +32,5 @@ namespace UnityEngine.Events
 	{
 		public void AddListener(UnityAction<T0> call) => Calls.Add(call);
 		public void Invoke(T0 a) => InvokeAll(d => ((UnityAction<T0>)d)(a));
-	}
-	[Serializable] public abstract class UnityEvent<T0, T1> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1> call) => Calls.Add(call);
-		public void Invoke(T0 a, T1 b) => InvokeAll(d => ((UnityAction<T0, T1>)d)(a, b));
-	}
-	[Serializable] public abstract class UnityEvent<T0, T1, T2> : UnityEventBase
-	{
-		public void AddListener(UnityAction<T0, T1, T2> call) => Calls.Add(call);
-		public void Invoke(T0 a, T1 b, T2 c) => InvokeAll(d => ((UnityAction<T0, T1, T2>)d)(a, b, c));
 	}
 }

@@ -1,5 +1,4 @@
 // Stand-in for Unity's Input, Touch and KeyCode (no device here): the host feeds keys and touches with Input.PressKey / Input.SetTouches.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -62,7 +61,6 @@ namespace UnityEngine
 		}
 
 		public static bool GetKeyDown(KeyCode key) => s_down.Contains(key);
-		public static bool GetKeyDown(string name) => Enum.TryParse<KeyCode>(name, true, out var k) && GetKeyDown(k);
 		public static Touch[] touches => (Touch[])s_touches.Clone();
 	}
 

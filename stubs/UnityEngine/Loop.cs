@@ -175,12 +175,6 @@ namespace UnityEngine
 			s_methods[key] = m;
 			return m;
 		}
-		internal static object InvokeMethod(object target, string name, params object[] args)
-		{
-			var m = FindMethod(target.GetType(), name, args.Length);
-			if (m == null) return null;
-			return Call(target, m, args.Length == 0 ? null : args);
-		}
 		internal static object Call(object target, MethodInfo m, object[] args)
 		{
 			try { return m.Invoke(target, args); }

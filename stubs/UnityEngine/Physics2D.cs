@@ -12,7 +12,6 @@ namespace UnityEngine
 	public class PhysicsMaterial2D : Object
 	{
 		public PhysicsMaterial2D() { }
-		public PhysicsMaterial2D(string name) { this.name = name; }
 	}
 
 	public abstract class Collider2D : Behaviour
@@ -68,8 +67,6 @@ namespace UnityEngine
 			if (mode == ForceMode2D.Impulse) velocity += force / m; else m_force += force;
 			m_sleeping = false;
 		}
-		public void Sleep() { m_sleeping = true; }
-		public Vector2 GetPoint(Vector2 p) => transform.InverseTransformPoint(p);
 	}
 
 	public struct RaycastHit2D
@@ -137,8 +134,6 @@ namespace UnityEngine
 			t = tmin; n = nmin; return true;
 		}
 
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction) => Raycast(origin, direction, float.PositiveInfinity, DefaultRaycastLayers);
-		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance) => Raycast(origin, direction, distance, DefaultRaycastLayers);
 		public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance, int layerMask, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
 		{
 			var all = RaycastAll(origin, direction, distance, layerMask, minDepth, maxDepth);
@@ -161,7 +156,6 @@ namespace UnityEngine
 			return l.OrderBy(h => h.distance).ToArray();
 		}
 
-		public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity) => OverlapPointAll(point, layerMask, minDepth, maxDepth).FirstOrDefault();
 		public static Collider2D[] OverlapPointAll(Vector2 point, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
 			=> Candidates(layerMask, minDepth, maxDepth).Where(c => c.OverlapPoint(point)).ToArray();
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers, float minDepth = float.NegativeInfinity, float maxDepth = float.PositiveInfinity)
@@ -302,15 +296,12 @@ namespace UnityEngine
 				if (c.bounds.IntersectRay(ray, out float d) && d <= maxDistance) yield return new RaycastHit { collider = c, distance = d, point = ray.GetPoint(d), normal = -ray.direction };
 			}
 		}
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Hits(new Ray(origin, direction), maxDistance, layerMask).Any();
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Raycast(new Ray(origin, direction), out hitInfo, maxDistance, layerMask);
-		public static bool Raycast(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Hits(ray, maxDistance, layerMask).Any();
 		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers)
 		{
 			var h = Hits(ray, maxDistance, layerMask).OrderBy(x => x.distance).ToArray();
 			hitInfo = h.Length > 0 ? h[0] : new RaycastHit();
 			return h.Length > 0;
 		}
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers) => Hits(ray, maxDistance, layerMask).OrderBy(x => x.distance).ToArray();
 	}
 }

@@ -93,7 +93,6 @@ namespace UnityEngine
 			return null;
 		}
 		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).OfType<T>().ToArray();
 		public static Object[] LoadAll(string path, Type type)
 		{
 			path = Norm(path); var l = new List<Object>();

@@ -31,7 +31,6 @@ namespace UnityEngine.SceneManagement
 		{
 			try { sceneLoaded?.Invoke(s, LoadSceneMode.Single); activeSceneChanged?.Invoke(default(Scene), s); } catch (Exception e) { Debug.LogException(e); }
 		}
-		internal static string NameOf(int index) => index >= 0 && index < Engine.s_sceneNames.Count ? Engine.s_sceneNames[index] : "#" + index;
 		public static Scene GetActiveScene() => new Scene { m_name = Engine.s_activeScene ?? "" };
 	}
 }

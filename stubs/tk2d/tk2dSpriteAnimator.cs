@@ -103,7 +103,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 	public float ClipFps { get { return _clipFps > 0f ? _clipFps : (_currentClip != null ? _currentClip.fps : 0f); } set { _clipFps = value; } }
 
 	public bool IsPlaying(string name) { return _playing && _currentClip != null && _currentClip.name == name; }
-	public bool IsPlaying(tk2dSpriteAnimationClip clip) { return _playing && _currentClip == clip; }
 
 	/// <summary>The clip by name from the library; a blank placeholder clip when the library lacks it.</summary>
 	public tk2dSpriteAnimationClip GetClipByName(string name)
@@ -111,8 +110,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		tk2dSpriteAnimationClip c = library != null ? library.GetClipByName(name) : null;
 		return c ?? FindPlaceholder(name, true);
 	}
-
-	public tk2dSpriteAnimationClip GetClipById(int id) { return library != null ? library.GetClipById(id) : null; }
 
 	tk2dSpriteAnimationClip FindPlaceholder(string name, bool create)
 	{
@@ -162,8 +159,6 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		_playing = false;
 		_paused = false;
 	}
-
-	public void Pause() { _paused = true; }
 
 	/// <summary>Shows frame <paramref name="currFrame"/> of the current clip (or the default one); playing goes on from there.</summary>
 	public void SetFrame(int currFrame) { SetFrame(currFrame, true); }

@@ -74,7 +74,6 @@ namespace pumpkin.swf
 		public void gotoAndStop(int frame) { setFrame(frame); playState = 0; }
 		public void gotoAndStop(string label) { int f = getFrameLabel(label); if (f > 0) setFrame(f); playState = 0; _isState = true; }
 		public void gotoAndPlay(int frame) { setFrame(frame); playState = 1; }
-		public void gotoAndPlay(string label) { int f = getFrameLabel(label); if (f > 0) setFrame(f); playState = 1; }
 		public void play() { playState = 1; }
 		public void stop() { playState = 0; }
 		public void playBackwards() { playState = 2; }
@@ -122,9 +121,6 @@ namespace pumpkin.display
 
 		public MovieClip() { }
 
-		/// <summary>"path/file.swf:SymbolName".</summary>
-		public MovieClip(string swfSymbol) : this(Split(swfSymbol, 0), Split(swfSymbol, 1)) { }
-
 		/// <summary>A clip of a symbol from a .swf; the art is not here, so it is blank (isPlaceholder) and named after the symbol.</summary>
 		public MovieClip(string swf, string symbolName)
 		{
@@ -132,14 +128,6 @@ namespace pumpkin.display
 			this.symbolName = symbolName;
 			name = symbolName ?? "";
 			isPlaceholder = true;
-		}
-
-		static string Split(string s, int part)
-		{
-			if (s == null) return null;
-			int i = s.LastIndexOf(':');
-			if (i < 0) return part == 0 ? null : s;
-			return part == 0 ? s.Substring(0, i) : s.Substring(i + 1);
 		}
 	}
 }

@@ -3,8 +3,6 @@ namespace UnityEngine.EventSystems
 {
 	public abstract class AbstractEventData
 	{
-		protected bool m_Used;
-		public virtual void Reset() { m_Used = false; }
 	}
 
 	public class BaseEventData : AbstractEventData

@@ -10,7 +10,6 @@ namespace UnityEngine.EventSystems
 
 		public static EventSystem current { get { return s_Systems.Count > 0 ? s_Systems[0] : null; } }
 
-		public void SetSelectedGameObject(GameObject selected) { m_Selected = selected; }
 		public void SetSelectedGameObject(GameObject selected, BaseEventData pointer) { m_Selected = selected; }
 
 		protected override void OnEnable() { base.OnEnable(); if (!s_Systems.Contains(this)) s_Systems.Add(this); }

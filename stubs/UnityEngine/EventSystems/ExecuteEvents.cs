@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems.ExecuteEvents: sends an event to the active components of a GameObject that implement a handler interface.
+// Stand-in for Unity's UnityEngine.EventSystems.ExecuteEvents: finds the active components of a GameObject that implement a handler interface.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems
@@ -31,17 +31,6 @@ namespace UnityEngine.EventSystems
 				list.Add((T)(object)c);
 			}
 			return list;
-		}
-
-		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
-		{
-			var handlers = GetHandlers<T>(target);
-			foreach (T h in handlers)
-			{
-				try { functor(h, eventData); }
-				catch (System.Exception e) { Debug.LogException(e); }
-			}
-			return handlers.Count > 0;
 		}
 	}
 }
