@@ -105,6 +105,7 @@ public class SocialEventsHandler : MonoBehaviour
 		if(success)
 		{
 			SocialStorage.Instance.AuthAttempts = 0;
+			Debug.Log(LogPrefix + "signed in");
 		}
 		else
 		{				
