@@ -15,16 +15,12 @@ namespace AppodealAds.Unity.Android
 		IInterstitialAdListener _interstitial;
 		ISkippableVideoAdListener _skippable;
 		INonSkippableVideoAdListener _nonSkippable;
-		int _initializedTypes;
-		int _autoCacheOff;
 		bool _testing;
-		bool _logging;
 
 		public void initialize(string appKey, int adTypes)
 		{
-			_initializedTypes |= adTypes;
-			if (_logging || _testing) Debug.Log("[Appodeal] initialize " + adTypes + (_testing ? " (testing)" : ""));
-			_TryLoad(adTypes & ~_autoCacheOff);
+			if (_testing) Debug.Log("[Appodeal] initialize " + adTypes + (_testing ? " (testing)" : ""));
+			_TryLoad(adTypes);
 		}
 
 		public bool show(int adTypes)

@@ -5,10 +5,7 @@ namespace AppodealAds.Unity.Api
 {
 	public class Appodeal
 	{
-		public const int NONE = 0;
-		public const int INTERSTITIAL = 1;
 		public const int SKIPPABLE_VIDEO = 2;
-		public const int NON_SKIPPABLE_VIDEO = 128;
 
 		static IAppodealAdsClient _client;
 

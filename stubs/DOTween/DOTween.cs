@@ -22,14 +22,10 @@ namespace DG.Tweening
 		public static bool defaultAutoKill = true;
 		public static AutoPlay defaultAutoPlay = AutoPlay.All;
 		public static bool defaultTimeScaleIndependent = false;
-		public static LogBehaviour logBehaviour = LogBehaviour.ErrorsOnly;
-		static bool initialized;
 
 		public static void Init(bool? recycleAllByDefault = null, bool? useSafeMode = null, LogBehaviour? logBehaviour = null)
 		{
-			initialized = true;
 			if (useSafeMode.HasValue) DOTween.useSafeMode = useSafeMode.Value;
-			if (logBehaviour.HasValue) DOTween.logBehaviour = logBehaviour.Value;
 		}
 
 		// --- value tweens through a getter and a setter -----------------------------------------
@@ -93,7 +89,7 @@ namespace DG.Tweening
 		static bool Matches(Tween t, object targetOrId)
 		{
 			if (targetOrId == null) return false;
-			return Equals(t.target, targetOrId) || Equals(t.id, targetOrId);
+			return Equals(t.target, targetOrId);
 		}
 
 		public static int Kill(object targetOrId, bool complete = false)
@@ -121,7 +117,6 @@ namespace DG.Tweening
 	public static class TweenSettingsExtensions
 	{
 		public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion = true) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
-		public static T SetId<T>(this T t, object id) where T : Tween { t.id = id; return t; }
 		public static T SetTarget<T>(this T t, object target) where T : Tween { t.target = target; return t; }
 		public static T SetLoops<T>(this T t, int loops, LoopType loopType) where T : Tween { t.loops = loops == 0 ? 1 : loops; t.loopType = loopType; return t; }
 		public static T SetEase<T>(this T t, Ease ease) where T : Tween { t.ease = ease; return t; }
@@ -132,7 +127,6 @@ namespace DG.Tweening
 
 		public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
 		public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
-		public static T OnStepComplete<T>(this T t, TweenCallback action) where T : Tween { t.onStepComplete = action; return t; }
 		public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
 
 		// --- sequences -----------------------------------------------------------------------

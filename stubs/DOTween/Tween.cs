@@ -1,4 +1,4 @@
-// Stand-in for DOTween's tween objects (DG.Tweening.Tween, Tweener, Sequence, Ease, LoopType): a tween moves a value over its duration with the loop (EngineHost.OnFrame, Time.deltaTime or unscaled time after SetUpdate(true)), with delay, ease, loops, relative values and OnStart/OnUpdate/OnStepComplete/OnComplete/OnKill callbacks.
+// Stand-in for DOTween's tween objects (DG.Tweening.Tween, Tweener, Sequence, Ease, LoopType): a tween moves a value over its duration with the loop (EngineHost.OnFrame, Time.deltaTime or unscaled time after SetUpdate(true)), with delay, ease, loops, relative values and OnStart/OnUpdate/OnComplete callbacks.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -6,7 +6,6 @@ using UnityEngine;
 namespace DG.Tweening
 {
 	public delegate void TweenCallback();
-	public delegate void TweenCallback<in T>(T value);
 
 	public enum Ease
 	{
@@ -17,17 +16,14 @@ namespace DG.Tweening
 	}
 
 	public enum LoopType { Restart, Yoyo, Incremental }
-	public enum UpdateType { Normal, Late, Fixed, Manual }
 	public enum LogBehaviour { Default, Verbose, ErrorsOnly }
-	public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+	public enum RotateMode { Fast, FastBeyond360 }
 
 	public abstract class Tween
 	{
 		public object target;
-		public object id;
 		public float timeScale = 1f;
-		public bool isBackwards;
-		public TweenCallback onPlay, onPause, onUpdate, onStepComplete, onComplete, onKill;
+		public TweenCallback onUpdate, onComplete;
 		internal TweenCallback onStart;
 
 		internal float duration;
@@ -36,7 +32,6 @@ namespace DG.Tweening
 		internal LoopType loopType = LoopType.Restart;
 		internal Ease ease = DOTween.defaultEaseType;
 		internal bool isRelative;
-		internal bool isFrom;
 		internal bool isIndependentUpdate = DOTween.defaultTimeScaleIndependent;
 		internal bool autoKill = DOTween.defaultAutoKill;
 
@@ -61,15 +56,7 @@ namespace DG.Tweening
 
 		// --- control ------------------------------------------------------------------------
 		public bool IsActive() { return active; }
-		public bool IsPlaying() { return active && playing; }
-		public bool IsComplete() { return completed; }
 		public int CompletedLoops() { float d = LoopDuration; return d > 0f ? (int)(position / d) : (completed ? 1 : 0); }
-		public float Elapsed(bool includeLoops = true)
-		{
-			if (includeLoops) return position;
-			float d = LoopDuration;
-			return d > 0f ? position - d * CompletedLoops() : 0f;
-		}
 
 		/// <summary>Seconds of the tween, all loops (infinite loops answer +Infinity), without the delay.</summary>
 		public float Duration(bool includeLoops = true)
@@ -82,13 +69,13 @@ namespace DG.Tweening
 		public void Play()
 		{
 			if (!active) return;
-			if (!playing) { playing = true; if (onPlay != null) onPlay(); }
+			if (!playing) playing = true;
 		}
 
 		public void Pause()
 		{
 			if (!active) return;
-			if (playing) { playing = false; if (onPause != null) onPause(); }
+			if (playing) playing = false;
 		}
 
 		/// <summary>Jumps to the end and completes (an infinitely looping tween goes to the end of its current loop).</summary>
@@ -111,7 +98,6 @@ namespace DG.Tweening
 			playing = false;
 			TweenManager.Remove(this);
 			OnKilled();
-			if (onKill != null) onKill();
 		}
 
 		internal virtual void OnKilled() { }
@@ -129,8 +115,7 @@ namespace DG.Tweening
 				dt = delayElapsed - delay;
 				delayDone = true;
 			}
-			if (isBackwards) SetPosition(Mathf.Max(0f, position - dt), true);
-			else SetPosition(position + dt, true);
+			SetPosition(position + dt, true);
 		}
 
 		/// <summary>Puts the tween at <paramref name="to"/> seconds (all loops), raising the callbacks passed on the way.</summary>
@@ -180,12 +165,6 @@ namespace DG.Tweening
 			if (!withCallbacks) { if (reachesEnd) completed = true; return; }
 			if (onUpdate != null) onUpdate();
 			if (!active) return;
-			if (loopDuration > 0f)
-			{
-				int fromLoops = (int)(from / loopDuration), toLoops = reachesEnd ? Math.Max(1, loops) : (int)(to / loopDuration);
-				for (int i = fromLoops; i < toLoops && active; i++) if (onStepComplete != null) onStepComplete();
-			}
-			else if (reachesEnd && onStepComplete != null) onStepComplete();
 			if (reachesEnd && !completed && active)
 			{
 				FinishNow();
@@ -252,8 +231,7 @@ namespace DG.Tweening
 		{
 			T current = getter();
 			T end = isRelative ? add(current, endInput) : endInput;
-			if (isFrom) { startValue = end; endValue = current; setter(startValue); }
-			else { startValue = current; endValue = end; }
+			startValue = current; endValue = end;
 			changeValue = subtract(endValue, startValue);
 		}
 
@@ -270,13 +248,11 @@ namespace DG.Tweening
 		internal sealed class Item
 		{
 			public float start;
-			public Tween tween;          // null for a callback
-			public TweenCallback callback;
+			public Tween tween;
 		}
 
 		internal readonly List<Item> items = new List<Item>();
 		float lastAppendStart;
-		float loopTime = -1f;    // position inside the loop at the last apply, to raise the callbacks passed
 
 		internal Sequence() { ease = Ease.Linear; }
 
@@ -311,8 +287,6 @@ namespace DG.Tweening
 		{
 			float d = LoopDuration;
 			float t = easedT * d;
-			float from = loopTime;
-			loopTime = t;
 			Item[] all = items.ToArray();
 			// Tweens not reached yet go back to their start first, the last one first, so that the
 			// ones reached (applied after, in order) leave the values they set.
@@ -332,12 +306,6 @@ namespace DG.Tweening
 					if (local < 0f) continue;
 					c.delayDone = true;
 					c.SetPosition(local, true);
-				}
-				else if (it.callback != null)
-				{
-					// Callbacks between the last apply and this one, either way.
-					float lo = Math.Min(from, t), hi = Math.Max(from, t);
-					if (it.start > lo && it.start <= hi || from < 0f && it.start <= t) it.callback();
 				}
 			}
 		}

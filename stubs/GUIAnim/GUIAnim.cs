@@ -31,8 +31,6 @@ public class GUIAnimPart
 	public eEaseType EaseType = eEaseType.EaseOutQuad;
 	/// <summary>Move: local offset from the shown position while hidden. Rotate: Euler angles while hidden. Scale: local scale while hidden.</summary>
 	public Vector3 Value;
-	/// <summary>Fade: alpha while hidden.</summary>
-	public float Alpha;
 
 	public GUIAnimPart() { }
 	internal GUIAnimPart(bool enable, Vector3 value) { Enable = enable; Value = value; }
@@ -71,10 +69,8 @@ public class GUIAnim : MonoBehaviour
 	Phase _phase = Phase.Idle;
 	int _pending;
 	bool _animating;
-	bool _shown = true;
 	bool _originSaved;
 	Vector3 _originPosition, _originEuler, _originScale = Vector3.one;
-	float _alpha = 1f;
 	Tweener _scaleLoop, _fadeLoop;
 
 	protected virtual void Awake()
@@ -130,8 +126,6 @@ public class GUIAnim : MonoBehaviour
 		if (m_MoveIn.Enable && !IsZero(m_MoveIn.Value)) transform.localPosition = Add(_originPosition, m_MoveIn.Value);
 		if (m_RotationIn.Enable) transform.localEulerAngles = m_RotationIn.Value;
 		if (m_ScaleIn.Enable) transform.localScale = m_ScaleIn.Value;
-		if (m_FadeIn.Enable) _alpha = m_FadeIn.Alpha;
-		_shown = false;
 	}
 
 	IEnumerable<GUIAnim> ChildAnims()
@@ -168,14 +162,12 @@ public class GUIAnim : MonoBehaviour
 		_animating = false;
 		if (done == Phase.In)
 		{
-			_shown = true;
 			Anim_In_AllComplete();
 			if (m_ScaleLoop.Enable) Anim_Idle_ScaleLoop(m_ScaleLoop.Delay);
 			if (m_FadeLoop.Enable) Anim_Idle_FadeLoop(m_FadeLoop.Delay);
 		}
 		else if (done == Phase.Out)
 		{
-			_shown = false;
 			Anim_Out_AllComplete();
 		}
 	}
@@ -261,7 +253,7 @@ public class GUIAnim : MonoBehaviour
 	protected void AnimIn_RotationComplete() { if (this == null) return; Anim_In_RotateComplete(); PartDone(); }
 	protected void AnimIn_ScaleUpdate() { transform.localScale = Lerp(m_ScaleIn.Value, _originScale, m_ScaleVariable); }
 	protected void AnimIn_ScaleComplete() { if (this == null) return; Anim_In_ScaleComplete(); PartDone(); }
-	protected void AnimIn_FadeUpdate() { _alpha = m_FadeIn.Alpha + (1f - m_FadeIn.Alpha) * m_FadeVariable; }
+	protected void AnimIn_FadeUpdate() { }
 	protected void AnimIn_FadeComplete() { if (this == null) return; Anim_In_FadeComplete(); PartDone(); }
 
 	protected void AnimOut_MoveUpdate() { if (!IsZero(m_MoveOut.Value)) transform.localPosition = Lerp(_originPosition, Add(_originPosition, m_MoveOut.Value), m_MoveVariable); }
@@ -270,7 +262,7 @@ public class GUIAnim : MonoBehaviour
 	protected void AnimOut_RotationComplete() { if (this == null) return; Anim_Out_RotateComplete(); PartDone(); }
 	protected void AnimOut_ScaleUpdate() { transform.localScale = Lerp(_originScale, m_ScaleOut.Value, m_ScaleVariable); }
 	protected void AnimOut_ScaleComplete() { if (this == null) return; Anim_Out_ScaleComplete(); PartDone(); }
-	protected void AnimOut_FadeUpdate() { _alpha = 1f + (m_FadeOut.Alpha - 1f) * m_FadeVariable; }
+	protected void AnimOut_FadeUpdate() { }
 	protected void AnimOut_FadeComplete() { if (this == null) return; Anim_Out_FadeComplete(); PartDone(); }
 
 	protected void ScaleLoopUpdate()
@@ -279,7 +271,7 @@ public class GUIAnim : MonoBehaviour
 		transform.localScale = new Vector3(_originScale.x * k, _originScale.y * k, _originScale.z);
 	}
 	protected void ScaleLoopComplete() { }
-	protected void FadeLoopUpdate() { _alpha = m_FadeLoop.Min + (m_FadeLoop.Max - m_FadeLoop.Min) * m_FadeVariable; }
+	protected void FadeLoopUpdate() { }
 	protected void FadeLoopComplete() { }
 
 	static bool IsZero(Vector3 v) { return v.x == 0f && v.y == 0f && v.z == 0f; }

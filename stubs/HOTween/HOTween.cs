@@ -29,24 +29,17 @@ namespace Holoville.HOTween
 
 	public interface IHOTweenComponent
 	{
-		bool isComplete { get; }
-		bool isPaused { get; }
 	}
 
 	/// <summary>Settings shared by tweens and sequences.</summary>
 	public abstract class ABSTweenParms<TSelf> where TSelf : ABSTweenParms<TSelf>
 	{
-		internal float delay;
 		internal int loops = 1;
 		internal LoopType loopType = HOTween.defLoopType;
 		internal UpdateType updateType = HOTween.defUpdateType;
 		internal bool autoKill = HOTween.defAutoKill;
-		internal object id;
 		internal float timeScale = HOTween.defTimeScale;
-		internal List<Action<IHOTweenComponent>> onStart = new List<Action<IHOTweenComponent>>();
-		internal List<Action<IHOTweenComponent>> onUpdate = new List<Action<IHOTweenComponent>>();
 		internal List<Action<IHOTweenComponent>> onComplete = new List<Action<IHOTweenComponent>>();
-		internal List<Action<IHOTweenComponent>> onStepComplete = new List<Action<IHOTweenComponent>>();
 
 		TSelf Self { get { return (TSelf)this; } }
 
@@ -58,18 +51,13 @@ namespace Holoville.HOTween
 
 		internal void ApplyTo(DG.Tweening.Tween t, IHOTweenComponent owner)
 		{
-			t.SetDelay(delay);
 			t.SetLoops(loops == 0 ? 1 : loops, loopType == LoopType.Yoyo || loopType == LoopType.YoyoInverse ? DG.Tweening.LoopType.Yoyo
 				: loopType == LoopType.Incremental ? DG.Tweening.LoopType.Incremental : DG.Tweening.LoopType.Restart);
 			t.SetUpdate(updateType == global::Holoville.HOTween.UpdateType.TimeScaleIndependentUpdate);
 			t.SetAutoKill(autoKill);
 			t.timeScale = timeScale;
-			if (id != null) t.SetId(id);
-			var s = onStart.ToArray(); var u = onUpdate.ToArray(); var c = onComplete.ToArray(); var sc = onStepComplete.ToArray();
-			if (s.Length > 0) t.OnStart(() => { foreach (var a in s) a(owner); });
-			if (u.Length > 0) t.OnUpdate(() => { foreach (var a in u) a(owner); });
+			var c = onComplete.ToArray();
 			if (c.Length > 0) t.OnComplete(() => { foreach (var a in c) a(owner); });
-			if (sc.Length > 0) t.OnStepComplete(() => { foreach (var a in sc) a(owner); });
 		}
 	}
 
@@ -132,11 +120,6 @@ namespace Holoville.HOTween
 		}
 
 		public object target { get { return _target; } }
-		public bool isComplete { get { return driver.IsComplete(); } }
-		public bool isPaused { get { return !driver.IsPlaying(); } }
-		public bool isEmpty { get { return false; } }
-		public float duration { get { return driver.Duration(false); } }
-		public float elapsed { get { return driver.Elapsed(true); } }
 
 		public void Kill() { driver.Kill(); }
 	}
@@ -144,8 +127,6 @@ namespace Holoville.HOTween
 	public class Sequence : IHOTweenComponent
 	{
 		internal DG.Tweening.Sequence driver;
-
-		public Sequence() : this(new SequenceParms()) { }
 
 		/// <summary>A sequence starts paused; Play runs it.</summary>
 		public Sequence(SequenceParms parms)
@@ -169,9 +150,6 @@ namespace Holoville.HOTween
 			return null;
 		}
 
-		public bool isComplete { get { return driver.IsComplete(); } }
-		public bool isPaused { get { return !driver.IsPlaying(); } }
-		public float duration { get { return driver.Duration(false); } }
 
 		public void Play() { driver.Play(); }
 		public void Kill() { driver.Kill(); }

@@ -231,13 +231,7 @@ namespace Parse
 	{
 		public enum ErrorCode
 		{
-			OtherCause = -1,
-			InternalServerError = 1,
-			ConnectionFailed = 100,
-			ObjectNotFound = 101,
-			InvalidQuery = 102,
 			ScriptFailed = 141,
-			ValidationFailed = 142,
 		}
 
 		public ParseException(ErrorCode code, string message, Exception cause = null) : base(message, cause)

@@ -5,11 +5,8 @@ namespace Parse
 {
 	public class ParseInitializeBehaviour : MonoBehaviour
 	{
-		public static bool IsInitialized { get; private set; }
-
 		public virtual void Awake()
 		{
-			IsInitialized = true;
 			DontDestroyOnLoad(gameObject);
 		}
 	}

@@ -37,7 +37,6 @@ public static class PhotonNetwork
 	public static bool autoJoinLobby = true;
 	public static bool autoCleanUpPlayerObjects = true;
 	public static string gameVersion = string.Empty;
-	public static TypedLobby lobby = TypedLobby.Default;
 
 	static PhotonNetwork()
 	{
@@ -206,7 +205,6 @@ public static class PhotonNetwork
 	{
 		StandInFrameQueue.CheckReset();
 		if (!connected || inRoom) return false;
-		if (typedLobby != null) lobby = typedLobby;
 		_Later(() =>
 		{
 			if (!connected || inRoom) return;
@@ -370,8 +368,6 @@ public static class PhotonNetwork
 			view.viewID = AllocateViewID();
 			if (instantiationId == 0) instantiationId = view.viewID;
 			view.instantiationId = instantiationId;
-			view.instantiationData = data;
-			view.group = group;
 		}
 		go.SendMessage("OnPhotonInstantiate", new PhotonMessageInfo(_localPlayer, ServerTimestamp, views[0]), SendMessageOptions.DontRequireReceiver);
 		return go;

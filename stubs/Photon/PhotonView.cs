@@ -10,9 +10,7 @@ public class PhotonView : Photon.MonoBehaviour
 	int _ownerId;
 	bool _ownerSet;
 
-	public int group;
 	public int instantiationId;
-	public object[] instantiationData;
 	public List<Component> ObservedComponents = new List<Component>();
 
 	/// <summary>Setting the id registers the view so PhotonView.Find can return it; 0 means none.</summary>

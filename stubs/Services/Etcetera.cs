@@ -7,16 +7,9 @@ public class EtceteraAndroidManager : MonoBehaviour
 	/// <summary>Raised with the text of the button the player pressed.</summary>
 	public static event Action<string> alertButtonClickedEvent;
 
-	public static event Action alertCancelledEvent;
-
 	internal static void _RaiseButton(string button)
 	{
 		if (alertButtonClickedEvent != null) alertButtonClickedEvent(button);
-	}
-
-	internal static void _RaiseCancelled()
-	{
-		if (alertCancelledEvent != null) alertCancelledEvent();
 	}
 }
 
@@ -29,7 +22,6 @@ public static class EtceteraAndroid
 		StandInFrameQueue.Next(() =>
 		{
 			if (positiveButton != null) EtceteraAndroidManager._RaiseButton(positiveButton);
-			else EtceteraAndroidManager._RaiseCancelled();
 		});
 	}
 }

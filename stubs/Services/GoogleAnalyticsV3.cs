@@ -4,18 +4,8 @@ using UnityEngine;
 public class GoogleAnalyticsV3 : MonoBehaviour
 {
 	public string androidTrackingCode;
-	public string productName;
 	public string bundleIdentifier;
 	public string bundleVersion;
-
-	public static GoogleAnalyticsV3 instance;
-
-	bool _sessionStarted;
-
-	void Awake()
-	{
-		instance = this;
-	}
 
 	void _Hit(string text)
 	{
@@ -24,13 +14,11 @@ public class GoogleAnalyticsV3 : MonoBehaviour
 
 	public void StartSession()
 	{
-		_sessionStarted = true;
 		_Hit(string.Format("StartSession ({0} {1})", bundleIdentifier, bundleVersion));
 	}
 
 	public void StopSession()
 	{
-		_sessionStarted = false;
 		_Hit("StopSession");
 	}
 

@@ -4,18 +4,10 @@ using UnityEngine;
 
 public class VideoStartedEventArgs : EventArgs
 {
-	public VideoStartedEventArgs(string fileName) { FileName = fileName; }
-
-	public string FileName { get; private set; }
 }
 
 public class VideoFinishedEventArgs : EventArgs
 {
-	public VideoFinishedEventArgs(string fileName, bool skipped) { FileName = fileName; Skipped = skipped; }
-
-	public string FileName { get; private set; }
-
-	public bool Skipped { get; private set; }
 }
 
 /// <summary>Scene component that plays a video (on Start when playOnStart is set). Both event name pairs are raised on every play.</summary>
@@ -35,8 +27,6 @@ public class VideoPlayer : MonoBehaviour
 	float _left;
 	bool _justStarted;
 
-	public bool isPlaying { get { return _playing != null; } }
-
 	void Start()
 	{
 		if (playOnStart) Play(fileName);
@@ -49,7 +39,7 @@ public class VideoPlayer : MonoBehaviour
 		_left = Mathf.Max(0f, duration);
 		_justStarted = true;
 		Debug.Log("[VideoPlayer] play " + _playing);
-		var args = new VideoStartedEventArgs(_playing);
+		var args = new VideoStartedEventArgs();
 		if (StartedEvent != null) StartedEvent(this, args);
 		if (VideoStartedEvent != null) VideoStartedEvent(this, args);
 	}
@@ -82,7 +72,7 @@ public class VideoPlayer : MonoBehaviour
 		var file = _playing;
 		_playing = null;
 		Debug.Log("[VideoPlayer] finished " + file + (skipped ? " (skipped)" : ""));
-		var args = new VideoFinishedEventArgs(file, skipped);
+		var args = new VideoFinishedEventArgs();
 		if (FinishedEvent != null) FinishedEvent(this, args);
 		if (VideoFinishedEvent != null) VideoFinishedEvent(this, args);
 	}

@@ -19,7 +19,6 @@ namespace Spine
 		}
 
 		public string Name { get { return name; } }
-		public float Duration { get { return duration; } set { duration = value; } }
 
 		public void Mix(Skeleton skeleton, float lastTime, float time, bool loop, List<Event> events, float alpha)
 		{
@@ -72,8 +71,6 @@ namespace Spine
 			curves = new float[Math.Max(0, frameCount - 1) * 5];
 		}
 
-		public int FrameCount { get { return curves.Length / 5 + 1; } }
-
 		public abstract void Apply(Skeleton skeleton, float lastTime, float time, List<Event> firedEvents, float alpha);
 
 		/// <summary>The eased fraction (0..1) of the segment after frame <paramref name="frameIndex"/> at linear fraction <paramref name="percent"/>.</summary>
@@ -116,9 +113,6 @@ namespace Spine
 		{
 			frames = new float[frameCount * 3];
 		}
-
-		public int BoneIndex { get { return boneIndex; } set { boneIndex = value; } }
-		public float[] Frames { get { return frames; } set { frames = value; } }
 
 		public override void Apply(Skeleton skeleton, float lastTime, float time, List<Event> firedEvents, float alpha)
 		{

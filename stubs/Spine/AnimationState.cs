@@ -46,7 +46,6 @@ namespace Spine
 			if (i >= 0) handlers.RemoveAt(i);
 		}
 		internal Delegate[] Snapshot() { return handlers.ToArray(); }
-		public int Count { get { return handlers.Count; } }
 	}
 
 	public sealed class StartEndEvent : SpineEventHook
@@ -110,7 +109,6 @@ namespace Spine
 	{
 		public SkeletonData skeletonData;
 		public float defaultMix;
-		readonly Dictionary<string, float> mixes = new Dictionary<string, float>();
 
 		public AnimationStateData(SkeletonData skeletonData)
 		{
@@ -118,19 +116,14 @@ namespace Spine
 			this.skeletonData = skeletonData;
 		}
 
-		public SkeletonData SkeletonData { get { return skeletonData; } }
-
 		public float GetMix(Animation from, Animation to)
 		{
-			float d;
-			if (from != null && to != null && mixes.TryGetValue(from.name + "\n" + to.name, out d)) return d;
 			return defaultMix;
 		}
 	}
 
 	public class TrackEntry
 	{
-		internal AnimationState state;
 		internal TrackEntry next;
 		internal int trackIndex;
 		internal bool ended;
@@ -145,15 +138,7 @@ namespace Spine
 		public AnimationEventEvent Event = new AnimationEventEvent();
 
 		public Animation Animation { get { return animation; } }
-		public bool Loop { get { return loop; } set { loop = value; } }
-		public float Delay { get { return delay; } set { delay = value; } }
-		public float Time { get { return time; } set { time = value; } }
 		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
-		public float Mix { get { return mix; } set { mix = value; } }
-		public int TrackIndex { get { return trackIndex; } }
-		public TrackEntry Next { get { return next; } }
-		/// <summary>True once the entry has played to its end at least once.</summary>
-		public bool IsComplete { get { return time >= endTime; } }
 
 		public override string ToString() { return animation == null ? "<none>" : animation.name; }
 	}
@@ -175,9 +160,6 @@ namespace Spine
 			if (data == null) throw new ArgumentNullException("data");
 			this.data = data;
 		}
-
-		public AnimationStateData Data { get { return data; } }
-		public float TimeScale { get { return timeScale; } set { timeScale = value; } }
 
 		/// <summary>Advances every track by <paramref name="delta"/> seconds (scaled by the state's and the entry's time scale).</summary>
 		public void Update(float delta)
@@ -345,7 +327,6 @@ namespace Spine
 		TrackEntry NewEntry(int trackIndex, Animation animation, bool loop)
 		{
 			TrackEntry entry = new TrackEntry();
-			entry.state = this;
 			entry.trackIndex = trackIndex;
 			entry.animation = animation;
 			entry.loop = loop;

@@ -17,10 +17,6 @@ namespace Spine
 			this.parent = parent;
 		}
 
-		public string Name { get { return name; } }
-		public BoneData Parent { get { return parent; } }
-		public float X { get { return x; } set { x = value; } }
-		public float Y { get { return y; } set { y = value; } }
 		public override string ToString() { return name; }
 	}
 
@@ -41,12 +37,6 @@ namespace Spine
 			this.parent = parent;
 			SetToSetupPose();
 		}
-
-		public BoneData Data { get { return data; } }
-		public Skeleton Skeleton { get { return skeleton; } }
-		public Bone Parent { get { return parent; } }
-		public float X { get { return x; } set { x = value; } }
-		public float Y { get { return y; } set { y = value; } }
 
 		public void SetToSetupPose()
 		{
@@ -101,8 +91,6 @@ namespace Spine
 			this.boneData = boneData;
 		}
 
-		public string Name { get { return name; } }
-		public BoneData BoneData { get { return boneData; } }
 		public override string ToString() { return name; }
 	}
 
@@ -121,14 +109,9 @@ namespace Spine
 			SetToSetupPose();
 		}
 
-		public SlotData Data { get { return data; } }
-		public Bone Bone { get { return bone; } }
-		public Skeleton Skeleton { get { return bone.skeleton; } }
 		public float R { get { return r; } set { r = value; } }
 		public float G { get { return g; } set { g = value; } }
 		public float B { get { return b; } set { b = value; } }
-		public float A { get { return a; } set { a = value; } }
-		public Attachment Attachment { get { return attachment; } set { attachment = value; } }
 
 		public void SetToSetupPose()
 		{
@@ -170,8 +153,6 @@ namespace Spine
 			this.name = name;
 		}
 
-		public string Name { get { return name; } }
-
 		static string Key(int slotIndex, string name) { return slotIndex + "\n" + name; }
 
 		public void AddAttachment(int slotIndex, string name, Attachment attachment)
@@ -201,10 +182,8 @@ namespace Spine
 	public class Event
 	{
 		public EventData data;
-		public float time;
 
 		public EventData Data { get { return data; } }
-		public float Time { get { return time; } }
 		public override string ToString() { return data == null ? "" : data.name; }
 	}
 
@@ -222,10 +201,8 @@ namespace Spine
 		public List<SlotData> slots = new List<SlotData>();
 		public List<Skin> skins = new List<Skin>();
 		public Skin defaultSkin;
-		public List<EventData> events = new List<EventData>();
 		public List<Animation> animations = new List<Animation>();
 
-		public SkeletonData() : this("") { }
 		public SkeletonData(string name)
 		{
 			this.name = name;
@@ -233,9 +210,6 @@ namespace Spine
 			defaultSkin = new Skin("default");
 			skins.Add(defaultSkin);
 		}
-
-		public string Name { get { return name; } set { name = value; } }
-		public List<EventData> Events { get { return events; } }
 
 		public Skin FindSkin(string skinName)
 		{
@@ -291,15 +265,9 @@ namespace Spine
 			UpdateWorldTransform();
 		}
 
-		public SkeletonData Data { get { return data; } }
-		public Skin Skin { get { return skin; } set { SetSkin(value); } }
 		public float R { get { return r; } set { r = value; } }
 		public float G { get { return g; } set { g = value; } }
 		public float B { get { return b; } set { b = value; } }
-		public float A { get { return a; } set { a = value; } }
-		public float Time { get { return time; } set { time = value; } }
-		public float X { get { return x; } set { x = value; } }
-		public float Y { get { return y; } set { y = value; } }
 
 		public void Update(float delta) { time += delta; }
 

@@ -17,8 +17,6 @@ public class SkeletonAnimation : Spine.Unity.SkeletonRenderer, ISkeletonAnimatio
 	public float timeScale = 1f;
 
 	public event Spine.Unity.UpdateBonesDelegate UpdateLocal;
-	public event Spine.Unity.UpdateBonesDelegate UpdateWorld;
-	public event Spine.Unity.UpdateBonesDelegate UpdateComplete;
 
 	/// <summary>The animation state; made with the skeleton on first use.</summary>
 	public Spine.AnimationState state
@@ -26,8 +24,6 @@ public class SkeletonAnimation : Spine.Unity.SkeletonRenderer, ISkeletonAnimatio
 		get { if (!valid) Initialize(false); return _state; }
 		set { _state = value; }
 	}
-
-	public Spine.AnimationState AnimationState { get { return state; } }
 
 	/// <summary>Name of the animation on track 0; setting it plays that animation (with <see cref="loop"/>), or clears the track for null or "".</summary>
 	public string AnimationName
@@ -77,12 +73,6 @@ public class SkeletonAnimation : Spine.Unity.SkeletonRenderer, ISkeletonAnimatio
 		_state.Apply(skeleton);
 		if (UpdateLocal != null) UpdateLocal(this);
 		skeleton.UpdateWorldTransform();
-		if (UpdateWorld != null)
-		{
-			UpdateWorld(this);
-			skeleton.UpdateWorldTransform();
-		}
-		if (UpdateComplete != null) UpdateComplete(this);
 	}
 
 	/// <summary>Same as <see cref="Update(float)"/> (called by code that steps skeletons itself).</summary>
@@ -96,9 +86,6 @@ public class SkeletonAnimation : Spine.Unity.SkeletonRenderer, ISkeletonAnimatio
 public interface ISkeletonAnimation
 {
 	event Spine.Unity.UpdateBonesDelegate UpdateLocal;
-	event Spine.Unity.UpdateBonesDelegate UpdateWorld;
-	event Spine.Unity.UpdateBonesDelegate UpdateComplete;
-	Skeleton Skeleton { get; }
 }
 
 namespace Spine.Unity
@@ -122,8 +109,6 @@ namespace Spine.Unity
 			get { if (!valid) Initialize(false); return _skeleton; }
 			set { _skeleton = value; }
 		}
-
-		public Skeleton Skeleton { get { return skeleton; } }
 
 		public virtual void Awake()
 		{

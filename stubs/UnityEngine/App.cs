@@ -6,10 +6,8 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum LogType { Error = 0, Assert = 1, Warning = 2, Log = 3, Exception = 4 }
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
 	public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
 	public enum SystemLanguage { Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown, Hungarian = 18 }
-	public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
 
 	public static class Debug
 	{
@@ -17,7 +15,6 @@ namespace UnityEngine
 		{
 			string line = type == LogType.Warning ? "Warning: " + text : type == LogType.Error || type == LogType.Assert ? "Error: " + text : type == LogType.Exception ? "Exception: " + text : text;
 			try { EngineHost.Log?.Invoke(line); } catch { }
-			Application.RaiseLog(text, type == LogType.Exception ? text : "", type);
 		}
 		static string Str(object m) => m == null ? "Null" : m.ToString();
 		public static void Log(object message) => Emit(LogType.Log, Str(message));
@@ -38,24 +35,13 @@ namespace UnityEngine
 
 	public static class Application
 	{
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-		public static event LogCallback logMessageReceived;
-		public static event LogCallback logMessageReceivedThreaded;
-		public static event Action quitting;
-		internal static void RaiseLog(string c, string s, LogType t)
-		{
-			try { logMessageReceived?.Invoke(c, s, t); logMessageReceivedThreaded?.Invoke(c, s, t); } catch { }
-		}
-		public static RuntimePlatform platform => RuntimePlatform.Android;
 		public static bool isEditor => false;
-		public static bool isPlaying => true;
 		public static string persistentDataPath => EngineHost.DataFolder;
 		public static string temporaryCachePath => System.IO.Path.Combine(EngineHost.DataFolder, "cache");
 		public static string dataPath => System.IO.Path.Combine(EngineHost.DataFolder, "data");
 		public static string streamingAssetsPath => System.IO.Path.Combine(EngineHost.DataFolder, "StreamingAssets");
 		public static string version { get; set; } = "1.0";
 		public static string identifier { get; set; } = "com.standin.game";
-		[Obsolete] public static string bundleIdentifier => identifier;
 		public static string productName { get; set; } = "Game";
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
@@ -65,7 +51,6 @@ namespace UnityEngine
 			if (EngineHost.QuitRequested) return;
 			EngineHost.QuitRequested = true; Debug.Log("Application.Quit");
 			foreach (var g in Engine.LiveObjects()) Engine.SendMessageTo(g, "OnApplicationQuit", null);
-			quitting?.Invoke();
 		}
 		public static string loadedLevelName => Engine.s_activeScene;
 		public static void LoadLevel(string name) => Engine.RequestScene(name, false);
@@ -90,7 +75,6 @@ namespace UnityEngine
 	public static class QualitySettings
 	{
 		public static int masterTextureLimit { get; set; }
-		public static string[] names => new[] { "Default" };
 	}
 
 	public static class Gizmos
@@ -104,11 +88,9 @@ namespace UnityEngine
 	{
 		static System.Random s_rng = new System.Random();
 		public static void InitState(int seed) { s_rng = new System.Random(seed); }
-		[Obsolete] public static int seed { get { return 0; } set { InitState(value); } }
 		public static float value => (float)s_rng.NextDouble();
 		public static float Range(float min, float max) => min + (float)s_rng.NextDouble() * (max - min);
 		public static int Range(int min, int max) => max <= min ? min : s_rng.Next(min, max);
-		public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
 	}
 }
 
@@ -117,18 +99,6 @@ namespace UnityEngine
 	// Stand-in for Unity's immediate-mode GUI (OnGUI is never called here): controls answer "not clicked".
 	public static class GUI
 	{
-		public static Color color { get; set; } = Color.white;
-		public static bool enabled { get; set; } = true;
-		public static int depth { get; set; }
-		public static GUISkin skin { get; set; } = new GUISkin();
 		public static bool Button(Rect position, string text) => false;
 	}
-	public class GUIStyle
-	{
-		public GUIStyle() { }
-		public Font font { get; set; }
-		public GUIStyleState normal { get; set; } = new GUIStyleState();
-	}
-	public class GUIStyleState { public Texture2D background { get; set; } }
-	public sealed class GUISkin : ScriptableObject { public GUIStyle label { get; set; } = new GUIStyle(); public GUIStyle button { get; set; } = new GUIStyle(); public GUIStyle box { get; set; } = new GUIStyle(); public GUIStyle textField { get; set; } = new GUIStyle(); }
 }

@@ -16,7 +16,6 @@ namespace UnityEngine
 		public bool orthographic = true;
 		public float orthographicSize = 5f;
 		public float fieldOfView = 60f;
-		public float depth;
 		public Rect rect = new Rect(0, 0, 1, 1);
 		float m_aspect = -1f;
 		public float aspect { get { return m_aspect > 0 ? m_aspect : pixelRect.width / Math.Max(1f, pixelRect.height); } set { m_aspect = value; } }
@@ -31,7 +30,6 @@ namespace UnityEngine
 				return live.FirstOrDefault(c => c.CompareTag("MainCamera")) ?? live.FirstOrDefault();
 			}
 		}
-		public static Camera current => main;
 
 		float HalfH => orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2f);
 		public Vector3 ViewportToWorldPoint(Vector3 v)
@@ -59,8 +57,5 @@ namespace UnityEngine
 	{
 		public RenderMode renderMode { get; set; }
 		public bool pixelPerfect { get; set; }
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public Rect pixelRect => new Rect(0, 0, Screen.width, Screen.height);
 	}
 }

@@ -159,7 +159,7 @@ namespace UnityEngine
 	internal static class Filler
 	{
 		const int MaxDepth = 3;
-		static readonly Type[] s_assetTypes = { typeof(Sprite), typeof(Texture2D), typeof(Texture), typeof(AudioClip), typeof(Material), typeof(Font), typeof(Mesh), typeof(PhysicsMaterial2D), typeof(RuntimeAnimatorController) };
+		static readonly Type[] s_assetTypes = { typeof(Sprite), typeof(Texture2D), typeof(Texture), typeof(AudioClip), typeof(PhysicsMaterial2D), typeof(RuntimeAnimatorController) };
 
 		internal static void Fill(MonoBehaviour mb)
 		{

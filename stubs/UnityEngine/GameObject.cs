@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -16,7 +15,6 @@ namespace UnityEngine
 		internal bool m_dontDestroy;
 		internal bool m_asset;
 		internal int m_fillDepth;
-		internal int m_order;
 		string m_tag = "Untagged";
 		int m_layer;
 		public bool isPlaceholder;
@@ -41,8 +39,6 @@ namespace UnityEngine
 		public int layer { get { return m_layer; } set { m_layer = value; } }
 		public bool activeSelf => m_active;
 		public bool activeInHierarchy { get { var t = m_transform; while (t != null) { if (!t.m_go.m_active) return false; t = t.m_parent; } return true; } }
-		[Obsolete] public bool active { get { return activeInHierarchy; } set { SetActive(value); } }
-		public Scene scene => m_asset ? default(Scene) : SceneManager.GetActiveScene();
 		internal bool IsLive => !m_destroyed && !m_asset && activeInHierarchy;
 
 		public void SetActive(bool value)
@@ -53,12 +49,7 @@ namespace UnityEngine
 			Engine.OnLiveChanged(this, before);
 		}
 		public bool CompareTag(string t) => m_tag == t;
-		[Obsolete] public AudioSource audio => GetComponent<AudioSource>();
 		[Obsolete] public Rigidbody2D rigidbody2D => GetComponent<Rigidbody2D>();
-		[Obsolete] public Collider2D collider2D => GetComponent<Collider2D>();
-		[Obsolete] public Collider collider => GetComponent<Collider>();
-		[Obsolete] public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-		[Obsolete] public Animation animation => GetComponent<Animation>();
 
 		public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
 		public Component AddComponent(string className)
@@ -144,7 +135,6 @@ namespace UnityEngine
 		internal GameObject m_go;
 		public GameObject gameObject => m_go;
 		public Transform transform => m_go?.m_transform;
-		public string tag { get { return m_go.tag; } set { m_go.tag = value; } }
 		public override string name { get { return m_go != null ? m_go.name : base.name; } set { if (m_go != null) m_go.name = value; else base.name = value; } }
 		public bool CompareTag(string t) => m_go.CompareTag(t);
 		[Obsolete] public AudioSource audio => GetComponent<AudioSource>();
@@ -152,7 +142,6 @@ namespace UnityEngine
 		[Obsolete] public Collider2D collider2D => GetComponent<Collider2D>();
 		[Obsolete] public Collider collider => GetComponent<Collider>();
 		[Obsolete] public ParticleSystem particleSystem => GetComponent<ParticleSystem>();
-		[Obsolete] public Animation animation => GetComponent<Animation>();
 
 		public T GetComponent<T>() => m_go.GetComponent<T>();
 		public T[] GetComponents<T>() => m_go.GetComponents<T>();

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -71,8 +70,7 @@ namespace UnityEngine
 		internal static readonly Dictionary<string, Action> s_scenes = new Dictionary<string, Action>();
 		internal static readonly List<string> s_sceneNames = new List<string>();
 		internal static readonly Dictionary<string, Func<GameObject>> s_prefabs = new Dictionary<string, Func<GameObject>>();
-		internal static int s_frame, s_stamp, s_batch, s_sceneSetup, s_buildingAsset, s_order;
-		internal static bool s_inEndOfFrame;
+		internal static int s_frame, s_stamp, s_batch, s_sceneSetup, s_buildingAsset;
 		internal static string s_activeScene = "";
 		internal static int s_activeSceneIndex = -1;
 		internal static string s_pendingScene;
@@ -84,7 +82,6 @@ namespace UnityEngine
 		// ---- registry ----
 		internal static void RegisterGameObject(GameObject go)
 		{
-			go.m_order = ++s_order;
 			if (s_buildingAsset > 0) { go.m_asset = true; s_assets.Add(go); }
 			else s_objects.Add(go);
 		}
@@ -397,7 +394,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
 				return null;
 			}
-			var co = new Coroutine { m_owner = mb, m_root = routine, m_method = method };
+			var co = new Coroutine { m_owner = mb };
 			co.m_stack.Push(routine);
 			s_coroutines.Add(co);
 			Advance(co);
@@ -536,9 +533,7 @@ namespace UnityEngine
 			RunCoroutines(false);
 			EngineHost.RaiseFrame();
 			RunAll("LateUpdate");
-			s_inEndOfFrame = true;
 			RunCoroutines(true);
-			s_inEndOfFrame = false;
 			EndOfFrame();
 			Input.EndFrame();
 		}
@@ -590,7 +585,6 @@ namespace UnityEngine
 			finally { s_sceneSetup--; }
 			if (s_batch == 0) FlushWake();
 			foreach (var g in s_objects.ToArray()) if (!g.m_destroyed && g.activeInHierarchy) SendMessageTo(g, "OnLevelWasLoaded", s_activeSceneIndex);
-			SceneManager.RaiseLoaded(SceneManager.GetActiveScene());
 			op?.Finish();
 		}
 

@@ -35,8 +35,6 @@ namespace UnityEngine
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour m_owner;
-		internal IEnumerator m_root;
-		internal string m_method;
 		internal Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal bool m_done;
 		internal object m_wait;
@@ -83,8 +81,7 @@ namespace UnityEngine
 		public bool isDone => m_done;
 		public float progress => m_done ? 1f : m_progress;
 		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed;
-		internal void Finish() { m_done = true; m_progress = 1f; completed?.Invoke(this); }
+		internal void Finish() { m_done = true; m_progress = 1f; }
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute

@@ -11,7 +11,6 @@ namespace UnityEngine
 
 	public class PhysicsMaterial2D : Object
 	{
-		public PhysicsMaterial2D() { }
 	}
 
 	public abstract class Collider2D : Behaviour
@@ -40,7 +39,6 @@ namespace UnityEngine
 		public float radius = 0.5f;
 		internal override Bounds LocalBounds() { var s = AbsScale; float r = radius * Math.Max(s.x, s.y); return new Bounds(Center, new Vector3(2 * r, 2 * r, 0f)); }
 		public override bool OverlapPoint(Vector2 p) { var s = AbsScale; float r = radius * Math.Max(s.x, s.y); return ((Vector2)Center - p).sqrMagnitude <= r * r; }
-		[Obsolete] public Vector2 center { get { return offset; } set { offset = value; } }
 	}
 
 	public class Rigidbody2D : Component
@@ -54,10 +52,8 @@ namespace UnityEngine
 		public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
 		public RigidbodyConstraints2D constraints;
 		[NonSerialized] internal Vector2 m_force;
-		[NonSerialized] internal bool m_sleeping;
 		public bool isKinematic { get { return bodyType == RigidbodyType2D.Kinematic; } set { bodyType = value ? RigidbodyType2D.Kinematic : RigidbodyType2D.Dynamic; } }
 		public Vector2 position { get { return transform.position; } set { var p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); } }
-		public float rotation { get { return transform.eulerAngles.z; } set { transform.rotation = Quaternion.Euler(0, 0, value); } }
 		internal void Register() { if (!Physics2D.s_bodies.Contains(this)) Physics2D.s_bodies.Add(this); }
 		internal void Unregister() { Physics2D.s_bodies.Remove(this); }
 		public void AddForce(Vector2 force) => AddForce(force, ForceMode2D.Force);
@@ -65,7 +61,6 @@ namespace UnityEngine
 		{
 			float m = mass <= 0f ? 1f : mass;
 			if (mode == ForceMode2D.Impulse) velocity += force / m; else m_force += force;
-			m_sleeping = false;
 		}
 	}
 
@@ -86,11 +81,8 @@ namespace UnityEngine
 	{
 		public Collider2D collider { get; internal set; }
 		public Collider2D otherCollider { get; internal set; }
-		public Transform transform => collider != null ? collider.transform : null;
-		public GameObject gameObject => collider != null ? collider.gameObject : null;
 		public Vector2 relativeVelocity { get; internal set; }
 		public ContactPoint2D[] contacts { get; internal set; } = new ContactPoint2D[0];
-		public bool enabled => true;
 	}
 
 	public static class Physics2D
@@ -266,7 +258,6 @@ namespace UnityEngine
 	// 3D: only what src uses (a ray against box colliders).
 	public abstract class Collider : Component
 	{
-		public bool isTrigger;
 		public bool enabled = true;
 		public abstract Bounds bounds { get; }
 	}
@@ -282,12 +273,10 @@ namespace UnityEngine
 		public Vector3 normal { get; set; }
 		public float distance { get; set; }
 		public Collider collider { get; set; }
-		public Transform transform => collider != null ? collider.transform : null;
 	}
 	public static class Physics
 	{
 		public const int DefaultRaycastLayers = -5;
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 		static IEnumerable<RaycastHit> Hits(Ray ray, float maxDistance, int mask)
 		{
 			foreach (var c in Object.FindObjectsOfType<Collider>())

@@ -17,7 +17,6 @@ namespace UnityEngine
 		public TextAsset(string text) { m_bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 		public string text { get { var b = m_bytes; int off = b.Length >= 3 && b[0] == 0xEF && b[1] == 0xBB && b[2] == 0xBF ? 3 : 0; return Encoding.UTF8.GetString(b, off, b.Length - off); } }
-		public byte[] bytes => m_bytes;
 		public override string ToString() => text;
 	}
 
@@ -70,7 +69,7 @@ namespace UnityEngine
 			var a = (Object)Activator.CreateInstance(t, true); a.name = path.Substring(path.LastIndexOf('/') + 1);
 			s_cache[key] = a; return a;
 		}
-		static readonly Type[] s_blankTypes = { typeof(Sprite), typeof(Texture2D), typeof(Texture), typeof(AudioClip), typeof(Material), typeof(Font), typeof(Mesh), typeof(RuntimeAnimatorController), typeof(PhysicsMaterial2D), typeof(Shader) };
+		static readonly Type[] s_blankTypes = { typeof(Sprite), typeof(Texture2D), typeof(Texture), typeof(AudioClip), typeof(RuntimeAnimatorController), typeof(PhysicsMaterial2D), typeof(Shader) };
 
 		public static Object Load(string path) => Load(path, typeof(Object));
 		public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;

@@ -1,4 +1,4 @@
-// Stand-in for 2D Toolkit's sprite animation (tk2dSpriteAnimator, tk2dSpriteAnimation, tk2dSpriteAnimationClip/Frame): clips play frame by frame with the loop (Time.deltaTime, frames/fps long), looped ones wrap, the others stop on the last frame and raise AnimationCompleted.
+// Stand-in for 2D Toolkit's sprite animation (tk2dSpriteAnimator, tk2dSpriteAnimationClip/Frame): clips play frame by frame with the loop (Time.deltaTime, frames/fps long), looped ones wrap, the others stop on the last frame and raise AnimationCompleted.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -43,27 +43,8 @@ public class tk2dSpriteAnimationClip
 	public override string ToString() { return name; }
 }
 
-public class tk2dSpriteAnimation : MonoBehaviour
-{
-	public tk2dSpriteAnimationClip[] clips = new tk2dSpriteAnimationClip[0];
-
-	public tk2dSpriteAnimationClip GetClipByName(string name)
-	{
-		if (clips == null) return null;
-		foreach (var c in clips) if (c != null && c.name == name) return c;
-		return null;
-	}
-
-	public tk2dSpriteAnimationClip GetClipById(int id)
-	{
-		return clips != null && id >= 0 && id < clips.Length ? clips[id] : null;
-	}
-}
-
 public class tk2dSpriteAnimator : MonoBehaviour
 {
-	tk2dSpriteAnimation library; // set by code only (no clip libraries here)
-	public int defaultClipId;
 	public bool playAutomatically;
 
 	public Action<tk2dSpriteAnimator, tk2dSpriteAnimationClip> AnimationCompleted;
@@ -88,13 +69,11 @@ public class tk2dSpriteAnimator : MonoBehaviour
 		}
 	}
 
-	/// <summary>The library's default clip; a blank placeholder clip when there is no library.</summary>
+	/// <summary>A blank placeholder clip.</summary>
 	public tk2dSpriteAnimationClip DefaultClip
 	{
 		get
 		{
-			tk2dSpriteAnimationClip c = library != null ? library.GetClipById(defaultClipId) : null;
-			if (c != null) return c;
 			return FindPlaceholder("", true);
 		}
 	}
@@ -104,11 +83,10 @@ public class tk2dSpriteAnimator : MonoBehaviour
 
 	public bool IsPlaying(string name) { return _playing && _currentClip != null && _currentClip.name == name; }
 
-	/// <summary>The clip by name from the library; a blank placeholder clip when the library lacks it.</summary>
+	/// <summary>The clip by name; a blank placeholder clip.</summary>
 	public tk2dSpriteAnimationClip GetClipByName(string name)
 	{
-		tk2dSpriteAnimationClip c = library != null ? library.GetClipByName(name) : null;
-		return c ?? FindPlaceholder(name, true);
+		return FindPlaceholder(name, true);
 	}
 
 	tk2dSpriteAnimationClip FindPlaceholder(string name, bool create)

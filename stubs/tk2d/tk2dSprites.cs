@@ -67,11 +67,8 @@ public class tk2dClippedSprite : tk2dBaseSprite
 /// <summary>The older sprite with its own frames: shows the frame code sets.</summary>
 public class tk2dAnimatedSprite : tk2dSprite
 {
-	[SerializeField] int _currentFrame;
-
 	public void SetFrame(int currFrame)
 	{
-		_currentFrame = currFrame;
 		spriteId = currFrame;
 	}
 }

@@ -16,7 +16,6 @@ namespace pumpkin.display
 		public bool hasClipRect;
 		public Rect clipRect;
 		public Color colorTransform = Color.white;
-		public object userData;
 		/// <summary>Stand-in only: blank content made for art that is not here (a clip from a .swf symbol, or a child looked up on one).</summary>
 		public bool isPlaceholder;
 

@@ -14,7 +14,6 @@ namespace pumpkin.events
 		public bool bubbles;
 		public bool cancelable;
 		public object target;
-		public object currentTarget;
 		internal bool stopped, stoppedNow;
 
 		public CEvent(string type, bool bubbles = false, bool cancelable = false)
@@ -36,7 +35,7 @@ namespace pumpkin.events
 		public const string MOUSE_LEAVE = "mouseLeave";
 
 		// Position on the screen in pixels (stage units times the stage scale) and in the target's own units.
-		public float stageX, stageY, localX, localY;
+		public float stageX, stageY;
 
 		public MouseEvent(string type, bool bubbles = true, bool cancelable = false) : base(type, bubbles, cancelable) { }
 		public override string ToString() { return "[MouseEvent type=" + type + " stageX=" + stageX + " stageY=" + stageY + "]"; }
@@ -70,7 +69,7 @@ namespace pumpkin.events
 		/// <summary>The next object up the bubbling chain (a display object's parent).</summary>
 		protected virtual EventDispatcher bubbleParent { get { return null; } }
 
-		/// <summary>Calls the listeners of the target, then (if the event bubbles) of each parent, with currentTarget set.</summary>
+		/// <summary>Calls the listeners of the target, then (if the event bubbles) of each parent.</summary>
 		public virtual bool dispatchEvent(CEvent e)
 		{
 			if (e == null) return false;
@@ -78,7 +77,6 @@ namespace pumpkin.events
 			e.stopped = e.stoppedNow = false;
 			for (EventDispatcher node = this; node != null; node = node.bubbleParent)
 			{
-				e.currentTarget = node;
 				node.Invoke(e);
 				if (e.stopped || !e.bubbles) break;
 			}

@@ -71,14 +71,12 @@ namespace pumpkin.display
 			if (float.IsNaN(gx)) gx = b.x + b.width / 2f;
 			if (float.IsNaN(gy)) gy = b.y + b.height / 2f;
 			MoveMouse(gx, gy);
-			Vector2 local = target.toLocal(gx, gy);
 			foreach (string type in new[] { MouseEvent.MOUSE_DOWN, MouseEvent.MOUSE_UP, MouseEvent.CLICK })
 			{
 				MouseEvent e = new MouseEvent(type)
 				{
 					stageX = gx * (stage != null ? stage.scaleX : 1f),
 					stageY = gy * (stage != null ? stage.scaleY : 1f),
-					localX = local.x, localY = local.y,
 				};
 				target.dispatchEvent(e);
 			}

@@ -10,10 +10,8 @@ namespace pumpkin.text
 	{
 		public string font = "";
 		public string fontClassName = "";
-		public float size = 12f;
 		public Color color = Color.black;
 		public TextFormatAlign align = TextFormatAlign.Left;
-		public float letterSpacing;
 	}
 
 	/// <summary>A text field. In this stand-in it is also a MovieClip, so that a blank placeholder child looked up
@@ -22,10 +20,8 @@ namespace pumpkin.text
 	{
 		string _text = "";
 		public TextFormat textFormat = new TextFormat();
-		public bool wordWrap;
 
 		public string text { get { return _text; } set { _text = value ?? ""; } }
-		public int length { get { return _text.Length; } }
 		public override string ToString() { return "[TextField " + name + " \"" + _text + "\"]"; }
 	}
 }
