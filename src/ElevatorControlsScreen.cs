@@ -21,6 +21,7 @@ public class ElevatorControlsScreen : PageGUI
     private GameObject _feeAdvertButton;
     private Text levelFloorNumberLabel;
     private GameObject _popupsContainer;
+    private GameObject _eventSystem;
     private GameObject _currentWindow;
 
     public static bool ContinueThisLevel { get; private set; }
@@ -83,7 +84,7 @@ public class ElevatorControlsScreen : PageGUI
         GUIAnimSystem.Instance.m_AutoAnimation = false;
         // Each opening instantiates a fresh popup container and enables only the level window
         // among its children.
-        Helpers.InstantiateFromResources("EventSystem", "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources("EventSystem", "UGUI");
         _popupsContainer = Helpers.InstantiateFromResources("GUI_Popups", "UGUI");
         Transform[] objes = _popupsContainer.transform.GetChilds();
         foreach (Transform t in objes.Where(item => item.name != "Camera"))
@@ -137,6 +138,9 @@ public class ElevatorControlsScreen : PageGUI
         // if that page is still active.
         while (IsAnimating(_anims))
             yield return null;
+
+        Destroy(_popupsContainer);
+        Destroy(_eventSystem);
 
         Reference.gui.DeactivatePage(name);
 
