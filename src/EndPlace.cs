@@ -49,8 +49,8 @@ public class EndPlace : Trap
         // Expects exactly two children named "_Stop" under Elevator; their lower and higher y give
         // the travel range, whatever their order.
         var childs = _transform.Find("Elevator").GetChilds().Where(p => p.gameObject.name == "_Stop").ToArray();
-        _start = new Vector3(0, Mathf.Min(childs[0].position.y, childs[1].position.y));
-        _end   = new Vector3(0, Mathf.Max(childs[0].position.y, childs[1].position.y));
+        _start = new Vector3(0, Mathf.Min(childs[0].localPosition.y, childs[1].localPosition.y));
+        _end   = new Vector3(0, Mathf.Max(childs[0].localPosition.y, childs[1].localPosition.y));
         _move  = _transform.Find("Elevator/_Move");
         _endZone = _transform.Find("Elevator/EndZone");
         _exitSign = _transform.Find("Elevator/ExitSign");
