@@ -72,9 +72,6 @@ public static class FontManager {
         // The font comes from the table, while alignment and color are kept from the target field.
         textFormat.align = text.textFormat.align;
         textFormat.color = text.textFormat.color;
-        if(textFormat.fontClassName.Length > textFormat.font.Length + 50) {
-            textFormat.color = Color.white;
-        }
 
         text.textFormat = textFormat;
         if(key != null) {
