@@ -62,6 +62,7 @@ public class GUIManager : MonoBehaviourExtension
     protected List<ElementGUI> _updateElement = new List<ElementGUI>();
     protected string _state = string.Empty;
     protected string _stateTemp = string.Empty;
+    protected string _statePrev = string.Empty;
     protected Dictionary<MovieClip, ListPlayDetail> _listPlay = new Dictionary<MovieClip, ListPlayDetail>();
     protected static GUIManager _inst;
     protected Stage _stage;
@@ -378,9 +379,9 @@ public class GUIManager : MonoBehaviourExtension
         {
             _pages[_state].OnActivePage();
         }
-        if (!String.IsNullOrEmpty(_stateTemp) && _pages.ContainsKey(_stateTemp))
+        if (!String.IsNullOrEmpty(_statePrev) && _pages.ContainsKey(_statePrev))
         {
-            _pages[_stateTemp].OnDectivePage();
+            _pages[_statePrev].OnDectivePage();
         }
     }
 
@@ -511,6 +512,7 @@ public class GUIManager : MonoBehaviourExtension
             // Setting the same state again does nothing, so pages are not re-activated.
             if (_state != value)
             {
+                _statePrev = _state;
                 _state = value;
                 _ChangePage();
                 if (Reference.mess != null)
