@@ -124,6 +124,7 @@ public class GameScreenManager : MonoBehaviour
     private int _upgradePointsTmp;
     private double _scoreTmp;
     private int _sessionUserRankTmp;
+    private bool _isPlaybackSimulated;
 
     //====================================
     // Common Methods:
@@ -264,9 +265,11 @@ public class GameScreenManager : MonoBehaviour
 
     public void SimulatePlaybackButtonClick()
     {
-        // Flipping isOn already fires onValueChanged, and OnPauseButtonClick is then called
-        // directly as well.
+        // Flipping isOn fires onValueChanged, which is ignored here; OnPauseButtonClick is then
+        // called directly once.
+        _isPlaybackSimulated = true;
         playbackButton.isOn = !playbackButton.isOn;
+        _isPlaybackSimulated = false;
         OnPauseButtonClick(playbackButton.isOn);
     }
 
@@ -473,6 +476,8 @@ public class GameScreenManager : MonoBehaviour
 
 	private void OnPauseButtonClick(bool isOn)
 	{
+		if (_isPlaybackSimulated) return;
+
 		// Blocks repeated presses until the panel animation ends.
 		playbackButton.interactable = false;
 
