@@ -331,7 +331,7 @@ public class GenerationState
     {
         _stream = stream;
         _random = rand;
-        _generationPrefabs = stream.generationPrefabs;
+        _generationPrefabs = (GenerationObject[][])stream.generationPrefabs.Clone();
         // One flag per prefab group, so each group is run through ChunkRule at most once per
         // state.
         _isChunkRule = new bool[stream.generationPrefabs.Length];
@@ -355,9 +355,9 @@ public class GenerationState
     {
         if (!_isChunkRule[_generationPrefabsIndex])
         {
-            // Filters the full list from setting, not the RarlyRule-filtered list the stream
-            // handed in, and overwrites that group's slot in the array shared with the stream.
-            _generationPrefabs[_generationPrefabsIndex] = _stream.setting.prefabs[_generationPrefabsIndex].prefabs.Where(x => x.ChunkRule(state)).ToArray();
+            // Filters the RarlyRule-filtered list the stream handed in, and writes the result into
+            // this state's own copy of the group array.
+            _generationPrefabs[_generationPrefabsIndex] = _generationPrefabs[_generationPrefabsIndex].Where(x => x.ChunkRule(state)).ToArray();
             _isChunkRule[_generationPrefabsIndex] = true;
         }
     }
@@ -802,7 +802,7 @@ public class GenerationStream : MonoBehaviour
             Chunk before = _chunks.First.Value;
             // Butts the new connect bounds against the right edge of the previous one. Extents 5
             // and 3 put the centers 8 apart in x, and the y centers line up.
-            chunk.container.position = new Vector3(before.container.transform.position.x + before.connectBounds.extents.x + chunk.connectBounds.extents.x, 0, 0)
+            chunk.container.position = new Vector3(before.container.transform.position.x + before.connectBounds.extents.x + chunk.connectBounds.extents.x, before.container.transform.position.y, 0)
                 + before.connectBounds.center - chunk.connectBounds.center;
         }
     }
