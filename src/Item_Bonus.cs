@@ -75,6 +75,7 @@ public class Item_Bonus : Trap
             _SelectBonusHide();
             // Falls back to the "HelperDefault" sound when no sound is named after the bonus.
             sounds.Play(sounds.IsSound(_bonusName) ? _bonusName : "HelperDefault");
+            _bonusName = null;
         }
     }
 
