@@ -10,6 +10,7 @@ using UnityEngine.UI;
 public class LanguageSelectionScreen : PageGUI
 {
     private GameObject _guiContainer;
+    private GameObject _eventSystem;
     private GameObject _currentWindow;
     private Button _closeButton;
 
@@ -52,7 +53,7 @@ public class LanguageSelectionScreen : PageGUI
         GUIManager.PlaySoundNotChannel("GUI_" + name + "_Show");
         // Each opening instantiates a fresh popup container and enables only the language window.
         GUIAnimSystem.Instance.m_AutoAnimation = false;
-        Helpers.InstantiateFromResources("EventSystem", "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources("EventSystem", "UGUI");
         _guiContainer = Helpers.InstantiateFromResources("GUI_Popups", "UGUI");
         Transform[] objes = _guiContainer.transform.GetChilds();
         foreach (Transform t in objes.Where(item => item.name != "Camera"))
@@ -91,6 +92,11 @@ public class LanguageSelectionScreen : PageGUI
     private void Close()
     {
         Reference.gui.DeactivatePage(name);
+
+        if (_guiContainer != null)
+            Destroy(_guiContainer);
+        if (_eventSystem != null)
+            Destroy(_eventSystem);
 
         // Focus returns to the caller only if that page is still active.
         if (!string.IsNullOrEmpty(_screenCall) && Reference.gui.IsActivatePage(_screenCall))
