@@ -76,8 +76,8 @@ public static class Localization {
     }
 
 	/// <summary>
-	/// An unknown name clears the active language instead of keeping the previous one, so Get then
-	/// throws.
+	/// An unknown name keeps the previous language, or falls back to the basic one when none is
+	/// active.
 	/// </summary>
 	public static void SetActiveLanguage(string name) {
         if (string.IsNullOrEmpty(name)) {
@@ -88,7 +88,9 @@ public static class Localization {
         if (_TryGetLanguageInfo(name, out li)) {
             _activeLocalization = li;
         } else {
-            _activeLocalization = null;
+            if (_activeLocalization == null) {
+                _activeLocalization = _basicLocalization;
+            }
 		}
 	}
 
@@ -164,7 +166,9 @@ public static class Localization {
 
         try {
             bool inited = false;
-            li.name = node.Name;
+            if(string.IsNullOrEmpty(li.name)) {
+                li.name = node.Name;
+            }
             System.Reflection.FieldInfo[] fil = _GetXMLProperty(li);
             for(int i = 0; i < fil.Length; i++) {
                 XmlAttribute xmlAttribute = node.Attributes[fil[i].Name];
