@@ -6,6 +6,7 @@ public class MusicPlayer : MonoBehaviourExtension
     string              _backgroundMusicName;
     Sounds              _sounds;
     bool                _isPlayNext = true;
+    bool                _wasPlaying;
 
     private void Awake()
     {
@@ -54,6 +55,7 @@ public class MusicPlayer : MonoBehaviourExtension
         var group = Reference.sound[AudioOption.MUSIC];
         if (audio.isPlaying)
         {
+            _wasPlaying = true;
             // Clips are not looped by the source, so reaching the end advances from a "Start" part
             // to its "Loop" part.
             if (_isPlayNext && audio.time >= audio.clip.length)
@@ -65,13 +67,21 @@ public class MusicPlayer : MonoBehaviourExtension
             if (!group.active)
             {
                 audio.Pause();
+                _wasPlaying = false;
             }
         }
         else
         {
             if (group.active)
             {
-                audio.Play();
+                if (_wasPlaying && _isPlayNext)
+                {
+                    _NextBackgrondMusic();
+                }
+                else
+                {
+                    audio.Play();
+                }
             }
         }
     }
@@ -140,6 +150,7 @@ public class MusicPlayer : MonoBehaviourExtension
         _backgroundMusicId = id;
 
         audio.clip = sounds.GetSound(_backgroundMusicName);
+        _wasPlaying = false;
         if (Reference.sound[AudioOption.MUSIC].active)
         {
             audio.Play();
