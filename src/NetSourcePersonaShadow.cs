@@ -74,13 +74,13 @@ public class NetSourcePersonaShadow : MonoBehaviour
 
 		int resultIndex = -1;
 
-		float lastValue = float.MinValue;
+		float lastValue = float.MaxValue;
 
 		for(int i = 0; i < _instCounter.Count; i++) {
 
 			float val = _instCounter[i].transform.localPosition.x;
 
-			if(val > lastValue) {
+			if(val < lastValue) {
 
 				lastValue = val;
 
