@@ -428,7 +428,8 @@ public class ObjectivesManager : MonoBehaviourExtension
                             }
                             break;
                         case "distanceNoDamage":
-                            // Grows freely here; _CloneDamage_Event resets it to 0 on any damage.
+                            // Grows freely here; _CloneDamage_Event resets it to 0 on damage taken
+                            // before it is complete.
                             current.progress += deltaDistance;
                             break;
                         default:
@@ -772,7 +773,11 @@ public class ObjectivesManager : MonoBehaviourExtension
             StorageProperty.ActiveObjectiveDetail current = _currents[i];
             if (current.id == "distanceNoDamage")
             {
-                current.progress = 0;
+                StorageProperty.ObjectiveDetail detail = Reference.storage.objectives.First(p => p.id == current.id);
+                if (current.progress < detail.GetRequireCountMax(current.level))
+                {
+                    current.progress = 0;
+                }
             }
             else if (current.id.StartsWith("onlyDamageFrom"))
             {
