@@ -146,7 +146,9 @@ public class PersonaNetworkProxy : NetworkProxy {
     protected void _ONS(string name) {
         _skeleton.skeleton.SetSkin(string.IsNullOrEmpty(name) ? "default" : name);
         _skeleton.skeleton.SetToSetupPose();
-        _skeleton.skeleton.SetAttachment("weapon", _tempWeapon);
+        if (_tempWeapon == null || _skeleton.skeleton.GetAttachment("weapon", _tempWeapon) != null) {
+            _skeleton.skeleton.SetAttachment("weapon", _tempWeapon);
+        }
 
         if (_dressing != null) {
             _dressing.R = _playerColor.r;
