@@ -136,6 +136,12 @@ public class RewardBonusScreen : PageGUI
 		}
 
         Reference.gui.DeactivatePage(this.name);
+
+        if (_popupsContainer != null)
+        {
+            Destroy(_popupsContainer);
+            _popupsContainer = null;
+        }
         
         if ((string.IsNullOrEmpty(_screenCall) == false) && (Reference.gui.IsActivatePage(_screenCall) == true))
         {
