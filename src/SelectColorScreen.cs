@@ -173,10 +173,7 @@ public class SelectColorScreen : PageGUI
         if (_isHide == false)
         {
             _isHide = true;
-            if (IsAnimating(this._anims) == false)
-            {
-                StartCoroutine(_Close());
-            }
+            StartCoroutine(_Close());
         }
     }
 
@@ -186,6 +183,10 @@ public class SelectColorScreen : PageGUI
 
     private IEnumerator _Close()
     {
+        while (IsAnimating(this._anims) == true)
+        {
+            yield return null;
+        }
         GUIManager.PlaySoundNotChannel("GUI_" + this.name + "_Hide");
         GUIAnimSystem.Instance.MoveOut(_currentWindow.transform, true);
         while (IsAnimating(this._anims) == true)
