@@ -147,10 +147,9 @@ public class SocialStorage : MonoBehaviour {
         get {
             if(SocialPlugin.Init && cachedTopScores != null && cachedTopScores.Length > 0) {
                 var distance = Reference.storage.distance;
-                // The loop stops before the last cached score. With 3 scores, only the first two
-                // are compared. If the distance beats none of them, the result is 4, one past the
-                // list.
-                for(var i = 0; i < cachedTopScores.Length - 1; i++) {
+                // Every cached score is compared. With 3 scores, if the distance beats none of
+                // them, the result is 4, one past the list.
+                for(var i = 0; i < cachedTopScores.Length; i++) {
                     if(distance > cachedTopScores[i].value) {
                         return cachedTopScores[i].rank;
                     }
@@ -308,9 +307,11 @@ public class SocialStorage : MonoBehaviour {
     }
 
     public void LoadUserProfile(string[] userIds, Action<IUserProfile[]> callback) {
-        // With no ids, the callback is never invoked, so callers waiting on it get nothing.
+        // With no ids, the callback is invoked at once with an empty array.
         if (userIds.Length > 0) {
             Social.LoadUsers(userIds, callback);
+        } else {
+            callback(new IUserProfile[0]);
         }
     }
 
