@@ -94,6 +94,11 @@ public class Trap_11_PipeGas : Trap {
             _catchZone.enabled = false;
         }
 
+        if (_stream != null) {
+            _stream.Stop();
+            _stream = null;
+        }
+
         sounds.Play("Stop", AudioOption.ONLY_ONE | AudioOption.OVERRIDE);
 
         _buttonCollider.size = Vector2.one * 1000f;
