@@ -136,11 +136,12 @@ public class UpgradeRequiredScreen : PageGUI
 		// Guards against a second close from repeated taps.
 		if (_isHide) return;
 
+		// While the window is still animating in, the tap is ignored and a later tap can close it.
+		if (IsAnimating(_anims)) return;
+
 		_isHide = true;
 
-		// If the window is still animating in, no close coroutine starts, and _isHide stays set,
-		// so later taps do nothing.
-		if(!IsAnimating(_anims)) StartCoroutine(_Close());
+		StartCoroutine(_Close());
 	}
 
 	IEnumerator _Close()
