@@ -626,7 +626,7 @@ public class UpgradeScreen : PageGUI
 
 		// Escape behaves like Continue, so it saves. Both arguments are null, and the handler does
 		// not use them.
-		if(UnityEngine.Input.GetKeyDown(KeyCode.Escape)) {
+		if(root.isActive && UnityEngine.Input.GetKeyDown(KeyCode.Escape)) {
 
 			BtnContinue_Click_Event(null, null);
 
