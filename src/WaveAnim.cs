@@ -7,8 +7,8 @@ public class WaveAnim : MonoBehaviour {
 
     void Start()
     {
-        // The duration comes from one frame's deltaTime at start, so the bobbing period depends on
-        // that first frame's time.
-        LeanTween.moveLocalY(gameObject, amplitude, speed * Time.deltaTime).setLoopPingPong();
+        // The duration comes from speed, so the bobbing period does not depend on
+        // the first frame's time.
+        LeanTween.moveLocalY(gameObject, amplitude, speed).setLoopPingPong();
     }
 }
