@@ -30,14 +30,14 @@ public class StartPlaceSewage : MonoBehaviourExtension
         if (isMoveUp) 
         {
             var childs = transform.Find("Elevator").GetChilds().Where(p => p.gameObject.name == "_Stop").ToArray();
-            _end   = new Vector3(0, Mathf.Max(childs[0].position.y, childs[1].position.y));
-            _start = new Vector3(0, Mathf.Min(childs[0].position.y, childs[1].position.y));
+            _end   = new Vector3(0, Mathf.Max(childs[0].localPosition.y, childs[1].localPosition.y));
+            _start = new Vector3(0, Mathf.Min(childs[0].localPosition.y, childs[1].localPosition.y));
         }
         else
         {
             var childs = transform.Find("Elevator").GetChilds().Where(p => p.gameObject.name == "_Stop").ToArray();
-            _start = new Vector3(0, Mathf.Max(childs[0].position.y, childs[1].position.y));
-            _end   = new Vector3(0, Mathf.Min(childs[0].position.y, childs[1].position.y));
+            _start = new Vector3(0, Mathf.Max(childs[0].localPosition.y, childs[1].localPosition.y));
+            _end   = new Vector3(0, Mathf.Min(childs[0].localPosition.y, childs[1].localPosition.y));
         }
 
         _move   = transform.Find("Elevator/_Move");
