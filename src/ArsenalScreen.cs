@@ -14,6 +14,7 @@ public class ArsenalScreen : PageGUI
 {
     const float _TIME_MAX = 10.0f;
     GameObject _popupsContainer;
+    GameObject _eventSystem;
     GameObject _currentWindow;
     GEAnim[] _anims;
 
@@ -100,7 +101,7 @@ public class ArsenalScreen : PageGUI
 
         GUIManager.PlaySoundNotChannel("GUI_" + name + "_Show");
         GUIAnimSystem.Instance.m_AutoAnimation = false;
-        Helpers.InstantiateFromResources("EventSystem");
+        _eventSystem = Helpers.InstantiateFromResources("EventSystem");
         _popupsContainer = Helpers.InstantiateFromResources("GUI_Popups");
 
         string windowName = (_isMiniPanel) ? "ArsenalSidePanelWindow" : "ArsenalWindow";
@@ -197,6 +198,8 @@ public class ArsenalScreen : PageGUI
     {
         base.OnDestroy();
         Reference.mess.Remove(GameEvent.NOT_ENOUGH_BIOMASS, OnNotEnoughBiomass);
+        Destroy(_popupsContainer);
+        Destroy(_eventSystem);
     }
 
     void OnCloseWindow()

@@ -7,6 +7,7 @@ using UnityEngine.UI;
 public class ChoosePrototypeScreen : PageGUI
 {
 	private static GameObject _guiContainer;
+	private GameObject _eventSystem;
 	private ChoosePrototypeScreen _guiManager;
 	
 	private GEAnim[] _anims;
@@ -24,7 +25,7 @@ public class ChoosePrototypeScreen : PageGUI
 		
 		GUIAnimSystem.Instance.m_AutoAnimation = false;
 
-		Helpers.InstantiateFromResources( "EventSystem", "UGUI" );
+		_eventSystem = Helpers.InstantiateFromResources( "EventSystem", "UGUI" );
 
 		if ( _guiContainer != null ) 
 		{
@@ -133,6 +134,7 @@ public class ChoosePrototypeScreen : PageGUI
 		base.OnDestroy();
 
 		Destroy( _guiContainer );
+		Destroy( _eventSystem );
 	}
 
 	protected void Update() 

@@ -8,6 +8,7 @@ using UnityEngine.EventSystems;
 public class CoopInfoScreen : PageGUI
 {
     GameObject _popupsContainer;
+    GameObject _eventSystem;
     GameObject _currentWindow;
     GEAnim[] _anims;
 
@@ -50,7 +51,7 @@ public class CoopInfoScreen : PageGUI
     {
         GUIManager.PlaySoundNotChannel("GUI_" + name + "_Show");
         GUIAnimSystem.Instance.m_AutoAnimation = false;
-        Helpers.InstantiateFromResources("EventSystem");
+        _eventSystem = Helpers.InstantiateFromResources("EventSystem");
         _popupsContainer = Helpers.InstantiateFromResources("GUI_Popups");
 
         Transform[] childs = _popupsContainer.transform.GetChilds();
@@ -132,5 +133,6 @@ public class CoopInfoScreen : PageGUI
         // The popups container created in Init is destroyed with the page so the next open starts
         // from a fresh copy.
         Destroy(_popupsContainer);
+        Destroy(_eventSystem);
     }
 }

@@ -11,6 +11,7 @@ using UnityEngine.UI;
 public class InviteTermsScreen : PageGUI
 {
     private GameObject _popupsContainer;
+    private GameObject _eventSystem;
     private GameObject _currentWindow;
     private Button _closeButton;
     private Button _acceptButton;
@@ -57,7 +58,7 @@ public class InviteTermsScreen : PageGUI
         GUIManager.PlaySoundNotChannel("GUI_" + name + "_Show");
         // Each opening instantiates a fresh popup container and enables only the terms window.
         GUIAnimSystem.Instance.m_AutoAnimation = false;
-        Helpers.InstantiateFromResources("EventSystem", "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources("EventSystem", "UGUI");
         _popupsContainer = Helpers.InstantiateFromResources("GUI_Popups", "UGUI");
         Transform[] objes = _popupsContainer.transform.GetChilds();
         foreach (Transform t in objes.Where(item => item.name != "Camera"))
@@ -119,6 +120,9 @@ public class InviteTermsScreen : PageGUI
 
         while (IsAnimating(_anims))
             yield return null;
+
+        Destroy(_popupsContainer);
+        Destroy(_eventSystem);
 
         Reference.gui.DeactivatePage(name);
 

@@ -11,6 +11,7 @@ using ZenmeNix;
 public class MultiplayerCoopScreen : PageGUI {
 
     private static GameObject _guiContainer = null;
+    private GameObject _eventSystem = null;
     private Text _biomassLabel;
     private Button _readyButton;
     private Button _quickMatchButton;
@@ -64,7 +65,7 @@ public class MultiplayerCoopScreen : PageGUI {
         Reference.storage.GetGameItemDetail("addClone").costFactor = Reference.storage.tempBonusAddCloneCostFactor;
         if (AppManager.isSkipBeginScreen) {return;}
         GUIAnimSystem.Instance.m_AutoAnimation = false;
-        Helpers.InstantiateFromResources("EventSystem", "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources("EventSystem", "UGUI");
         // The container is static and survives this page, so any earlier copy is destroyed before
         // a fresh one is loaded.
         if (_guiContainer != null) { Destroy(_guiContainer); }
@@ -515,6 +516,7 @@ public class MultiplayerCoopScreen : PageGUI {
         // A pending delayed disconnect is cancelled so it cannot run after this page is gone.
         if(Reference.gui != null && Reference.gui.IsInvoke(_Disconnect)) Reference.gui.CancelInvoke(_Disconnect);
         if (_guiContainer != null) {_guiContainer.SetActive(false);}
+        Destroy(_eventSystem);
         // The listener is removed only if present, so a page closed before OnStart subscribed does
         // not fail.
         if (Reference.mess.IsListen(GameEvent.BIOMASS_PURCHASED, _PurchaseBiomass_Event)) {

@@ -12,6 +12,7 @@ using UnityEngine.UI;
 public class NoBiomassMessageScreen : PageGUI
 {
     private GameObject _popupsContainer;
+    private GameObject _eventSystem;
     private GameObject _currentWindow;
     private Button _buttonClose;
     private Button _buttonPurchase;
@@ -50,7 +51,7 @@ public class NoBiomassMessageScreen : PageGUI
     {
         GUIManager.PlaySoundNotChannel("GUI_" + name + "_Show");
         GUIAnimSystem.Instance.m_AutoAnimation = false;
-        Helpers.InstantiateFromResources("EventSystem", "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources("EventSystem", "UGUI");
         _popupsContainer = Helpers.InstantiateFromResources("GUI_Popups", "UGUI");
         Transform[] objes = _popupsContainer.transform.GetChilds();
         foreach (Transform t in objes.Where(item => item.name != "Camera"))
@@ -104,6 +105,9 @@ public class NoBiomassMessageScreen : PageGUI
 
         while (IsAnimating(_anims))
             yield return null;
+
+        Destroy(_popupsContainer);
+        Destroy(_eventSystem);
 
         Reference.gui.DeactivatePage(name);
 

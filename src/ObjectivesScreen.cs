@@ -16,6 +16,7 @@ using ZenmeNix.SpriteNumbers;
 public class ObjectivesScreen : PageGUI
 {
     private static GameObject _guiContainer = null;
+    private GameObject _eventSystem = null;
     private GEAnim[] _anims = null;
     private string _screenCall;
     private bool _isFinishGame;
@@ -79,7 +80,7 @@ public class ObjectivesScreen : PageGUI
     protected override void OnAwake()
     {
         base.OnAwake();
-        Helpers.InstantiateFromResources(("EventSystem"), "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources(("EventSystem"), "UGUI");
 
         // The container field is static, so one left over from a previous instance is removed
         // before a new one is loaded.
@@ -306,5 +307,6 @@ public class ObjectivesScreen : PageGUI
         // is already gone.
         Destroy(_guiContainer);
         _guiContainer = null;
+        Destroy(_eventSystem);
     }
 }

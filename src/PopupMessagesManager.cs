@@ -32,8 +32,11 @@ public class PopupMessagesManager : MonoBehaviour
     public static void Create(string messageName, object data = null)
     {
         GUIAnimSystem.Instance.m_AutoAnimation = false;
-        Helpers.InstantiateFromResources("EventSystem");
-        if (_guiContainer == null) _guiContainer = Helpers.InstantiateFromResources("GUI_Messages");
+        if (_guiContainer == null)
+        {
+            Helpers.InstantiateFromResources("EventSystem");
+            _guiContainer = Helpers.InstantiateFromResources("GUI_Messages");
+        }
 
         if (_msgQueue == null)
         {

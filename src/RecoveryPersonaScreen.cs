@@ -27,6 +27,7 @@ public class RecoveryPersonaScreen : PageGUI
     public static bool isRecoveryAdvertActive = false;
 
     GameObject _popupsContainer;
+    GameObject _eventSystem;
 	RecoveryPersonaScreenManager _manager;
 	GameObject _currentWindow;
 	GEAnim[] _anims;
@@ -89,7 +90,7 @@ public class RecoveryPersonaScreen : PageGUI
 		GUIAnimSystem.Instance.m_AutoAnimation = false;
 
 		//Create EventSystem object
-		Helpers.InstantiateFromResources("EventSystem", "UGUI");
+		_eventSystem = Helpers.InstantiateFromResources("EventSystem", "UGUI");
 
 		_popupsContainer = Helpers.InstantiateFromResources("GUI_Popups", "UGUI");
 		Transform[] childs = _popupsContainer.transform.GetChilds();
@@ -198,6 +199,8 @@ public class RecoveryPersonaScreen : PageGUI
 		Reference.mess.Remove(GameEvent.PAGE_REMOVED, OnPageRemoved);
 		_manager.cloneButton.onClick.RemoveAllListeners();
 		_manager.advertButton.onClick.RemoveAllListeners();
+		Destroy(_popupsContainer);
+		Destroy(_eventSystem);
 	}
 
 

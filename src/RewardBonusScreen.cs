@@ -41,6 +41,7 @@ public class RewardBonusScreen : PageGUI
     #endregion ### Public Static Fields ###
     
     private GameObject _popupsContainer = null;
+    private GameObject _eventSystem = null;
     private GameObject _currentWindow = null;
     private GEAnim[] _anims = null;
     private string _screenCall;
@@ -77,7 +78,7 @@ public class RewardBonusScreen : PageGUI
 
         GUIAnimSystem.Instance.m_AutoAnimation = false;
 
-        Helpers.InstantiateFromResources(("EventSystem"), "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources(("EventSystem"), "UGUI");
         _popupsContainer = Helpers.InstantiateFromResources(("GUI_Popups"), "UGUI");
 
         // Инициализация окон.
@@ -141,6 +142,7 @@ public class RewardBonusScreen : PageGUI
         {
             Destroy(_popupsContainer);
             _popupsContainer = null;
+            Destroy(_eventSystem);
         }
         
         if ((string.IsNullOrEmpty(_screenCall) == false) && (Reference.gui.IsActivatePage(_screenCall) == true))

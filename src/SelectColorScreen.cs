@@ -52,6 +52,7 @@ public class SelectColorScreen : PageGUI
     #endregion ### Public Static Fields ###
 
     private GameObject _popupsContainer = null;
+    private GameObject _eventSystem = null;
     private GameObject _currentWindow = null;
     private GEAnim[] _anims = null;
     private string _screenCall;
@@ -82,7 +83,7 @@ public class SelectColorScreen : PageGUI
 
         GUIAnimSystem.Instance.m_AutoAnimation = false;
 
-        Helpers.InstantiateFromResources(("EventSystem"), "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources(("EventSystem"), "UGUI");
         _popupsContainer = Helpers.InstantiateFromResources(("GUI_Popups"), "UGUI");
 
         // Инициализация окон.
@@ -207,5 +208,6 @@ public class SelectColorScreen : PageGUI
     {
         base.OnDestroy();
         Destroy(_popupsContainer);
+        Destroy(_eventSystem);
     }
 }

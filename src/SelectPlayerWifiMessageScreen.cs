@@ -52,6 +52,7 @@ public class SelectPlayerWifiMessageScreen : PageGUI
     public PlayerInfo?      select = null;
 
     private GameObject      _popupsContainer = null;
+    private GameObject      _eventSystem = null;
     private GameObject      _currentWindow = null;
     private Button          _buttonClose;
     private Button          _buttonOk;
@@ -80,7 +81,7 @@ public class SelectPlayerWifiMessageScreen : PageGUI
 
         GUIAnimSystem.Instance.m_AutoAnimation = false;
 
-        Helpers.InstantiateFromResources(("EventSystem"), "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources(("EventSystem"), "UGUI");
         _popupsContainer = Helpers.InstantiateFromResources(("GUI_Popups"), "UGUI");
 
         // Инициализация окон.
@@ -204,6 +205,7 @@ public class SelectPlayerWifiMessageScreen : PageGUI
     {
         base.OnDestroy();
         Destroy(_popupsContainer);
+        Destroy(_eventSystem);
     }
 
     private IEnumerator _Close()

@@ -18,6 +18,7 @@ public class SocialDailyStatsScreen : PageGUI
 	/// This is static so a new page can destroy a container left by an earlier instance.
 	/// </summary>
 	static GameObject _guiContainer;
+	GameObject _eventSystem;
 	GEAnim[] _anims;
 	bool _isFill;
 
@@ -40,7 +41,7 @@ public class SocialDailyStatsScreen : PageGUI
 	{
 		base.OnAwake ();
 
-		ZenmeNix.Helpers.InstantiateFromResources ("EventSystem", "UGUI");
+		_eventSystem = ZenmeNix.Helpers.InstantiateFromResources ("EventSystem", "UGUI");
 
 		if (_guiContainer != null) {
 			Destroy (_guiContainer);
@@ -342,6 +343,7 @@ public class SocialDailyStatsScreen : PageGUI
 			Destroy (_guiContainer);
 			_guiContainer = null;
 		}
+		Destroy (_eventSystem);
 	}
 
 	private class ColumnDataDetail

@@ -64,6 +64,7 @@ public class SocialLeaderboardScreen : PageGUI
     private SocialLeaderboardManager _socialLeaderboardManager;
 
     private static GameObject _guiContainer;
+    private GameObject _eventSystem;
     private GEAnim _anim;
     private bool _isClose;
 
@@ -82,7 +83,7 @@ public class SocialLeaderboardScreen : PageGUI
     {
         base.OnAwake();
 
-        Helpers.InstantiateFromResources("EventSystem", "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources("EventSystem", "UGUI");
 
         // The container is static, so a previous instance's GUI may still exist; it is destroyed
         // so only one is ever live.
@@ -405,5 +406,6 @@ public class SocialLeaderboardScreen : PageGUI
             Destroy(_guiContainer);
             _guiContainer = null;
         }
+        Destroy(_eventSystem);
     }
 }

@@ -14,6 +14,7 @@ public class UpgradeRequiredScreen : PageGUI
 {
 	#region Variables
 	GameObject _popupsContainer;
+	GameObject _eventSystem;
 	GameObject _currentWindow;
 	GEAnim[] _anims;
 	string _screenCall;
@@ -68,7 +69,7 @@ public class UpgradeRequiredScreen : PageGUI
 		GUIAnimSystem.Instance.m_AutoAnimation = false;
 
 		//Create EventSystem object
-		Helpers.InstantiateFromResources("EventSystem", "UGUI");
+		_eventSystem = Helpers.InstantiateFromResources("EventSystem", "UGUI");
 
 		_popupsContainer = Helpers.InstantiateFromResources("GUI_Popups", "UGUI");
 		Transform[] childs = _popupsContainer.transform.GetChilds();
@@ -162,6 +163,7 @@ public class UpgradeRequiredScreen : PageGUI
 		// The popup container was instantiated separately, so it is not destroyed with this page
 		// and must be removed here.
 		Destroy(_popupsContainer);
+		Destroy(_eventSystem);
 	}
 	#endregion	
 }
