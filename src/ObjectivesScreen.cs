@@ -267,23 +267,23 @@ public class ObjectivesScreen : PageGUI
     #endregion ### Handlers ###
 
     /// <summary>
-    /// _isHide is set before the animation check. If an animation is still running, _Close never
-    /// starts and later calls are ignored, so the page stays open.
+    /// A close asked for while an animation still runs starts once it has ended.
     /// </summary>
     private void _Hide()
     {
         if (_isHide == false)
         {
             _isHide = true;
-            if (IsAnimating(this._anims) == false)
-            {
-                StartCoroutine(_Close());
-            }
+            StartCoroutine(_Close());
         }
     }
 
     private IEnumerator _Close()
     {
+        while (IsAnimating(this._anims) == true)
+        {
+            yield return null;
+        }
         GUIManager.PlaySoundNotChannel("GUI_" + this.name + "_Hide");
         GUIAnimSystem.Instance.MoveOut(_guiContainer.transform, true);
         while (IsAnimating(this._anims) == true)
