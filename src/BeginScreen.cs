@@ -485,7 +485,7 @@ public class BeginScreen : PageGUI
 			{
 				_isButtonDown = false;
 			}
-			if (Input.GetKeyDown(KeyCode.Escape))
+			if (base.root.isActive && Input.GetKeyDown(KeyCode.Escape))
 			{
 				_HomeButton_Click_Event(null, null);
 			}
