@@ -69,6 +69,7 @@ public class AppFlowTests
         Assert.Equal("LanguageSelectionScreen", Reference.gui.TopActivePage);
         Type("click GUI_Popups/SelectLanguageWindow/Russian", "click GUI_Popups/SelectLanguageWindow/ButtonClose", "frames 30");
         Assert.Equal("StartScreen", Reference.gui.TopActivePage);
+        Assert.Null(GameObject.Find("GUI_Popups")); // the closed window's container is gone
         Assert.Equal("Одиночная игра", Label());
 
         Start(data);
@@ -87,7 +88,9 @@ public class AppFlowTests
         Assert.DoesNotContain("SocialDailyStatsScreen", Reference.gui.ActivePagesStack);
         Type("click StartScreen/singlePlayerButton", "frames 200"); // the first start skips the begin screen
         Start(data);
-        Type("click StartScreen/singlePlayerButton", "frames 200", "key Escape", "frames 10");
+        Type("click StartScreen/singlePlayerButton", "frames 200", "click BeginScreen/BeginScreen/left/up/powerBar", "frames 30", "key Escape", "frames 30");
+        Assert.Equal("BeginScreen", Reference.gui.TopActivePage); // Escape closes the message on top, and only it
+        Type("key Escape", "frames 10");
         Assert.Equal("Start", Application.loadedLevelName); // the begin screen goes home
         Type("click StartScreen/aboutButton", "frames 5", "key Escape", "frames 5");
         Assert.Equal("Start", Application.loadedLevelName);
@@ -142,6 +145,9 @@ public class AppFlowTests
             Assert.Equal("SelectColorScreen", Reference.gui.TopActivePage);
             Type("click GUI_Popups/SelectColorWindow/Content/Color1", "frames 60");
             Assert.Equal(SelectColorScreen.playerColors[1], Reference.net.local.Value.color);
+            Type("click " + LOBBY + "Player1/SkillsPanel/ColorPanel/Color", "frames 2", "click GUI_Popups/SelectColorWindow/Content/Color0", "frames 60");
+            Assert.Equal("MultiplayerCoopScreen", Reference.gui.TopActivePage); // chosen while the window still came in: it closes all the same
+            Assert.Equal(SelectColorScreen.playerColors[0], Reference.net.local.Value.color);
             Type("click " + LOBBY + "Player1/BottomPanel/Panel/ButtonReadyBorder/ButtonReady", "frames 100");
             Assert.True(PhotonNetwork.inRoom); // no room to join: a room of its own, as master client
             Assert.True(PhotonNetwork.isMasterClient);

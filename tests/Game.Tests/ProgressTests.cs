@@ -139,6 +139,11 @@ public class ProgressTests
         Runner.Execute("frames 30"); // a click while the message fades in is ignored
         Runner.Execute("click NotBiomassMessageScreen/NotBiomassMessageScreen/window/closeButton");
         WaitFor("UpgradeScreen");
+        Runner.Execute(LEVEL_UP);
+        WaitFor("NotBiomassMessageScreen");
+        Runner.Execute("frames 30");
+        Runner.Execute("key Escape"); // closes the message, not the upgrade screen under it
+        WaitFor("UpgradeScreen");
         Runner.Execute(CONTINUE);
         WaitFor("BeginScreen");
         Assert.Equal(new[] { 1, 10, 0 }, new[] { s.level, s.biomassa, s.skillPoint });

@@ -373,6 +373,7 @@ public class RunTests
 
         Runner.Execute("click GUI_Popups/SelectLevelWindow/BottomPanelMove/ButtonMove"); // run further
         Assert.True(RunUntil(() => Page("GameScreen"), 100));
+        Assert.Null(GameObject.Find("GUI_Popups")); // the closed panel's container is gone
         Assert.Equal(biomassa, Reference.storage.biomassa);
         Assert.Equal("Game", Application.loadedLevelName);
     }
