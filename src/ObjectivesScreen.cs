@@ -16,6 +16,7 @@ using ZenmeNix.SpriteNumbers;
 public class ObjectivesScreen : PageGUI
 {
     private static GameObject _guiContainer = null;
+    private GameObject _eventSystem = null;
     private GEAnim[] _anims = null;
     private string _screenCall;
     private bool _isFinishGame;
@@ -79,7 +80,7 @@ public class ObjectivesScreen : PageGUI
     protected override void OnAwake()
     {
         base.OnAwake();
-        Helpers.InstantiateFromResources(("EventSystem"), "UGUI");
+        _eventSystem = Helpers.InstantiateFromResources(("EventSystem"), "UGUI");
 
         // The container field is static, so one left over from a previous instance is removed
         // before a new one is loaded.
@@ -266,23 +267,23 @@ public class ObjectivesScreen : PageGUI
     #endregion ### Handlers ###
 
     /// <summary>
-    /// _isHide is set before the animation check. If an animation is still running, _Close never
-    /// starts and later calls are ignored, so the page stays open.
+    /// A close asked for while an animation still runs starts once it has ended.
     /// </summary>
     private void _Hide()
     {
         if (_isHide == false)
         {
             _isHide = true;
-            if (IsAnimating(this._anims) == false)
-            {
-                StartCoroutine(_Close());
-            }
+            StartCoroutine(_Close());
         }
     }
 
     private IEnumerator _Close()
     {
+        while (IsAnimating(this._anims) == true)
+        {
+            yield return null;
+        }
         GUIManager.PlaySoundNotChannel("GUI_" + this.name + "_Hide");
         GUIAnimSystem.Instance.MoveOut(_guiContainer.transform, true);
         while (IsAnimating(this._anims) == true)
@@ -306,5 +307,6 @@ public class ObjectivesScreen : PageGUI
         // is already gone.
         Destroy(_guiContainer);
         _guiContainer = null;
+        Destroy(_eventSystem);
     }
 }
