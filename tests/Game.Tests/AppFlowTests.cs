@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The app flow (issue 6) driven by the start program's typed lines.
+// The app flow driven by the start program's typed lines.
 public class AppFlowTests
 {
     static string Start(string data = null)

@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>Issue 7: saved progress, the upgrade screen (skills and levels) and the first start.</summary>
+/// <summary>Saved progress, the upgrade screen (skills and levels) and the first start.</summary>
 public class ProgressTests
 {
     const string UPGRADE = "UpgradeScreen/UpgradeScreen/";

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The run in the Game scene (issue 8): played through the start program's set-up and typed lines.</summary>
+/// <summary>The run in the Game scene: played through the start program's set-up and typed lines.</summary>
 public class RunTests
 {
     const string PAUSE = "click GameScreen/PauseButton";

@@ -8,7 +8,7 @@ using UnityEngine;
 using Xunit;
 using ZenmeNix;
 
-/// <summary>The service-facing jobs (issue 9) driven through the start program's typed lines.</summary>
+/// <summary>The service-facing jobs driven through the start program's typed lines.</summary>
 public class ServiceTests
 {
     const string REWARD_YESTERDAY = "click GUI_Social_DailyStats/RowRewards/6/RewardButton";
