@@ -168,8 +168,8 @@ public class BeginScreen : PageGUI
 		GET("*/right/decoration").visible = false;
 		// The middle piece of each column stretches to fill the screen height; the top and bottom
 		// pieces keep their size.
-		_ScaleY3(_left, Reference.gui.uniswfScreen.y - 160f, -160f, -70f);
-		_ScaleY3(_right, Reference.gui.uniswfScreen.y - 150f, -160f, -70f);
+		_ScaleY3(_left, Reference.gui.uniswfScreen.y - HEAD1_HEIGHT, -160f, -70f);
+		_ScaleY3(_right, Reference.gui.uniswfScreen.y - HEAD2_HEIGHT, -160f, -70f);
 		_SetClampY(GET("*/leftDoor"), Reference.gui.uniswfScreen.y);
 		_SetClampY(GET("*/rightDoor"), Reference.gui.uniswfScreen.y);
 		_homeButton = Add<ButtonGUI>(GET("*/head/homeButton"));
@@ -287,7 +287,7 @@ public class BeginScreen : PageGUI
 			{
 				_arrowUpButton.active = false;
 			}
-			if (_helpers.y >= 0f - _helpers_height + (Reference.gui.uniswfScreen.y - 160f) + 1f)
+			if (_helpers.y >= 0f - _helpers_height + (Reference.gui.uniswfScreen.y - HEAD1_HEIGHT) + 1f)
 			{
 				if (!_arrowDownButton.active)
 				{
@@ -501,7 +501,7 @@ public class BeginScreen : PageGUI
 		// The scroll range is from 0 (top of list at its origin) down to minus the list height
 		// plus the visible height; with a list of 1200 and a visible height of 900 the range is
 		// -300..0.
-		return Mathf.Clamp(y, 0f - _helpers_height + (Reference.gui.uniswfScreen.y - 160f), 0f);
+		return Mathf.Clamp(y, 0f - _helpers_height + (Reference.gui.uniswfScreen.y - HEAD1_HEIGHT), 0f);
 	}
 
 	/// <summary>
@@ -510,12 +510,12 @@ public class BeginScreen : PageGUI
 	/// </summary>
 	private bool _IsAllPutOnScreen()
 	{
-		return !(_helpers_height > Reference.gui.uniswfScreen.y - 160f);
+		return !(_helpers_height > Reference.gui.uniswfScreen.y - HEAD1_HEIGHT);
 	}
 
 	private void _InfoButton_Click_Event(BlockBonusButtonGUI btn, MouseEvent e)
 	{
-		if (!(_buttonDownDelta >= 20f))
+		if (!(_buttonDownDelta >= CLICK_THRESHOLD))
 		{
 			StorageProperty.ItemDetail gameItemDetail = Reference.storage.GetGameItemDetail(btn.nameID);
 			HelpersMessageScreen.Create(name, gameItemDetail);
@@ -524,7 +524,7 @@ public class BeginScreen : PageGUI
 
 	private void _BlockButton_Click_Event(BlockBonusButtonGUI btn, MouseEvent e)
 	{
-		if (!(_buttonDownDelta >= 20f) && btn.mc.currentLabel != "locked")
+		if (!(_buttonDownDelta >= CLICK_THRESHOLD) && btn.mc.currentLabel != "locked")
 		{
 			_Select_Bonus(btn.nameID);
 		}
@@ -539,7 +539,7 @@ public class BeginScreen : PageGUI
 		{
 			// At most three bonuses, and the cost must be covered by the balance left after
 			// earlier picks.
-			if (_selectBonus.Count >= 3 || _biomassa < detail.costEnable)
+			if (_selectBonus.Count >= BONUS_MAX || _biomassa < detail.costEnable)
 			{
 				return;
 			}
@@ -639,12 +639,12 @@ public class BeginScreen : PageGUI
 
 	private void _ArrowUp_Event(ButtonGUI btn, MouseEvent e)
 	{
-		_helperTarget = _HelperClamp(_helperTarget + 300f);
+		_helperTarget = _HelperClamp(_helperTarget + STEP_ARROW);
 	}
 
 	private void _ArrowDown_Event(ButtonGUI btn, MouseEvent e)
 	{
-		_helperTarget = _HelperClamp(_helperTarget - 300f);
+		_helperTarget = _HelperClamp(_helperTarget - STEP_ARROW);
 	}
 
 	private void _Click_Power_Event(CEvent e)
