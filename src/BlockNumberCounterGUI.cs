@@ -76,7 +76,7 @@ public class BlockNumberCounterGUI : ElementGUI {
 	void _UpdateBlock(MovieClip mcBlock, int targetNumber, ref int valueNumber) {
 		if (valueNumber != targetNumber && !mcBlock.isPlaying) {
 
-			valueNumber += (int)Math.Sign(targetNumber - valueNumber);
+			valueNumber += Math.Sign(targetNumber - valueNumber);
 			_GetLabel(mcBlock).text = valueNumber.ToString();
 			
 			if (targetNumber == valueNumber) {

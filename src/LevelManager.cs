@@ -131,7 +131,7 @@ public class LevelManager: MonoBehaviourExtension
 			StorageProperty.ItemDetail item = Reference.storage.GetGameItemDetail("addClone");
 			// The spawned clone waits in place instead of running; this happens only after the
 			// "monster" item has set _isMorphMonster.
-			Persona persona = (item.prefab.GetComponent<Persona>().Spawn(target, Quaternion.identity) as GameObject).GetComponent<Persona>();
+			Persona persona = item.prefab.GetComponent<Persona>().Spawn(target, Quaternion.identity).GetComponent<Persona>();
 			persona.state = Persona.State.WAIT;
 		}		
 	}
@@ -309,7 +309,7 @@ public class LevelManager: MonoBehaviourExtension
 			// network; undecorated ones come from the network copy and cost nothing locally.
 			if((isDecorate && itemDetail.amount > 0) || !isDecorate)
 			{
-				GameObject go = Reference.poolObject.Spawn(itemDetail.prefab, from.position) as GameObject;
+				GameObject go = Reference.poolObject.Spawn(itemDetail.prefab, from.position);
 				go.SendMessage("SetTarget", new object[] {from, to, isDecorate});
 				go.SendMessage("SetSound", sounds.GetSound("WeaponBombHit"));
 				from.SendMessage("OnThrowBomb");
@@ -326,7 +326,7 @@ public class LevelManager: MonoBehaviourExtension
 		case "gun":
 			if((isDecorate && itemDetail.amount > 0) || !isDecorate)
 			{
-				GameObject goGun = Reference.poolObject.Spawn(itemDetail.prefab, from.position) as GameObject;
+				GameObject goGun = Reference.poolObject.Spawn(itemDetail.prefab, from.position);
 				goGun.transform.position = from.position;
 				goGun.transform.localRotation = Quaternion.identity;
 				// Aims 140 units above the target and fires at a fixed speed of 1000 whatever the
@@ -402,7 +402,7 @@ public class LevelManager: MonoBehaviourExtension
 	
 	public bool AddPersona(GameObject prefab, Vector2 position)
 	{
-		Persona persona = (prefab.GetComponent<Persona>().Spawn(position, Quaternion.identity) as GameObject).GetComponent<Persona>();
+		Persona persona = prefab.GetComponent<Persona>().Spawn(position, Quaternion.identity).GetComponent<Persona>();
 		if(!isQuickScroll)
 		{
 			persona.state = Persona.State.RUN; //Без этого будет падать
@@ -434,7 +434,7 @@ public class LevelManager: MonoBehaviourExtension
 			newPos = Reference.cameraFollow.transform.position + new Vector3(0, Reference.cameraFollow.rectWorldAbs.height / 2f) + new Vector3(0, 50); 
 		}
 
-		Persona persona = (itemDetail.prefab.GetComponent<Persona>().Spawn(newPos, Quaternion.identity) as GameObject).GetComponent<Persona>();
+		Persona persona = itemDetail.prefab.GetComponent<Persona>().Spawn(newPos, Quaternion.identity).GetComponent<Persona>();
 		
 		if(!isQuickScroll)
 		{
@@ -842,7 +842,7 @@ public class LevelManager: MonoBehaviourExtension
 		StorageProperty.WeaponDetail[] details = GetAllVarriantsForSpawnAmmunition();
 		if(ammunitionPrefab != null && details.Length > 0)
 		{
-			GameObject go = Reference.poolObject.Spawn(ammunitionPrefab, position) as GameObject;
+			GameObject go = Reference.poolObject.Spawn(ammunitionPrefab, position);
 			go.GetComponent<AmmunitionItem>().ExternalInit(details[Mathf.Abs(id) % details.Length]);
 		}
 	}

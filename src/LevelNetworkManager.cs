@@ -76,7 +76,7 @@ public class LevelNetworkManager : NetworkManager
 
     protected override NetSession _GetSelfNetSession()
     {
-        return new NetSession(DateTime.UtcNow.Ticks, (ushort)Mathf.Clamp(Reference.storage != null ? (int)Reference.storage.level : 0, 0, ushort.MaxValue));
+        return new NetSession(DateTime.UtcNow.Ticks, (ushort)Mathf.Clamp(Reference.storage != null ? Reference.storage.level : 0, 0, ushort.MaxValue));
     }
 
     /// <summary>

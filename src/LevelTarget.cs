@@ -18,7 +18,7 @@ public class LevelTarget
 			{
 				return 0f;
 			}
-			return (float)n / (float)nMax;
+			return (float)n / nMax;
 		}
 	}
 	

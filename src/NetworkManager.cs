@@ -279,7 +279,7 @@ public abstract class NetworkManager : MonoBehaviour
 			// Averages over connections with a measured ping only, since zero pings add nothing to
 			// the sum and are not counted. Pings of 0.04 and 0.06 plus one unmeasured give 0.05 s,
 			// shown as 50ms.
-			return (_connects.Count > 0) ? _connects.Sum(p => p.ping) / (float)_connects.Count(p => p.ping > 0) : 0;
+			return (_connects.Count > 0) ? _connects.Sum(p => p.ping) / _connects.Count(p => p.ping > 0) : 0;
 		}
 	}
 
