@@ -154,8 +154,7 @@ public class GUIManager : MonoBehaviourExtension
         foreach (var kvp in _listPlay)
         {
             MovieClip mc = kvp.Value.mc;
-            int type = kvp.Value.type;
-            switch (type)
+            switch (kvp.Value.type)
             {
                 case 0:
                     {
