@@ -23,7 +23,7 @@ public class GenerationControl
     private object[] _data;
     private bool _isCompleteChunk;
 
-    public static Bounds[] ____SPECIAL;
+    public static Bounds[] debugBounds;
 
     public GenerationControl(GenerationState state, GenerationObject generationObject)
     {

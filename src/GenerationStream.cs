@@ -480,9 +480,9 @@ public class GenerationStream : MonoBehaviour
             }
         }
 
-        if (GenerationControl.____SPECIAL != null)
+        if (GenerationControl.debugBounds != null)
         {
-            foreach (Bounds b in GenerationControl.____SPECIAL)
+            foreach (Bounds b in GenerationControl.debugBounds)
             {
                 DrawRect(b, Color.blue);
             }

@@ -52,7 +52,7 @@ public class OverflowPrevent : MonoBehaviour
 	// -------
 	// staitcs
 
-	const float scar = 0.5f;
+	const float SHIFT_FACTOR = 0.5f;
 	
 	static public void MoveAll(float delta)
 	{
@@ -67,7 +67,7 @@ public class OverflowPrevent : MonoBehaviour
 			{
 				// Shifts back toward the origin by half the limit: x = 1,200,000 moves by -500,000
 				// to 700,000.
-				_listSingle[i]._MoveSingle(FLOAT_VALID_MAX * -Mathf.Sign(_listSingle[i]._transform.position.x) * scar);
+				_listSingle[i]._MoveSingle(FLOAT_VALID_MAX * -Mathf.Sign(_listSingle[i]._transform.position.x) * SHIFT_FACTOR);
 			}
 		}
 	}
