@@ -26,9 +26,9 @@ public class BeginScreenSettingsPanel : MonoBehaviour
 
 	private void OnEnable() 
 	{
-		// Uses PointerDown rather than onValueChanged, and OnDisable never removes it, so each
-		// re-enable adds another trigger.
-		settingsButton.GetComponent<EventTrigger>().AddEventTrigger(OnSettingsButtonClick, EventTriggerType.PointerDown);
+		// Uses PointerDown rather than onValueChanged; OnDisable leaves it, so each enable replaces
+		// the earlier one.
+		settingsButton.GetComponent<EventTrigger>().AddEventTrigger(OnSettingsButtonClick, EventTriggerType.PointerDown, true);
 		musicButton.onValueChanged.AddListener(OnMusicButtonClick);
 		soundButton.onValueChanged.AddListener(OnSoundButtonClick);
 		feedbackButton.onClick.AddListener(OnFeedbackButtonClick);
@@ -95,16 +95,15 @@ public class BeginScreenSettingsPanel : MonoBehaviour
 	private void OnMusicButtonClick(bool isOn) 
 	{
 		var music = Reference.sound.GetLocal(AudioOption.MUSIC);
-		// The toggle's isOn is ignored; the stored flag is flipped, so the toggle and stored state
-		// must start in sync via RefreshSettings.
-		music.active = !music.active; // inversion
+		// The toggle shows "muted" when on, so a set from RefreshSettings keeps the stored flag.
+		music.active = !isOn; // inversion
 		Reference.sound.Save();
 	}
 
 	private void OnSoundButtonClick(bool isOn) 
 	{
 		var sfx = Reference.sound.GetLocal(AudioOption.SFX);
-		sfx.active = !sfx.active; // inversion
+		sfx.active = !isOn; // inversion
 		var gui = Reference.sound.GetLocal(AudioOption.GUI);
 		// GUI sounds always follow the SFX setting; there is no separate GUI toggle.
 		gui.active = sfx.active; // put off gui audio as sfx

@@ -648,7 +648,7 @@ public class LevelManager: MonoBehaviourExtension
 		{
 			var connects = Reference.network.connects;
 			//Если игра сетевая то в множитель идет макс. Уровень сопревника
-			level = connects.Length > 0 ? connects.Max(p => p.level) * affectCloneLevelDifficult : 0f;
+			level = connects.Length > 0 ? connects.Max(p => p.level) : 0f;
 		}
 		// The upper clamp uses DIFFICULT_ADDITIVE_MAX (10), so the starting difficulty is 1–10;
 		// e.g. level 20 * 0.3 = 6.

@@ -34,7 +34,11 @@ public class RemindersManager : MonoBehaviour
 	void Start ()
 	{
 		ParsePlugin.FetchConfigIfNeeded();
-		ScheduleLocalNotifications();
+		// Only a config already fetched allows it here; else Update waits for the config handler.
+		if (canScheduleLocalNotifications)
+		{
+			ScheduleLocalNotifications();
+		}
 	}
 
 	// Update is called once per frame

@@ -25,16 +25,16 @@ public class SelectFrameByRule : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// id must be in 0..frameCount-1. The new frame is enabled before the old one is disabled, so
-	/// when id equals _lastId that frame ends up inactive.
+	/// id must be in 0..frameCount-1. The old frame is disabled before the new one is enabled, so
+	/// when id equals _lastId that frame stays active.
 	/// </summary>
 	public void Switch(int id) {
 		_switch.SetFrame(id);
-		if (_switchFrame[id] != null) {
-			_switchFrame[id].SetActive(true);
-		}
 		if (_switchFrame[_lastId]  != null) {
 			_switchFrame[_lastId]. SetActive(false);
+		}
+		if (_switchFrame[id] != null) {
+			_switchFrame[id].SetActive(true);
 		}
 		_lastId = id;
 	}

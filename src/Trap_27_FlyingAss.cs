@@ -103,12 +103,10 @@ public class Trap_27_FlyingAss : Trap {
 
 				Vector3 pos = ((Vector3)ti.position).SetZ(_trSkeletonSprite.position.z - 10f);
 				effectTouch.Spawn(pos, Quaternion.identity);
-
-				Reference.mess.Send(GameEvent.KILL_MONSTER, new MessageEvent("type", "FlyingAss"));
 			}
 
-			// Damage still applies when a weapon is in use; only the touch feedback and kill
-			// report are limited to bare taps.
+			// Damage still applies when a weapon is in use; only the touch feedback is limited to
+			// bare taps.
 			OnDamage(false);
 		}
 	}
@@ -154,6 +152,8 @@ public class Trap_27_FlyingAss : Trap {
 			Reference.level.TryMorphMonster(_trMove.position + new Vector3(0, -100, 0));
 
 			gameObject.SendMessage("MarkerSetActive", false);
+
+			Reference.mess.Send(GameEvent.KILL_MONSTER, new MessageEvent("type", "FlyingAss"));
 		} else {
 			SpritePlay("damage", false);
 		}
@@ -161,13 +161,12 @@ public class Trap_27_FlyingAss : Trap {
 
 	public void OnBombDamage() {
 		if (_isAlive) {
-			// Forcing life to zero and passing zero power runs the death path exactly once,
-			// because _isAlive is checked first.
+			// The death path's explode replaces the damage animation at once. Forcing life to zero
+			// and passing zero power runs it exactly once, because _isAlive is checked first.
+			SpritePlay("damage", false);
 			_life = 0;
 			OnDamage(0f);
 		}
-
-		SpritePlay("damage", false);
 	}
 
 

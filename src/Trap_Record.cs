@@ -29,17 +29,16 @@ public class Trap_Record : Trap {
     }
 
     private void OnTriggerEnter2D(Collider2D col) {
-        // The first trigger entry of any collider sets the flag, even one without Persona, so
-        // later entries are ignored.
+        // The first clone to enter sets the flag, so later entries are ignored.
         if(!_collect) {
             Persona persona = col.GetComponent<Persona>();
             if(persona != null) {
                 SpritePlay("after_tap");
 
                 _biomass.CollectThis();
-            }
 
-            _collect = true;
+                _collect = true;
+            }
         }
     }
 }

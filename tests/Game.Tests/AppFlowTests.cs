@@ -141,6 +141,9 @@ public class AppFlowTests
             Type("click GUI_Begin_Coop/TopPanel/CoopPanel/ButtonInfo", "frames 30");
             Assert.Equal("CoopInfoScreen", Reference.gui.TopActivePage);
             Type("click GUI_Popups/CoopModeInfo/ButtonClose", "frames 30");
+            Type("click GUI_Begin_Coop/TopPanel/Right/ToggleSettings", "frames 30"); // the settings panel, kept shut until now, opens
+            Assert.Single(GameObject.Find("GUI_Begin_Coop/TopPanel/Right/ToggleSettings").GetComponent<UnityEngine.EventSystems.EventTrigger>().triggers,
+                e => e.eventID == UnityEngine.EventSystems.EventTriggerType.PointerDown); // one click, one handler
             Type(QUICK_PLAY, "frames 30", "click " + LOBBY + "Player1/SkillsPanel/ColorPanel/Color", "frames 30");
             Assert.Equal("SelectColorScreen", Reference.gui.TopActivePage);
             Type("click GUI_Popups/SelectColorWindow/Content/Color1", "frames 60");

@@ -187,6 +187,24 @@ public class RunTests
     }
 
     [Fact]
+    public void TheRecordMarkPaysTheCloneThatReachesItAfterAMonsterShotCrossedIt()
+    {
+        Menu();
+        Reference.storage.distanceRecord = 5; // past it, the record mark is generated
+        Trap_Record record = null;
+        for (int i = 0; i < 3000 && record == null; i += 5)
+        {
+            PlaySafely(5);
+            record = Object.FindObjectsOfType<Trap_Record>().FirstOrDefault();
+        }
+        GameObject shot = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Effects/FlyingAssShot"), record.transform.position + new Vector3(70f, -40f, 0f), Quaternion.identity);
+        Runner.Step(2); // in the mark's trigger before any clone
+        Object.Destroy(shot);
+        Biomass biomass = record.transform.Find("Biomass3").GetComponent<Biomass>();
+        Assert.True(RunUntil(() => { PlaySafely(5); return biomass.isCollect; }, 600));
+    }
+
+    [Fact]
     public void WhenNoCloneIsLeftTheFinishScreenGivesTheBonus()
     {
         Menu();
@@ -292,6 +310,29 @@ public class RunTests
         Runner.Execute("touch AttackMarker/Markers/fist");
         Assert.Equal(amount - 1, fist.amount);
         Assert.True(worm.isDeath);
+    }
+
+    [Fact]
+    public void AFlyingMonsterCountsItsKillOnceAndExplodesUnderABomb()
+    {
+        Menu(100000, level: 14); // difficulty 4.2: the flying monster comes
+        Trap_27_FlyingAss monster = null;
+        PlayThrough(3000, () => (monster = Object.FindObjectsOfType<Trap_27_FlyingAss>().FirstOrDefault(m =>
+            { Vector3 at = Camera.main.WorldToViewportPoint(m.transform.Find("Monster").position); return at.x > 0f && at.x < 1f && at.y > 0f && at.y < 1f; })) != null);
+        int kills = 0;
+        Reference.mess.Listen(GameEvent.KILL_MONSTER, e => kills++);
+        Spine.AnimationState sprite = monster.transform.Find("Monster/SkeletonSprite").GetComponent<Spine.Unity.SkeletonAnimation>().state;
+        Vector2 screen = Camera.main.WorldToScreenPoint(monster.transform.Find("Monster/Touch").position);
+        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
+        Runner.Step(1);
+        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
+        Runner.Step(1);
+        Input.SetTouches();
+        Assert.Equal("damage", sprite.GetCurrent(0).Animation.Name); // one of its two lives: no kill yet
+        Assert.Equal(0, kills);
+        monster.SendMessage("OnDamageGun", 1f); // a bomb's burst
+        Assert.Equal("explode", sprite.GetCurrent(0).Animation.Name);
+        Assert.Equal(1, kills);
     }
 
     [Fact]

@@ -289,6 +289,8 @@ public class ServiceTests
             NewStart();
             StartSingle("GameScreen");
             Assert.True(StepUntil(() => Printed("[RemindersManager] scheduled reminders not set because of Parse config")));
+            Runner.Step(5);
+            Assert.False(Printed("[RemindersManager] reset old sheduled reminders with new ones"));
         }
         finally
         {
