@@ -322,12 +322,7 @@ public class RunTests
         int kills = 0;
         Reference.mess.Listen(GameEvent.KILL_MONSTER, e => kills++);
         Spine.AnimationState sprite = monster.transform.Find("Monster/SkeletonSprite").GetComponent<Spine.Unity.SkeletonAnimation>().state;
-        Vector2 screen = Camera.main.WorldToScreenPoint(monster.transform.Find("Monster/Touch").position);
-        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Began, tapCount = 1 });
-        Runner.Step(1);
-        Input.SetTouches(new Touch { fingerId = 0, position = screen, phase = TouchPhase.Ended, tapCount = 1 });
-        Runner.Step(1);
-        Input.SetTouches();
+        Runner.Execute("touch Trap27/Monster/Touch");
         Assert.Equal("damage", sprite.GetCurrent(0).Animation.Name); // one of its two lives: no kill yet
         Assert.Equal(0, kills);
         monster.SendMessage("OnDamageGun", 1f); // a bomb's burst
